@@ -1,0 +1,14 @@
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Module, AllowMultiple = false, Inherited = false)]
+    internal sealed partial class RefSafetyRulesAttribute : Attribute
+    {
+        /// <summary>
+        /// Records the ref safety rules version the module was compiled under.
+        /// </summary>
+        public RefSafetyRulesAttribute(int version)
+        {
+            this.Version = version;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Globalization;
+using System.Windows.Data;
+using De.Lantavo.Common.Model;
+namespace De.Lantavo.Client.Common.Converters
+{
+  public class LantavoSizeTupleToStringConverter : LantavoGenericConverter<LantavoSizeTupleBidi, string>, IValueConverter
+  {
+    public LantavoSizeTupleToStringConverter()
+    {
+      SetConverters();
+    }
+
+    private void SetConverters()
+    {
+      // Example: 210 and 297 give "210 x 297" in the current thread culture. One way only.
+      ForeConverter = v => ((LantavoSizeTuple)v).X.ToString(CultureInfo.CurrentCulture) + " x " + ((LantavoSizeTuple)v).Y.ToString(CultureInfo.CurrentCulture);
+      BackConverter = null;
+    }
+  }
+}

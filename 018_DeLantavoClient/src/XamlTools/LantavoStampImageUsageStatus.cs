@@ -1,0 +1,14 @@
+namespace De.Lantavo.Client.XamlTools
+{
+    /// <summary>
+    /// Shows whether a stamp image is in use, and whether by a system preset or by an ordinary
+    /// preset.
+    /// </summary>
+    public enum LantavoStampImageUsageStatus
+    {
+        Unknown,
+        Unused,
+        UsedBySystemPreset,
+        UsedByPreset
+    }
+}

@@ -1,0 +1,28 @@
+#pragma warning disable CS1591 // Don't tell about missing xml help
+
+using De.Lantavo.Client.Common.Misc;
+using De.Lantavo.Client.Common.Views;
+using De.Lantavo.Client.XamlTools.Views;
+using De.Lantavo.Client.XamlToolsPortable.ViewModels.EditorViewModels;
+using De.Lantavo.Communication.LantavoJobDefinitionPortable.Common;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace De.Lantavo.Client.XamlTools.Views
+{
+    /// <summary>
+    /// Interaction logic for LantavoLabSpecialFilterEditorControl.xaml
+    /// </summary>
+    public partial class LantavoLabSpecialFilterEditorControl : UserControl
+    {
+        /// <summary>
+        /// InitializeComponent creates the sharpen, smooth and filter-radius editors and the mode
+        /// radio buttons; those named fields stay null until it has run.
+        /// </summary>
+        public LantavoLabSpecialFilterEditorControl()
+        {
+            InitializeComponent();
+        }
+    }
+}
+#pragma warning restore CS1591

@@ -1,0 +1,67 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using De.Lantavo.Common;
+
+namespace De.Lantavo.Client.XamlTools.Views
+{
+	/// <summary>
+	/// Interaction logic for LantavoProfilingWizard
+	/// </summary>
+	public partial class LantavoProfilingWizard : Window
+	{
+		/// <summary>
+		/// False until Save is pressed. Cancel, or closing the window any other way, leaves it
+		/// false.
+		/// </summary>
+		public Boolean WindowResult { get; private set; }
+
+		public LantavoProfilingWizard()
+		{
+			InitializeComponent();
+		}
+
+		#region Button events
+
+		/// <summary>
+		/// Occures when the user presses the save button
+		/// </summary>
+		/// <param name="sender">sender</param>
+		/// <param name="e">event information</param>
+		private void saveButton_Click(Object sender, RoutedEventArgs e)
+		{
+			try
+			{
+				// Set before Close so that Closing and Closed handlers already see the result.
+				WindowResult = true;
+
+				Close();
+			}
+			catch (Exception exc)
+			{
+				LantavoTracer.TraceException(exc);
+			}
+		}
+
+		/// <summary>
+		/// Occures when the user presses the cancel button
+		/// </summary>
+		/// <param name="sender">sender</param>
+		/// <param name="e">event information</param>
+		private void cancelButton_Click(Object sender, RoutedEventArgs e)
+		{
+			try
+			{
+				WindowResult = false;
+
+				Close();
+			}
+			catch (Exception exc)
+			{
+				LantavoTracer.TraceException(exc);
+			}
+		}
+
+		#endregion
+	}
+}

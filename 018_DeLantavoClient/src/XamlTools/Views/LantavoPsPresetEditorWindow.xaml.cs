@@ -1,0 +1,24 @@
+#region USINGS
+
+using De.Lantavo.Common.Model;
+
+using System.Windows;
+using System.Windows.Controls;
+
+#endregion USINGS
+
+namespace De.Lantavo.Client.XamlTools.Views
+{
+	/// <summary>
+	/// Pairs the PostScript preset with its editor core; the private constructor blocks creation
+	/// from outside code.
+	/// </summary>
+	public sealed class LantavoPsPresetEditorWindow : LantavoEntryEditorWindow<LantavoPsPreset, LantavoPsPresetEditorCore>
+	{
+		#region Construction & Destruction
+
+		private LantavoPsPresetEditorWindow() { }
+
+		#endregion Construction & Destruction
+	}
+}
