@@ -624,10 +624,9 @@ namespace De.Lantavo.Common.Localization
         [SuppressMessage("Microsoft.Performance", "CA1820:TestForEmptyStringsUsingStringLength", Justification = "This allows immediate return.")]
         public static string RemoveLantavo(string text)
         {
-            // Only a leading prefix is affected, matched ignoring case. Note that Remove(0, 3) and
-            // Remove(0, 4) cut 3 and 4 characters, not the full prefix length. "Lantavo" is
-            // tested before "ILantavo", and the two never overlap.
-            return text == null ? null : (text.StartsWith("Lantavo", StringComparison.OrdinalIgnoreCase) ? text.Remove(0, 3) : (text.StartsWith("ILantavo", StringComparison.OrdinalIgnoreCase) ? text.Remove(0, 4) : text));
+            // Only a leading prefix is affected, matched ignoring case. "Lantavo" is tested before
+            // "ILantavo", and the two never overlap.
+            return text == null ? null : (text.StartsWith("Lantavo", StringComparison.OrdinalIgnoreCase) ? text.Remove(0, "Lantavo".Length) : (text.StartsWith("ILantavo", StringComparison.OrdinalIgnoreCase) ? text.Remove(0, "ILantavo".Length) : text));
         }
 
         /// <summary>
