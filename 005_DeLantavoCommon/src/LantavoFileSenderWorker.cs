@@ -377,9 +377,8 @@ namespace De.Lantavo.Common {
                         fileToUploadStream.ReadNextPart(buffer, MAX_READ_DATA);
                         string str = buffer.BufferAsEncodedString;//previous ReadNextPart() sets this but does not return value.
                         if(str.Contains(JOB_START_MARKER)) {
-                            // If the end marker never appears, reading stops when data runs out,
-                            // positionStart lands at or near the end of the file, and little or no
-                            // payload is sent.
+                            // If the end marker never appears, reading stops when data runs out and
+                            // the file is no print job: positionStart stays 0 and all of it is sent.
                             do {
                                 str = fileToUploadStream.ReadEncodedLine(buffer, MAX_READ_DATA);
                             }
@@ -387,7 +386,9 @@ namespace De.Lantavo.Common {
                             // The Position of the stream after the end marker line becomes the
                             // upload start; the file is reopened below so the probe's buffering
                             // cannot affect the payload read.
-                            positionStart = fileToUploadStream.Position;
+                            if(str.Contains(JOB_END_MARKER)) {
+                                positionStart = fileToUploadStream.Position;
+                            }
                         }
                     }
                 }

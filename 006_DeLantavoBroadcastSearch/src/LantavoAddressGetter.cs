@@ -502,10 +502,9 @@ namespace De.Lantavo.BroadcastSearch
 					{
 						broadcast.FindAgents(communityManager);
 					}
-				}
 
-				// Joining happens after the manager has been disposed, so the searches must not
-				// need it past the start.
+				// Joining happens before the manager is disposed, as the searches use it until
+				// they end.
 				foreach (var broadcast in localBroadcasts)
 				{
 					// An entry without a thread started no search and adds nothing.
@@ -514,6 +513,7 @@ namespace De.Lantavo.BroadcastSearch
 						broadcast.FindAgentsThread.Join();
 						agents.AddRange(broadcast.Agents);
 					}
+				}
 				}
 			}
 			else

@@ -60,12 +60,17 @@ namespace De.Lantavo.BroadcastSearch
             {
                 try
                 {
-                    using SnmpSocket snmpSocket = new(snmpCommunityManager.SnmpManager, new IPEndPoint(LocalIpAddress, 0));
+                    using SnmpSocket snmpSocket = new(snmpCommunityManager.SnmpManager, new Dart.Snmp.IPEndPoint(LocalIpAddress, 0));
                     // Replies later than 500 ms are not waited for, so slow agents can be missed.
                     snmpSocket.ReceiveTimeout = 500;
 
                     // depends on router settings rather local isolation or not, 255.255.255.0 would lost broadcast data
                     Agents.AddRange(LantavoAddressGetter.DiscoverAgents(snmpCommunityManager, snmpSocket, BroadcastAddress));
+                    // The version the connection settings take over from a found agent.
+                    foreach (var agent in Agents)
+                    {
+                        agent.SoftwareVersion = LantavoSnmpHelper.CheckAndGetSoftwareVersion(snmpCommunityManager, LocalIpAddress, agent.IpAddress);
+                    }
                 }
                 catch (ArgumentNullException ex)
                 {

@@ -25,11 +25,11 @@ namespace De.Lantavo.BroadcastSearch
         /// Returns an empty string when the table has no SoftwareVersion row or the query fails,
         /// which the caller treats as try the next address.
         /// </summary>
-        private static string CheckAndGetSoftwareVersion(LantavoCommunityManager snmpCommunityManager, IPAddress snmpSocketIpAddress, string serverHost)
+        internal static string CheckAndGetSoftwareVersion(LantavoCommunityManager snmpCommunityManager, IPAddress snmpSocketIpAddress, string serverHost)
         {
             try
             {
-                using SnmpSocket snmpSocket = new(snmpCommunityManager.SnmpManager, new IPEndPoint(snmpSocketIpAddress, 0));
+                using SnmpSocket snmpSocket = new(snmpCommunityManager.SnmpManager, new Dart.Snmp.IPEndPoint(snmpSocketIpAddress, 0));
                 snmpSocket.ReceiveTimeout = 500;
 
                 // KIP Information Table OID.

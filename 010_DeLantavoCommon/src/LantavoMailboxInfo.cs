@@ -1012,13 +1012,12 @@ namespace De.Lantavo.Common
                 int counterDigits = counter.ToString(cultureInfo).Length;
 
 
-                // Widens the run when the counter has more digits than there are placeholders. The
-                // loop runs counterDigits - count + 1 times, so it inserts one more placeholder
-                // than needed. For example, "scan##" with counter 123 inserts 2 and gives
-                // "scan####", expanded as "scan0123".
+                // Widens the run when the counter has more digits than there are placeholders. For
+                // example, "scan##" with counter 123 inserts 1 and gives "scan###", expanded as
+                // "scan123".
                 if (counterDigits > count)
                 {
-                    for (int i = 0; i <= counterDigits - count; i++)
+                    for (int i = 0; i < counterDigits - count; i++)
                     {
                         currentSchema = currentSchema.Insert(firstIndex, placeholder);
                     }

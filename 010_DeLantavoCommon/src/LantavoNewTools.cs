@@ -1483,7 +1483,7 @@ namespace De.Lantavo.Common
     /// <summary>Parameters for third secure shredding engine. If parameter file path contains  a space  path should be leaded with "-character. Default value "{0}".</summary>
     public static string SecureFileShreddingToolArguments { get; set; } = "{0}";
 
-    public static void SecureOrNormalDeleteFile(string filePath, bool useSecureFileShredding)
+    public static void SecureOrNormalDeleteFile(this string filePath, bool useSecureFileShredding)
     {
       FileInfo fileInfo;
       try
@@ -1564,7 +1564,7 @@ namespace De.Lantavo.Common
         // grow the file. For example, a 1000-byte file is written as 1024 bytes in each pass.
         while (fileStream.Position < fileStream.Length)
         {
-          fileStream.Write(array: buffer0Data, offset: 0, count: buffer0Data.Length);
+          fileStream.Write(buffer: buffer0Data, offset: 0, count: buffer0Data.Length);
         }
         // Each pass is flushed before the stream is rewound, so every pattern reaches the file
         // rather than only the last one.
@@ -1573,14 +1573,14 @@ namespace De.Lantavo.Common
         fileStream.Position = 0L;
         while (fileStream.Position < fileStream.Length)
         {
-          fileStream.Write(array: buffer1Data, offset: 0, count: buffer1Data.Length);
+          fileStream.Write(buffer: buffer1Data, offset: 0, count: buffer1Data.Length);
         }
         fileStream.Flush();
 
         fileStream.Position = 0L;
         while (fileStream.Position < fileStream.Length)
         {
-          fileStream.Write(array: buffer2Data, offset: 0, count: buffer2Data.Length);
+          fileStream.Write(buffer: buffer2Data, offset: 0, count: buffer2Data.Length);
         }
         fileStream.Flush();
 

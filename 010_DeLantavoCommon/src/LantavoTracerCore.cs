@@ -55,8 +55,7 @@ namespace De.Lantavo.Common
             // Try to figure out the list of trace target devices.
             try
             {
-                // Only types listed in AVAILABLE_TRACE_DEVICES are looked up; a class carrying the
-                // attribute but missing from that array is never created from config.
+                // Only types listed in AVAILABLE_TRACE_DEVICES are looked up.
                 foreach (Type type in AVAILABLE_TRACE_DEVICES)
                 {
                     foreach (object objectAttribute in type.GetCustomAttributes(typeof(LantavoTracerOutputDeviceAttribute), true))
@@ -260,7 +259,7 @@ namespace De.Lantavo.Common
         /// <summary>
         /// Array order is the order in which devices are created and added to OutputDevices.
         /// </summary>
-        private static readonly Type[] AVAILABLE_TRACE_DEVICES = new Type[] { typeof(LantavoTracerFileOutputDevice) };
+        private static readonly Type[] AVAILABLE_TRACE_DEVICES = new Type[] { typeof(LantavoTracerFileOutputDevice), typeof(LantavoTracerTcpOutputDevice), typeof(LantavoTracerUdpOutputDevice) };
 
 
         /// <summary>

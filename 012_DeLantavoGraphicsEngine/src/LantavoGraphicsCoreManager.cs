@@ -206,7 +206,7 @@ namespace De.Lantavo.GraphicsEngine
             var id = -1;
 
             _listCoresLock.EnterReadLock();
-            IEnumerable<int> listIds = null;
+            List<int> listIds = null;
             try
             {
                 // The ids are copied into a list so the search below can run after the read lock
@@ -217,7 +217,12 @@ namespace De.Lantavo.GraphicsEngine
             {
                 _listCoresLock.ExitReadLock();
             }
-            // The scanner core is not in _listCores, so its id is not part of this check.
+            // The scanner core is not in _listCores, but its id names its pipe too, so it is
+            // taken as well.
+            if (_coreForScanner != null)
+            {
+                listIds.Add(_coreForScanner.Id);
+            }
             for (var i = 1; i <= _numberOfGraphicsEngines; i++)
             {
                 if (!listIds.Contains(i))
@@ -301,6 +306,7 @@ namespace De.Lantavo.GraphicsEngine
                 core.ExecutingCommandError += OnGffCommandError;
                 core.ExecutingCommandMultipagePs += OnGffCommandMultipagePs;
                 core.CoreInitialized += OnGffCoreInitialized;
+                core.ScannerStatusReceived += CoreForScanner_ScannerStatusReceived;
 
                 // add to list
                 _listCoresLock.EnterWriteLock();
@@ -499,6 +505,7 @@ namespace De.Lantavo.GraphicsEngine
             core.ExecutingCommandError -= OnGffCommandError;
             core.ExecutingCommandMultipagePs -= OnGffCommandMultipagePs;
             core.CoreInitialized -= OnGffCoreInitialized;
+            core.ScannerStatusReceived -= CoreForScanner_ScannerStatusReceived;
         }
 
         /// <summary>

@@ -41,7 +41,26 @@ namespace De.Lantavo.GraphicsEngine {
         SeparatorSheet,
 
         /// <summary>Handels the printflow task Dither.</summary>
-        Dither
+        Dither,
+
+        /// <summary>Processes a file in the engine (rendering with gamut check).</summary>
+        Process,
+
+        /// <summary>Processes a PostScript file in the engine.</summary>
+        ProcessPs,
+
+        /// <summary>Processes scanner PostScript in the engine.</summary>
+        ProcessScanPs,
+
+        // The same kinds under the names used by the core and the components.
+        GetFileDetails = FileSizeDetection,
+        CreatePreview = PreviewGeneration,
+        CreatePreviewTile = PreviewGenerationTile,
+        CreateHistogram = HistogramGeneration,
+        Histogram = HistogramGeneration,
+        CdCalculate = HistogramGeneration,
+        ScanDither = Dither,
+        ProcessScan = Scan
     }
 
     /// <summary>Defines priority of the graphics engine command.</summary>
@@ -56,7 +75,13 @@ namespace De.Lantavo.GraphicsEngine {
         Medium = 1,
 
         /// <summary>The has a high priority.</summary>
-        High = 2
+        High = 2,
+
+        /// <summary>A user waits for the result.</summary>
+        Interactive = 3,
+
+        /// <summary>A user clicked for a gamut check and waits for it.</summary>
+        OnClickCheckGamut = 4
     }
 
     /// <summary>Enumerating scanner commands to pass to the scanner system.</summary>
@@ -77,6 +102,12 @@ namespace De.Lantavo.GraphicsEngine {
         LightNormalization,
 
         /// <summary>Requests the current status of the scanner.</summary>
-        RequestStatus
+        RequestStatus,
+
+        /// <summary>Requests a low resolution image of the scanner.</summary>
+        LowResRequest,
+
+        /// <summary>The status request under the name the core uses.</summary>
+        Status = RequestStatus
     }
 }

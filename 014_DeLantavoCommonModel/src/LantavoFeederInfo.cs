@@ -376,13 +376,13 @@ namespace De.Lantavo.Common.Model
             // The id to keep is, in order: an explicit mediaId, then the currently selected
             // subset's id. The loaded media id is passed separately.
             this._availableMediaInfoSubsets.FindCompatibleMedia(
-                mediaId: mediaId ?? this.SelectedMediaInfoSubset?.Identifier.GetMediaIdAsString(),
-                currentMediaId: this.Feeder.LoadedMedia.MediaIdBidi.MediaId,
+                mediaId1: mediaId ?? this.SelectedMediaInfoSubset?.Identifier.GetMediaIdAsString(),
+                mediaId2: this.Feeder.LoadedMedia.MediaIdBidi.MediaId,
                 complyWithMediaType: this.ComplyWithMediaType,
                 mediaTypeParameter: this.Feeder.LoadedMedia.MediaTypeBidi.MediaTypeParameter,
-                mediaSubTypeParameter: this.Feeder.LoadedMedia.MediaTypeBidi.MediaSubTypeParameter,
-                selectableMediaInfos: out var selectableMediaInfoSubsets,
-                selectedMediaInfo: out var selectedMediaInfoSubset);
+                mediaSubtypeParameter: this.Feeder.LoadedMedia.MediaTypeBidi.MediaSubTypeParameter,
+                compatibleMediaInfoSubsets: out var selectableMediaInfoSubsets,
+                chosenMediaInfoSubset: out var selectedMediaInfoSubset);
 
             // A new collection instance every time, so the setter always raises a change and bound
             // consumers must pick up the new instance.

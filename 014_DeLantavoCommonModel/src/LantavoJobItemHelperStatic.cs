@@ -14,7 +14,7 @@ namespace De.Lantavo.Common.Model
     /// Renamed from LantavoJobItemHelper to LantavoJobItemHelperStatic, because there is already a 
     /// LantavoJobItemHelper (besides GlobalizationResources) in "LantavoPrintService.cs".
     /// </remarks>
-    public static class LantavoJobItemHelperStatic
+    public static partial class LantavoJobItemHelperStatic
     {
         #region Public constants
 

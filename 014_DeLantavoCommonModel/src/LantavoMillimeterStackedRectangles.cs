@@ -688,13 +688,13 @@ namespace De.Lantavo.Common.Model
         /// by twice the threshold only for a cut-sheet rectangle. For example, threshold 0.5, Left
         /// 10 and Width 210 give Left 9.5 and Width 211.
         /// </summary>
-        private static void RectangleAddTolerance(LantavoMillimeterRectangle rectangle, double sizingThresholdInMM)
+        private void RectangleAddTolerance(LantavoMillimeterRectangle rectangle, double sizingThresholdInMM)
         {
             // increase rectangle size to ensure that the real printable rectangle is always covered
             rectangle.Position.Left -= sizingThresholdInMM;
             rectangle.Position.Top -= sizingThresholdInMM;
             rectangle.Size.Width += 2 * sizingThresholdInMM;
-            if (rectangle.IsCutSheetMode)
+            if (IsCutSheetMode)
             {
                 rectangle.Size.Height += 2 * sizingThresholdInMM;
             }

@@ -218,8 +218,8 @@ namespace De.Lantavo.Common.Components
 
             // The queue item travels as the command's tag. That is how the finished and error
             // handlers find it again.
-            var commandParameter = new LantavoGffCommandParameterHistogram(LantavoGffCommandPriority.Why, file, fileDetails.FileType,
-                fileDetails.ImageDataFormat, queueItem.JobArea.JobPage.PageIndex, area, queueItem, resolution, colorSpace, iccContainer);
+            var commandParameter = new LantavoGffCommandParameterHistogram(LantavoGffCommandPriority.Interactive, file, fileDetails.FileType,
+                fileDetails.ImageDataFormat, queueItem.JobArea.JobPage.PageIndex, area, queueItem, resolution, colorSpace, iccContainer, null);
 
             // A relative rectangle of exactly 1 by 1 marks a single picked point. The command then
             // gets a border so the histogram covers more than a single sample.

@@ -71,7 +71,7 @@ namespace De.Lantavo.Common.Components
                 else
                 {
                     // A scan setting that still has default values yields an empty file name.
-                    if(jobFile.ScanSetting != null  && jobFile.ScanSetting.ScanStatus != LantavoScanStatus.DefaultValues)
+                    if(jobFile.ScanSetting != null  && jobFile.ScanSetting.ScanStatus != LantavoProcessingStatuses.Zero)
                     {
                         string fileName = jobFile.ScanSetting.FileName;
 

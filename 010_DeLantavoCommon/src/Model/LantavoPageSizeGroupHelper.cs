@@ -198,7 +198,7 @@ namespace De.Lantavo.Common.Model
         /// </summary>
         /// <param name="tagType">if set, the group must have this TagType; <c>null</c>
         /// accepts any TagType.</param>
-        public bool IsActiveVisibleGroup(LantavoTagType? tagType)
+        public bool IsActiveVisibleGroup(LantavoTagType? tagType = null)
         {
             if (IsVisible && IsActive)
             {

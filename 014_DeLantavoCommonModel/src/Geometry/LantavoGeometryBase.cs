@@ -1,0 +1,22 @@
+using System.ComponentModel;
+using System.Runtime.Serialization;
+
+namespace De.Lantavo.Common.Model
+{
+    /// <summary>
+    /// Common change notification of the mutable geometry values (millimeter and pixel sizes,
+    /// positions, rectangles and borders).
+    /// </summary>
+    [DataContract]
+    public abstract class LantavoGeometryBase : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void Set<T>(ref T field, T value, string propertyName)
+        {
+            if (Equals(field, value)) return;
+            field = value;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}

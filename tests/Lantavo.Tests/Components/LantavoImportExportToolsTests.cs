@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using De.Lantavo.Common;
+using De.Lantavo.Common.Components;
+using De.Lantavo.Common.Model;
+using Xunit;
+
+namespace Lantavo.Tests.Components
+{
+    public sealed class LantavoImportExportToolsTests : IDisposable
+    {
+        private readonly string _dir = Directory.CreateTempSubdirectory("lantavo-csv-").FullName;
+
+        public void Dispose() => Directory.Delete(_dir, true);
+
+        private static readonly byte[] Secret = { 0x01, 0xAB, 0xFF };
+        private static readonly byte[] Salt = { 0x10, 0x20 };
+
+        [Fact]
+        public void UsersAndRolesRoundTripThroughCsv()
+        {
+            var print = new LantavoFeature { DisplayName = "Print" };
+            var scan = new LantavoFeature { DisplayName = "Scan" };
+            var admin = new LantavoRole { DisplayName = "Admin", IsActive = true };
+            admin.Features.Add(print);
+            admin.Features.Add(scan);
+            var user = new LantavoUser
+            {
+                DisplayName = "anna", Password = "pw", Email = "anna@example.org", FirstName = "Anna", LastName = "Berg, Dr.",
+                Language = "de", CardNumber = "77", AllowAuthenticateByCard = true, IsActive = false,
+                ServerAuthenticationSecret = Secret, ServerAuthenticationSalt = Salt,
+                ClientAuthenticationSecret = Salt, ClientAuthenticationSalt = Secret,
+            };
+            user.Roles.Add(admin);
+
+            var roles = RoundTrip(new[] { admin }, LantavoImportExportTools.ConvertRoleToLine,
+                (l, a, b) => LantavoImportExportTools.ConvertRoleFromLine(l, a, b, n => new[] { print, scan }.FirstOrDefault(f => f.DisplayName == n)));
+            var users = RoundTrip(new[] { user }, LantavoImportExportTools.ConvertUserToLine,
+                (l, a, b) => LantavoImportExportTools.ConvertUserFromLine(l, a, b, n => roles.FirstOrDefault(r => r.DisplayName == n)));
+
+            var role = Assert.Single(roles);
+            Assert.Equal("Admin", role.DisplayName);
+            Assert.Equal(new[] { "Print", "Scan" }, role.Features.Select(f => f.DisplayName));
+
+            var u = Assert.Single(users);
+            Assert.Equal(("anna", "pw", "anna@example.org", "Anna", "Berg, Dr.", "de", "77", true, false),
+                (u.DisplayName, u.Password, u.Email, u.FirstName, u.LastName, u.Language, u.CardNumber, u.AllowAuthenticateByCard, u.IsActive));
+            Assert.Equal(Secret, u.ServerAuthenticationSecret);
+            Assert.Equal(Secret, u.ClientAuthenticationSalt);
+            Assert.Same(role, Assert.Single(u.Roles));
+        }
+
+        private List<T> RoundTrip<T>(IEnumerable<T> items, Func<T, char, char, string> toLine, Func<string, char, char, (T, bool)> fromLine)
+        {
+            var path = Path.Combine(_dir, typeof(T).Name + ".csv");
+            Assert.Equal((true, false), LantavoImportExportTools.TryExportToCsv(path, items, null, toLine));
+            var result = LantavoImportExportTools.TryImportFromCsv(path, null, fromLine);
+            Assert.True(result.success);
+            return result.list.ToList();
+        }
+
+        [Fact]
+        public void AMalformedLineIsSkippedAndTheOthersAreImported()
+        {
+            var path = Path.Combine(_dir, "items.csv");
+            // The second line has three columns (4, 5 or 7 expected), the third a secret that is no hex.
+            File.WriteAllLines(path, new[] { "sep=,", "one,,,secret", "two,,", "three,XYZ,,secret", "four,,,secret,False" });
+
+            var result = LantavoImportExportTools.TryImportFromCsv<LantavoAccountingItem>(path, null, LantavoImportExportTools.ConvertAccountingItemFromLine);
+
+            Assert.True(result.success);
+            Assert.False(result.warning);
+            Assert.Equal(new[] { "one", "four" }, result.list.Select(x => x.DisplayName));
+            Assert.Equal(new[] { true, false }, result.list.Select(x => x.IsActive));
+        }
+
+        [Fact]
+        public void AUserWithAnUnknownRoleGetsTheOthersAndAWarning()
+        {
+            var userRole = new LantavoRole { DisplayName = "User" };
+            var (user, warning) = LantavoImportExportTools.ConvertUserFromLine("bob,,,pw,,,,,,False,,,True,Nobody", ',', ';',
+                n => n == "User" ? userRole : null);
+
+            Assert.True(warning);
+            Assert.Same(userRole, Assert.Single(user.Roles));
+        }
+
+        [Fact]
+        public void ACanceledExportLeavesNoFile()
+        {
+            var path = Path.Combine(_dir, "canceled.csv");
+            var result = LantavoImportExportTools.TryExportToCsv(path, new[] { new LantavoRole { DisplayName = "r" } }, () => true, LantavoImportExportTools.ConvertRoleToLine);
+
+            Assert.Equal((false, true), result);
+            Assert.False(File.Exists(path));
+        }
+    }
+}
