@@ -252,6 +252,32 @@ namespace De.Lantavo.Common.Model
     }
 
     /// <summary>
+    /// A folding program of the folder, chosen by its index.
+    /// </summary>
+    [DataContract]
+    public class LantavoFoldingProgram
+    {
+        [DataMember] public int Index { get; set; }
+        [DataMember] public string DisplayName { get; set; }
+
+        public override string ToString() => DisplayName ?? Index.ToString(System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>
+    /// What the folder offers.
+    /// </summary>
+    [DataContract]
+    public class LantavoFolderInfo
+    {
+        public LantavoFolderInfo()
+        {
+            Programs = new ObservableCollection<LantavoFoldingProgram>();
+        }
+
+        [DataMember] public ObservableCollection<LantavoFoldingProgram> Programs { get; set; }
+    }
+
+    /// <summary>
     /// State of the folder of a printer.
     /// </summary>
     [DataContract]
@@ -260,9 +286,11 @@ namespace De.Lantavo.Common.Model
         public LantavoFolderState()
         {
             Installed = new LantavoInstalledState();
+            Info = new LantavoFolderInfo();
         }
 
         [DataMember] public LantavoInstalledState Installed { get; set; }
+        [DataMember] public LantavoFolderInfo Info { get; set; }
         [DataMember] public LantavoFinishingDeviceActivity Activity { get; set; }
         [DataMember] public LantavoFinishingDeviceErrors Errors { get; set; }
         [DataMember] public long FoldedSheets { get; set; }

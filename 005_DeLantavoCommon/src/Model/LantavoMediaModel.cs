@@ -66,6 +66,8 @@ namespace De.Lantavo.Common.Model
             return other != null && other.MediaId == MediaId && other.MediaGroupId == MediaGroupId;
         }
 
+        public void CopyContentFrom(LantavoMediaIdentifier other) => UpdateComplexFrom(other);
+
         public void UpdateComplexFrom(LantavoMediaIdentifier other)
         {
             if (other == null) throw new ArgumentNullException(nameof(other));
@@ -397,6 +399,7 @@ namespace De.Lantavo.Common.Model
     public class LantavoPrintModeTag : LantavoListEntry<LantavoPrintModeTag, LantavoPresetIconKey>
     {
         [DataMember] public LantavoColorantTypes ColorantType { get; set; }
+        [DataMember] public string LocalizationKey { get; set; }
 
         public override bool ValueEquals(LantavoPrintModeTag other, bool ignoreId, bool ignoreIsActive) => ValueEqualsBase(other, ignoreId, ignoreIsActive) && ColorantType == other.ColorantType;
 
@@ -406,6 +409,7 @@ namespace De.Lantavo.Common.Model
         {
             if (!CopyContentFromBase(sourceEntry, ignoreId)) return false;
             ColorantType = sourceEntry.ColorantType;
+            LocalizationKey = sourceEntry.LocalizationKey;
             return true;
         }
     }

@@ -150,10 +150,17 @@ namespace De.Lantavo.Common.Model
         /// <summary>Set by the client after the presets arrive; not sent.</summary>
         public ILantavoProviders Providers { get; set; }
 
+        [DataMember] public string LocalizationKey { get; set; }
+
         /// <summary>
-        /// The print mode tag the preset is made for; 0 fits every print mode.
+        /// Id of the print mode tag the preset is made for; 0 fits every print mode.
         /// </summary>
-        [DataMember] public int PrintModeTag { get; set; }
+        [DataMember] public int PrintModeTagId { get; set; }
+
+        /// <summary>The print mode tag itself, when the client knows it.</summary>
+        [DataMember] public LantavoTag PrintModeTag { get; set; }
+
+        public LantavoColorManagementColorSpace ColorManagementColorSpace => Setting?.ColorManagementColorSpace ?? default;
 
         public bool IsFitting(LantavoPrintQualitySetting setting, LantavoPrintModeSubset printModeSubset)
         {
@@ -176,16 +183,18 @@ namespace De.Lantavo.Common.Model
             return setting != null && FitsTag(printModeTag) && LantavoPresetContent.SameContent(Setting, new LantavoPrintQualitySetting(setting));
         }
 
-        private bool FitsTag(int printModeTag) => PrintModeTag == 0 || printModeTag == 0 || PrintModeTag == printModeTag;
+        private bool FitsTag(int printModeTag) => PrintModeTagId == 0 || printModeTag == 0 || PrintModeTagId == printModeTag;
 
         protected override bool ContentEqualsCore(LantavoPrintQualityPreset other)
         {
-            return PrintModeTag == other.PrintModeTag && base.ContentEqualsCore(other);
+            return PrintModeTagId == other.PrintModeTagId && base.ContentEqualsCore(other);
         }
 
         protected override void CopyAdditionalContentFrom(LantavoPrintQualityPreset sourceEntry)
         {
+            PrintModeTagId = sourceEntry.PrintModeTagId;
             PrintModeTag = sourceEntry.PrintModeTag;
+            LocalizationKey = sourceEntry.LocalizationKey;
         }
     }
 
@@ -226,6 +235,23 @@ namespace De.Lantavo.Common.Model
     [DataContract]
     public class LantavoScanQualityPreset : LantavoSettingPreset<LantavoScanQualityPreset, LantavoScanSetting>
     {
+        /// <summary>Whether the preset is offered for colour scans.</summary>
+        [DataMember] public bool ColorActive { get; set; } = true;
+
+        /// <summary>Whether the preset is offered for black-and-white and grey scans.</summary>
+        [DataMember] public bool BlackAndWhiteOrGrayActive { get; set; } = true;
+
+        protected override bool ContentEqualsCore(LantavoScanQualityPreset other)
+        {
+            return ColorActive == other.ColorActive && BlackAndWhiteOrGrayActive == other.BlackAndWhiteOrGrayActive && base.ContentEqualsCore(other);
+        }
+
+        protected override void CopyAdditionalContentFrom(LantavoScanQualityPreset sourceEntry)
+        {
+            ColorActive = sourceEntry.ColorActive;
+            BlackAndWhiteOrGrayActive = sourceEntry.BlackAndWhiteOrGrayActive;
+        }
+
         public bool IsFitting(LantavoScanSetting setting)
         {
             return setting != null && LantavoPresetContent.SameContent(Setting, setting);
@@ -337,14 +363,17 @@ namespace De.Lantavo.Common.Model
         /// <summary>The events this entry notifies of.</summary>
         [DataMember] public LantavoNotification Notifications { get; set; }
         [DataMember] public string Subject { get; set; }
-        [DataMember] public string Body { get; set; }
+        [DataMember] public string Text { get; set; }
+
+        /// <summary>Whether the owner of the job gets the notification too.</summary>
+        [DataMember] public bool IncludeJobOwner { get; set; }
         [DataMember] public string Trigger { get; set; }
 
         public override bool ValueEquals(LantavoNotificationEntry other, bool ignoreId, bool ignoreIsActive)
             => ValueEqualsBase(other, ignoreId, ignoreIsActive) && ContentEquals(other);
 
         public override bool ContentEquals(LantavoNotificationEntry other)
-            => other != null && GetType() == other.GetType() && Notifications == other.Notifications && Subject == other.Subject && Body == other.Body
+            => other != null && GetType() == other.GetType() && Notifications == other.Notifications && Subject == other.Subject && Text == other.Text && IncludeJobOwner == other.IncludeJobOwner
                && Trigger == other.Trigger && string.Join("\n", Recipients) == string.Join("\n", other.Recipients);
 
         public override bool CopyContentFrom(LantavoNotificationEntry sourceEntry, bool ignoreId)
@@ -355,7 +384,8 @@ namespace De.Lantavo.Common.Model
                 Recipients = new List<string>(sourceEntry.Recipients);
                 Notifications = sourceEntry.Notifications;
                 Subject = sourceEntry.Subject;
-                Body = sourceEntry.Body;
+                Text = sourceEntry.Text;
+                IncludeJobOwner = sourceEntry.IncludeJobOwner;
                 Trigger = sourceEntry.Trigger;
             }
             return true;
@@ -372,6 +402,11 @@ namespace De.Lantavo.Common.Model
         [DataMember] public string DisplayName { get; set; }
         [DataMember] public string LocalizationKey { get; set; }
         [DataMember] public string Example { get; set; }
+        [DataMember] public bool IsActive { get; set; } = true;
+        [DataMember] public bool IsVisible { get; set; } = true;
+
+        /// <summary>The notifications the placeholder can be used in.</summary>
+        [DataMember] public LantavoNotification NotificationEvents { get; set; }
 
         public override string ToString() => Key;
     }
@@ -480,19 +515,21 @@ namespace De.Lantavo.Common.Model
     public class LantavoColorProfile : LantavoListEntry<LantavoColorProfile, LantavoPresetIconKey>
     {
         [DataMember] public string FileName { get; set; }
-        [DataMember] public LantavoColorManagementColorSpace ColorSpace { get; set; }
+
+        /// <summary>The colour space of the input the profile is for.</summary>
+        [DataMember] public LantavoColorManagementColorSpace InputColorManagementColorSpace { get; set; }
 
         public override bool ValueEquals(LantavoColorProfile other, bool ignoreId, bool ignoreIsActive)
             => ValueEqualsBase(other, ignoreId, ignoreIsActive) && ContentEquals(other);
 
         public override bool ContentEquals(LantavoColorProfile other)
-            => other != null && GetType() == other.GetType() && FileName == other.FileName && ColorSpace == other.ColorSpace;
+            => other != null && GetType() == other.GetType() && FileName == other.FileName && InputColorManagementColorSpace == other.InputColorManagementColorSpace;
 
         public override bool CopyContentFrom(LantavoColorProfile sourceEntry, bool ignoreId)
         {
             if (!CopyContentFromBase(sourceEntry, ignoreId)) return false;
             FileName = sourceEntry.FileName;
-            ColorSpace = sourceEntry.ColorSpace;
+            InputColorManagementColorSpace = sourceEntry.InputColorManagementColorSpace;
             return true;
         }
     }

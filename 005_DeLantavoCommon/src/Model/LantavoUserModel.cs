@@ -128,6 +128,9 @@ namespace De.Lantavo.Common.Model
 
         [DataMember] public long Id { get; set; }
         [DataMember] public string Resource { get; set; }
+
+        /// <summary>The key features are named by in the program: the resource.</summary>
+        public string Key => Resource;
         [DataMember] public string DisplayName { get; set; }
         [DataMember] public bool IsActive { get; set; } = true;
         [DataMember] public bool IsDeleted { get; set; }
@@ -292,6 +295,9 @@ namespace De.Lantavo.Common.Model
         public static readonly IEqualityComparer<LantavoAccountingItem> IdComparer = new LantavoAccountingItemIdComparer<LantavoAccountingItem>();
 
         [DataMember] public int TagId { get; set; }
+
+        /// <summary>The tag of the field the item belongs to.</summary>
+        public int AccountingTagId => TagId;
 
         /// <summary>The value written to the job; the display name when none is set.</summary>
         [DataMember] public string Value { get; set; }
@@ -596,11 +602,11 @@ namespace De.Lantavo.Common.Model
         public LantavoAuthenticationHandshakeContainer(Guid handshakeId, T content)
         {
             HandshakeId = handshakeId;
-            Content = content;
+            Payload = content;
         }
 
         [DataMember] public Guid HandshakeId { get; set; }
-        [DataMember] public T Content { get; set; }
+        [DataMember] public T Payload { get; set; }
         [DataMember] public byte[] Salt { get; set; }
     }
 

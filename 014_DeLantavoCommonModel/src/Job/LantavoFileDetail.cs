@@ -88,6 +88,11 @@ namespace De.Lantavo.Common.Model
     public class LantavoVectorPageDetail : LantavoPageDetail
     {
     }
+}
+
+namespace De.Lantavo.Common
+{
+    using System.Runtime.Serialization;
 
     /// <summary>A corner of a page.</summary>
     [DataContract]
