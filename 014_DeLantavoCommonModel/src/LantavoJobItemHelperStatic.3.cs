@@ -252,7 +252,26 @@ namespace De.Lantavo.Common.Model
 
     #endregion
 
+    /// <summary>Sets the state of the objects: Stop aborts them, any other state clears the abort.</summary>
+    public static void PropagateUnitaryActive(this IEnumerable<LantavoJobObject> jobObjects, LantavoProcessState state)
+    {
+      foreach (var jobObject in jobObjects?.Where(x => x != null).ToList() ?? new List<LantavoJobObject>())
+      {
+        jobObject.Status = state == LantavoProcessState.Stop
+          ? jobObject.Status | LantavoProcessingStatuses.ObjectAborted
+          : jobObject.Status & ~LantavoProcessingStatuses.ObjectAborted;
+      }
+    }
+
     #region Target, media and feeder
+
+    /// <summary>The target all areas print on (from the target provider); null when they differ or it is unknown.</summary>
+    public static ILantavoTarget CalculateUnitaryTarget(this IEnumerable<LantavoJobArea> jobAreas, ILantavoTargetProvider targetProvider)
+    {
+      var targetId = CalculateUnitaryTargetId(jobAreas);
+      var provider = targetProvider ?? jobAreas?.FirstOrDefault(x => x?.Providers?.TargetProvider != null)?.Providers.TargetProvider;
+      return targetId == null || provider == null ? null : provider.GetTargetById(targetId.Value);
+    }
 
     /// <summary>The target all areas share; null when they differ or there is none.</summary>
     public static long? CalculateUnitaryTargetId(IEnumerable<LantavoJobArea> jobAreas)
@@ -398,7 +417,7 @@ namespace De.Lantavo.Common.Model
       => stampId < 0 ? null : stampPresetProvider?.FindActiveListEntryById(stampId);
 
     public static LantavoUnitaryTechnicalLabel CalculateUnitaryTechnicalLabel(IEnumerable<LantavoJobArea> jobAreas)
-      => UnitarySetting(jobAreas, x => x.TechnicalLabel, x => new LantavoUnitaryTechnicalLabel { Enabled = x.Enabled, Text = x.Text, LabelFields = x.LabelFields });
+      => UnitarySetting(jobAreas, x => x.TechnicalLabel, x => new LantavoUnitaryTechnicalLabel(x));
 
     public static string CalculateUnitaryTechnicalLabelPresetUserSid(IEnumerable<LantavoJobArea> jobAreas)
       => LantavoUnitaryPropertiesHelpers.UnitaryAggregator(jobAreas, x => x?.TechnicalLabelPresetUserSid);
@@ -407,7 +426,7 @@ namespace De.Lantavo.Common.Model
       => ForEachArea(jobAreas, x =>
       {
         var setting = technicalLabelPreset?.Setting;
-        x.TechnicalLabel = setting == null ? null : new LantavoTechnicalLabel { Enabled = setting.Enabled, Text = setting.Text, LabelFields = setting.LabelFields };
+        x.TechnicalLabel = setting == null ? null : new LantavoTechnicalLabel { Enabled = setting.Enabled, Text = setting.Text, LabelFields = setting.LabelFields, Position = setting.Position };
         x.TechnicalLabelPresetUserSid = technicalLabelPreset?.UserSid;
       });
 

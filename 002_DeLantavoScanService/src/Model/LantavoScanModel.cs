@@ -23,13 +23,12 @@ namespace De.Lantavo.Common.Model
     }
 
     /// <summary>
-    /// Resolutions of a scanner in dpi.
+    /// Resolutions of a scanner in dpi, across (X) and along (Y) the document.
     /// </summary>
     [DataContract]
     public class LantavoScannerResolution
     {
-        [DataMember, XmlAttribute] public double PhysicalResolution { get; set; }
-        [DataMember, XmlAttribute] public double MaximumResolution { get; set; }
+        [DataMember] public LantavoSizeTuple PhysicalResolution { get; set; }
     }
 
     /// <summary>

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
+using Newtonsoft.Json;
 using De.Lantavo.Common;
 using De.Lantavo.Common.Model;
 
@@ -312,6 +313,7 @@ namespace De.Lantavo.Common.Model
             Activity = other.Activity;
             Errors = other.Errors;
             FoldedSheets = other.FoldedSheets;
+            Info = other.Info;
         }
     }
 
@@ -544,6 +546,11 @@ namespace De.Lantavo.Common.Model
     [DataContract]
     public class LantavoGraphicsCorePrintTaskId
     {
+        [JsonConstructor]
+        private LantavoGraphicsCorePrintTaskId()
+        {
+        }
+
         public LantavoGraphicsCorePrintTaskId(long printSetId, long printTaskId)
         {
             PrintSetId = printSetId;
@@ -579,6 +586,32 @@ namespace De.Lantavo.Printer
     /// </summary>
     [DataContract]
     public class LantavoInstalledPrinter : LantavoPrinterInfo
+    {
+    }
+}
+
+namespace De.Lantavo.Common.Model
+{
+    /// <summary>
+    /// A width (X) and a length (Y) in millimetres.
+    /// </summary>
+    [DataContract]
+    public class LantavoSizeTuple
+    {
+        /// <summary>Id of the media size the tuple stands for; -1 for none.</summary>
+        [DataMember] public int Id { get; set; } = -1;
+        [DataMember] public double X { get; set; }
+        [DataMember] public double Y { get; set; }
+
+        public double Width => X;
+        public double Height => Y;
+    }
+
+    /// <summary>
+    /// A size as the printer's bidi channel reports it.
+    /// </summary>
+    [DataContract]
+    public class LantavoSizeTupleBidi : LantavoSizeTuple
     {
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
+using Newtonsoft.Json;
 using De.Lantavo.Common.FileSystem;
 
 namespace De.Lantavo.Common
@@ -13,6 +14,11 @@ namespace De.Lantavo.Common
     [DataContract]
     public class LantavoClaim
     {
+        [JsonConstructor]
+        private LantavoClaim()
+        {
+        }
+
         /// <summary>Claim type whose resource is the authentication token of a user.</summary>
         public const string AuthenticationClaimType = "http://lantavo/claims/authentication";
 
@@ -38,6 +44,11 @@ namespace De.Lantavo.Common
     [DataContract]
     public class LantavoUpdatePackageStatus
     {
+        [JsonConstructor]
+        private LantavoUpdatePackageStatus()
+        {
+        }
+
         public LantavoUpdatePackageStatus(bool verified, string versionNumber, List<string> comments, List<string> localizedComments)
         {
             Verified = verified;
@@ -100,6 +111,11 @@ namespace De.Lantavo.Common
     [DataContract]
     public class LantavoMailboxTestPathObject
     {
+        [JsonConstructor]
+        private LantavoMailboxTestPathObject()
+        {
+        }
+
         public LantavoMailboxTestPathObject(int mailboxId, string fileDestinationFolder, string fileName, string outputFileTypeExtension, bool doIncrementFileName, string namingSchema, int namingSchemaCounter)
         {
             MailboxId = mailboxId;
@@ -128,6 +144,11 @@ namespace De.Lantavo.Common
     [KnownType(typeof(LantavoMailboxObject))]
     public class LantavoMailboxRequest
     {
+        [JsonConstructor]
+        private LantavoMailboxRequest()
+        {
+        }
+
         public LantavoMailboxRequest(LantavoMailboxRequestType requestType, ILantavoFileInfoBasic sourceMailboxObject)
         {
             RequestId = Guid.NewGuid();
@@ -162,6 +183,11 @@ namespace De.Lantavo.Common
     [DataContract]
     public class LantavoMailboxResponse
     {
+        [JsonConstructor]
+        private LantavoMailboxResponse()
+        {
+        }
+
         public LantavoMailboxResponse(int mailboxId, LantavoMailboxRequestType requestType)
         {
             MailboxId = mailboxId;
@@ -185,6 +211,11 @@ namespace De.Lantavo.Common
     [DataContract]
     public class LantavoMailboxError
     {
+        [JsonConstructor]
+        private LantavoMailboxError()
+        {
+        }
+
         public LantavoMailboxError(LantavoMailboxErrorType errorType, string message, int mailboxId)
         {
             ErrorType = errorType;
@@ -238,6 +269,11 @@ namespace De.Lantavo.Common
     [DataContract]
     public class LantavoMailboxType
     {
+        [JsonConstructor]
+        private LantavoMailboxType()
+        {
+        }
+
         public LantavoMailboxType(string displayName, string localizationKey, int mailboxTypeId, LantavoMailboxGroup group, LantavoMailboxSetupFields requiredFields, LantavoMailboxSetupFields optionalFields, LantavoMailboxActions supportedMailboxActions, int defaultPort, byte[] mailboxLogo)
         {
             DisplayName = displayName;

@@ -161,20 +161,37 @@ namespace De.Lantavo.Common.Model
         [DataMember, XmlAttribute] public int Id { get; set; }
         [DataMember, XmlAttribute] public bool IsActive { get; set; }
         [DataMember, XmlAttribute] public bool IsCalibrated { get; set; }
-        [DataMember, XmlAttribute] public bool CanUseSameCalibration { get; set; }
         [DataMember, XmlAttribute] public DateTime CreationDate { get; set; }
         [DataMember, XmlAttribute] public int ResolutionX { get; set; }
         [DataMember, XmlAttribute] public int ResolutionY { get; set; }
         [DataMember, XmlAttribute] public int RenderDpi { get; set; }
-        [DataMember, XmlAttribute] public double Overlap { get; set; }
+        [DataMember, XmlAttribute] public int ImageEnhancement { get; set; }
         [DataMember] public string PrinterParams { get; set; }
-        [DataMember] public string Dithering { get; set; }
-        [DataMember] public string ColorSeparation { get; set; }
-        [DataMember] public string CmykProcessing { get; set; }
-        [DataMember] public string ImageEnhancement { get; set; }
-        [DataMember] public string ColorManagementParameter { get; set; }
+        [DataMember] public LantavoDitheringParameter Dithering { get; set; } = new LantavoDitheringParameter();
+        [DataMember] public LantavoColorManagementParameter ColorManagementParameter { get; set; } = new LantavoColorManagementParameter();
+        [DataMember] public LantavoOverlapParameter Overlap { get; set; } = new LantavoOverlapParameter();
+        [DataMember] public LantavoCmykProcessingParameter CmykProcessing { get; set; } = new LantavoCmykProcessingParameter();
+        [DataMember] public LantavoColorSeparationParameter ColorSeparation { get; set; } = new LantavoColorSeparationParameter();
 
-        public LantavoPrintModeVersion Clone() => (LantavoPrintModeVersion)MemberwiseClone();
+        /// <summary>A copy that shares no parts with this version.</summary>
+        public LantavoPrintModeVersion Clone() => DeepClone();
+
+        public LantavoPrintModeVersion DeepClone() => LantavoPresetContent.DeepCopy(this);
+
+        /// <summary>
+        /// Whether a calibration made for the other version still holds for this one: it does when
+        /// both dither the same way at the same resolutions. Without meta information of the medium
+        /// nothing can be said, and the calibration is dropped.
+        /// </summary>
+        public bool CanUseSameCalibration(LantavoPrintModeVersion other, LantavoPrintModeMetaInformation metaInformation)
+        {
+            if (other == null || metaInformation == null)
+            {
+                return false;
+            }
+            return ResolutionX == other.ResolutionX && ResolutionY == other.ResolutionY && RenderDpi == other.RenderDpi
+                && Dithering.ValueEquals(other.Dithering);
+        }
 
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0} ({1}x{2}, active {3})", Id, ResolutionX, ResolutionY, IsActive);
     }
@@ -210,7 +227,7 @@ namespace De.Lantavo.Common.Model
             return PrintModeVersions.FirstOrDefault(x => x.Id == DefaultPrintModeVersionId) ?? PrintModeVersions.OrderBy(x => x.Id).FirstOrDefault();
         }
 
-        public IEnumerable<int> GetAllTags() => Tags.ToList();
+        public List<int> GetAllTags() => Tags.ToList();
 
         /// <summary>
         /// A copy of this print mode without its versions.
@@ -366,17 +383,17 @@ namespace De.Lantavo.Common.Model
     }
 
     /// <summary>
-    /// Meta information of the dither parameters of a medium.
+    /// Meta information of the dither parameters of a medium, per dither pattern.
     /// </summary>
     [DataContract]
     public class LantavoPrintModeMetaInformation
     {
         public LantavoPrintModeMetaInformation()
         {
-            DitherPatternMetaInformation = new Dictionary<string, string>();
+            DitherPatternMetaInformation = new List<LantavoPrintModeMetaInformationEntry>();
         }
 
-        [DataMember] public Dictionary<string, string> DitherPatternMetaInformation { get; set; }
+        [DataMember] public List<LantavoPrintModeMetaInformationEntry> DitherPatternMetaInformation { get; set; }
     }
 
     /// <summary>

@@ -406,7 +406,7 @@ namespace De.Lantavo.Common.Model
         [DataMember] public bool IsVisible { get; set; } = true;
 
         /// <summary>The notifications the placeholder can be used in.</summary>
-        [DataMember] public LantavoNotification NotificationEvents { get; set; }
+        [DataMember] public LantavoNotificationTypes NotificationEvents { get; set; }
 
         public override string ToString() => Key;
     }

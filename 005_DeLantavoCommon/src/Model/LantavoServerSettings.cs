@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
+using Newtonsoft.Json;
 using De.Lantavo.Common.Crypto;
 using De.Lantavo.Common.Model;
 
@@ -498,6 +499,11 @@ namespace De.Lantavo.Common.Model
     [DataContract]
     public class LantavoTilePreviewFilterContainer
     {
+        [JsonConstructor]
+        private LantavoTilePreviewFilterContainer()
+        {
+        }
+
         public LantavoTilePreviewFilterContainer(LantavoPrintQualitySetting printQualitySetting, LantavoScanQualitySetting scanQualitySetting, string scannerIcc,
             LantavoStampSetting stampSetting, LantavoHpglSetting hpglSetting, LantavoPsSetting psSetting, double scalingFactor, LantavoRotation rotation,
             LantavoMillimeterRectangle rectangle, LantavoColorMode colorMode, LantavoJobFile jobFile)
@@ -577,7 +583,7 @@ namespace De.Lantavo.Common
         [DataMember] public byte[] PasswordNonce { get; set; }
 
         /// <summary>An identifier is needed; the password may be empty.</summary>
-        public bool IsValid => !string.IsNullOrWhiteSpace(Identifier);
+        public bool IsValid() => !string.IsNullOrWhiteSpace(Identifier);
 
         /// <summary>
         /// Encrypts the plain password, which is then removed.

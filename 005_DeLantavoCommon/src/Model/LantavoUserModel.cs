@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
+using Newtonsoft.Json;
 
 namespace De.Lantavo.Common.Model
 {
@@ -36,7 +37,7 @@ namespace De.Lantavo.Common.Model
     /// authentication secret with their salts.
     /// </summary>
     [DataContract]
-    public abstract class LantavoSecuredAccountingItem : ILantavoAccountingItem, INotifyPropertyChanged
+    public abstract class LantavoPasswordAccountingBase : ILantavoAccountingItem, INotifyPropertyChanged
     {
         private string _displayName;
         private bool _isActive = true;
@@ -64,7 +65,7 @@ namespace De.Lantavo.Common.Model
         [DataMember] public byte[] ClientAuthenticationSecret { get; set; }
         [DataMember] public byte[] ClientAuthenticationSalt { get; set; }
 
-        protected bool SecuredContentEquals(LantavoSecuredAccountingItem other, bool ignoreId)
+        protected bool SecuredContentEquals(LantavoPasswordAccountingBase other, bool ignoreId)
         {
             return other != null
                 && GetType() == other.GetType()
@@ -79,7 +80,7 @@ namespace De.Lantavo.Common.Model
                 && SameBytes(ClientAuthenticationSalt, other.ClientAuthenticationSalt);
         }
 
-        protected void SecuredCopyContentFrom(LantavoSecuredAccountingItem other, bool ignoreId)
+        protected void SecuredCopyContentFrom(LantavoPasswordAccountingBase other, bool ignoreId)
         {
             if (!ignoreId) Id = other.Id;
             DisplayName = other.DisplayName;
@@ -223,7 +224,7 @@ namespace De.Lantavo.Common.Model
     /// A user of the server.
     /// </summary>
     [DataContract]
-    public class LantavoUser : LantavoSecuredAccountingItem
+    public class LantavoUser : LantavoPasswordAccountingBase
     {
         public static readonly IEqualityComparer<LantavoUser> IdComparer = new LantavoAccountingItemIdComparer<LantavoUser>();
 
@@ -290,7 +291,7 @@ namespace De.Lantavo.Common.Model
     /// A value a job may be booked on (a project, a department…), in the field of its tag.
     /// </summary>
     [DataContract]
-    public class LantavoAccountingItem : LantavoSecuredAccountingItem
+    public class LantavoAccountingItem : LantavoPasswordAccountingBase
     {
         public static readonly IEqualityComparer<LantavoAccountingItem> IdComparer = new LantavoAccountingItemIdComparer<LantavoAccountingItem>();
 
@@ -579,6 +580,11 @@ namespace De.Lantavo.Common.Model
     [DataContract]
     public class LantavoDomainInformation
     {
+        [JsonConstructor]
+        private LantavoDomainInformation()
+        {
+        }
+
         public LantavoDomainInformation((bool? isInDomain, string name) information)
         {
             IsInDomain = information.isInDomain;

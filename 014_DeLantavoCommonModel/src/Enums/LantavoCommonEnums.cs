@@ -79,6 +79,7 @@ namespace De.Lantavo.Common
         Rotate90 = Rotation90, R90 = Rotation90, Rot90cw = Rotation90, Ninety = Rotation90, Rotate90Degrees = Rotation90,
         Rotate180 = Rotation180, R180 = Rotation180, Rot180 = Rotation180,
         Rotate270 = Rotation270, R270 = Rotation270, Rot90ccw = Rotation270, MinusNinety = Rotation270, Rotate270Degrees = Rotation270, Left = Rotation270,
+        r0 = Rotation0, r90 = Rotation90, r180 = Rotation180, r270 = Rotation270,
         RotateAutomatic = Auto,
         RotateNone = NoRotation, DeviceDefault = NoRotation,
         Undefined = ToBeDefined,

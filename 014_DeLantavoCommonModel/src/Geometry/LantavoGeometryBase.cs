@@ -12,6 +12,11 @@ namespace De.Lantavo.Common.Model
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
+        /// <summary>Raised before a change made to the value as a whole (several properties at once).</summary>
+        public event System.EventHandler ComplexPropertyChanging;
+
+        protected void OnComplexPropertyChanging() => ComplexPropertyChanging?.Invoke(this, System.EventArgs.Empty);
+
         protected void Set<T>(ref T field, T value, string propertyName)
         {
             if (Equals(field, value)) return;

@@ -202,6 +202,7 @@ namespace De.Lantavo.Common.Model
 
         public void CopyContent(LantavoMillimeterRectangle other)
         {
+            OnComplexPropertyChanging();
             Position.CopyContent(other.Position);
             Size.CopyContent(other.Size);
         }

@@ -27,6 +27,19 @@ namespace De.Lantavo.Common.Model
         [DataMember] public double Width { get => _width; set => Set(ref _width, value, nameof(Width)); }
         [DataMember] public double Height { get => _height; set => Set(ref _height, value, nameof(Height)); }
 
+        public double LongEdge => Math.Max(Width, Height);
+        public double ShortEdge => Math.Min(Width, Height);
+
+        /// <summary>Exchanges width and height.</summary>
+        public void Swap()
+        {
+            var width = Width;
+            Width = Height;
+            Height = width;
+        }
+
+        public LantavoMillimeterSize DeepClone() => new LantavoMillimeterSize(Width, Height);
+
         /// <summary>Width times height.</summary>
         public double Area => Width * Height;
 

@@ -96,6 +96,30 @@ namespace De.Lantavo.Common.Model
             }
         }
 
+        protected override IEnumerable<LantavoJobArea> UnitaryAreas => new[] { this };
+
+        /// <summary>The effective colour mode of <paramref name="jobPage"/> (see the page extension).</summary>
+        public static LantavoColorMode CalculateEffectiveColorMode(LantavoJobPage jobPage)
+        {
+            var pageDetail = jobPage?.PageDetail;
+            var jobType = jobPage?.JobItem?.JobType;
+            if (pageDetail?.FileDetail == null || jobType == null)
+            {
+                return LantavoColorMode.SameAsInput;
+            }
+
+            return pageDetail.ColorMode.CalculateEffectiveColorMode(pageDetail.FileDetail.FileType, jobType.Value.HasAny(LantavoJobTypes.Color));
+        }
+
+        /// <summary>The mirroring of the area (from its scaling).</summary>
+        public LantavoMirroring Mirroring => ScalingSetting?.Mirroring ?? LantavoMirroring.None;
+
+        /// <summary>As <see cref="LantavoJobItemHelperStatic.CalculateEffectiveScalingPlacement(LantavoJobArea, bool)"/>.</summary>
+        public void CalculateEffectiveScalingPlacement2(bool enforce) => this.CalculateEffectiveScalingPlacement(enforce);
+
+        /// <summary>The target of the area; null when unknown.</summary>
+        public ILantavoTarget CalculateUnitaryTarget() => new[] { this }.CalculateUnitaryTarget(Providers?.TargetProvider);
+
         public IEnumerable<LantavoJobObject> AllJobObjects() => JobPanels.SelectMany(p => p.JobObjects).ToList();
 
         /// <summary>Sets <see cref="Rectangle"/> to a copy of <paramref name="rectangle"/>.</summary>

@@ -111,6 +111,8 @@ namespace De.Lantavo.Common.Model
         [DataMember] public LantavoFileDetail FileDetail { get => _fileDetail; set => SetField(ref _fileDetail, value); }
         [DataMember] public LantavoScanSetting ScanSetting { get; set; }
 
+        protected override IEnumerable<LantavoJobArea> UnitaryAreas => AllJobAreas();
+
         public IEnumerable<LantavoJobArea> AllJobAreas() => JobPages.SelectMany(p => p.JobAreas).ToList();
         public IEnumerable<LantavoJobPanel> AllJobPanels() => JobPages.SelectMany(p => p.AllJobPanels()).ToList();
         public IEnumerable<LantavoJobObject> AllJobObjects() => JobPages.SelectMany(p => p.AllJobObjects()).ToList();

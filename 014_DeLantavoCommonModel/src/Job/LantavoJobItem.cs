@@ -67,7 +67,11 @@ namespace De.Lantavo.Common.Model
         /// <summary>The preparation of all files, combined.</summary>
         public LantavoPreparationStatuses PreparationStatus => JobFiles.Aggregate(LantavoPreparationStatuses.None, (s, f) => s | f.PreparationStatus);
 
-        internal void RaisePreparationStatusChanged() => OnPropertyChanged(nameof(PreparationStatus));
+        internal void RaisePreparationStatusChanged()
+        {
+            OnPropertyChanged(nameof(PreparationStatus));
+            OnPropertyChanged(nameof(PreparationCount));
+        }
 
         /// <summary>Sets <see cref="LantavoJobPage.OrderIndex"/> to the position of each page in <see cref="JobPages"/>.</summary>
         public void AdjustOrderIndexes()
@@ -110,6 +114,25 @@ namespace De.Lantavo.Common.Model
             {
                 JobTitle = JobFiles.FirstOrDefault()?.DisplayName ?? string.Empty;
             }
+        }
+
+        protected override IEnumerable<LantavoJobArea> UnitaryAreas => AllJobAreas();
+
+        /// <summary>Prepared files and all files, e.g. (3, 5).</summary>
+        public (int Prepared, int Total) PreparationCount =>
+            (JobFiles.Count(f => f.PreparationStatus.HasFlag(LantavoPreparationStatuses.Finished)), JobFiles.Count);
+
+        /// <summary>The validation checks of the job's pages (set by the job creator).</summary>
+        public LantavoSimpleCheckCollection JobValidations { get; set; }
+
+        /// <summary>Sets <see cref="ReverseImportOrder"/> and orders files and pages again.</summary>
+        public void SetReverseJobOrder(bool reversed)
+        {
+            if (ReverseImportOrder == reversed) return;
+            ReverseImportOrder = reversed;
+            JobPages.ReverseCollection(true);
+            Reorder();
+            AdjustOrderIndexes();
         }
 
         public IEnumerable<LantavoJobPage> AllJobPages() => JobFiles.SelectMany(f => f.JobPages).ToList();

@@ -27,6 +27,8 @@ namespace De.Lantavo.Common.Model
         [DataMember] public LantavoRotation EffectiveRotation { get; set; } = LantavoRotation.Rotation0;
         [DataMember] public DateTime? FinishedAt { get; set; }
 
+        protected override IEnumerable<LantavoJobArea> UnitaryAreas => JobPanel?.JobArea == null ? Array.Empty<LantavoJobArea>() : new[] { JobPanel.JobArea };
+
         public void CopyContentFrom(LantavoJobObject other, LantavoCopyContentMode mode)
         {
             if (other == null) throw new ArgumentNullException(nameof(other));

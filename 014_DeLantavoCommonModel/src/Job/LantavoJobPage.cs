@@ -48,7 +48,11 @@ namespace De.Lantavo.Common.Model
         public bool IsPlaceholderItem => PlaceholderSetting != null;
 
         /// <summary>Tells listeners that <see cref="PageDetail"/> may have changed (file detail arrived).</summary>
-        public void RefreshPageDetail() => OnPropertyChanged(nameof(PageDetail));
+        public void RefreshPageDetail()
+        {
+            OnPropertyChanged(nameof(PageDetail));
+            OnPropertyChanged(nameof(Dimension));
+        }
 
         /// <summary>Takes the page settings of the template file's first page (areas by position).</summary>
         public void ApplyTemplateContentFrom(LantavoJobFile templateFile)
@@ -96,6 +100,28 @@ namespace De.Lantavo.Common.Model
 
         /// <summary>The detail of this page in the file detail of its file.</summary>
         public LantavoPageDetail PageDetail => JobFile?.FileDetail?.GetPageDetailByIndex(PageIndex);
+
+        protected override IEnumerable<LantavoJobArea> UnitaryAreas => JobAreas;
+
+        private string _missingLocalFonts;
+        private bool _missingLocalFontsSeen;
+        private string _simplePreviewPath;
+        private string _thumbnailPath;
+
+        /// <summary>Fonts of the page missing on this computer (names, comma separated); empty when none.</summary>
+        public string MissingLocalFonts { get => _missingLocalFonts; set => SetField(ref _missingLocalFonts, value); }
+        /// <summary>Whether the user has seen the missing-fonts warning.</summary>
+        public bool MissingLocalFontsSeen { get => _missingLocalFontsSeen; set => SetField(ref _missingLocalFontsSeen, value); }
+        /// <summary>Local path of the simple preview image; null while there is none.</summary>
+        public string SimplePreviewPath
+        {
+            get => _simplePreviewPath;
+            set { if (SetField(ref _simplePreviewPath, value)) OnPropertyChanged(nameof(IsSimplePreviewAvailable)); }
+        }
+        public bool IsSimplePreviewAvailable => !string.IsNullOrEmpty(SimplePreviewPath);
+        public string ThumbnailPath { get => _thumbnailPath; set => SetField(ref _thumbnailPath, value); }
+        /// <summary>The page size (from the page detail); null while unknown.</summary>
+        public LantavoMillimeterSize Dimension => PageDetail?.Size;
 
         public IEnumerable<LantavoJobPanel> AllJobPanels() => JobAreas.SelectMany(a => a.JobPanels).ToList();
         public IEnumerable<LantavoJobObject> AllJobObjects() => JobAreas.SelectMany(a => a.AllJobObjects()).ToList();

@@ -29,6 +29,32 @@ namespace De.Lantavo.Common.Model
         [DataMember] public LantavoMillimeterRectangle ScaledAbsoluteRectangle { get; set; } = new LantavoMillimeterRectangle();
         [DataMember] public int Copies { get => _copies; set => SetField(ref _copies, value); }
 
+        protected override IEnumerable<LantavoJobArea> UnitaryAreas => JobArea == null ? Array.Empty<LantavoJobArea>() : new[] { JobArea };
+
+        /// <summary>The panel as printed (after scaling and rotation) in millimeters.</summary>
+        public LantavoMillimeterRectangle ScaledAbsoluteOutputRectangle
+        {
+            get
+            {
+                var rotation = JobArea?.EffectiveScalingPlacement?.OutputRotation ?? LantavoRotation.Rotation0;
+                var quarterTurn = rotation == LantavoRotation.Rotation90 || rotation == LantavoRotation.Rotation270;
+                var rectangle = ScaledAbsoluteRectangle;
+                return quarterTurn
+                    ? new LantavoMillimeterRectangle(rectangle.Top, rectangle.Left, rectangle.Height, rectangle.Width)
+                    : new LantavoMillimeterRectangle(rectangle);
+            }
+        }
+
+        /// <summary>
+        /// Whether the host printer prints the panel whole: its output length (along the feed) is not
+        /// beyond the maximum image length of the setting; true when there is no limit.
+        /// </summary>
+        public bool IsPrintable(LantavoHostPrinterSetting hostPrinterSetting)
+        {
+            var maximumLength = hostPrinterSetting?.MaximumImageLength ?? 0;
+            return maximumLength <= 0 || ScaledAbsoluteOutputRectangle.Height <= maximumLength;
+        }
+
         public void CopyContentFrom(LantavoJobPanel other, LantavoCopyContentMode mode = LantavoCopyContentMode.All)
         {
             if (other == null) throw new ArgumentNullException(nameof(other));

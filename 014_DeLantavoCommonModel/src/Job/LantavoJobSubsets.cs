@@ -124,7 +124,11 @@ namespace De.Lantavo.Common.Model
         [DataMember] public int SetCount { get; set; }
         [DataMember] public DateTime CreationTime { get; set; }
         [DataMember] public DateTime? FinishedAt { get; set; }
-        [DataMember] public int TargetId { get; set; }
+        [DataMember] public long TargetId { get; set; }
+        [DataMember] public LantavoClientTypes JobCreatorType { get; set; }
+
+        /// <summary>The target of the job (resolved with the providers); null when unknown.</summary>
+        public ILantavoTarget UnitaryTarget => Providers?.TargetProvider?.GetTargetById(TargetId);
         [DataMember] public ObservableCollection<LantavoJobFileSubset> JobFileSubsets { get; set; } = new ObservableCollection<LantavoJobFileSubset>();
 
         public override ILantavoJobMonitorListItem Parent => null;
@@ -165,6 +169,7 @@ namespace De.Lantavo.Common.Model
             CreationTime = other.CreationTime;
             FinishedAt = other.FinishedAt;
             TargetId = other.TargetId;
+            JobCreatorType = other.JobCreatorType;
             DisplayName = other.DisplayName;
             JobFileSubsets = other.JobFileSubsets;
             OnPropertyChanged(nameof(Children));
@@ -267,6 +272,17 @@ namespace De.Lantavo.Common.Model
 
         private string _displayName;
 
+        public LantavoJobTemplateSubset() { }
+
+        public LantavoJobTemplateSubset(Guid id, string userSid, string displayName, LantavoTemplateType templateType)
+        {
+            Id = id;
+            UserSid = userSid;
+            _displayName = displayName;
+            TemplateType = templateType;
+        }
+
+        [DataMember] public LantavoTemplateType TemplateType { get; set; }
         [DataMember] public Guid Id { get; set; }
         [DataMember] public string DisplayName { get => _displayName; set { if (_displayName != value) { _displayName = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DisplayName))); } } }
         [DataMember] public LantavoJobTypes JobType { get; set; }
@@ -282,6 +298,7 @@ namespace De.Lantavo.Common.Model
             DisplayName = other.DisplayName;
             JobType = other.JobType;
             UserSid = other.UserSid;
+            TemplateType = other.TemplateType;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

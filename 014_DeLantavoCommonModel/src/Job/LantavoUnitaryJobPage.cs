@@ -22,6 +22,30 @@ namespace De.Lantavo.Common.Model
 
         public int PageIndex => ModelJobPage?.PageIndex ?? -1;
 
+        /// <summary>Position of the page in the job's page list.</summary>
+        public int PagePosition => ModelJobPage?.JobItem?.JobPages.IndexOf(ModelJobPage) ?? ModelJobPage?.OrderIndex ?? -1;
+
+        private bool _hasBeenSelected;
+
+        /// <summary>Whether the page has been shown selected once (new pages have not).</summary>
+        public bool HasBeenSelected() => _hasBeenSelected;
+
+        public void MarkAsSelected() => _hasBeenSelected = true;
+
+        public LantavoUnitaryPrintSetting UnitaryPrintSetting => LantavoJobItemHelperStatic.CalculateUnitaryPrintSetting(Areas);
+
+        public LantavoMediaInfoSubset UnitaryMediaInfoSubset => LantavoJobItemHelperStatic.CalculateUnitaryMediaInfoSubset(Areas, Areas.FirstOrDefault()?.Providers?.MediaInfoSubsetProvider);
+
+        public bool? UnitaryIsInkedArea => ModelJobPage?.IsInkedArea;
+
+        public bool? UnitaryIgnoreWastage => LantavoJobItemHelperStatic.CalculateUnitaryIgnoreWastage(Areas);
+
+        public LantavoUnitaryFinishing UnitaryFinishing => LantavoJobItemHelperStatic.CalculateUnitaryFinishing(Areas, Areas.FirstOrDefault()?.Providers);
+
+        public LantavoScalingPlacementPreset UnitaryScalingPlacementPreset =>
+            LantavoJobItemHelperStatic.CalculateUnitaryScalingPlacementPreset(Areas.FirstOrDefault()?.Providers?.ScalingPlacementPresetProvider,
+                UnitaryScalingSetting, UnitaryPlacementSetting, LantavoUnitaryPropertiesHelpers.UnitaryAggregator(Areas, x => x.ScalingPlacementPresetUserSid));
+
         private IEnumerable<LantavoJobArea> Areas => ModelJobPage?.JobAreas ?? Enumerable.Empty<LantavoJobArea>();
 
         public IEnumerable<LantavoJobPanel> UnitaryJobPanels => ModelJobPage?.AllJobPanels() ?? Enumerable.Empty<LantavoJobPanel>();
@@ -34,9 +58,24 @@ namespace De.Lantavo.Common.Model
 
         public LantavoUnitaryPrintQualitySetting UnitaryPrintQualitySetting => Areas.CalculateUnitaryPrintQualitySetting();
 
-        public LantavoFeederType UnitaryFeederType => Areas.CalculateUnitaryFeederType();
+        private LantavoFeederType? _unitaryFeederType;
+        private int? _unitaryFeederMediaSizeId;
 
-        public int UnitaryFeederMediaSizeId => Areas.CalculateUnitaryFeederMediaSizeId();
+        /// <summary>The feeder of the areas; a value set here is written by <see cref="PropagateUnitaryFeeder()"/>.</summary>
+        public LantavoFeederType UnitaryFeederType
+        {
+            get => _unitaryFeederType ?? Areas.CalculateUnitaryFeederType();
+            set => _unitaryFeederType = value;
+        }
+
+        public int UnitaryFeederMediaSizeId
+        {
+            get => _unitaryFeederMediaSizeId ?? Areas.CalculateUnitaryFeederMediaSizeId();
+            set => _unitaryFeederMediaSizeId = value;
+        }
+
+        /// <summary>Writes <see cref="UnitaryFeederType"/> and <see cref="UnitaryFeederMediaSizeId"/> to all areas of the page.</summary>
+        public void PropagateUnitaryFeeder() => PropagateUnitaryFeeder(UnitaryFeederType, UnitaryFeederMediaSizeId);
 
         public LantavoMillimeterSize UnitaryPrintSize => Areas.CalculateUnitaryPrintSize();
 
@@ -88,6 +127,8 @@ namespace De.Lantavo.Common.Model
         public void PropagateUnitaryFeeder(LantavoFeederType feederType, int feederMediaSizeId)
         {
             ModelJobPage.SetUnitaryFeederTypeAndMediaSizeId(feederType, feederMediaSizeId);
+            _unitaryFeederType = null;
+            _unitaryFeederMediaSizeId = null;
             Refresh();
         }
 
@@ -157,5 +198,8 @@ namespace De.Lantavo.Common.Model
         /// <summary>-1 when the areas differ or have none.</summary>
         public int StampId { get; }
         public LantavoStampSetting Setting { get; }
+
+        /// <summary>The stamp text, or the image file name for an image stamp.</summary>
+        public string DisplayName => Setting == null ? null : (!string.IsNullOrEmpty(Setting.TextContent) ? Setting.TextContent : System.IO.Path.GetFileName(Setting.ImagePath ?? string.Empty));
     }
 }

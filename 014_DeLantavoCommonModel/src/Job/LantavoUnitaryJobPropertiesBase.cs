@@ -84,6 +84,47 @@ namespace De.Lantavo.Common.Model
             return collection;
         }
 
+        #region Unitary values (the value all areas of this node share)
+
+        /// <summary>The areas this node stands for: all below it, or the area it belongs to.</summary>
+        protected abstract IEnumerable<LantavoJobArea> UnitaryAreas { get; }
+
+        public LantavoUnitaryPrintQualitySetting UnitaryPrintQualitySetting => UnitaryAreas.CalculateUnitaryPrintQualitySetting();
+
+        public LantavoUnitaryPanelSetting UnitaryPanelSetting => LantavoJobItemHelperStatic.CalculateUnitaryPanelSetting(UnitaryAreas);
+
+        public LantavoFeederType UnitaryFeederType => UnitaryAreas.CalculateUnitaryFeederType();
+
+        public int UnitaryFeederMediaSizeId => UnitaryAreas.CalculateUnitaryFeederMediaSizeId();
+
+        /// <summary>The scaling factor in percent the areas share; -1 when they differ.</summary>
+        public double UnitaryScalingPercentage =>
+            LantavoUnitaryPropertiesHelpers.UnitaryAggregator(UnitaryAreas, x => Math.Round((x.ScalingSetting?.ScalingFactor ?? 1.0) * 100, 2), -1d);
+
+        public LantavoRotation UnitaryEffectiveRotation =>
+            LantavoUnitaryPropertiesHelpers.UnitaryAggregator(UnitaryAreas, x => x.EffectiveScalingPlacement?.OutputRotation ?? LantavoRotation.Rotation0, LantavoRotation.ToBeDefined);
+
+        public LantavoRotation UnitaryUserRotation =>
+            LantavoUnitaryPropertiesHelpers.UnitaryAggregator(UnitaryAreas, x => x.ScalingSetting?.UserRotation ?? LantavoRotation.NoRotation, LantavoRotation.ToBeDefined);
+
+        public LantavoUnitaryStamp UnitaryStamp
+        {
+            get
+            {
+                var stampId = LantavoJobItemHelperStatic.CalculateUnitaryStampId(UnitaryAreas);
+                return new LantavoUnitaryStamp(stampId, stampId < 0 ? null : UnitaryAreas.First().StampSetting);
+            }
+        }
+
+        /// <summary>The target all areas print on; null when they differ or it is unknown.</summary>
+        public ILantavoTarget UnitaryTarget => UnitaryAreas.CalculateUnitaryTarget(Providers?.TargetProvider);
+
+        /// <summary>Sets the state of all objects below: Run clears an abort, Stop aborts them.</summary>
+        public void PropagateUnitaryActive(LantavoProcessState state)
+            => UnitaryAreas.SelectMany(x => x.AllJobObjects()).Where(x => this is not LantavoJobObject || x == (object)this).PropagateUnitaryActive(state);
+
+        #endregion
+
         public override string ToString() => DisplayName ?? GetType().Name;
     }
 }

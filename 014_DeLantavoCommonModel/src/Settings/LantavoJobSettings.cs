@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Serialization;
 
 namespace De.Lantavo.Common.Model
@@ -12,19 +13,43 @@ namespace De.Lantavo.Common.Model
         public LantavoHpglSetting(LantavoHpglSetting other) { CopyContentFrom(other); }
 
         [DataMember] public int PenTableId { get; set; } = -1;
-        [DataMember] public bool MergeControl { get; set; }
+        [DataMember] public bool Merge { get; set; }
         [DataMember] public double LineWidthFactor { get; set; } = 1.0;
+        [DataMember] public bool SnapToSolid { get; set; }
+        [DataMember] public bool UseRoundEndCappings { get; set; }
+        [DataMember] public bool UsePhotoRasterMode { get; set; }
+        [DataMember] public bool PenWidthByFile { get; set; }
+        [DataMember] public bool PenColorByFile { get; set; }
+        [DataMember] public double RasterDensity { get; set; }
+        [DataMember] public double LineWidthCompensation { get; set; }
+        /// <summary>Further interpreter parameters, packed into one string.</summary>
+        [DataMember] public string AdditionalParameter { get; set; }
+        [DataMember] public LantavoHpglLineRasterMode LineRasterMode { get; set; }
+        [DataMember] public LantavoHpglRtlRasterMode RtlRasterMode { get; set; }
+        /// <summary>The pens (colour and width per pen number).</summary>
+        [DataMember] public System.Collections.ObjectModel.ObservableCollection<LantavoHpglPen> HpglPens { get; set; } = new System.Collections.ObjectModel.ObservableCollection<LantavoHpglPen>();
 
         public void CopyContentFrom(LantavoHpglSetting other)
         {
             if (other == null) throw new ArgumentNullException(nameof(other));
             PenTableId = other.PenTableId;
-            MergeControl = other.MergeControl;
+            Merge = other.Merge;
             LineWidthFactor = other.LineWidthFactor;
+            SnapToSolid = other.SnapToSolid;
+            UseRoundEndCappings = other.UseRoundEndCappings;
+            UsePhotoRasterMode = other.UsePhotoRasterMode;
+            PenWidthByFile = other.PenWidthByFile;
+            PenColorByFile = other.PenColorByFile;
+            RasterDensity = other.RasterDensity;
+            LineWidthCompensation = other.LineWidthCompensation;
+            AdditionalParameter = other.AdditionalParameter;
+            LineRasterMode = other.LineRasterMode;
+            RtlRasterMode = other.RtlRasterMode;
+            HpglPens = other.HpglPens == null ? null : new System.Collections.ObjectModel.ObservableCollection<LantavoHpglPen>(other.HpglPens.Select(LantavoModelCloning.Clone));
         }
 
         public bool ValueEquals(LantavoHpglSetting other, bool ignoreId) =>
-            other != null && PenTableId == other.PenTableId && MergeControl == other.MergeControl && LineWidthFactor.Equals(other.LineWidthFactor);
+            other != null && LantavoModelCloning.Serialize(new LantavoHpglSetting(this)) == LantavoModelCloning.Serialize(new LantavoHpglSetting(other));
     }
 
     /// <summary>PostScript interpretation settings of an area.</summary>
@@ -43,16 +68,30 @@ namespace De.Lantavo.Common.Model
 
         [DataMember] public LantavoPostscriptDitherModeEx DitherMode { get; set; }
         [DataMember] public bool UseOverprint { get; set; }
+        [DataMember] public bool ApplyTransparency { get; set; }
+        [DataMember] public bool ShowAnnotations { get; set; }
+        [DataMember] public bool NoInterpolation { get; set; }
+        [DataMember] public double ScreenFrequency { get; set; }
+        [DataMember] public int DitherPPI { get; set; }
+        [DataMember] public LantavoPostscriptMinLineWidth MinLineWidth { get; set; }
+        [DataMember] public LantavoPostscriptMinFeatureSize MinFeatureSize { get; set; }
 
         public void CopyContentFrom(LantavoPsSetting other)
         {
             if (other == null) throw new ArgumentNullException(nameof(other));
             DitherMode = other.DitherMode;
             UseOverprint = other.UseOverprint;
+            ApplyTransparency = other.ApplyTransparency;
+            ShowAnnotations = other.ShowAnnotations;
+            NoInterpolation = other.NoInterpolation;
+            ScreenFrequency = other.ScreenFrequency;
+            DitherPPI = other.DitherPPI;
+            MinLineWidth = other.MinLineWidth;
+            MinFeatureSize = other.MinFeatureSize;
         }
 
         public bool ValueEquals(LantavoPsSetting other, bool ignoreId) =>
-            other != null && DitherMode == other.DitherMode && UseOverprint == other.UseOverprint;
+            other != null && LantavoModelCloning.Serialize(new LantavoPsSetting(this)) == LantavoModelCloning.Serialize(new LantavoPsSetting(other));
     }
 
     /// <summary>A stamp printed onto the output.</summary>
@@ -69,6 +108,28 @@ namespace De.Lantavo.Common.Model
         /// <summary>Path of the stamp image (below the stamp image folder); null for a text stamp.</summary>
         [DataMember] public string ImagePath { get; set; }
         [DataMember] public string TextFontFamily { get; set; }
+        [DataMember] public double TextFontHeight { get; set; }
+        [DataMember] public bool TextFontIsBold { get; set; }
+        [DataMember] public bool TextFontIsItalic { get; set; }
+        [DataMember] public bool TextFontIsUnderline { get; set; }
+        [DataMember] public string TextContent { get; set; }
+        [DataMember] public double TextImageHorizontalSpacing { get; set; }
+        [DataMember] public double TextImageVerticalSpacing { get; set; }
+        [DataMember] public double ImageWidth { get; set; }
+        [DataMember] public double ImageHeight { get; set; }
+        /// <summary>Rotation of the stamp in degrees.</summary>
+        [DataMember] public double Angle { get; set; }
+        [DataMember] public double Opacity { get; set; } = 1.0;
+        [DataMember] public LantavoAnchorPage Anchor { get; set; }
+        /// <summary>Distance of the stamp from the page edges at its anchor.</summary>
+        [DataMember] public LantavoMillimeterBorder Border { get; set; } = new LantavoMillimeterBorder();
+        [DataMember] public bool ScaleWithImage { get; set; }
+        [DataMember] public bool ScalePositionWithImage { get; set; }
+        [DataMember] public LantavoTextImagePlacement TextImagePlacement { get; set; }
+        [DataMember] public LantavoStampMergingMethod MergingMethod { get; set; }
+
+        /// <summary>Whether the stamp prints anything: a text or an image.</summary>
+        public bool HasContent => !string.IsNullOrEmpty(TextContent) || !string.IsNullOrEmpty(ImagePath);
 
         public void CopyContentFrom(LantavoStampSetting other)
         {
@@ -79,6 +140,23 @@ namespace De.Lantavo.Common.Model
             ScaleMode = other.ScaleMode;
             ImagePath = other.ImagePath;
             TextFontFamily = other.TextFontFamily;
+            TextFontHeight = other.TextFontHeight;
+            TextFontIsBold = other.TextFontIsBold;
+            TextFontIsItalic = other.TextFontIsItalic;
+            TextFontIsUnderline = other.TextFontIsUnderline;
+            TextContent = other.TextContent;
+            TextImageHorizontalSpacing = other.TextImageHorizontalSpacing;
+            TextImageVerticalSpacing = other.TextImageVerticalSpacing;
+            ImageWidth = other.ImageWidth;
+            ImageHeight = other.ImageHeight;
+            Angle = other.Angle;
+            Opacity = other.Opacity;
+            Anchor = other.Anchor;
+            Border = other.Border == null ? null : new LantavoMillimeterBorder(other.Border);
+            ScaleWithImage = other.ScaleWithImage;
+            ScalePositionWithImage = other.ScalePositionWithImage;
+            TextImagePlacement = other.TextImagePlacement;
+            MergingMethod = other.MergingMethod;
         }
     }
 
@@ -97,6 +175,20 @@ namespace De.Lantavo.Common.Model
         [DataMember] public LantavoRotation UserRotation { get => _userRotation; set => SetField(ref _userRotation, value); }
         [DataMember] public LantavoMirroring Mirroring { get => _mirroring; set => SetField(ref _mirroring, value); }
 
+        /// <summary>The scaling factor (as <see cref="ScalingFactor"/>).</summary>
+        public double Factor { get => ScalingFactor; set => ScalingFactor = value; }
+        /// <summary>Target width, height, long or short edge in millimeters when scaling to a size.</summary>
+        [DataMember] public double Width { get; set; }
+        [DataMember] public double Height { get; set; }
+        [DataMember] public double LongEdge { get; set; }
+        [DataMember] public double ShortEdge { get; set; }
+        /// <summary>The page size scaled to (-1 for none).</summary>
+        [DataMember] public int PageSizeId { get; set; } = -1;
+        [DataMember] public LantavoAnchorPage Anchor { get; set; }
+        [DataMember] public LantavoScaleBy ScaleBy { get; set; }
+        [DataMember] public bool DoFitToPlacementPage { get; set; }
+        [DataMember] public bool DoReducingOnly { get; set; }
+
         /// <summary>Takes the content of <paramref name="other"/> (ignored when null).</summary>
         public void ApplyContent(LantavoScalingSetting other)
         {
@@ -109,6 +201,15 @@ namespace De.Lantavo.Common.Model
             ScalingFactor = other.ScalingFactor;
             UserRotation = other.UserRotation;
             Mirroring = other.Mirroring;
+            Width = other.Width;
+            Height = other.Height;
+            LongEdge = other.LongEdge;
+            ShortEdge = other.ShortEdge;
+            PageSizeId = other.PageSizeId;
+            Anchor = other.Anchor;
+            ScaleBy = other.ScaleBy;
+            DoFitToPlacementPage = other.DoFitToPlacementPage;
+            DoReducingOnly = other.DoReducingOnly;
         }
     }
 
@@ -125,6 +226,22 @@ namespace De.Lantavo.Common.Model
 
         [DataMember] public LantavoAnchorRoll AnchorRoll { get => _anchorRoll; set => SetField(ref _anchorRoll, value); }
         [DataMember] public LantavoMillimeterBorder WhiteBorder { get => _whiteBorder; set => SetField(ref _whiteBorder, value); }
+        /// <summary>The white border (as <see cref="WhiteBorder"/>).</summary>
+        public LantavoMillimeterBorder Border { get => WhiteBorder; set => WhiteBorder = value; }
+        public double BorderLeft { get => WhiteBorder.Left; set => WhiteBorder.Left = value; }
+        public double BorderTop { get => WhiteBorder.Top; set => WhiteBorder.Top = value; }
+        public double BorderRight { get => WhiteBorder.Right; set => WhiteBorder.Right = value; }
+        public double BorderBottom { get => WhiteBorder.Bottom; set => WhiteBorder.Bottom = value; }
+        /// <summary>Shift of the output from its anchor in millimeters.</summary>
+        [DataMember] public LantavoMillimeterOffset Offset { get; set; } = new LantavoMillimeterOffset();
+        public double OffsetHorizontal { get => Offset.Horizontal; set => Offset.Horizontal = value; }
+        public double OffsetVertical { get => Offset.Vertical; set => Offset.Vertical = value; }
+        /// <summary>The page size placed on (-1 for none).</summary>
+        [DataMember] public int PageSizeId { get; set; } = -1;
+        [DataMember] public LantavoAnchorPage AnchorPage { get; set; }
+        [DataMember] public LantavoPlacementMode PlacementMode { get; set; }
+        [DataMember] public LantavoOrientation PageSizeOrientation { get; set; }
+
         /// <summary>Whether the output is cropped to the printable area (inside the printer margins).</summary>
         [DataMember] public bool DoCropOnPrinterMargins { get => _doCropOnPrinterMargins; set => SetField(ref _doCropOnPrinterMargins, value); }
 
@@ -139,6 +256,11 @@ namespace De.Lantavo.Common.Model
             if (other == null) throw new ArgumentNullException(nameof(other));
             AnchorRoll = other.AnchorRoll;
             DoCropOnPrinterMargins = other.DoCropOnPrinterMargins;
+            Offset = new LantavoMillimeterOffset { Horizontal = other.OffsetHorizontal, Vertical = other.OffsetVertical };
+            PageSizeId = other.PageSizeId;
+            AnchorPage = other.AnchorPage;
+            PlacementMode = other.PlacementMode;
+            PageSizeOrientation = other.PageSizeOrientation;
             WhiteBorder = new LantavoMillimeterBorder(other.WhiteBorder);
         }
     }
@@ -280,9 +402,10 @@ namespace De.Lantavo.Common.Model
         [DataMember] public string Text { get; set; }
         /// <summary>What the label shows.</summary>
         [DataMember] public LantavoTechnicalLabelFields LabelFields { get; set; }
+        [DataMember] public LantavoLabelPosition Position { get; set; }
 
         public bool ValueEquals(LantavoTechnicalLabel other, bool ignoreId) =>
-            other != null && Enabled == other.Enabled && Text == other.Text && LabelFields == other.LabelFields;
+            other != null && Enabled == other.Enabled && Text == other.Text && LabelFields == other.LabelFields && Position == other.Position;
     }
 
     /// <summary>Open-API print density of an output.</summary>
@@ -391,5 +514,24 @@ namespace De.Lantavo.Common.Model
         One = 1,
         Two = 2,
         Four = 4,
+    }
+}
+
+namespace De.Lantavo.Common.Model
+{
+    /// <summary>A shift in millimeters (negative: to the left or up).</summary>
+    [DataContract]
+    public class LantavoMillimeterOffset
+    {
+        [DataMember] public double Horizontal { get; set; }
+        [DataMember] public double Vertical { get; set; }
+    }
+
+    public static class LantavoAnchorPageExtensions
+    {
+        public static bool IsAnchorPageTop(this LantavoAnchorPage anchor) => anchor == LantavoAnchorPage.TopLeft || anchor == LantavoAnchorPage.TopMiddle || anchor == LantavoAnchorPage.TopRight;
+        public static bool IsAnchorPageBottom(this LantavoAnchorPage anchor) => anchor == LantavoAnchorPage.BottomLeft || anchor == LantavoAnchorPage.BottomMiddle || anchor == LantavoAnchorPage.BottomRight;
+        public static bool IsAnchorPageLeft(this LantavoAnchorPage anchor) => anchor == LantavoAnchorPage.TopLeft || anchor == LantavoAnchorPage.MiddleLeft || anchor == LantavoAnchorPage.BottomLeft;
+        public static bool IsAnchorPageRight(this LantavoAnchorPage anchor) => anchor == LantavoAnchorPage.TopRight || anchor == LantavoAnchorPage.MiddleRight || anchor == LantavoAnchorPage.BottomRight;
     }
 }

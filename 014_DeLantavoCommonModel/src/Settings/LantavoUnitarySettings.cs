@@ -50,6 +50,9 @@ namespace De.Lantavo.Common.Model
     [DataContract(IsReference = true)]
     public class LantavoUnitaryHpglSetting : LantavoHpglSetting
     {
+        /// <summary>The setting as plain HPGL setting.</summary>
+        public LantavoHpglSetting HpglSetting => new LantavoHpglSetting(this);
+
         /// <summary>Set when the areas the setting was made from differ in it.</summary>
         public bool NonUnitary { get; set; }
 
@@ -65,6 +68,9 @@ namespace De.Lantavo.Common.Model
     [DataContract(IsReference = true)]
     public class LantavoUnitaryPsSetting : LantavoPsSetting
     {
+        /// <summary>The setting as plain PostScript setting.</summary>
+        public LantavoPsSetting PsSetting => new LantavoPsSetting(this);
+
         /// <summary>Set when the areas the setting was made from differ in it.</summary>
         public bool NonUnitary { get; set; }
 
@@ -80,6 +86,8 @@ namespace De.Lantavo.Common.Model
     [DataContract(IsReference = true)]
     public class LantavoUnitaryScalingSetting : LantavoScalingSetting
     {
+        public const double NonUnitaryFactor = -1;
+
         /// <summary>Set when the areas the setting was made from differ in it.</summary>
         public bool NonUnitary { get; set; }
 
@@ -95,6 +103,11 @@ namespace De.Lantavo.Common.Model
     [DataContract(IsReference = true)]
     public class LantavoUnitaryPlacementSetting : LantavoPlacementSetting
     {
+        public const double NonUnitaryBorderLeft = -1;
+        public const double NonUnitaryBorderTop = -1;
+        public const double NonUnitaryBorderRight = -1;
+        public const double NonUnitaryBorderBottom = -1;
+
         /// <summary>Set when the areas the setting was made from differ in it.</summary>
         public bool NonUnitary { get; set; }
 
@@ -125,6 +138,31 @@ namespace De.Lantavo.Common.Model
     [DataContract(IsReference = true)]
     public class LantavoUnitaryTechnicalLabel : LantavoTechnicalLabel
     {
+        /// <summary>A label standing for areas whose labels differ.</summary>
+        public static LantavoUnitaryTechnicalLabel CreateNonUnitary() => new LantavoUnitaryTechnicalLabel { NonUnitary = true };
+
+        public LantavoUnitaryTechnicalLabel() { }
+
+        public LantavoUnitaryTechnicalLabel(LantavoTechnicalLabel other)
+        {
+            Update(other);
+        }
+
+
+        /// <summary>The label as plain technical label.</summary>
+        public LantavoTechnicalLabel TechnicalLabel => new LantavoTechnicalLabel { Enabled = Enabled, Text = Text, LabelFields = LabelFields, Position = Position };
+
+        /// <summary>Takes the values of <paramref name="other"/> (non-unitary when it is a non-unitary label).</summary>
+        public void Update(LantavoTechnicalLabel other)
+        {
+            NonUnitary = other == null || (other as LantavoUnitaryTechnicalLabel)?.NonUnitary == true;
+            Enabled = other?.Enabled ?? false;
+            Text = other?.Text;
+            LabelFields = other?.LabelFields ?? default;
+            Position = other?.Position ?? default;
+            RaisePropertyChanged(string.Empty);
+        }
+
         public bool NonUnitary { get; set; }
 
         public bool AnythingNonUnitary() => NonUnitary;
@@ -137,6 +175,9 @@ namespace De.Lantavo.Common.Model
     {
         public LantavoUnitaryPrintSetting() { }
         public LantavoUnitaryPrintSetting(LantavoPrintSetting other) : base(other) { }
+
+        /// <summary>Whether two pages are printed side by side (two-up).</summary>
+        public bool DoTwoUpPrinting { get; set; }
     }
 }
 

@@ -19,7 +19,7 @@ namespace Lantavo.Tests.Components
         private static readonly byte[] Salt = { 0x10, 0x20 };
 
         [Fact]
-        public void UsersAndRolesRoundTripThroughCsv()
+        public void UsersRolesAndAccountingItemsRoundTripThroughCsv()
         {
             var print = new LantavoFeature { DisplayName = "Print" };
             var scan = new LantavoFeature { DisplayName = "Scan" };
@@ -50,6 +50,13 @@ namespace Lantavo.Tests.Components
             Assert.Equal(Secret, u.ServerAuthenticationSecret);
             Assert.Equal(Secret, u.ClientAuthenticationSalt);
             Assert.Same(role, Assert.Single(u.Roles));
+
+            var account = new LantavoAccountingItem { DisplayName = "project 7", Password = "pin", IsActive = false, ServerAuthenticationSecret = Secret, ServerAuthenticationSalt = Salt, ClientAuthenticationSecret = Salt, ClientAuthenticationSalt = Secret };
+            var accounts = RoundTrip(new[] { account }, (a, x, y) => LantavoImportExportTools.ConvertAccountingItemToLine(a, x, y), LantavoImportExportTools.ConvertAccountingItemFromLine);
+            var item = Assert.Single(accounts);
+            Assert.Equal(("project 7", "pin", false), (item.DisplayName, item.Password, item.IsActive));
+            Assert.Equal(Secret, item.ServerAuthenticationSecret);
+            Assert.Equal(Salt, item.ServerAuthenticationSalt);
         }
 
         private List<T> RoundTrip<T>(IEnumerable<T> items, Func<T, char, char, string> toLine, Func<string, char, char, (T, bool)> fromLine)

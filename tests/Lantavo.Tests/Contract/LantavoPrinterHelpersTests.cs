@@ -34,6 +34,30 @@ namespace Lantavo.Tests.Contract
             Assert.Equal(LantavoTargetChangeTypes.None, current.ChangesBetweenPrinters(Printer()));
         }
 
+        private static LantavoFeeder Roll(string mediaId, double remaining)
+        {
+            var feeder = new LantavoFeeder { Id = 1, Type = LantavoFeederType.FeederSlot1 };
+            feeder.Installed.Installed = true;
+            feeder.LoadedMedia.MediaIdBidi.MediaId = mediaId;
+            feeder.LoadedMedia.MediaSize.X = 914;
+            feeder.LoadedMedia.RemainingPaper.Value = remaining;
+            return feeder;
+        }
+
+        [Fact]
+        public void LessPaperIsAMediaChangeAndAnotherMediumAFeederChange()
+        {
+            var current = Printer().PrinterStateInfo;
+            current.Feeders.Add(Roll("11", 50));
+            var lessPaper = Printer().PrinterStateInfo;
+            lessPaper.Feeders.Add(Roll("11", 40));
+            var otherMedium = Printer().PrinterStateInfo;
+            otherMedium.Feeders.Add(Roll("12", 50));
+
+            Assert.Equal(LantavoTargetChangeTypes.MediaFeeders, current.ChangesBetweenPrinterStates(lessPaper));
+            Assert.Equal(LantavoTargetChangeTypes.PrinterFeeders | LantavoTargetChangeTypes.MediaFeeders, current.ChangesBetweenPrinterStates(otherMedium));
+        }
+
         [Fact]
         public void FolderThatAppearsCountsAsStatistics()
         {
