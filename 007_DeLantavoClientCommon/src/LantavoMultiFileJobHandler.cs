@@ -412,7 +412,7 @@ namespace De.Lantavo.Client.Common
                             // Adding files waits synchronously. A count of zero means nothing
                             // usable was added, so the job is cancelled.
                             if (_jobItemsController.TriggerAddFilesToJobItemAsync(JobKey, LantavoJobTypes.None,
-                                _jobItemsController.CreateFileInfosFromFilePaths(FileNames), null).WaitSync() == 0)
+                                _jobItemsController.CreateFileInfosFromFilePaths(FileNames), null, null).WaitSync() == 0)
                             {
                                 LantavoTracer.TraceWarning("Submitting job not possible: No files added!");
                                 CancelJob();

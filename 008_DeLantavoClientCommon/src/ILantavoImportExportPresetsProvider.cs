@@ -12,7 +12,7 @@ namespace De.Lantavo.Client.Common
         /// Fills the containers from the file so the user can choose entries before applying;
         /// returns two flags.
         /// </summary>
-        Task<(bool, bool)> PrepareImportPresetsAsync(string fileName, LantavoEnabledListOfEnabledListEntriesContainer enabledContainer, LantavoListOfListEntriesContainer additionalContainer);
+        Task<(bool dataExists, bool foldingExists)> PrepareImportPresetsAsync(string fileName, LantavoEnabledListOfEnabledListEntriesContainer enabledContainer, LantavoListOfListEntriesContainer additionalContainer);
 
         /// <summary>
         /// Returns a text about missing resources for the chosen entries.
@@ -27,7 +27,7 @@ namespace De.Lantavo.Client.Common
         /// <summary>
         /// Prepare and apply in one call, with no choice by the user.
         /// </summary>
-        Task<(bool, bool)> ImportPresetsAsync(string fileName, string stampImagePath);
+        Task<(bool dataExists, bool foldingExists)> ImportPresetsAsync(string fileName, string stampImagePath);
 
         Task<bool> PrepareExportPresetsAsync(LantavoEnabledListOfEnabledListEntriesContainer enabledContainer, LantavoListOfListEntriesContainer additionalContainer, string stampImagePath);
 

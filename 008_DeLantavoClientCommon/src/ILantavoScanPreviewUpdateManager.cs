@@ -1,5 +1,6 @@
 using System.IO;
 using De.Lantavo.Common;
+using De.Lantavo.Common.Model;
 
 namespace De.Lantavo.Client.Common
 {

@@ -143,7 +143,7 @@ namespace De.Lantavo.Client.Common
             // also set, so cartridge bits without that flag add nothing here.
             if (colorantsToReplace.Any())
             {
-                var colors = colorantsToReplace.Select(x => culture.GetLocalizedStringForEnum(x, LantavoLocalizationPurpose.View));
+                var colors = colorantsToReplace.Select(x => culture.GetLocalizedStringForEnum(x, LantavoLocalizationPurpose.Content, LantavoLocalizationContext.General));
                 var color = string.Join(", ", colors);
                 if (printerErrors.HasFlag(LantavoPrinterErrors.Colorant))
                 {
@@ -236,7 +236,7 @@ namespace De.Lantavo.Client.Common
             AddIfPresent(culture, retVals, printerWarnings, LantavoPrinterWarnings.ColorantTray);
             if (colorantsWarning.Any())
             {
-                var colors = colorantsWarning.Select(x => culture.GetLocalizedStringForEnum(x, LantavoLocalizationPurpose.View));
+                var colors = colorantsWarning.Select(x => culture.GetLocalizedStringForEnum(x, LantavoLocalizationPurpose.Content, LantavoLocalizationContext.General));
                 var color = string.Join(", ", colors);
                 if (printerWarnings.HasFlag(LantavoPrinterWarnings.Colorant))
                 {
@@ -331,7 +331,7 @@ namespace De.Lantavo.Client.Common
             {
                 // The text comes from localizationEnum, which may be a different enum than the
                 // flag that was tested.
-                retVals.Add(culture.GetLocalizedStringForEnum(localizationEnum, LantavoLocalizationPurpose.View));
+                retVals.Add(culture.GetLocalizedStringForEnum(localizationEnum, LantavoLocalizationPurpose.Content, LantavoLocalizationContext.General));
             }
         }
 

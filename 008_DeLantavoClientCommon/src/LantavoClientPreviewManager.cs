@@ -1064,9 +1064,9 @@ namespace De.Lantavo.Client.Common
         /// <returns>The local path to save the file and a bool which indicates, that the path already exists</returns>
         public Tuple<string, bool> GetDownloadPath(Guid interactionId, Guid? customId, LantavoInteractionCategory interactionCategory, ILantavoFileInfoBasic fileInfoBasic)
         {
-            // Only preview-document downloads are handled here. Other categories go to the shared
-            // unhandled behaviour.
-            if (interactionCategory != LantavoInteractionCategory.PreviewDocument)
+            // Only preview downloads (the category the preview controller registers for) are
+            // handled here. Other categories go to the shared unhandled behaviour.
+            if (interactionCategory != LantavoInteractionCategory.Preview)
             {
                 return this.GetDownloadPathUnhandled(interactionCategory);
             }
@@ -1091,7 +1091,7 @@ namespace De.Lantavo.Client.Common
         /// <returns>A boolean value indicating if the call was successfully passed to an appropriate ILantavoDownloadAcceptor</returns>
         public bool InformDownloadFinished(Guid interactionId, Guid? customId, LantavoInteractionCategory interactionCategory, bool canceled, string finalFilePath)
         {
-            if (interactionCategory != LantavoInteractionCategory.PreviewDocument)
+            if (interactionCategory != LantavoInteractionCategory.Preview)
             {
                 return this.InformDownloadFinishedUnhandled(interactionCategory);
             }

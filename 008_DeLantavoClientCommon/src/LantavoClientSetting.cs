@@ -456,7 +456,7 @@ namespace De.Lantavo.Client.Common {
             // The counter is decremented before use, so the suffix carries a minus sign: prefix
             // "Custom" gives "Custom-1", and "Custom-2" if "Custom-1" exists. The new setting
             // copies the local template and is not added to the collection.
-            var actualPrefix = displayNamePrefix ?? LantavoLocalization.CurrentCulture.Culture.GetLocalizedStringForEnum(LantavoTagType.Custom);
+            var actualPrefix = displayNamePrefix ?? LantavoLocalization.CurrentCulture.Culture.GetLocalizedStringForEnum(LantavoTagType.Custom, LantavoLocalizationPurpose.Name, LantavoLocalizationContext.General);
             int index = 0;
             string name;
             do {
@@ -674,8 +674,8 @@ namespace De.Lantavo.Client.Common {
             // Only LantavoClientConnectionSetting instances can be found, so the mutating methods
             // above never see other interface implementations. A null name matches only a setting
             // whose DisplayName is null.
-            LantavoClientConnectionSetting result = ClientConnectionSettings.OfType<LantavoClientConnectionSetting>().
-                SingleOrFirstOrDefault(s => s.DisplayName == settingDisplayName,
+            LantavoClientConnectionSetting result = LantavoNewToolsPortable.SingleOrFirstOrDefault(ClientConnectionSettings.OfType<LantavoClientConnectionSetting>(),
+                s => s.DisplayName == settingDisplayName,
                     s => LantavoTracer.TraceThisCannotHappen("More than one client connection setting has {0}.", s.GetMemberNameAndValue(x => x.DisplayName)));
 
             return result;

@@ -32,7 +32,7 @@ namespace De.Lantavo.Client.Common
             Console.WriteLine($"LantavoSignalRChannelBuilder address is ${hubAddress}");
             return new Uri(hubAddress);
         }
-        public (ILantavoCommunicationObject channel, ILantavoService service) BuildChannelWithSetting(
+        public (ILantavoCommunicationObject, ILantavoService) BuildChannelWithSetting(
             ILantavoClientConnectionSettingReadOnly setting,
             Guid clientId)
         {
@@ -118,6 +118,16 @@ namespace De.Lantavo.Client.Common
                 if (obj.GetType().FullName.Contains("Linq.Enumerable") && typeof(System.Collections.Generic.IEnumerable<string>).IsAssignableFrom(obj.GetType()))
                 {
                     obj = ((System.Collections.Generic.IEnumerable<string>)obj).ToList();
+                }
+                // Any other query result goes out as a list of the declared element type; its own iterator type cannot be created by the receiver.
+                else if (obj.GetType().FullName.Contains("Linq.Enumerable") && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.IEnumerable<>))
+                {
+                    var list = (System.Collections.IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(type.GetGenericArguments()));
+                    foreach (var item in (System.Collections.IEnumerable)obj)
+                    {
+                        list.Add(item);
+                    }
+                    obj = list;
                 }
                 return JsonConvert.SerializeObject(obj, type, new JsonSerializerSettings
                 {

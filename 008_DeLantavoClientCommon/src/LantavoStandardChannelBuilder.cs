@@ -106,7 +106,10 @@ namespace De.Lantavo.Client.Common
             {
                 if (disposing && _channelFactory != null)
                 {
-                    ((IDisposable)_channelFactory).Dispose();
+                    // Closing fails when a channel of the factory has faulted; the factory is
+                    // then aborted instead.
+                    try { ((IDisposable)_channelFactory).Dispose(); }
+                    catch (CommunicationException) { _channelFactory.Abort(); }
                     _channelFactory = null;
                 }
                 _disposed = true;

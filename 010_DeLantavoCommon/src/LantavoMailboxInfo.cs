@@ -150,6 +150,10 @@ namespace De.Lantavo.Common
             }
         }
 
+        /// <summary>Key of the localized name shown for the mailbox, as for a local drive.</summary>
+        [DataMember]
+        public string LocalizationKey { get; set; }
+
         [DataMember]
         public string Unc
         {

@@ -281,7 +281,7 @@ namespace De.Lantavo.Common.Model
       => jobArea == null ? null : CalculateUnitaryMediaInfoSubset(new[] { jobArea }, jobArea.Providers?.MediaInfoSubsetProvider);
 
     /// <summary>The media info of the media all areas use on their targets; null when they differ or it is unknown.</summary>
-    public static LantavoMediaInfoSubset CalculateUnitaryMediaInfoSubset(IEnumerable<LantavoJobArea> jobAreas, ILantavoMediaInfoSubsetProvider mediaInfoSubsetProvider)
+    public static LantavoMediaInfoSubset CalculateUnitaryMediaInfoSubset(this IEnumerable<LantavoJobArea> jobAreas, ILantavoMediaInfoSubsetProvider mediaInfoSubsetProvider)
     {
       if (jobAreas == null || mediaInfoSubsetProvider == null)
       {

@@ -68,5 +68,6 @@ namespace De.Lantavo.Common.Localization {
 		Rename,
 		Join,
 		Leave,
+		NEW,
 	}
 }

@@ -8,8 +8,13 @@ namespace De.Lantavo.Common.Localization {
 	/// </remarks>
 	public enum LantavoLocalizationContext {
 		/// <summary>
-		/// The only context, so every lookup in Loc uses it.
+		/// The default context (left out of the resource key); every lookup in Loc uses it.
 		/// </summary>
 		General,
+		Generic = General,
+		Neutral = General,
+		None = General,
+		NONE = General,
+		JobInformations,
 	}
 }

@@ -11,7 +11,7 @@ namespace De.Lantavo.Common.Localization
     /// <summary>
     /// Provides extension methods for localization.
     /// </summary>
-    public static class LantavoLocalizationExtensions
+    public static partial class LantavoLocalizationExtensions
     {
         /// <summary>
         /// Gets a localized <see cref="string"/> for the specified <paramref name="resourceKey"/> of our default <see cref="Language">resource</see> file in the specified <paramref name="culture"/>.

@@ -44,5 +44,8 @@ namespace De.Lantavo.Common.Localization {
 		/// For internal use only, please rename or build own extension where applicable.
 		/// </remarks>
 		Format,
+		Display,
+		Ui,
+		TechnicalDetails,
 	}
 }

@@ -120,5 +120,7 @@ namespace De.Lantavo.Common.Localization {
 		/// New members go after this one.
 		/// </summary>
 		CollectBud,
+		None,
+		Yes,
 	}
 }

@@ -116,7 +116,7 @@ namespace De.Lantavo.Common.Model
         /// </summary>
         public IEnumerable<LantavoMillimeterSizePlain> GetAvailableSizes(string mediaId, LantavoFeederType feederType)
         {
-            var feeders = PrinterStateInfo?.Feeders ?? new List<LantavoFeeder>();
+            var feeders = PrinterStateInfo?.Feeders ?? new ObservableCollection<LantavoFeeder>();
             return feeders
                 .Where(x => x.Type == feederType && x.Installed.Installed && x.LoadedMedia?.MediaSize != null)
                 .Where(x => mediaId == null || x.LoadedMedia.MediaIdBidi?.MediaId == mediaId)
@@ -345,7 +345,7 @@ namespace De.Lantavo.Common.Model
     {
         public LantavoPrinterStateInfo()
         {
-            Feeders = new List<LantavoFeeder>();
+            Feeders = new ObservableCollection<LantavoFeeder>();
             State = new LantavoBidiStateContainer();
             FinishingDevices = new LantavoFinishingDevices();
             MediaSizes = new LantavoMediaSizeContainer();
@@ -354,7 +354,7 @@ namespace De.Lantavo.Common.Model
 
         [DataMember] public LantavoPrinterSpecific PrinterSpecific { get; set; }
         [DataMember] public LantavoPrinterProductInfo ProductInfo { get; set; }
-        [DataMember] public List<LantavoFeeder> Feeders { get; set; }
+        [DataMember] public ObservableCollection<LantavoFeeder> Feeders { get; set; }
         [DataMember] public LantavoBidiStateContainer State { get; set; }
         [DataMember] public LantavoFinishingDevices FinishingDevices { get; set; }
         [DataMember] public LantavoMediaSizeContainer MediaSizes { get; set; }
@@ -375,7 +375,7 @@ namespace De.Lantavo.Common.Model
         {
             if (other == null) throw new ArgumentNullException(nameof(other));
             if (ReferenceEquals(other, this)) return;
-            Feeders = other.Feeders?.ToList() ?? new List<LantavoFeeder>();
+            Feeders = new ObservableCollection<LantavoFeeder>(other.Feeders ?? Enumerable.Empty<LantavoFeeder>());
             if (other.State != null)
             {
                 State.Merge(other.State, other.State.UpdateMode);

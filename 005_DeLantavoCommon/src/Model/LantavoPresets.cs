@@ -396,17 +396,37 @@ namespace De.Lantavo.Common.Model
     /// A placeholder a notification text may hold, e.g. the job name.
     /// </summary>
     [DataContract]
-    public class LantavoNotificationPlaceholder
+    public class LantavoNotificationPlaceholder : LantavoListEntry<LantavoNotificationPlaceholder, LantavoPresetIconKey>
     {
+        public LantavoNotificationPlaceholder()
+        {
+            IsActive = true;
+            IsVisible = true;
+        }
+
         [DataMember] public string Key { get; set; }
-        [DataMember] public string DisplayName { get; set; }
         [DataMember] public string LocalizationKey { get; set; }
         [DataMember] public string Example { get; set; }
-        [DataMember] public bool IsActive { get; set; } = true;
-        [DataMember] public bool IsVisible { get; set; } = true;
 
         /// <summary>The notifications the placeholder can be used in.</summary>
         [DataMember] public LantavoNotificationTypes NotificationEvents { get; set; }
+
+        public override bool ValueEquals(LantavoNotificationPlaceholder other, bool ignoreId, bool ignoreIsActive)
+            => ValueEqualsBase(other, ignoreId, ignoreIsActive) && ContentEquals(other);
+
+        public override bool ContentEquals(LantavoNotificationPlaceholder other)
+            => other != null && Key == other.Key && LocalizationKey == other.LocalizationKey && Example == other.Example
+               && NotificationEvents == other.NotificationEvents;
+
+        public override bool CopyContentFrom(LantavoNotificationPlaceholder sourceEntry, bool ignoreId)
+        {
+            if (!CopyContentFromBase(sourceEntry, ignoreId)) return false;
+            Key = sourceEntry.Key;
+            LocalizationKey = sourceEntry.LocalizationKey;
+            Example = sourceEntry.Example;
+            NotificationEvents = sourceEntry.NotificationEvents;
+            return true;
+        }
 
         public override string ToString() => Key;
     }

@@ -408,7 +408,7 @@ namespace De.Lantavo.Common.Model
         public void OnActiveItemsUpdatedSuccessfully() => OnPropertyChanged(nameof(ActiveItems));
 
         /// <summary>The items that are active and not deleted.</summary>
-        public IEnumerable<LantavoAccountingItem> ActiveItems => Items.Where(x => x.IsActive && !x.IsDeleted);
+        public List<LantavoAccountingItem> ActiveItems => Items.Where(x => x.IsActive && !x.IsDeleted).ToList();
 
         public event PropertyChangedEventHandler PropertyChanged;
 

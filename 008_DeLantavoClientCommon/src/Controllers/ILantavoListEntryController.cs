@@ -9,7 +9,7 @@ namespace De.Lantavo.Client.Common.Controllers
     /// <summary>
     /// Stellt Funktionen bereit um ListEntry-basierte Daten zu verwalten.
     /// </summary>
-    public interface ILantavoListEntryController<T> : ILantavoControllerBase, ILantavoDownloadAcceptor where T : ILantavoListEntry
+    public interface ILantavoListEntryController<T> : ILantavoControllerBase, ILantavoDownloadAcceptor, ILantavoListEntryProvider<T> where T : ILantavoListEntry
     {
         /// <summary>
         /// Lock-Objekt für threadsichere Zugriffe auf die Auflistungen der Elemente. Siehe auch: <see cref="ILantavoListEntryController{T}.AllListEntries"/>, <see cref="ILantavoListEntryController{T}.VisibleListEntries"/>

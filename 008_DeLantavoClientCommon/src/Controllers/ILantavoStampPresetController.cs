@@ -5,7 +5,7 @@ namespace De.Lantavo.Client.Common.Controllers
     /// <summary>
     /// List entry controller for stamp presets.
     /// </summary>
-    public interface ILantavoStampPresetController : ILantavoListEntryController<LantavoStampPreset>
+    public interface ILantavoStampPresetController : ILantavoListEntryController<LantavoStampPreset>, ILantavoStampPresetProvider
     {
         /// <summary>
         /// Turns an image subpath name of a stamp preset into a full image path.

@@ -25,7 +25,7 @@ namespace De.Lantavo.Client.Common.Controllers
             base(communicationContext, changesManager, connectionController, (context) => context.Execute((service) => service.ServiceGetColorProfilesAsync(), "service.ServiceGetColorProfilesAsync()"), null, LantavoChanges.ColorProfile)
         {
             // Finalize the constructor and set up further dependencies within this controller.
-            FinalizeConstructor(null);
+            FinalizeConstructor(null, null);
         }
     }
 }

@@ -325,7 +325,7 @@ namespace De.Lantavo.Client.Common.Controllers
                 if (connectionSetting == null)
                     updateSucceeded = _clientSettingController.ClientSetting.ActiveConnectionSettingNullAllowed;
                 else
-                    updateSucceeded = CommunicationContext.UpdateCommunicationLayerViaExistingChannelBuilderAndNewSetting(connectionSetting, ClientId, passwordMustBeSet:true);
+                    updateSucceeded = CommunicationContext.UpdateCommunicationLayerViaExistingChannelBuilderAndNewSetting(connectionSetting, ClientId, pretendUpdate:true);
 
                 if (updateSucceeded)
                     HandleConnectionSettingUpdated(connectionSetting, logonRequired);

@@ -32,7 +32,7 @@ namespace De.Lantavo.Client.Common.Controllers
             )
         {
             // Finalize the constructor and set up further dependencies within this controller.
-            FinalizeConstructor(null);
+            FinalizeConstructor(null, null);
         }
     }
 }

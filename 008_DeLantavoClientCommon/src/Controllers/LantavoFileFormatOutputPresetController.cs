@@ -16,7 +16,7 @@ namespace De.Lantavo.Client.Common.Controllers
 	public class LantavoFileFormatOutputPresetController : LantavoListEntryController<LantavoFileFormatOutputPreset>, ILantavoFileFormatOutputPresetController
 	{
 		public LantavoFileFormatOutputPresetController(ILantavoCommunicationContext communicationContext, ILantavoChangesManager changesManager, ILantavoConnectionController connectionController, ILantavoProviders providers)
-			: base(communicationContext, changesManager, connectionController, context => context.Execute(service => service.ServiceGetFileFormatOutputPresetsAsync()), (context, entries) => context.Execute(service => service.ServiceAddUpdateFileFormatOutputPresetsAsync(entries)), LantavoChanges.FileFormatOutputPreset)
+			: base(communicationContext, changesManager, connectionController, context => context.Execute(service => service.ServiceGetFileFormatOutputPresetsAsync(), "service.ServiceGetFileFormatOutputPresetsAsync()"), (context, entries) => context.Execute(service => service.ServiceAddUpdateFileFormatOutputPresetsAsync(entries), "service.ServiceAddUpdateFileFormatOutputPresetsAsync(entries)"), LantavoChanges.FileFormatOutputPreset)
 		{
 			if (providers == null)
 				throw new ArgumentNullException(nameof(providers));
@@ -25,7 +25,7 @@ namespace De.Lantavo.Client.Common.Controllers
 			// provider is already set once construction finishes.
 			providers.FileFormatOutputPresetProvider = this;
 
-			FinalizeConstructor();
+			FinalizeConstructor(null, null);
 		}
 
 		/// <summary>

@@ -10,7 +10,7 @@ namespace De.Lantavo.Client.Common.Controllers
     /// </summary>
     public class LantavoFoldingPresetController : LantavoListEntryController<LantavoFoldingPreset>
     {
-		public LantavoFoldingPresetController(ILantavoCommunicationContext communicationContext, ILantavoChangesManager changesManager, ILantavoConnectionController connectionController, ILantavoProviders providers) : base(communicationContext, changesManager, connectionController, context => context.Execute(service => service.ServiceGetFoldingPresetsAsync()), (context, entries) => context.Execute(service => service.ServiceAddUpdateFoldingPresetsAsync(entries)), LantavoChanges.FoldingPreset)
+		public LantavoFoldingPresetController(ILantavoCommunicationContext communicationContext, ILantavoChangesManager changesManager, ILantavoConnectionController connectionController, ILantavoProviders providers) : base(communicationContext, changesManager, connectionController, context => context.Execute(service => service.ServiceGetFoldingPresetsAsync(), "service.ServiceGetFoldingPresetsAsync()"), (context, entries) => context.Execute(service => service.ServiceAddUpdateFoldingPresetsAsync(entries), "service.ServiceAddUpdateFoldingPresetsAsync(entries)"), LantavoChanges.FoldingPreset)
 		{ 
             if (providers == null)
                 throw new ArgumentNullException(nameof(providers));
@@ -19,7 +19,7 @@ namespace De.Lantavo.Client.Common.Controllers
             // controller is built.
             providers.FoldingPresetProvider = this;
 
-            FinalizeConstructor();
+            FinalizeConstructor(null, null);
         }
     }
 }

@@ -11,14 +11,14 @@ namespace De.Lantavo.Client.Common.Controllers
     /// </summary>
     public class LantavoFontPresetController : LantavoListEntryController<LantavoFontEntry>, ILantavoFontPresetProvider
 	{
-		public LantavoFontPresetController(ILantavoCommunicationContext communicationContext, ILantavoChangesManager changesManager, ILantavoConnectionController connectionController, ILantavoProviders providers) : base(communicationContext, changesManager, connectionController, null, context => context.Execute(service => service.ServiceGetFontPresetsAsync()), null, LantavoChanges.FontPreset)
+		public LantavoFontPresetController(ILantavoCommunicationContext communicationContext, ILantavoChangesManager changesManager, ILantavoConnectionController connectionController, ILantavoProviders providers) : base(communicationContext, changesManager, connectionController, null, context => context.Execute(service => service.ServiceGetFontPresetsAsync(), "service.ServiceGetFontPresetsAsync()"), null, LantavoChanges.FontPreset)
         {
             if (providers == null)
                 throw new ArgumentNullException(nameof(providers));
 
             providers.FontPresetProvider = this;
 
-            FinalizeConstructor();
+            FinalizeConstructor(null, null);
         }
 
 		/// <summary>

@@ -9,9 +9,9 @@ namespace De.Lantavo.Client.Common.Controllers
     /// </summary>
     public class LantavoHotFolderPresetController : LantavoListEntryController<LantavoHotFolderPreset>, ILantavoHotFolderPresetProvider
     {
-		public LantavoHotFolderPresetController(ILantavoCommunicationContext communicationContext, ILantavoChangesManager changesManager, ILantavoConnectionController connectionController) : base(communicationContext, changesManager, connectionController, context => context.Execute(service => service.ServiceGetHotFolderPresetsAsync()), (context, entries) => context.Execute(service => service.ServiceAddUpdateHotFolderPresetsAsync(entries)), LantavoChanges.HotFolderPreset)
+		public LantavoHotFolderPresetController(ILantavoCommunicationContext communicationContext, ILantavoChangesManager changesManager, ILantavoConnectionController connectionController) : base(communicationContext, changesManager, connectionController, context => context.Execute(service => service.ServiceGetHotFolderPresetsAsync(), "service.ServiceGetHotFolderPresetsAsync()"), (context, entries) => context.Execute(service => service.ServiceAddUpdateHotFolderPresetsAsync(entries), "service.ServiceAddUpdateHotFolderPresetsAsync(entries)"), LantavoChanges.HotFolderPreset)
 		{
-			FinalizeConstructor();
+			FinalizeConstructor(null, null);
 		}
     }
 }

@@ -24,9 +24,9 @@ namespace De.Lantavo.Client.Common.Controllers
            , changesManager
            , connectionController
            , context => context.Execute(
-               service => service.ServiceGetHpglPresetsAsync())
+               service => service.ServiceGetHpglPresetsAsync(), "service.ServiceGetHpglPresetsAsync()")
            , (context, entries) => context.Execute(
-               service => service.ServiceAddUpdateHpglPresetsAsync(entries))
+               service => service.ServiceAddUpdateHpglPresetsAsync(entries), "service.ServiceAddUpdateHpglPresetsAsync(entries)")
            , LantavoChanges.HpglPresets)
     {
       if (providers == null)
@@ -35,7 +35,7 @@ namespace De.Lantavo.Client.Common.Controllers
       // updates are wired up.
       providers.HpglPresetProvider = this;
 
-      FinalizeConstructor();
+      FinalizeConstructor(null, null);
     }
 
     #endregion //Constructor

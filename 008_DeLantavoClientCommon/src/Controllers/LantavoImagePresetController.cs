@@ -20,12 +20,12 @@ namespace De.Lantavo.Client.Common.Controllers
            , connectionController
            , null
            , context => context.Execute(
-               service => service.ServiceGetImagePresetsAsync())
+               service => service.ServiceGetImagePresetsAsync(), "service.ServiceGetImagePresetsAsync()")
            , (context, entries)=> context.Execute(
-               service => service.ServiceAddUpdateImagePresetsAsync(entries))
+               service => service.ServiceAddUpdateImagePresetsAsync(entries), "service.ServiceAddUpdateImagePresetsAsync(entries)")
            , LantavoChanges.ImagePresets)
     {
-      FinalizeConstructor();
+      FinalizeConstructor(null, null);
     }
 
     #endregion //Constructor

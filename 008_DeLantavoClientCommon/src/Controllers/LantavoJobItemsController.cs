@@ -23,7 +23,7 @@ namespace De.Lantavo.Client.Common.Controllers
     /// be present in each. Server replies are matched back to a job through a per-request CustomId.
     /// File work is tracked per upload or inspection through interaction cards.
     /// </summary>
-    public class LantavoJobItemsController : LantavoController, ILantavoJobItemsController
+    public partial class LantavoJobItemsController : LantavoController, ILantavoJobItemsController
     {
         private readonly ILantavoGraphicsEngineController _graphicsEngineController;
 
@@ -239,7 +239,7 @@ namespace De.Lantavo.Client.Common.Controllers
                 _modelMonitor.ModelChanged += ModelMonitor_ModelChanged;
             }
 
-            this.FinalizeConstructor(changeActions: new ChangeDictionary { { LantavoChanges.JobTemplateChanged, _executorUpdateTemplateSubsets } });
+            this.FinalizeConstructor(null, new ChangeDictionary { { LantavoChanges.JobTemplateChanged, _executorUpdateTemplateSubsets } });
         }
 
         private void OnJobInfoChanged(LantavoJobInfoChangedEventArgs e)
@@ -435,7 +435,7 @@ namespace De.Lantavo.Client.Common.Controllers
                 var filteredFileInfos = ignoreFileExtensionCheck
                     ? fileInfos
                     : LantavoSettingController.FilterAccordingFileExclusions(
-                        _settingController.Setting.FileFormatSetting.ExcludedFileExtensions,
+                        _settingController.Setting.FileFormatSetting.ExcludedFileExtensions.Split(';', StringSplitOptions.RemoveEmptyEntries),
                         fileInfos,
                         f => f.FullPath,
                         false);

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using De.Lantavo.Common;
 using De.Lantavo.Common.Model;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace De.Lantavo.Client.Common.Controllers
 {
@@ -126,7 +127,7 @@ namespace De.Lantavo.Client.Common.Controllers
         return AllListEntries.FirstOrDefault(x => x.Id == id);
     }
 
-    public Task<IEnumerable<(string UserSid, int Id, bool IsActive)>> AddOrUpdateListEntryAsync([NotNull] T entry)
+    public Task<IEnumerable<(string, int, bool)>> AddOrUpdateListEntryAsync([NotNull] T entry)
     {
       if (entry == null)
         throw new ArgumentNullException(nameof(entry));
@@ -134,7 +135,7 @@ namespace De.Lantavo.Client.Common.Controllers
       return AddOrUpdateListEntriesAsync(new[] { entry });
     }
 
-    public Task<IEnumerable<(string UserSid, int Id, bool IsActive)>> AddOrUpdateListEntriesAsync([NotNull] IEnumerable<T> entries)
+    public Task<IEnumerable<(string, int, bool)>> AddOrUpdateListEntriesAsync([NotNull] IEnumerable<T> entries)
     {
       if (entries == null)
         throw new ArgumentNullException(nameof(entries));
@@ -159,7 +160,7 @@ namespace De.Lantavo.Client.Common.Controllers
       return _transmitListEntriesAsync(CommunicationContext, localEntries);
     }
 
-    public Task<IEnumerable<(string UserSid, int Id, bool IsActive)>> AddOrUpdateListEntriesAsync([NotNull] IEnumerable<ILantavoListEntry> entries)
+    public Task<IEnumerable<(string, int, bool)>> AddOrUpdateListEntriesAsync([NotNull] IEnumerable<ILantavoListEntry> entries)
     {
       if (entries == null)
         throw new ArgumentNullException(nameof(entries));

@@ -87,9 +87,9 @@ namespace De.Lantavo.Client.Common.Controllers
          }
       }
 
-      public abstract Task<IEnumerable<(string Name, int Id, bool IsNew)>> AddOrUpdateListEntriesAsync(IEnumerable<T> entries);
+      public abstract Task<IEnumerable<(string, int, bool)>> AddOrUpdateListEntriesAsync(IEnumerable<T> entries);
 
-      public Task<IEnumerable<(string Name, int Id, bool IsNew)>> AddOrUpdateListEntryAsync(T entry)
+      public Task<IEnumerable<(string, int, bool)>> AddOrUpdateListEntryAsync(T entry)
       {
          if (entry == null)
             throw new ArgumentNullException(nameof(entry));
@@ -101,7 +101,7 @@ namespace De.Lantavo.Client.Common.Controllers
       /// Entries that are not of type T are dropped with a warning rather than failing the call, so
       /// a mixed input saves only the matching ones; an empty input still calls the typed overload.
       /// </summary>
-      public Task<IEnumerable<(string Name, int Id, bool IsNew)>> AddOrUpdateListEntriesAsync(IEnumerable<ILantavoListEntry> entries)
+      public Task<IEnumerable<(string, int, bool)>> AddOrUpdateListEntriesAsync(IEnumerable<ILantavoListEntry> entries)
       {
          if (entries == null)
             throw new ArgumentNullException(nameof(entries));

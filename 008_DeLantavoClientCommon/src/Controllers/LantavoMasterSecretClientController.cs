@@ -31,7 +31,7 @@ namespace De.Lantavo.Client.Common.Controllers {
 
             _providers = providers ?? throw new ArgumentNullException(nameof(providers));
 
-            _executorUpdatePublicServerMasterKey = new LantavoTaskExecutionHelper(nameof(UserAccountingController) + "-UpdatePublicServerMasterKey").SetWorker(UpdatePublicServerMasterKeyViaExecutionHelperAsync);
+            _executorUpdatePublicServerMasterKey = new LantavoTaskExecutionHelper("UserAccountingController" + "-UpdatePublicServerMasterKey").SetWorker(UpdatePublicServerMasterKeyViaExecutionHelperAsync);
 
             // Registers this instance as the shared encryption provider, so others reach it
             // through the providers object.

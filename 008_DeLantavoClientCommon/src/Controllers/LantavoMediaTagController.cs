@@ -49,7 +49,7 @@ namespace De.Lantavo.Client.Common.Controllers
          {
             await _mediaTagSubController.ConstructorFinalizationTask.ConfigureAwait(true);
             await _printModeTagSubController.ConstructorFinalizationTask.ConfigureAwait(true);
-         });
+         }, null);
       }
 
       private void AvailablePrinterInfos_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)

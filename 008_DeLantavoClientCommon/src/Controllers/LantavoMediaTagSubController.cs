@@ -12,11 +12,11 @@ namespace De.Lantavo.Client.Common.Controllers
       public LantavoMediaTagSubController(ILantavoCommunicationContext communicationContext, ILantavoChangesManager changesManager,
          ILantavoConnectionController connectionController)
          : base(communicationContext, changesManager, connectionController,
-         context => context.Execute(service => service.ServiceGetMediaTagsAsync()),
-         (context, entries) => context.Execute(service => service.ServiceAddUpdateMediaTagsAsync(entries)),
+         context => context.Execute(service => service.ServiceGetMediaTagsAsync(), "service.ServiceGetMediaTagsAsync()"),
+         (context, entries) => context.Execute(service => service.ServiceAddUpdateMediaTagsAsync(entries), "service.ServiceAddUpdateMediaTagsAsync(entries)"),
          LantavoChanges.MediaTags)
       {
-         FinalizeConstructor();
+         FinalizeConstructor(null, null);
       }
    }
 }

@@ -51,11 +51,11 @@ namespace De.Lantavo.Client.Common.Controllers
          ILantavoConnectionController connectionController, LantavoTagType? tagType)
          : base(communicationContext, changesManager, connectionController,
          entry => !entry.IsActiveVisibleGroup(tagType),
-         context => context.Execute(service => service.ServiceGetPageSizeGroupHelpersAsync()),
-         (context, entries) => context.Execute(service => service.ServiceAddUpdatePageSizeGroupHelperAsync(entries)),
+         context => context.Execute(service => service.ServiceGetPageSizeGroupHelpersAsync(), "service.ServiceGetPageSizeGroupHelpersAsync()"),
+         (context, entries) => context.Execute(service => service.ServiceAddUpdatePageSizeGroupHelperAsync(entries), "service.ServiceAddUpdatePageSizeGroupHelperAsync(entries)"),
          LantavoChanges.PageSizeGroup)
       {
-         FinalizeConstructor();
+         FinalizeConstructor(null, null);
       }
    }
 
@@ -67,11 +67,11 @@ namespace De.Lantavo.Client.Common.Controllers
       public LantavoPageSizeMainGroupSubController(ILantavoCommunicationContext communicationContext,
          ILantavoChangesManager changesManager, ILantavoConnectionController connectionController)
          : base(communicationContext, changesManager, connectionController,
-         context => context.Execute(service => service.ServiceGetPageSizeMainGroupsAsync()),
-         (context, entries) => context.Execute(service => service.ServiceAddUpdatePageSizeMainGroupAsync(entries)),
+         context => context.Execute(service => service.ServiceGetPageSizeMainGroupsAsync(), "service.ServiceGetPageSizeMainGroupsAsync()"),
+         (context, entries) => context.Execute(service => service.ServiceAddUpdatePageSizeMainGroupAsync(entries), "service.ServiceAddUpdatePageSizeMainGroupAsync(entries)"),
          LantavoChanges.PageSizeMainGroup)
       {
-         FinalizeConstructor();
+         FinalizeConstructor(null, null);
       }
    }
 
@@ -81,11 +81,11 @@ namespace De.Lantavo.Client.Common.Controllers
          ILantavoChangesManager changesManager, ILantavoConnectionController connectionController)
          : base(communicationContext, changesManager, connectionController,
          entry => !entry.PageSizeGroupHelper.IsActiveVisibleGroup(),
-         context => context.Execute(service => service.ServiceGetPageSizeHelpersAsync()),
-         (context, entries) => context.Execute(service => service.ServiceAddUpdatePageSizeHelperAsync(entries)),
+         context => context.Execute(service => service.ServiceGetPageSizeHelpersAsync(), "service.ServiceGetPageSizeHelpersAsync()"),
+         (context, entries) => context.Execute(service => service.ServiceAddUpdatePageSizeHelperAsync(entries), "service.ServiceAddUpdatePageSizeHelperAsync(entries)"),
          LantavoChanges.PageSize)
       {
-         FinalizeConstructor();
+         FinalizeConstructor(null, null);
       }
    }
 }

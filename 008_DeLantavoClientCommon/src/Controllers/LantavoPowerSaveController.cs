@@ -57,7 +57,7 @@ namespace De.Lantavo.Client.Common.Controllers
             Microsoft.Win32.SystemEvents.TimeChanged += SystemEvents_TimeChanged;
             _idleTimerLastActionLocalDateTime = DateTime.MinValue;
             
-            FinalizeConstructor();
+            FinalizeConstructor(null, null);
         }
         #endregion
         #region private Methods

@@ -55,17 +55,17 @@ namespace De.Lantavo.Client.Common.Controllers
             // Consumers of the providers object get the cache manager itself, not this controller.
             providers.PreviewProvider = _previewManager;
 
-            FinalizeConstructor();
+            FinalizeConstructor(null, null);
         }
 
         public bool RequestPreviewTransfer(string fileFingerprint, int pageIndex, LantavoStandardPreviewSize standardPreviewSize, Guid? customId)
-            => CommunicationContext.Execute(service => service.ServiceRequestStandardPreviewTransfer(customId, fileFingerprint, pageIndex, standardPreviewSize));
+            => CommunicationContext.Execute(service => service.ServiceRequestStandardPreviewTransfer(customId, fileFingerprint, pageIndex, standardPreviewSize), "service.ServiceRequestStandardPreviewTransfer(customId, fileFingerprint, pageIndex, standardPreviewSize)");
 
         public bool RequestPreviewTransfer(string fileFingerprint, int pageIndex, LantavoPixelSize previewSize, Guid? customId)
-            => CommunicationContext.Execute(service => service.ServiceRequestCustomPreviewTransfer(customId, fileFingerprint, pageIndex, previewSize));
+            => CommunicationContext.Execute(service => service.ServiceRequestCustomPreviewTransfer(customId, fileFingerprint, pageIndex, previewSize), "service.ServiceRequestCustomPreviewTransfer(customId, fileFingerprint, pageIndex, previewSize)");
 
         public void CancelPreviewCreation(IEnumerable<Guid> requestIds)
-            => CommunicationContext.Execute(service => service.ServiceCancelPreviewCreation(requestIds));
+            => CommunicationContext.Execute(service => service.ServiceCancelPreviewCreation(requestIds), "service.ServiceCancelPreviewCreation(requestIds)");
 
         /// <summary>
         /// The label passed with the call names the standard preview method although a tile preview

@@ -12,11 +12,11 @@ namespace De.Lantavo.Client.Common.Controllers
       public LantavoPrintModeTagSubController(ILantavoCommunicationContext communicationContext,
          ILantavoChangesManager changesManager, ILantavoConnectionController connectionController)
          : base(communicationContext, changesManager, connectionController,
-         context => context.Execute(service => service.ServiceGetPrintModeTagsAsync()),
-         (context, entries) => context.Execute(service => service.ServiceAddUpdatePrintModeTagsAsync(entries)),
+         context => context.Execute(service => service.ServiceGetPrintModeTagsAsync(), "service.ServiceGetPrintModeTagsAsync()"),
+         (context, entries) => context.Execute(service => service.ServiceAddUpdatePrintModeTagsAsync(entries), "service.ServiceAddUpdatePrintModeTagsAsync(entries)"),
          LantavoChanges.PrintModeTags)
       {
-         FinalizeConstructor();
+         FinalizeConstructor(null, null);
       }
    }
 }

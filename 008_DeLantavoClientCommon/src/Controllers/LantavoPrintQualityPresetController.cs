@@ -44,7 +44,7 @@ namespace De.Lantavo.Client.Common.Controllers {
             providers.PrintQualityPresetProvider = this;
 
             // Finalize construction
-            FinalizeConstructor();
+            FinalizeConstructor(null, null);
         }
         #region ILantavoPrintQualityPresetProvider
 

@@ -13,7 +13,7 @@ namespace De.Lantavo.Client.Common.Controllers
     {
         public LantavoPrintServicePrinterController(ILantavoCommunicationContext communicationContext) : base(communicationContext)
         {
-            FinalizeConstructor();
+            FinalizeConstructor(null, null);
         }
 
         public event EventHandler<LantavoPrinterChangedEventArgs> PrinterAdded;
@@ -55,7 +55,7 @@ namespace De.Lantavo.Client.Common.Controllers
             try
             {
                 LantavoTracer.TraceInfo("Sending detected printer \"{0}\" to server.", detectedPrinter);
-                CommunicationContext.Execute(service => service.ServiceInformServerOnDetectedPrinter(detectedPrinter));
+                CommunicationContext.Execute(service => service.ServiceInformServerOnDetectedPrinter(detectedPrinter), "service.ServiceInformServerOnDetectedPrinter(detectedPrinter)");
             }
             catch (Exception ex)
             {
@@ -87,7 +87,7 @@ namespace De.Lantavo.Client.Common.Controllers
                     }
                     // The clone, not the live object, is sent so later changes by the caller do
                     // not affect the transmitted state.
-                    CommunicationContext.Execute(service => service.ServiceUpdatePrinterStateInfo(clonedPrinterState, printerId));
+                    CommunicationContext.Execute(service => service.ServiceUpdatePrinterStateInfo(clonedPrinterState, printerId), "service.ServiceUpdatePrinterStateInfo(clonedPrinterState, printerId)");
                 }
                 else
                 {

@@ -32,7 +32,7 @@ namespace De.Lantavo.Client.Common.Controllers
 
             fileTransferController.RegisterDownloadAcceptor(LantavoInteractionCategory.JobSubmit, this);
 
-            FinalizeConstructor();
+            FinalizeConstructor(null, null);
         }
 
         #region ILantavoPrintSetController interface implementation
@@ -51,7 +51,7 @@ namespace De.Lantavo.Client.Common.Controllers
                 try
                 {
                     var printSet = e.PrintSet;
-                    var result = new LantavoPrintSetReceiveRequestEventArgs(printSet);
+                    var result = new LantavoPrintSetReceiveRequestEventArgs(printSet, null);
 
                     LantavoNewToolsPortable.Raise(PrintSetReceived, this, result);
                     // Handlers decide acceptance by setting Accepted on the shared event args.
@@ -77,7 +77,7 @@ namespace De.Lantavo.Client.Common.Controllers
                 try
                 {
                     var printerId = e.PrinterId;
-                    var result = new LantavoPrintSetReceiveTestEventArgs(printerId);
+                    var result = new LantavoPrintSetReceiveTestEventArgs(printerId, null);
 
                     LantavoNewToolsPortable.Raise(PrintSetReceiveTest, this, result);
                     return result.Accepted;
@@ -122,7 +122,7 @@ namespace De.Lantavo.Client.Common.Controllers
         {
             try
             {
-                CommunicationContext.Execute(service => service.ServiceUpdateJobObjectProgress(printObjectId, progress));
+                CommunicationContext.Execute(service => service.ServiceUpdateJobObjectProgress(printObjectId, progress), "service.ServiceUpdateJobObjectProgress(printObjectId, progress)");
             }
             catch (TimeoutException ex)
             {
@@ -205,7 +205,7 @@ namespace De.Lantavo.Client.Common.Controllers
         {
             try
             {
-                CommunicationContext.Execute(service => service.ServiceUpdateJobObjectCostTrackingData(printObjectId, costTrackingData));
+                CommunicationContext.Execute(service => service.ServiceUpdateJobObjectCostTrackingData(printObjectId, costTrackingData), "service.ServiceUpdateJobObjectCostTrackingData(printObjectId, costTrackingData)");
             }
             catch (TimeoutException ex)
             {
@@ -222,7 +222,7 @@ namespace De.Lantavo.Client.Common.Controllers
         }
 
         public void NotifyPrinterIdle(long printerId)
-            => CommunicationContext.Execute(service => service.ServiceNotifyPrinterIdle(printerId));
+            => CommunicationContext.Execute(service => service.ServiceNotifyPrinterIdle(printerId), "service.ServiceNotifyPrinterIdle(printerId)");
         #endregion
 
         #region Implementation of ILantavoDownloadAcceptor

@@ -28,7 +28,7 @@ namespace De.Lantavo.Client.Common.Controllers
 
             // The change notification triggers the execution helper rather than calling the worker
             // directly, so refreshes go through that helper.
-            FinalizeConstructor(dictionary: new ChangeDictionary { { LantavoChanges.PrinterInfoDescriptionChanged, _executorUpdateAvailablePrinterInfos } });
+            FinalizeConstructor(null, new ChangeDictionary { { LantavoChanges.PrinterInfoDescriptionChanged, _executorUpdateAvailablePrinterInfos } });
         }
 
         public void UpdatePrinterDescriptionDisplayName(string newName)
@@ -38,7 +38,7 @@ namespace De.Lantavo.Client.Common.Controllers
         {
             // When logged off no service call is made and the list ends up empty; a null server
             // reply is treated the same way.
-            var newPrinterInfos = ConnectionController.IsLoggedOn ? await CommunicationContext.ExecuteAsync(service => service.ServiceGetAvailablePrinterInfos()).ConfigureAwait(false) : null;
+            var newPrinterInfos = ConnectionController.IsLoggedOn ? await CommunicationContext.ExecuteAsync(service => service.ServiceGetAvailablePrinterInfos(), "service.ServiceGetAvailablePrinterInfos()").ConfigureAwait(false) : null;
             var latestPrinterInfos = newPrinterInfos ?? Array.Empty<LantavoPrinterInfo>();
 
             // The collection is rebuilt on the dispatcher because observers of an

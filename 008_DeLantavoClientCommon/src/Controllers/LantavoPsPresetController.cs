@@ -30,7 +30,7 @@ namespace De.Lantavo.Client.Common.Controllers {
             providers.PsPresetProvider = this;
             
             // Finalize construction
-            FinalizeConstructor();
+            FinalizeConstructor(null, null);
         }
         #region ILantavoPsPresetProvider
 

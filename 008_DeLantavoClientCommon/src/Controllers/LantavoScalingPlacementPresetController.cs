@@ -54,7 +54,7 @@ namespace De.Lantavo.Client.Common.Controllers
             providers.ScalingPlacementPresetProvider = this;
             // Must stay the last step: it starts the base class initialization and download, which
             // should only see a fully constructed controller.
-            FinalizeConstructor();
+            FinalizeConstructor(null, null);
         }
 
         #region Implementation of ILantavoScalingPlacementPresetProvider

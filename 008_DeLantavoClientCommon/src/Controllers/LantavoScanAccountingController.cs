@@ -28,7 +28,7 @@ namespace De.Lantavo.Client.Common.Controllers
             {
                 // ExecuteNoCatch lets communication errors surface here, where
                 // CommunicationException is traced and swallowed while other exceptions propagate.
-                CommunicationContext.ExecuteNoCatch(service => service.ServiceScanAccounting(jobItem));
+                CommunicationContext.ExecuteNoCatch(service => service.ServiceScanAccounting(jobItem), "service.ServiceScanAccounting(jobItem)");
 
                 // The success trace reads JobFiles.Count, so it requires JobFiles to be set.
                 LantavoTracer.TraceInfo("Successfully submitted job {1} with {0} jobfiles for scan accounting.", jobItem.JobFiles.Count, jobItem.Id);

@@ -52,7 +52,7 @@ namespace De.Lantavo.Client.Common.Controllers
             // this provider.
             providers.ScanQualityPresetProvider = this;
             // Must stay last, as it starts the base initialization and download.
-            FinalizeConstructor();
+            FinalizeConstructor(null, null);
         }
 
         #region Implementation of ILantavoScanQualityPresetProvider

@@ -53,7 +53,7 @@ namespace De.Lantavo.Client.Common.Controllers
             // Each change type is bound to the helper that refreshes it, and the available
             // scanners helper is also run again when the login state changes.
             FinalizeConstructor(
-                basicClassProperties: null,
+                doSomethingAsync: null,
                 changeDictionary: new ChangeDictionary
                 {
                     // assigns change type AvailableScanners to _executorUpdateAvailableScanners
@@ -63,7 +63,7 @@ namespace De.Lantavo.Client.Common.Controllers
                     // assigns change type ScannerFirmwareAndSerialNumber to _executorUpdateScannerFirmwareAndSerialNumber
                     { LantavoChanges.ScannerFirmwareAndSerialNumber, _executorUpdateScannerFirmwareAndSerialNumber },
                 },
-                executionHelpersForDependingChanges: new LantavoTaskExecutionHelper[]
+                additionalExecutionHelpers: new LantavoTaskExecutionHelper[]
                 {
                     // for this type of object the available scanners helper depends on the Login state
                     _executorUpdateAvailableScanners,
@@ -79,28 +79,28 @@ namespace De.Lantavo.Client.Common.Controllers
                     // Only the stored id changed, so the scanner object is looked up in the
                     // current list; if the list has not been loaded yet this yields null until the
                     // next refresh re-resolves it.
-                    case nameof(LantavoScannerSettingWrapper.CurrentScannerId):
+                    case nameof(LantavoScannerSetting.CurrentScannerId):
                         {
                             // Id has changed, so lets update our actual scanner object.
                             ActiveScanner = AvailableScanners.FirstOrDefault(x => x.ScannerIndex == _settingController.Setting.ScannerSetting.CurrentScannerId);
                             break;
                         }
-                    case nameof(LantavoScannerSettingWrapper.CurrentScannerFirmwareVersion):
+                    case nameof(LantavoScannerSetting.CurrentScannerFirmwareVersion):
                         {
                             ScannerFirmware = _settingController.Setting.ScannerSetting.CurrentScannerFirmwareVersion;
                             break;
                         }
-                    case nameof(LantavoScannerSettingWrapper.CurrentScannerSerialNumber):
+                    case nameof(LantavoScannerSetting.CurrentScannerSerialNumber):
                         {
                             ScannerSerialNumber = _settingController.Setting.ScannerSetting.CurrentScannerSerialNumber;
                             break;
                         }
-                    case nameof(LantavoScannerSettingWrapper.ScanSpeed):
+                    case nameof(LantavoScannerSetting.ScanSpeed):
                         {
                             ScanSpeed = _settingController.Setting.ScannerSetting.ScanSpeed;
                             break;
                         }
-                    case nameof(LantavoScannerSettingWrapper.StartButtonEnabled):
+                    case nameof(LantavoScannerSetting.StartButtonEnabled):
                         {
                             StartButtonEnabled = _settingController.Setting.ScannerSetting.StartButtonEnabled;
                             break;

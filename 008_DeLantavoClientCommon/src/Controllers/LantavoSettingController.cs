@@ -135,9 +135,9 @@ namespace De.Lantavo.Client.Common.Controllers
       changesManager,
       connectionController,
       // getListEntryFunc
-      context => context.Execute(service => service.ServiceGetNotificationsAsync()),
+      context => context.Execute(service => service.ServiceGetNotificationsAsync(), "service.ServiceGetNotificationsAsync()"),
       // updatListEntryFunc
-      (context, entries) => context.Execute(service => service.ServiceAddUpdateNotificationsAsync(entries)),
+      (context, entries) => context.Execute(service => service.ServiceAddUpdateNotificationsAsync(entries), "service.ServiceAddUpdateNotificationsAsync(entries)"),
       LantavoChanges.LISC_NotificationAdded
     )
     {
@@ -171,7 +171,7 @@ namespace De.Lantavo.Client.Common.Controllers
       // them.
       FinalizeConstructor
       (
-        initializeAfterLogOnTransactionFunc: null,
+        doSomethingAsync: null,
         // toCheckList
         new ChangeDictionary()
         {
@@ -271,7 +271,7 @@ namespace De.Lantavo.Client.Common.Controllers
     public void SendTestEmail(LantavoSmtpSetting setting, Guid interactionId, String recipient, String subject, String emailBody)
     {
       if (setting is null) { throw new ArgumentNullException(nameof(setting)); }
-      CommunicationContext.Execute(service => service.ServiceSendTestEmail(setting, interactionId, recipient, subject, emailBody));
+      CommunicationContext.Execute(service => service.ServiceSendTestEmail(setting, interactionId, recipient, subject, emailBody), "service.ServiceSendTestEmail(setting, interactionId, recipient, subject, emailBody)");
     }
     #endregion
 
@@ -279,7 +279,7 @@ namespace De.Lantavo.Client.Common.Controllers
     public void SendTestNotificationEmail(Guid interactionId, LantavoNotificationEntry notificationEntry)
     {
       if (notificationEntry is null) { throw new ArgumentNullException(nameof(notificationEntry)); }
-      CommunicationContext.Execute(service => service.ServiceSendTestNotificationEmail(interactionId, notificationEntry));
+      CommunicationContext.Execute(service => service.ServiceSendTestNotificationEmail(interactionId, notificationEntry), "service.ServiceSendTestNotificationEmail(interactionId, notificationEntry)");
     }
     #endregion
 
@@ -291,7 +291,7 @@ namespace De.Lantavo.Client.Common.Controllers
       // told.
       if (_connectionController.IsLoggedOn)
       {
-        CommunicationContext.Execute(service => service.ServiceUpdateServerSetting(setting));
+        CommunicationContext.Execute(service => service.ServiceUpdateServerSetting(setting), "service.ServiceUpdateServerSetting(setting)");
       }
       else
       {
@@ -313,7 +313,7 @@ namespace De.Lantavo.Client.Common.Controllers
           // changed in place.
           setting.SetEncryptedPassword(_masterSecretEncryptionProvider);
           var result = CommunicationContext.Execute(service =>
-            service.ServiceUpdateCardReaderSettingAsync(setting, mergeMode));
+            service.ServiceUpdateCardReaderSettingAsync(setting, mergeMode), "service.ServiceUpdateCardReaderSettingAsync(setting, mergeMode)");
           // The plain card keys are cleared right after the call is started, so they stay out of
           // the caller's object. Execute has already been called, so the keys were read by then.
           setting.CardKeyA = null;
@@ -350,7 +350,7 @@ namespace De.Lantavo.Client.Common.Controllers
     {
       if (_connectionController.IsLoggedOn)
       {
-        return CommunicationContext.Execute(service => service.ServiceGetCurrentTimeSetting());
+        return CommunicationContext.Execute(service => service.ServiceGetCurrentTimeSetting(), "service.ServiceGetCurrentTimeSetting()");
       }
 
       LantavoTracer.TraceWarning($"Currently not logged on. Hence '{nameof(RetrieveCurrentTimeSetting)}' was not executed on the server.");
@@ -361,7 +361,7 @@ namespace De.Lantavo.Client.Common.Controllers
     #region public void SetServerTime(DateTime time, String timeZoneId)
     public void SetServerTime(DateTime time, String timeZoneId)
     {
-      CommunicationContext.Execute(service => service.ServiceSetServerTime(time, timeZoneId));
+      CommunicationContext.Execute(service => service.ServiceSetServerTime(time, timeZoneId), "service.ServiceSetServerTime(time, timeZoneId)");
     }
     #endregion
 
@@ -370,7 +370,7 @@ namespace De.Lantavo.Client.Common.Controllers
     {
       if (_connectionController.IsLoggedOn)
       {
-        return CommunicationContext.Execute(service => service.ServiceGetCurrentNetworkSetting());
+        return CommunicationContext.Execute(service => service.ServiceGetCurrentNetworkSetting(), "service.ServiceGetCurrentNetworkSetting()");
       }
 
       LantavoTracer.TraceWarning($"Currently not logged on. Hence '{nameof(RetrieveCurrentNetworkSetting)}' was not executed on the server.");
@@ -385,14 +385,14 @@ namespace De.Lantavo.Client.Common.Controllers
       // RebootPending is only ever set, never cleared here; once a network change needs a reboot,
       // it stays pending.
       CommunicationContext.Execute(service =>
-        RebootPending |= service.ServiceSetNetworkSetting(setting) == LantavoSystemSettingResult.RebootRequired);
+        RebootPending |= service.ServiceSetNetworkSetting(setting) == LantavoSystemSettingResult.RebootRequired, "service.ServiceSetNetworkSetting(setting)");
     }
     #endregion
 
     #region public void ServiceDoReboot(bool doCleanQueue)
     public void ServiceDoReboot(bool doCleanQueue)
     {
-      CommunicationContext.Execute(service => service.ServiceDoReboot(doCleanQueue));
+      CommunicationContext.Execute(service => service.ServiceDoReboot(doCleanQueue), "service.ServiceDoReboot(doCleanQueue)");
     }
     #endregion
 
@@ -407,7 +407,7 @@ namespace De.Lantavo.Client.Common.Controllers
       // encrypted form afterwards.
       secureUserSetting.EncryptPassword(_masterSecretEncryptionProvider);
       return CommunicationContext.Execute(service =>
-        service.ServiceJoinDomainOrWorkgroup(domainOrWorkgroupName, secureUserSetting));
+        service.ServiceJoinDomainOrWorkgroup(domainOrWorkgroupName, secureUserSetting), "service.ServiceJoinDomainOrWorkgroup(domainOrWorkgroupName, secureUserSetting)");
     }
     #endregion
 
@@ -420,7 +420,7 @@ namespace De.Lantavo.Client.Common.Controllers
       // The password is encrypted in place, as in JoinDomainOrWorkgroup.
       secureUserSetting.EncryptPassword(_masterSecretEncryptionProvider);
       return CommunicationContext.Execute(service =>
-        service.ServiceUnjoinDomainOrWorkgroup(secureUserSetting));
+        service.ServiceUnjoinDomainOrWorkgroup(secureUserSetting), "service.ServiceUnjoinDomainOrWorkgroup(secureUserSetting)");
     }
     #endregion
 
@@ -431,7 +431,7 @@ namespace De.Lantavo.Client.Common.Controllers
       {
         // Only FaultException is caught and traced; the caller gets no result, and any other
         // exception still propagates.
-        CommunicationContext.Execute(service => service.ServiceSetKeyCode(keyCode));
+        CommunicationContext.Execute(service => service.ServiceSetKeyCode(keyCode), "service.ServiceSetKeyCode(keyCode)");
       }
       catch (FaultException ex)
       {
@@ -464,7 +464,7 @@ namespace De.Lantavo.Client.Common.Controllers
       var getLatest = ConnectionController.IsLoggedOn;
 
       var latestSystemSetting = getLatest
-        ? await CommunicationContext.ExecuteAsync(service => service.ServiceGetServerSetting())
+        ? await CommunicationContext.ExecuteAsync(service => service.ServiceGetServerSetting(), "service.ServiceGetServerSetting()")
           .ConfigureAwait(false)
         : null;
 
@@ -487,7 +487,7 @@ namespace De.Lantavo.Client.Common.Controllers
       // The static setting is fetched only after the system setting merge has finished, so the two
       // requests never overlap.
       var latestSystemSettingStatic = getLatest
-        ? await CommunicationContext.ExecuteAsync(service => service.ServiceGetServerSettingStatic())
+        ? await CommunicationContext.ExecuteAsync(service => service.ServiceGetServerSettingStatic(), "service.ServiceGetServerSettingStatic()")
           .ConfigureAwait(false)
         : null;
 
@@ -502,7 +502,7 @@ namespace De.Lantavo.Client.Common.Controllers
       if (getLatest)
       {
         var latestDomainInformation = new LantavoDomainInformation(
-          await CommunicationContext.ExecuteAsync(service => service.ServiceGetDomainInformation())
+          await CommunicationContext.ExecuteAsync(service => service.ServiceGetDomainInformation(), "service.ServiceGetDomainInformation()")
           .ConfigureAwait(false));
         // The property is set on the dispatcher, so bound listeners get the change on the UI
         // thread.
@@ -518,7 +518,7 @@ namespace De.Lantavo.Client.Common.Controllers
       // The count keeps its last value while logged off.
       if (ConnectionController.IsLoggedOn)
       {
-        var latestDatabaseTasksQueueCount = await CommunicationContext.ExecuteAsync(service => service.ServiceGetDatabaseTasksQueueCount())
+        var latestDatabaseTasksQueueCount = await CommunicationContext.ExecuteAsync(service => service.ServiceGetDatabaseTasksQueueCount(), "service.ServiceGetDatabaseTasksQueueCount()")
           .ConfigureAwait(false);
         DatabaseTasksQueueCount = latestDatabaseTasksQueueCount;
       }
@@ -529,7 +529,7 @@ namespace De.Lantavo.Client.Common.Controllers
     private async Task UpdateNotificationPlaceholdersViaExecutionHelperAsync()
     {
       var latestNotificationPlaceholders = ConnectionController.IsLoggedOn
-        ? await CommunicationContext.ExecuteAsync(service => service.ServiceGetNotificationPlaceholders())
+        ? await CommunicationContext.ExecuteAsync(service => service.ServiceGetNotificationPlaceholders(), "service.ServiceGetNotificationPlaceholders()")
           .ConfigureAwait(false)
         : null;
       // When not logged on the list is updated from an empty array, which leaves it empty. Entries
@@ -539,7 +539,7 @@ namespace De.Lantavo.Client.Common.Controllers
         NotificationPlaceholders.UpdateFrom(
           latestNotificationPlaceholders ?? Array.Empty<LantavoNotificationPlaceholder>(),
           LantavoListEntry.IdComparer,
-          (entry, other) => entry.CopyContentFrom(other))
+          (entry, other) => entry.CopyContentFrom(other, false))
       ).ConfigureAwait(false);
     }
     #endregion
@@ -548,7 +548,7 @@ namespace De.Lantavo.Client.Common.Controllers
     private async Task UpdateStampPlaceholdersViaExecutionHelperAsync()
     {
       var latestStampPlaceholders = ConnectionController.IsLoggedOn
-        ? await CommunicationContext.ExecuteAsync(service => service.ServiceGetStampPlaceholders())
+        ? await CommunicationContext.ExecuteAsync(service => service.ServiceGetStampPlaceholders(), "service.ServiceGetStampPlaceholders()")
           .ConfigureAwait(false)
         : null;
       // Same rule as for notification placeholders: logged off empties the list, and matching Ids
@@ -557,7 +557,7 @@ namespace De.Lantavo.Client.Common.Controllers
         StampPlaceholders.UpdateFrom(
           latestStampPlaceholders ?? Array.Empty<LantavoPlaceholder>(),
           LantavoListEntry.IdComparer,
-          (entry, other) => entry.CopyContentFrom(other))
+          (entry, other) => entry.CopyContentFrom(other, false))
       ).ConfigureAwait(false);
     }
     #endregion
@@ -567,7 +567,7 @@ namespace De.Lantavo.Client.Common.Controllers
     {
       var getLatest = ConnectionController.IsLoggedOn;
       var latestKeyCodeData = getLatest
-        ? await CommunicationContext.ExecuteAsync(service => service.ServiceGetLicenseData())
+        ? await CommunicationContext.ExecuteAsync(service => service.ServiceGetLicenseData(), "service.ServiceGetLicenseData()")
           .ConfigureAwait(false)
         : null;
       await LantavoDispatcherHelper.RunNormalPriorityAsync(() =>

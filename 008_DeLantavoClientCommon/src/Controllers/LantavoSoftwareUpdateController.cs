@@ -41,7 +41,7 @@ namespace De.Lantavo.Client.Common.Controllers
                 throw new ArgumentNullException(nameof(connectionController));
             }
             ConnectionController.LogOnSuccessful += ConnectionController_LogOnSuccessful;
-            FinalizeConstructor();
+            FinalizeConstructor(null, null);
         }
 
         private void ConnectionController_LogOnSuccessful(object sender, LantavoLogOnSuccessfulEventArgs e)

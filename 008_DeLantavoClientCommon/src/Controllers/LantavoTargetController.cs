@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 
 namespace De.Lantavo.Client.Common.Controllers
 {
-    public class LantavoTargetController : LantavoController, ILantavoTargetController
+    public partial class LantavoTargetController : LantavoController, ILantavoTargetController
     {
         #region Public properties
 

@@ -1823,7 +1823,7 @@ namespace De.Lantavo.Client.Common.Controllers
         /// <param name="itemsToBeSaved">The items to be saved.</param>
         /// <param name="itemsToBeDeleted">The items to be deleted.</param>
         /// <returns>A task instance which will complete with the result of the operation as value once completed</returns>
-        public Task<IEnumerable<(int ItemId, bool Proceed)>> SaveOrDeleteUsersAsync(IEnumerable<LantavoUser> itemsToBeSaved, IEnumerable<LantavoUser> itemsToBeDeleted)
+        public Task<IEnumerable<(int, bool)>> SaveOrDeleteUsersAsync(IEnumerable<LantavoUser> itemsToBeSaved, IEnumerable<LantavoUser> itemsToBeDeleted)
         {
             var items = new List<LantavoUser>();
 
@@ -2058,7 +2058,7 @@ namespace De.Lantavo.Client.Common.Controllers
         /// <param name="itemsToBeSaved">The items to be saved.</param>
         /// <param name="itemsToBeDeleted">The items to be deleted.</param>
         /// <returns>A task instance which will complete with the result of the operation as value once completed</returns>
-        public Task<IEnumerable<(int ItemId, bool Proceed)>> SaveOrDeleteRolesAsync(IEnumerable<LantavoRole> itemsToBeSaved, IEnumerable<LantavoRole> itemsToBeDeleted)
+        public Task<IEnumerable<(int, bool)>> SaveOrDeleteRolesAsync(IEnumerable<LantavoRole> itemsToBeSaved, IEnumerable<LantavoRole> itemsToBeDeleted)
         {
             var items = new List<LantavoRole>();
 
@@ -2127,7 +2127,7 @@ namespace De.Lantavo.Client.Common.Controllers
         /// <param name="itemsToBeDeleted">The users to be deleted.</param>
         /// <param name="tagId">The tag identifier.</param>
         /// <returns>A task instance which will complete with the result of the operation as value once completed.</returns>
-        public Task<IEnumerable<(int ItemId, bool Proceed)>> SaveOrDeleteAccountingItemsAsync(IEnumerable<LantavoAccountingItem> itemsToBeSaved, IEnumerable<LantavoAccountingItem> itemsToBeDeleted, int tagId)
+        public Task<IEnumerable<(int, bool)>> SaveOrDeleteAccountingItemsAsync(IEnumerable<LantavoAccountingItem> itemsToBeSaved, IEnumerable<LantavoAccountingItem> itemsToBeDeleted, int tagId)
         {
             var items = new List<LantavoAccountingItem>();
 

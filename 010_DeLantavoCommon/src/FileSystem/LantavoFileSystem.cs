@@ -58,7 +58,7 @@ namespace De.Lantavo.Common.FileSystem
         }
     }
 
-    public class LantavoFileInfo : ILantavoFileInfo
+    public partial class LantavoFileInfo : ILantavoFileInfo
     {
         private readonly FileInfo _fileInfo;
 

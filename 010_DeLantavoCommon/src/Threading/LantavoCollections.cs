@@ -94,8 +94,21 @@ namespace De.Lantavo.Common
     /// <summary>
     /// Merging and ordering of (observable) lists in place, so bound views keep their items.
     /// </summary>
-    public static class LantavoCollectionExtensions
+    public static partial class LantavoCollectionExtensions
     {
+        /// <summary>
+        /// As <see cref="UpdateFrom{T}(IList{T}, IEnumerable{T}, IEqualityComparer{T}, Action{T, T})"/>, with an
+        /// updater that reports whether it changed the kept item; such a change counts as a change
+        /// of the list.
+        /// </summary>
+        public static bool UpdateFrom<T>(this IList<T> target, IEnumerable<T> source, IEqualityComparer<T> comparer, Func<T, T, bool> updater)
+        {
+            if (updater == null) return UpdateFrom(target, source, comparer, (Action<T, T>)null);
+            bool itemChanged = false;
+            bool listChanged = UpdateFrom(target, source, comparer, (Action<T, T>)((item, latest) => itemChanged |= updater(item, latest)));
+            return listChanged || itemChanged;
+        }
+
         /// <summary>
         /// Makes target equal to source keeping the instances of target that the comparer finds
         /// in source: those are updated by updater(current, latest) and moved to the order of

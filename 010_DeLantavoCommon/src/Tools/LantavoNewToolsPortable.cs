@@ -23,7 +23,7 @@ namespace De.Lantavo.Common
     /// helpers, and the reversible encryption of stored passwords. The formatting and raising
     /// go through the localization library's copy, so both behave the same.
     /// </summary>
-    public static class LantavoNewToolsPortable
+    public static partial class LantavoNewToolsPortable
     {
         #region Formatting
 

@@ -119,6 +119,11 @@ namespace De.Lantavo.Common
         [EnumMember] XML = 256,
         [EnumMember] SearchablePdf = 512,
         [EnumMember] Svg = 1024,
+        [EnumMember] Bmp = 2048,
+        [EnumMember] Cin = 4096,
+        [EnumMember] Cmp = 8192,
+        [EnumMember] ColorSep = 16384,
+        [EnumMember] Gz = 32768,
 
         TIFF = Tiff, JPEG = Jpeg, Jpg = Jpeg, PDF = Pdf,
     }
@@ -135,6 +140,11 @@ namespace De.Lantavo.Common
         [EnumMember] Jpeg = 6,
         [EnumMember] Jpeg2000 = 7,
         [EnumMember] Unpacked = 8,
+        [EnumMember] Rl1 = 9,
+        [EnumMember] Rl4 = 10,
+        [EnumMember] Rl8 = 11,
+        [EnumMember] Jbig2 = 12,
+        [EnumMember] Mask = 13,
 
         Jpg = Jpeg,
     }

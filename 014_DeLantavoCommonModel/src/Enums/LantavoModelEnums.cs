@@ -446,8 +446,10 @@ namespace De.Lantavo.Common.Model
         [EnumMember] Uploading = 2,
         [EnumMember] Converting = 4,
         [EnumMember] Prepared = 8,
-        [EnumMember] Finished = 16,
         [EnumMember] Error_FileCorrupt = 32,
+
+        /// <summary>The job items controller marks a prepared file Finished, job handlers wait for Prepared: one state.</summary>
+        Finished = Prepared,
     }
 
     /// <summary>Which component names a placeholder page.</summary>

@@ -119,8 +119,8 @@ namespace De.Lantavo.Common.Model
         protected override IEnumerable<LantavoJobArea> UnitaryAreas => AllJobAreas();
 
         /// <summary>Prepared files and all files, e.g. (3, 5).</summary>
-        public (int Prepared, int Total) PreparationCount =>
-            (JobFiles.Count(f => f.PreparationStatus.HasFlag(LantavoPreparationStatuses.Finished)), JobFiles.Count);
+        public Tuple<int, int> PreparationCount =>
+            Tuple.Create(JobFiles.Count(f => f.PreparationStatus.HasFlag(LantavoPreparationStatuses.Finished)), JobFiles.Count);
 
         /// <summary>The validation checks of the job's pages (set by the job creator).</summary>
         public LantavoSimpleCheckCollection JobValidations { get; set; }

@@ -9,7 +9,7 @@ namespace De.Lantavo.Common.Model
     /// A job page as the job creator shows it: the values its areas share ("unitary"), read from and
     /// written to the model page <see cref="ModelJobPage"/>.
     /// </summary>
-    public class LantavoUnitaryJobPage : INotifyPropertyChanged
+    public partial class LantavoUnitaryJobPage : INotifyPropertyChanged
     {
         public LantavoUnitaryJobPage(LantavoJobPage jobPage)
         {

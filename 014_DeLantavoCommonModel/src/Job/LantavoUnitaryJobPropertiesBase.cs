@@ -104,8 +104,20 @@ namespace De.Lantavo.Common.Model
         public LantavoRotation UnitaryEffectiveRotation =>
             LantavoUnitaryPropertiesHelpers.UnitaryAggregator(UnitaryAreas, x => x.EffectiveScalingPlacement?.OutputRotation ?? LantavoRotation.Rotation0, LantavoRotation.ToBeDefined);
 
-        public LantavoRotation UnitaryUserRotation =>
-            LantavoUnitaryPropertiesHelpers.UnitaryAggregator(UnitaryAreas, x => x.ScalingSetting?.UserRotation ?? LantavoRotation.NoRotation, LantavoRotation.ToBeDefined);
+        public LantavoRotation UnitaryUserRotation
+        {
+            get => LantavoUnitaryPropertiesHelpers.UnitaryAggregator(UnitaryAreas, x => x.ScalingSetting?.UserRotation ?? LantavoRotation.NoRotation, LantavoRotation.ToBeDefined);
+            set
+            {
+                // The rotation the viewer sets goes to every area, which then recalculates its placement.
+                foreach (var jobArea in UnitaryAreas)
+                {
+                    (jobArea.ScalingSetting ??= new LantavoScalingSetting()).UserRotation = value;
+                    jobArea.CalculateEffectiveScalingPlacement(true);
+                }
+                OnPropertyChanged(nameof(UnitaryUserRotation));
+            }
+        }
 
         public LantavoUnitaryStamp UnitaryStamp
         {

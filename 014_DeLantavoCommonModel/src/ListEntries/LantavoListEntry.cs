@@ -52,7 +52,7 @@ namespace De.Lantavo.Common.Model
     /// add their setting.
     /// </summary>
     [DataContract]
-    public abstract class LantavoListEntry<T, TIconKey> : ILantavoListEntry where T : LantavoListEntry<T, TIconKey>
+    public abstract partial class LantavoListEntry<T, TIconKey> : ILantavoListEntry where T : LantavoListEntry<T, TIconKey>
     {
         private int _id;
         private string _displayName;

@@ -102,7 +102,7 @@ namespace De.Lantavo.Common.Model
 
     /// <summary>The paper left on a feeder.</summary>
     [DataContract]
-    public class LantavoRemainingPaper : LantavoBidiValueBase
+    public partial class LantavoRemainingPaper : LantavoBidiValueBase
     {
         private double _value;
 

@@ -72,7 +72,7 @@ namespace De.Lantavo.Common.Model
         [DataMember] public bool ShowAnnotations { get; set; }
         [DataMember] public bool NoInterpolation { get; set; }
         [DataMember] public double ScreenFrequency { get; set; }
-        [DataMember] public int DitherPPI { get; set; }
+        [DataMember] public double DitherPPI { get; set; }
         [DataMember] public LantavoPostscriptMinLineWidth MinLineWidth { get; set; }
         [DataMember] public LantavoPostscriptMinFeatureSize MinFeatureSize { get; set; }
 
@@ -112,6 +112,7 @@ namespace De.Lantavo.Common.Model
         [DataMember] public bool TextFontIsBold { get; set; }
         [DataMember] public bool TextFontIsItalic { get; set; }
         [DataMember] public bool TextFontIsUnderline { get; set; }
+        [DataMember] public LantavoColorQuad TextFontColor { get; set; } = new LantavoColorQuad(0, 0, 0, 0);
         [DataMember] public string TextContent { get; set; }
         [DataMember] public double TextImageHorizontalSpacing { get; set; }
         [DataMember] public double TextImageVerticalSpacing { get; set; }
@@ -144,6 +145,7 @@ namespace De.Lantavo.Common.Model
             TextFontIsBold = other.TextFontIsBold;
             TextFontIsItalic = other.TextFontIsItalic;
             TextFontIsUnderline = other.TextFontIsUnderline;
+            TextFontColor = other.TextFontColor;
             TextContent = other.TextContent;
             TextImageHorizontalSpacing = other.TextImageHorizontalSpacing;
             TextImageVerticalSpacing = other.TextImageVerticalSpacing;
@@ -162,7 +164,7 @@ namespace De.Lantavo.Common.Model
 
     /// <summary>Scaling of an area.</summary>
     [DataContract(IsReference = true)]
-    public class LantavoScalingSetting : LantavoSettingBase
+    public partial class LantavoScalingSetting : LantavoSettingBase
     {
         private double _scalingFactor = 1.0;
         private LantavoRotation _userRotation = LantavoRotation.NoRotation;
@@ -210,6 +212,10 @@ namespace De.Lantavo.Common.Model
             ScaleBy = other.ScaleBy;
             DoFitToPlacementPage = other.DoFitToPlacementPage;
             DoReducingOnly = other.DoReducingOnly;
+            PageSizeOrientation = other.PageSizeOrientation;
+            DoCrop = other.DoCrop;
+            AllowRotate = other.AllowRotate;
+            MaximumScaleMode = other.MaximumScaleMode;
         }
     }
 
@@ -271,14 +277,14 @@ namespace De.Lantavo.Common.Model
     {
         private LantavoPanelMode _horizontalPanelMode;
         private double _panelWidth;
-        private double _horizontalOverlap;
+        private double? _horizontalOverlap;
 
         public LantavoPanelSetting() { }
         public LantavoPanelSetting(LantavoPanelSetting other) { CopyContentFrom(other); }
 
         [DataMember] public LantavoPanelMode HorizontalPanelMode { get => _horizontalPanelMode; set => SetField(ref _horizontalPanelMode, value); }
         [DataMember] public double PanelWidth { get => _panelWidth; set => SetField(ref _panelWidth, value); }
-        [DataMember] public double HorizontalOverlap { get => _horizontalOverlap; set => SetField(ref _horizontalOverlap, value); }
+        [DataMember] public double? HorizontalOverlap { get => _horizontalOverlap; set => SetField(ref _horizontalOverlap, value); }
 
         /// <summary>
         /// The setting as it applies to a source of <paramref name="sourceSize"/> on a target that takes at
@@ -315,7 +321,7 @@ namespace De.Lantavo.Common.Model
                 return result;
             }
 
-            var overlap = Math.Max(0, Math.Min(HorizontalOverlap, width / 2));
+            var overlap = Math.Max(0, Math.Min(HorizontalOverlap ?? 0, width / 2));
             var left = source.Left;
             while (true)
             {

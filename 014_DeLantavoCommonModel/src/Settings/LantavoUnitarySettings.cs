@@ -51,7 +51,7 @@ namespace De.Lantavo.Common.Model
     public class LantavoUnitaryHpglSetting : LantavoHpglSetting
     {
         /// <summary>The setting as plain HPGL setting.</summary>
-        public LantavoHpglSetting HpglSetting => new LantavoHpglSetting(this);
+        public LantavoHpglSetting HpglSetting() => new LantavoHpglSetting(this);
 
         /// <summary>Set when the areas the setting was made from differ in it.</summary>
         public bool NonUnitary { get; set; }
@@ -69,7 +69,7 @@ namespace De.Lantavo.Common.Model
     public class LantavoUnitaryPsSetting : LantavoPsSetting
     {
         /// <summary>The setting as plain PostScript setting.</summary>
-        public LantavoPsSetting PsSetting => new LantavoPsSetting(this);
+        public LantavoPsSetting PsSetting() => new LantavoPsSetting(this);
 
         /// <summary>Set when the areas the setting was made from differ in it.</summary>
         public bool NonUnitary { get; set; }
@@ -150,7 +150,7 @@ namespace De.Lantavo.Common.Model
 
 
         /// <summary>The label as plain technical label.</summary>
-        public LantavoTechnicalLabel TechnicalLabel => new LantavoTechnicalLabel { Enabled = Enabled, Text = Text, LabelFields = LabelFields, Position = Position };
+        public LantavoTechnicalLabel TechnicalLabel() => new LantavoTechnicalLabel { Enabled = Enabled, Text = Text, LabelFields = LabelFields, Position = Position };
 
         /// <summary>Takes the values of <paramref name="other"/> (non-unitary when it is a non-unitary label).</summary>
         public void Update(LantavoTechnicalLabel other)

@@ -76,7 +76,7 @@ namespace De.Lantavo.Common.Model
     }
 
     [DataContract]
-    public class LantavoBooleanValueConfirmOnSubmission : LantavoValueConfirmOnSubmission<bool, LantavoBooleanValueConfirmOnSubmission>
+    public class LantavoBooleanValueConfirmOnSubmission : LantavoValueConfirmOnSubmission<bool?, LantavoBooleanValueConfirmOnSubmission>
     {
     }
 

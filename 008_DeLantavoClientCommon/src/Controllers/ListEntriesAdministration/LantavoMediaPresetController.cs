@@ -9,6 +9,7 @@ using De.Lantavo.Common;
 using De.Lantavo.Common.Model;
 using De.Lantavo.Printer;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
 namespace De.Lantavo.Client.Common.Controllers.ListEntriesAdministration
 {
@@ -70,7 +71,7 @@ namespace De.Lantavo.Client.Common.Controllers.ListEntriesAdministration
             _targetProvider.HostPrinterChanged -= TargetProvider_HostPrinterChanged;
         }
 
-        public override Task<IEnumerable<(string Name, int Id, bool Accepted)>> AddOrUpdateListEntriesAsync(IEnumerable<LantavoMediaPreset> entries)
+        public override Task<IEnumerable<(string, int, bool)>> AddOrUpdateListEntriesAsync(IEnumerable<LantavoMediaPreset> entries)
         {
             if (entries == null)
             {
@@ -179,8 +180,8 @@ namespace De.Lantavo.Client.Common.Controllers.ListEntriesAdministration
                 {
                     // Only a change of default media matters here, because the in-use flag in
                     // RetrieveListEntries depends on those ids.
-                    case nameof(LantavoPrinterCommonDescription.DefaultColorMediaId):
-                    case nameof(LantavoPrinterCommonDescription.DefaultMonoMediaId):
+                    case nameof(LantavoInstalledPrinter.DefaultColorMediaId):
+                    case nameof(LantavoInstalledPrinter.DefaultMonoMediaId):
                         await UpdateCollectionsAsync().ConfigureAwait(true);
                         break;
                 }

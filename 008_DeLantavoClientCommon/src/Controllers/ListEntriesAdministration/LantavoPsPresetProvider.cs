@@ -34,7 +34,7 @@ namespace De.Lantavo.Client.Common.Controllers.ListEntriesAdministration {
         return
           ActiveListEntries.
             SingleOrFirstOrDefault(
-              x => x.Setting.ValueEquals(setting, skipName: true),
+              x => x.Setting.ValueEquals(setting, true),
               p => LantavoTracer.TraceThisCannotHappen("More than one preset fits the setting")
             );
       }
@@ -65,7 +65,7 @@ namespace De.Lantavo.Client.Common.Controllers.ListEntriesAdministration {
         return null;
       lock ( Synchronization ) {
         // The query is deferred and is enumerated up to three times, always inside the lock.
-        var list = ActiveListEntries.Where(x => x.Setting.ValueEquals(setting, skipName: true));
+        var list = ActiveListEntries.Where(x => x.Setting.ValueEquals(setting, true));
         var count = list.Count();
         return (count == 0) ? null : (count == 1) ? list.First() : list.FirstOrDefault(x => string.Equals(userSid, x.UserSid, StringComparison.Ordinal)) ?? list.FirstOrDefault();
       }
