@@ -4,31 +4,32 @@ using System.Runtime.Serialization;
 namespace De.Lantavo.Common
 {
     /// <summary>
-    /// The kinds of client that log on to the server; sent with ServiceLogOn.
+    /// The kinds of client that log on to the server; sent with ServiceLogOn. Callers test them as flags.
     /// </summary>
     [DataContract]
+    [Flags]
     public enum LantavoClientTypes
     {
         [EnumMember] None = 0,
-        [EnumMember] LantavoClient,
-        [EnumMember] LantavoMonitor,
-        [EnumMember] PrintService,
-        [EnumMember] Control,
-        [EnumMember] Workstation,
-        [EnumMember] OP,
-        [EnumMember] OnlineCopy,
-        [EnumMember] Preconfiguration,
-        [EnumMember] PrinterManagement,
-        [EnumMember] StandaloneDemo,
-        [EnumMember] StandaloneProxyClient,
-        [EnumMember] WebApp,
-        [EnumMember] ClientDriver,
-        [EnumMember] ClientXpsCad,
-        [EnumMember] BackendJobMonitor,
-        [EnumMember] WinDriverJobMonitor,
-        [EnumMember] Am_WinPrintDrv,
-        [EnumMember] Am_WebAppsBrowser,
-        [EnumMember] Am_WebAppsPortal,
+        [EnumMember] LantavoClient = 1 << 0,
+        [EnumMember] LantavoMonitor = 1 << 1,
+        [EnumMember] PrintService = 1 << 2,
+        [EnumMember] Control = 1 << 3,
+        [EnumMember] Workstation = 1 << 4,
+        [EnumMember] OP = 1 << 5,
+        [EnumMember] OnlineCopy = 1 << 6,
+        [EnumMember] Preconfiguration = 1 << 7,
+        [EnumMember] PrinterManagement = 1 << 8,
+        [EnumMember] StandaloneDemo = 1 << 9,
+        [EnumMember] StandaloneProxyClient = 1 << 10,
+        [EnumMember] WebApp = 1 << 11,
+        [EnumMember] ClientDriver = 1 << 12,
+        [EnumMember] ClientXpsCad = 1 << 13,
+        [EnumMember] BackendJobMonitor = 1 << 14,
+        [EnumMember] WinDriverJobMonitor = 1 << 15,
+        [EnumMember] Am_WinPrintDrv = 1 << 16,
+        [EnumMember] Am_WebAppsBrowser = 1 << 17,
+        [EnumMember] Am_WebAppsPortal = 1 << 18,
     }
 
     /// <summary>

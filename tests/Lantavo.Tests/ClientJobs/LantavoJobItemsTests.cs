@@ -1,0 +1,88 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using De.Lantavo.Client.Common.Controllers;
+using De.Lantavo.Common;
+using De.Lantavo.Common.Model;
+using Lantavo.Tests.Client;
+using Lantavo.Tests.ClientAdmin;
+using Ninject;
+using Xunit;
+
+namespace Lantavo.Tests.ClientJobs
+{
+    /// <summary>
+    /// Job 13: a job is constructed on the server and comes back through the job item result; a
+    /// file is added through the file transfer controller and comes back with its file and page
+    /// detail; the job is submitted, then opened, copied, reset and removed.
+    /// </summary>
+    [Collection(LantavoClientCollection.Name)]
+    public sealed class LantavoJobItemsTests
+    {
+        [Fact]
+        public async Task JobIsConstructedFilledSubmittedAndOpenedAgain()
+        {
+            await using var server = await LantavoJobsComposition.StartServerAsync();
+            using var kernel = LantavoJobsComposition.Start();
+            var jobs = kernel.Get<ILantavoJobItemsController>();
+            var key = Guid.NewGuid();
+
+            var jobItem = await jobs.ConstructNewJobItemAsync(key, LantavoJobTypes.Printing);
+            Assert.Same(jobItem, jobs.GetJobItemOrNullByKey(key));
+            Assert.NotEqual(Guid.Empty, jobs.GetJobInfoOrNullByKey(key).TemplateId);
+
+            var path = LantavoJobsComposition.WritePdf("Plan.pdf", (612, 792), (792, 1224));
+            Assert.Equal(1, await jobs.TriggerAddFilesToJobItemAsync(key, LantavoJobTypes.None, jobs.CreateFileInfosFromFilePaths(new[] { path }), null, null));
+            Assert.True(LantavoClientComposition.WaitFor(() => jobItem.JobFiles.SingleOrDefault()?.PreparationStatus == LantavoPreparationStatuses.Finished));
+            var jobFile = jobItem.JobFiles.Single();
+            Assert.Equal("Plan.pdf", jobItem.JobTitle);
+            Assert.Equal(2, jobFile.FileDetail.TotalNumberOfPages);
+            Assert.Equal(new[] { 279.4, 431.8 }, jobFile.FileDetail.PageDetails.Select(p => p.Size.Height));
+            Assert.Equal(215.9, jobItem.JobPages.First().PageDetail.Size.Width);
+
+            Assert.True(jobs.SubmitJobItem(key, LantavoSubmissionMode.Default, Guid.Empty));
+            Assert.Null(jobs.GetJobItemOrNullByKey(key));
+            var submitted = server.Service().ServiceGetJobsInQueue(LantavoJobQueue.Pending).Single();
+            Assert.Equal("Plan.pdf", submitted.JobTitle);
+
+            // Opened, the saved job comes back under its id; copied, it is a new job with the same file.
+            var openKey = Guid.NewGuid();
+            jobs.OpenJobItem(openKey, submitted.Id, null);
+            Assert.True(LantavoClientComposition.WaitFor(() => jobs.GetJobItemOrNullByKey(openKey)?.Id == submitted.Id));
+            var copyKey = Guid.NewGuid();
+            jobs.ConstructNewJobItemFromExisting(copyKey, submitted.Id, false, null, false);
+            Assert.True(LantavoClientComposition.WaitFor(() => jobs.GetJobItemOrNullByKey(copyKey) != null));
+            var copy = jobs.GetJobItemOrNullByKey(copyKey);
+            Assert.Equal(0, copy.Id);
+            Assert.Equal(jobFile.FileFingerprint, copy.JobFiles.Single().FileFingerprint);
+
+            // Reset gives an empty job under the same key; removed, the key is gone.
+            jobs.ResetJobItem(copyKey, LantavoJobTypes.Printing, null);
+            Assert.True(LantavoClientComposition.WaitFor(() => jobs.GetJobItemOrNullByKey(copyKey) is { } reset && reset != copy && !reset.JobFiles.Any()));
+            jobs.RemoveJobItemByKey(copyKey);
+            Assert.True(LantavoClientComposition.WaitFor(() => jobs.GetJobInfoOrNullByKey(copyKey) == null));
+        }
+        [Fact]
+        public async Task JobWithoutFilesIsNotSubmittedAndASecuredJobNeedsItsToken()
+        {
+            await using var server = await LantavoJobsComposition.StartServerAsync();
+            using var kernel = LantavoJobsComposition.Start();
+            var jobs = kernel.Get<ILantavoJobItemsController>();
+            var key = Guid.NewGuid();
+            var jobItem = await jobs.ConstructNewJobItemAsync(key, LantavoJobTypes.Printing);
+
+            Assert.False(jobs.SubmitJobItem(key, LantavoSubmissionMode.Default, Guid.Empty));
+            Assert.Same(jobItem, jobs.GetJobItemOrNullByKey(key));
+            Assert.Empty(server.Service().ServiceGetJobsInQueue(LantavoJobQueue.Pending));
+
+            var secured = new LantavoJobItem { JobTitle = "Secured", SecurePrintingToken = "1234" };
+            server.Service().ServiceSubmitJobItem(secured, LantavoSubmissionMode.Paused, Guid.Empty);
+            var openKey = Guid.NewGuid();
+            jobs.OpenJobItem(openKey, secured.Id, "4321");
+            Assert.True(LantavoClientComposition.WaitFor(() => jobs.GetJobInfoOrNullByKey(openKey)?.Result == LantavoJobItemResult.InvalidSecurityToken));
+            Assert.Null(jobs.GetJobItemOrNullByKey(openKey));
+            jobs.OpenJobItem(openKey, secured.Id, "1234");
+            Assert.True(LantavoClientComposition.WaitFor(() => jobs.GetJobItemOrNullByKey(openKey)?.JobTitle == "Secured"));
+        }
+    }
+}

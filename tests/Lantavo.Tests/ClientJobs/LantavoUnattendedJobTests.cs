@@ -1,0 +1,59 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using De.Lantavo.Client.Common;
+using De.Lantavo.Client.Common.Controllers;
+using De.Lantavo.Common;
+using De.Lantavo.Common.Model;
+using De.Lantavo.Printer;
+using Lantavo.Tests.Client;
+using Lantavo.Tests.ClientAdmin;
+using Ninject;
+using Xunit;
+
+namespace Lantavo.Tests.ClientJobs
+{
+    /// <summary>
+    /// Job 13 (unattended): a file is printed without a window for the host printer: the job is
+    /// constructed, the file uploaded, the named template applied and the job submitted.
+    /// </summary>
+    [Collection(LantavoClientCollection.Name)]
+    public sealed class LantavoUnattendedJobTests
+    {
+        [Fact]
+        public async Task SingleFileIsPrintedWithTheNamedTemplate()
+        {
+            await using var server = await LantavoJobsComposition.StartServerAsync();
+            using var kernel = LantavoJobsComposition.Start();
+            var targets = kernel.Get<ILantavoTargetController>();
+            targets.UpdateTarget(new LantavoInstalledPrinter { Id = 7, DisplayName = "Plotter" });
+            Assert.True(LantavoClientComposition.WaitFor(() => targets.HostPrinter?.Id == 7));
+            var jobs = kernel.Get<ILantavoJobItemsController>();
+
+            // A template of three sets, made from a job of this client.
+            var key = Guid.NewGuid();
+            var jobItem = await jobs.ConstructNewJobItemAsync(key, LantavoJobTypes.Printing);
+            await jobs.TriggerAddFilesToJobItemAsync(key, LantavoJobTypes.None, jobs.CreateFileInfosFromFilePaths(new[] { LantavoJobsComposition.WritePdf("Template.pdf", (612, 792)) }), null, null);
+            Assert.True(LantavoClientComposition.WaitFor(() => jobItem.JobPages.Any(p => !p.IsPlaceholderItem)));
+            jobItem.SetCount = 3;
+            jobs.CreateTemplateFromJob(key, "Three sets", jobItem.JobPages.First(), null, false);
+            Assert.True(LantavoClientComposition.WaitFor(() => jobs.JobTemplateSubsets.Any(t => t.DisplayName == "Three sets")));
+
+            var handler = kernel.Get<LantavoSingleFileJobHandlerForHostPrinter>();
+            handler.FileName = LantavoJobsComposition.WritePdf("Unattended.pdf", (792, 1224));
+            handler.JobType = LantavoJobTypes.Printing;
+            handler.JobName = "Unattended";
+            handler.TemplateName = "Three sets";
+            var finished = false;
+            handler.JobSubmitFinished += (sender, e) => finished = true;
+            handler.StartFileUpload(false, false);
+
+            Assert.True(LantavoClientComposition.WaitFor(() => finished));
+            var submitted = server.Service().ServiceGetJobsInQueue(LantavoJobQueue.Pending).Single();
+            Assert.Equal("Unattended", submitted.JobTitle);
+            Assert.Equal(3, submitted.SetCount);
+            Assert.Equal("Unattended.pdf", submitted.JobFileSubsets.Single().OriginalFileName);
+            Assert.Null(jobs.GetJobItemOrNullByKey(handler.JobKey));
+        }
+    }
+}
