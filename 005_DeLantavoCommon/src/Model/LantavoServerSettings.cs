@@ -559,14 +559,6 @@ namespace De.Lantavo.Common.Model
 namespace De.Lantavo.Common
 {
     /// <summary>
-    /// The restriction of each accounting field, by tag id.
-    /// </summary>
-    [CollectionDataContract]
-    public class LantavoAccountingFieldRestrictionDictionary : Dictionary<int, LantavoAccountingFieldRestriction>
-    {
-    }
-
-    /// <summary>
     /// The log-on data of a user or an accounting item; the password travels encrypted.
     /// </summary>
     [DataContract]
@@ -712,7 +704,7 @@ namespace De.Lantavo.Common
         {
             DomainGroupToRoleDictionary = new Dictionary<string, string>();
             DomainAttributeToPropertyDictionary = new Dictionary<string, string>();
-            FieldRestriction = new LantavoAccountingFieldRestrictionDictionary();
+            FieldRestriction = new De.Lantavo.Common.Components.LantavoAccountingFieldRestrictionDictionary();
         }
 
         [DataMember] public bool? EnforceSecuredPrint { get; set; }
@@ -734,7 +726,7 @@ namespace De.Lantavo.Common
         [DataMember] public bool DomainGroupToRoleDictionaryIsValid { get; set; }
         [DataMember] public Dictionary<string, string> DomainAttributeToPropertyDictionary { get; set; }
         [DataMember] public bool DomainAttributeToPropertyDictionaryIsValid { get; set; }
-        [DataMember] public LantavoAccountingFieldRestrictionDictionary FieldRestriction { get; set; }
+        [DataMember] public De.Lantavo.Common.Components.LantavoAccountingFieldRestrictionDictionary FieldRestriction { get; set; }
 
         /// <summary>
         /// Encrypts the plain domain password, which is then removed.
