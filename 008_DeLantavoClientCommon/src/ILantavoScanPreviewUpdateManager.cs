@@ -14,5 +14,17 @@ namespace De.Lantavo.Client.Common
         /// Clears state kept between updates; call it before a new scan.
         /// </summary>
         void Reset();
+        /// <summary>
+        /// Shows a scanned page; the pages of a scan are counted from 1.
+        /// </summary>
+        void SetPreviewImage(LantavoScanImage image, int pageNumber);
+        /// <summary>
+        /// All pages of the scan are shown.
+        /// </summary>
+        void PreviewComplete();
+        /// <summary>
+        /// Fetching the pages failed; the preview of the scan is given up.
+        /// </summary>
+        void PreviewCancelled();
     }
 }

@@ -826,8 +826,10 @@ namespace LantavoServer
             Push(LantavoChanges.ScannerFirmwareAndSerialNumber);
         }
 
-        /// <summary>The stand-in has no scanner attached.</summary>
-        public IEnumerable<LantavoScannerInfo> ServiceGetAvailableScanners() => new List<LantavoScannerInfo>();
+        /// <summary>The scanners attached to the stand-in (none unless a test attaches one).</summary>
+        public ConcurrentQueue<LantavoScannerInfo> AttachedScanners { get; } = new ConcurrentQueue<LantavoScannerInfo>();
+
+        public IEnumerable<LantavoScannerInfo> ServiceGetAvailableScanners() => AttachedScanners.ToList();
 
         /// <summary>Counts every scanned file of the job.</summary>
         public void ServiceScanAccounting(LantavoJobItem jobItem)

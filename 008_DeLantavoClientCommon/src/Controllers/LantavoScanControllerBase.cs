@@ -407,8 +407,8 @@ namespace De.Lantavo.Client.Common.Controllers
         // The loop runs at least once, so a scan that is already Ready still gets one size query.
         do
         {
-          scanStatus = ExecuteServiceProxyCall(() => ScanService.GetScanState());
-          var size = ExecuteServiceProxyCall(() => ScanService.GetScanImageSize(true, flipImage));
+          scanStatus = ExecuteServiceProxyCall(() => ScanService.RetrieveState());
+          var size = ExecuteServiceProxyCall(() => LantavoScanStreamRetriever.GetScanImageSize(ScanService.RetrievePreviewInfo(), true, flipImage));
           // Only the MDSS path waits, retrying once per second with no limit until a non-empty
           // size arrives. Otherwise an empty size falls through, and a null size skips the page.
           while (size == null || size.Width == 0 || size.Height == 0)
@@ -416,7 +416,7 @@ namespace De.Lantavo.Client.Common.Controllers
             if (IsMDSS)
             {
               await Task.Delay(1000).ConfigureAwait(true);
-              size = ExecuteServiceProxyCall(() => ScanService.GetScanImageSize(true, flipImage));
+              size = ExecuteServiceProxyCall(() => LantavoScanStreamRetriever.GetScanImageSize(ScanService.RetrievePreviewInfo(), true, flipImage));
             }
             else
             {
@@ -426,7 +426,7 @@ namespace De.Lantavo.Client.Common.Controllers
 
           if (size != null)
           {
-            var resolution = ExecuteServiceProxyCall(() => ScanService.GetScanResolution());
+            var resolution = ExecuteServiceProxyCall(() => ScanService.RetrievePreviewInfo().ResolutionDpi);
             LantavoScanStreamRetriever scanRetriever;
             // scannedImagesPath is always set at this point; the second branch runs only if
             // Directory.CreateDirectory had not thrown but the path were empty.
