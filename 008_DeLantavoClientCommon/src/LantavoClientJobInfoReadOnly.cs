@@ -9,7 +9,7 @@ namespace De.Lantavo.Client.Common
     /// Changes are reported by property name; use the constants in LantavoClientJobInfoReadOnly for
     /// those names.
     /// </summary>
-    public interface ILantavoClientJobInfoReadOnly : INotifyPropertyChanged
+    public partial interface ILantavoClientJobInfoReadOnly : INotifyPropertyChanged
     {
         LantavoJobItem JobItem { get; }
         bool IsSubmittable { get; }

@@ -10,7 +10,7 @@ namespace De.Lantavo.Client.Common
     /// event are not.
     /// </summary>
     [DataContract]
-    public class LantavoClientTemplateSetting : INotifyPropertyChanged
+    public partial class LantavoClientTemplateSetting : INotifyPropertyChanged
     {
         #region fields
 

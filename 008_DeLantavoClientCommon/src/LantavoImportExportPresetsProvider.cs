@@ -433,17 +433,17 @@ namespace De.Lantavo.Client.Common
         {
           var jobEntries = new LantavoEnabledListEntriesContainer(typeof(LantavoJobNotificationEntry));
           jobEntries.Add(_notificationPresetController.VisibleListEntries.Where(x => x.TagType == LantavoTagType.Default &&
-                                                                                    (x.Notifications & (LantavoNotification.JobCompletedLocallyById | LantavoNotification.AttentionJobsLocallyById| LantavoNotification.AttentionJobsOnServerById)) != 0));
+                                                                                    (x.Notifications & (LantavoNotificationTypes.JobCompletedLocallyById | LantavoNotificationTypes.AttentionJobsLocallyById| LantavoNotificationTypes.AttentionJobsOnServerById)) != 0));
           enabledContainer.Add(jobEntries);
           var machineEntries = new LantavoEnabledListEntriesContainer(typeof(LantavoMachineNotificationEntry));
           machineEntries.Add(_notificationPresetController.VisibleListEntries.Where(x => x.TagType == LantavoTagType.Default &&
-                                                                                         (x.Notifications & (LantavoNotification.RulerLeftById | LantavoNotification.RulerLeftByName | LantavoNotification.RulerReachedById | LantavoNotification.RulerReachedByName |
-                                                                                                            LantavoNotification.LocalPrinterHttpStatusById | LantavoNotification.PrinterHttpStatusByName | LantavoNotification.PrinterJobStatusByName | LantavoNotification.PrinterJobStatusByDriverName| 
-                                                                                                            LantavoNotification.ManageAppNotStartedById | LantavoNotification.ManageAppStartedById | LantavoNotification.ManageAppClosedById)) != 0));
+                                                                                         (x.Notifications & (LantavoNotificationTypes.RulerLeftById | LantavoNotificationTypes.RulerLeftByName | LantavoNotificationTypes.RulerReachedById | LantavoNotificationTypes.RulerReachedByName |
+                                                                                                            LantavoNotificationTypes.LocalPrinterHttpStatusById | LantavoNotificationTypes.PrinterHttpStatusByName | LantavoNotificationTypes.PrinterJobStatusByName | LantavoNotificationTypes.PrinterJobStatusByDriverName| 
+                                                                                                            LantavoNotificationTypes.ManageAppNotStartedById | LantavoNotificationTypes.ManageAppStartedById | LantavoNotificationTypes.ManageAppClosedById)) != 0));
           enabledContainer.Add(machineEntries);
           var meteredEntries = new LantavoEnabledListEntriesContainer(typeof(LantavoMeteredNotificationEntry));
           meteredEntries.Add(_notificationPresetController.VisibleListEntries.Where(x => x.TagType == LantavoTagType.Default &&
-                                                                                         (x.Notifications & (LantavoNotification.LargeOrderUpload | LantavoNotification.DailyJobCount)) != 0));
+                                                                                         (x.Notifications & (LantavoNotificationTypes.LargeOrderUpload | LantavoNotificationTypes.DailyJobCount)) != 0));
           enabledContainer.Add(meteredEntries);
         }
         #endregion

@@ -8,7 +8,7 @@ namespace De.Lantavo.Client.Common
     /// The one set of providers of a client; the controllers and providers fill it in when the
     /// kernel builds them.
     /// </summary>
-    public sealed class LantavoProviders : ILantavoProviders
+    public sealed partial class LantavoProviders : ILantavoProviders
     {
         public ILantavoServiceCallbackFileDetail FileDetailsProvider { get; set; }
         public ILantavoServiceCallbackSetting WorkflowSettingProvider { get; set; }

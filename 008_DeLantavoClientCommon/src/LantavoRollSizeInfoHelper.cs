@@ -7,7 +7,7 @@ namespace De.Lantavo.Client.Common
     /// <summary>
     /// One choice of feeder and media size of the host printer, as offered to the user.
     /// </summary>
-    public sealed class LantavoRollSizeInfoHelper : INotifyPropertyChanged
+    public sealed partial class LantavoRollSizeInfoHelper : INotifyPropertyChanged
     {
         /// <summary>A feeder without a size of its own, such as the automatic selection.</summary>
         public LantavoRollSizeInfoHelper(LantavoFeederType feederType, string displayName)

@@ -12,7 +12,7 @@ namespace De.Lantavo.Client.Common
     /// directory.
     /// </summary>
     [DataContract]
-    public class LantavoWpfClientSettingBase : LantavoClientSetting, ILantavoFilePickerClientSetting, ILantavoGraphicsEngineClientSetting
+    public partial class LantavoWpfClientSettingBase : LantavoClientSetting, ILantavoFilePickerClientSetting, ILantavoGraphicsEngineClientSetting
     {
         /// <summary>Folder under the local application data the setting file is kept in.</summary>
         public static readonly string DefaultDirectoryName = Path.Combine("Lantavo", "Client");

@@ -361,7 +361,7 @@ namespace De.Lantavo.Common.Model
         [DataMember] public List<string> Recipients { get; set; }
 
         /// <summary>The events this entry notifies of.</summary>
-        [DataMember] public LantavoNotification Notifications { get; set; }
+        [DataMember] public LantavoNotificationTypes Notifications { get; set; }
         [DataMember] public string Subject { get; set; }
         [DataMember] public string Text { get; set; }
 

@@ -7,7 +7,8 @@ using System.Xml.Serialization;
 namespace De.Lantavo.Common.Model
 {
     /// <summary>
-    /// The events a notification can be sent for, and the groups the administration shows.
+    /// The events a notification entry reports, combined as flags (the administration's names and the
+    /// import/export's names), and the groups the administration and the import/export sort by.
     /// </summary>
     [Flags]
     [DataContract]
@@ -44,12 +45,31 @@ namespace De.Lantavo.Common.Model
         [EnumMember] MachineUserLogin = 1L << 27,
         [EnumMember] WeeklyMeteringReport = 1L << 28,
         [EnumMember] MonthlyMeteringReport = 1L << 29,
-        [EnumMember] JobNotifications = JobStart | JobComplete | JobError | JobJobCancelled | JobJobFailed | JobJobPrinted,
+        [EnumMember] JobCompletedLocallyById = 1L << 30,
+        [EnumMember] AttentionJobsLocallyById = 1L << 31,
+        [EnumMember] AttentionJobsOnServerById = 1L << 32,
+        [EnumMember] RulerLeftById = 1L << 33,
+        [EnumMember] RulerLeftByName = 1L << 34,
+        [EnumMember] RulerReachedById = 1L << 35,
+        [EnumMember] RulerReachedByName = 1L << 36,
+        [EnumMember] LocalPrinterHttpStatusById = 1L << 37,
+        [EnumMember] PrinterHttpStatusByName = 1L << 38,
+        [EnumMember] PrinterJobStatusByName = 1L << 39,
+        [EnumMember] PrinterJobStatusByDriverName = 1L << 40,
+        [EnumMember] ManageAppNotStartedById = 1L << 41,
+        [EnumMember] ManageAppStartedById = 1L << 42,
+        [EnumMember] ManageAppClosedById = 1L << 43,
+        [EnumMember] LargeOrderUpload = 1L << 44,
+        [EnumMember] DailyJobCount = 1L << 45,
+        [EnumMember] JobNotifications = JobStart | JobComplete | JobError | JobJobCancelled | JobJobFailed | JobJobPrinted
+            | JobCompletedLocallyById | AttentionJobsLocallyById | AttentionJobsOnServerById,
         [EnumMember] MachineNotifications = MachineStarted | MachineStopped | MachineOnline | MachineOffline | MachinePaused | MachineResumed
             | MachineError | MachineWarning | MachineInfo | MachineDevice | MachineInk | MachineInkLow | MachinePaper | MachineMediaLow
             | MachineMediaRoll1Cut | MachineMediaRoll1Finished | MachineMediaRoll2Cut | MachineMediaRoll2Finished | MachineCleanerCartridge
-            | MachineBatteryVoltageLow | MachineUpdateFirmware | MachineUserLogin,
-        [EnumMember] MeteredJobNotifications = WeeklyMeteringReport | MonthlyMeteringReport,
+            | MachineBatteryVoltageLow | MachineUpdateFirmware | MachineUserLogin
+            | RulerLeftById | RulerLeftByName | RulerReachedById | RulerReachedByName | LocalPrinterHttpStatusById | PrinterHttpStatusByName
+            | PrinterJobStatusByName | PrinterJobStatusByDriverName | ManageAppNotStartedById | ManageAppStartedById | ManageAppClosedById,
+        [EnumMember] MeteredJobNotifications = WeeklyMeteringReport | MonthlyMeteringReport | LargeOrderUpload | DailyJobCount,
         /// <summary>No group chosen (all groups).</summary>
         [EnumMember] Empty = JobNotifications | MachineNotifications | MeteredJobNotifications,
     }

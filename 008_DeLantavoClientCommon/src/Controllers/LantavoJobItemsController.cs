@@ -3539,7 +3539,7 @@ namespace De.Lantavo.Client.Common.Controllers
         /// Per-job state behind the public read-only view. IsSubmittable is kept current from
         /// events of the job item, its accounting setting and the allowed secure modes.
         /// </summary>
-        private sealed class LantavoJobItemsControllerJobInfo : ILantavoClientJobInfoReadOnly
+        private sealed partial class LantavoJobItemsControllerJobInfo : ILantavoClientJobInfoReadOnly
         {
             private readonly ILantavoSecurePrintingValidationProvider _securePrintingValidationProvider;
 

@@ -6,7 +6,7 @@ namespace De.Lantavo.Common.Model
     /// The providers the job model reaches its surroundings through. Each controller or provider
     /// sets itself here when it is built; the job model gets this set recursively.
     /// </summary>
-    public interface ILantavoProviders
+    public partial interface ILantavoProviders
     {
         ILantavoServiceCallbackFileDetail FileDetailsProvider { get; set; }
         ILantavoServiceCallbackSetting WorkflowSettingProvider { get; set; }

@@ -74,7 +74,7 @@ namespace Lantavo.Tests.ClientAdmin
             await AddAndFetchAsync<LantavoHotFolderPreset>(kernel, "Inbox");
             await AddAndFetchAsync<LantavoEmailPrintPreset>(kernel, "Mail in");
             await AddAndFetchAsync<LantavoFileFormatOutputPreset>(kernel.Get<ILantavoFileFormatOutputPresetController>(), new LantavoFileFormatOutputPreset { DisplayName = "PDF" });
-            await AddAndFetchAsync(kernel.Get<ILantavoListEntryController<LantavoNotificationEntry>>(), new LantavoJobNotificationEntry { DisplayName = "Job done", Notifications = LantavoNotification.JobCompletedLocallyById });
+            await AddAndFetchAsync(kernel.Get<ILantavoListEntryController<LantavoNotificationEntry>>(), new LantavoJobNotificationEntry { DisplayName = "Job done", Notifications = LantavoNotificationTypes.JobCompletedLocallyById });
 
             // Fonts and colour profiles come from the server only; the client has nothing to send.
             Assert.Empty(await fonts.AddOrUpdateListEntryAsync(new LantavoFontEntry { DisplayName = "Arial" }));
