@@ -39,6 +39,8 @@ namespace De.Lantavo.Client.Common
                 // These resolutions only force the controllers to be created in a fixed order; the
                 // order matters because later controllers depend on earlier ones.
                 var transferController = root.Get<ILantavoFileTransferController>();
+                // Jobs go to the transfer manager only once it knows the controller that uploads them.
+                root.Get<ILantavoJobTransferManager>()?.RegisterFileTransferController(transferController);
                 var jobItemsController = root.Get<ILantavoJobItemsController>();
                 var mediaInfoController = root.Get<ILantavoMediaInfoController>();
                 var mediaTagController = root.Get<ILantavoMediaTagController>();

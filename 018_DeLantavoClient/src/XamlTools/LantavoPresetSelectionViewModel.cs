@@ -272,10 +272,10 @@ namespace De.Lantavo.Client.XamlTools
 
       // The provider fills both containers from the file. This has to happen before the folding
       // check below, which can only disable entries that already exist.
-      _importExportPresetsProvider.PrepareImportPresets(
+      _importExportPresetsProvider.PrepareImportPresetsAsync(
         fileName,
         _enabledContainer,
-        _additionalContainer );
+        _additionalContainer ).Wait();
 
       var currentPrinter = _targetController?.HostPrinter;
       // A missing printer or missing state info counts as "not installed", so folding presets are
@@ -311,18 +311,18 @@ namespace De.Lantavo.Client.XamlTools
     private void ImportPresets()
     {
       // Missing resources such as fonts only produce a warning. The import goes ahead either way.
-      var warnings = _importExportPresetsProvider.CheckResources(
-        _enabledContainer );
+      var warnings = _importExportPresetsProvider.CheckResourcesAsync(
+        _enabledContainer ).Result;
 
       if( !string.IsNullOrEmpty( warnings ) )
       {
         VelbeNia.ShowWarningMessageBox( "_DialogBox_ImportFontsMissing_Message", warnings );
       }
 
-      _importExportPresetsProvider.ApplyImportPresets(
+      _importExportPresetsProvider.ApplyImportPresetsAsync(
         _enabledContainer,
         _additionalContainer,
-        StampImagePath );
+        StampImagePath ).Wait();
     }
 
     /// <summary>

@@ -190,7 +190,7 @@ namespace De.Lantavo.Client.XamlTools
 
         [Inject]
         public LantavoPresetSelectionWindowViewModel(ILantavoTargetController targetController, ILantavoImportExportPresetsProvider importExportPresetsProvider)
-            : base(isClosable: false)
+            : base(isClosingCancelEnabled: false)
         {
             _targetController = targetController ?? throw new ArgumentNullException("targetController");
             _importExportPresetsProvider = importExportPresetsProvider ?? throw new ArgumentNullException("importExportPresetsProvider");

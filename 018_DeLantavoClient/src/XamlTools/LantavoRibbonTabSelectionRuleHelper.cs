@@ -40,7 +40,7 @@ namespace De.Lantavo.Client.XamlTools
             var matchingItems = ruleCandidates.Intersect(tabs).ToList();
             if (matchingItems.Count != ruleCandidates.Count)
                 throw new ArgumentException(
-                    ExceptionFormat("There are {0} candidates in the tab selection rules that are not a tab of the ribbon.",
+                    LantavoNewToolsPortable.ExceptionFormat("There are {0} candidates in the tab selection rules that are not a tab of the ribbon.",
                         ruleCandidates.Count - matchingItems.Count), nameof(rules));
 
             // Visibility changes on candidates are watched so a rule waiting for a hidden tab can

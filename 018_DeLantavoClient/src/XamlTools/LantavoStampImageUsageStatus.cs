@@ -4,7 +4,7 @@ namespace De.Lantavo.Client.XamlTools
     /// Shows whether a stamp image is in use, and whether by a system preset or by an ordinary
     /// preset.
     /// </summary>
-    public enum LantavoStampImageUsageStatus
+    public enum LantavoStampImageUsageState
     {
         Unknown,
         Unused,

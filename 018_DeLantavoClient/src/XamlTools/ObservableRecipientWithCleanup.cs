@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
+using GalaSoft.MvvmLight;
 
 namespace De.Lantavo.Client.XamlTools
 {
@@ -7,6 +8,9 @@ namespace De.Lantavo.Client.XamlTools
 	/// </summary>
 	public abstract class ObservableRecipientWithCleanup : ObservableRecipient, ICleanup
 	{
+		/// <summary>Raises PropertyChanged (the name the MVVM Light based view models call).</summary>
+		protected void RaisePropertyChanged(string propertyName) => OnPropertyChanged(propertyName);
+
 		public virtual void Cleanup()
 		{
 		}

@@ -33,7 +33,7 @@ namespace De.Lantavo.Client.XamlTools
         /// coerce callback and an update trigger of PropertyChanged.
         /// </summary>
         public static DependencyProperty RegisterDependencyProperty<TOwner, TProperty>(Expression<Func<TOwner, TProperty>> expression,
-            TProperty defaultValue, bool bindsTwoWayByDefault, PropertyChangedCallback propertyChangedCallback,
+            TProperty defaultValue = default, bool bindsTwoWayByDefault = false, PropertyChangedCallback propertyChangedCallback = null,
             CoerceValueCallback? coerceValueCallback = null)
         {
             return

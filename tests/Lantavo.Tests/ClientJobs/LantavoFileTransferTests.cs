@@ -33,9 +33,8 @@ namespace Lantavo.Tests.ClientJobs
             Assert.True(LantavoClientComposition.WaitFor(() => jobItem.JobFiles.SingleOrDefault()?.PreparationStatus == LantavoPreparationStatuses.Finished));
             File.Delete(path);
 
-            // The program's host hands the file transfer controller to the job transfer manager.
+            // InitializeControllers has handed the file transfer controller to the job transfer manager.
             var transfer = kernel.Get<ILantavoJobTransferManager>();
-            transfer.RegisterFileTransferController(kernel.Get<ILantavoFileTransferController>());
             transfer.AddJobForTransfer(key, jobItem);
 
             Assert.True(LantavoClientComposition.WaitFor(() => !transfer.DownloadPending && File.Exists(transfer.GetFilesForUpload(key).Single())));

@@ -377,7 +377,7 @@ namespace De.Lantavo.Client.Common.Converters
 			// Multiplying by 0.01 gives tenths of a second, and AwayFromZero rounds halves
 			// outward. For example, 1260 ms gives 12.6 and then 13, and 1240 ms gives 12. Negative
 			// inputs round the same way, so -1260 gives -13.
-			return Convert.ToInt32(Math.Round(milliseconds * 0.01, MidpointRounding.AwayFromZero));
+			return System.Convert.ToInt32(Math.Round(milliseconds * 0.01, MidpointRounding.AwayFromZero));
 		}
 		/// <summary>
 		/// Performs conversion from deciseconds into milliseconds.

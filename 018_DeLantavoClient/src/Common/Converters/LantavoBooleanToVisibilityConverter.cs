@@ -27,8 +27,8 @@ namespace De.Lantavo.Client.Common.Converters
 		private void SetConverters()
 		{
 			// The parameter p is the inversion flag.
-			this.ForeConverter = (v, p) => ConvertBooleanToVisibility(v, this.ReserveSpace, p);
-			this.BackConverter = (v, p) => ConvertVisibilityToBoolean(v, p);
+			this.ForeConverter = new System.Func<bool, bool, Visibility>((v, p) => ConvertBooleanToVisibility(v, this.ReserveSpace, p));
+			this.BackConverter = new System.Func<Visibility, bool, bool>((v, p) => ConvertVisibilityToBoolean(v, p));
 		}
 
 		private static Visibility ConvertBooleanToVisibility(bool value, bool reserveSpace, bool inverted)

@@ -11,7 +11,7 @@ namespace De.Lantavo.Client.Common.Converters
 {
 	public abstract class LantavoGenericMultiConverterMarkupExtension<TConverter, TTarget> : LantavoGenericMultiConverterMarkupExtension<TConverter, object, TTarget>, IMultiValueConverter where TConverter : IMultiValueConverter, new()
 	{
-		protected LantavoGenericMultiConverterMarkupExtension(Func<object[], TTarget> foreConverter, Func<TTarget, object[]> backConverter) : base(foreConverter, backConverter) { }
+		protected LantavoGenericMultiConverterMarkupExtension(Func<object[], TTarget> foreConverter, Func<TTarget, object[]> backConverter = null) : base(foreConverter, backConverter) { }
 	}
 
 	/// <summary>
@@ -38,12 +38,12 @@ namespace De.Lantavo.Client.Common.Converters
 				}
 			}
 		}
-		protected LantavoGenericMultiConverterMarkupExtension(Func<object[], TParameter, TTarget> foreConverter, Func<TTarget, TParameter, object[]> backConverter)
+		protected LantavoGenericMultiConverterMarkupExtension(Func<object[], TParameter, TTarget> foreConverter, Func<TTarget, TParameter, object[]> backConverter = null)
 		{
 			this._foreConverter = foreConverter;
 			this._backConverter = backConverter;
 		}
-		protected LantavoGenericMultiConverterMarkupExtension(Func<object[], TTarget> foreConverter, Func<TTarget, object[]> backConverter)
+		protected LantavoGenericMultiConverterMarkupExtension(Func<object[], TTarget> foreConverter, Func<TTarget, object[]> backConverter = null)
 		{
 			if (foreConverter == null)
 			{

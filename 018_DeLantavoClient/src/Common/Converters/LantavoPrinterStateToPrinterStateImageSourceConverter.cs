@@ -62,8 +62,8 @@ namespace De.Lantavo.Client.Common.Converters
          var iconStatus = LantavoClientCommonExtensions.GetPrinterStateIconStatus(printing, jobActivities);
          switch (iconStatus)
          {
-            // Only IconState.None means offline. Unlisted states fall to UnknownImageSource below.
-            case IconState.None:
+            // Only IconState.Offline means offline. Unlisted states fall to UnknownImageSource below.
+            case IconState.Offline:
                return OfflineImageSource;
             case IconState.Ready:
                return ReadyImageSource;

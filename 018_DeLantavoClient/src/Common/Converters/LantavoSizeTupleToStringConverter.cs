@@ -13,7 +13,7 @@ namespace De.Lantavo.Client.Common.Converters
     private void SetConverters()
     {
       // Example: 210 and 297 give "210 x 297" in the current thread culture. One way only.
-      ForeConverter = v => ((LantavoSizeTuple)v).X.ToString(CultureInfo.CurrentCulture) + " x " + ((LantavoSizeTuple)v).Y.ToString(CultureInfo.CurrentCulture);
+      ForeConverter = new System.Func<LantavoSizeTupleBidi, string>(v => ((LantavoSizeTuple)v).X.ToString(CultureInfo.CurrentCulture) + " x " + ((LantavoSizeTuple)v).Y.ToString(CultureInfo.CurrentCulture));
       BackConverter = null;
     }
   }

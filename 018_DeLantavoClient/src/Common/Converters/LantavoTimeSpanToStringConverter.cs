@@ -12,8 +12,8 @@ namespace De.Lantavo.Client.Common.Converters
 
     private void SetConverters()
     {
-      ForeConverter = v => v.ToString("g", CultureInfo.CurrentCulture);
-      BackConverter = v =>
+      ForeConverter = new Func<TimeSpan, string>(v => v.ToString("g", CultureInfo.CurrentCulture));
+      BackConverter = new Func<string, TimeSpan>(v =>
       {
         int dummy;
         // Example: "5" is read as 5 hours, not 5 days, which plain "g" parsing would give.
@@ -23,7 +23,7 @@ namespace De.Lantavo.Client.Common.Converters
           return TimeSpan.ParseExact(v, "%h", CultureInfo.CurrentCulture);
         }
         return TimeSpan.ParseExact(v, "g", CultureInfo.CurrentCulture);
-      };
+      });
     }
   }
 }

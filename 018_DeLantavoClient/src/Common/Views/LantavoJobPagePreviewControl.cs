@@ -1,6 +1,7 @@
 namespace De.Lantavo.Client.Common.Views
 {
     using De.Lantavo.Client.Common.Converters;
+    using De.Lantavo.Client.XamlTools;
     using De.Lantavo.Client.XamlTools.Views.DeepZoom;
     using De.Lantavo.Common;
     using De.Lantavo.Common.Localization;
@@ -8,6 +9,7 @@ namespace De.Lantavo.Client.Common.Views
     using De.Lantavo.GraphicsEngine;
     using GalaSoft.MvvmLight.Command;
     using GalaSoft.MvvmLight.Messaging;
+    using JetBrains.Annotations;
     using System;
     using System.Collections.Specialized;
     using System.ComponentModel;
@@ -978,7 +980,7 @@ namespace De.Lantavo.Client.Common.Views
             SetBindingsForBordersAndOffsets();
             // Scaling, mirroring, colour mode and the highlighted corner are bound, not copied, so
             // they follow page edits without a refresh.
-            _eicPreview.SetBinding(LantavoEnhancedImageControl.ScalingFactorProperty, JobPageBinding("UnitaryScalingPercentage", LantavoGenericConverterMarkupExtension<PercentageToFactorExtension, double, object, double>.Converter));
+            _eicPreview.SetBinding(LantavoEnhancedImageControl.ScalingFactorProperty, JobPageBinding("UnitaryScalingPercentage", LantavoGenericConverterMarkupExtension<PercentageToFactorExtension, double, object, double>.Converter, null));
             _eicPreview.SetBinding(LantavoEnhancedImageControl.ScaleHorizontalProperty, JobPageBinding("UnitaryMirroring", LantavoGenericConverterMarkupExtension<MirroringToScaleExtension, LantavoMirroring, LantavoMirroring, int>.Converter, LantavoMirroring.Horizontal));
             _eicPreview.SetBinding(LantavoEnhancedImageControl.RotationAngleProperty, OwnBinding("RotationAngle"));
             _eicPreview.SetBinding(LantavoEnhancedImageControl.ColorModeProperty, JobPageBinding("UnitaryPrintQualitySetting.EffectiveColorMode"));
@@ -1046,7 +1048,7 @@ namespace De.Lantavo.Client.Common.Views
         {
             LantavoTaskExtensions.WaitNot(LantavoDispatcherHelper.RunNormalPriorityAsync(() =>
             {
-                bool useThumbnail = UseThumbnail ?? (JobPage == null || !JobPage.IsSimplePreviewAvailable());
+                bool useThumbnail = UseThumbnail ?? (JobPage == null || !JobPage.IsSimplePreviewAvailable);
 
                 if (((_useThumbnail != useThumbnail) || forceSetBinding) && IsVisible)
                 {
@@ -1270,7 +1272,7 @@ namespace De.Lantavo.Client.Common.Views
             else
             {
                 var stamp = JobPage?.UnitaryStamp;
-                var stampImage = VelbeNia.MakeStampImage(JobPage?.UnitaryStamp?.Setting);
+                var stampImage = VelbeNia.MakeStampImage(JobPage?.UnitaryStamp?.Setting, this);
 
                 double scaleFactorFont = 1d;
                 double scaleFactorPosition = 1d;

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
+using De.Lantavo.Client.XamlTools;
 using De.Lantavo.Common;
 using De.Lantavo.Common.Model;
 

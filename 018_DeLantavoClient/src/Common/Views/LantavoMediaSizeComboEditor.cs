@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using De.Lantavo.Client.XamlTools;
 using De.Lantavo.Common;
 using De.Lantavo.Common.Model;
 using Infragistics.Windows.DataPresenter;

@@ -94,5 +94,36 @@ namespace De.Lantavo.Client.Common.Views {
 				this.UpdateFormatProvider();
 			}
 		}
+
+		/// <summary>Least value allowed (the constraint's inclusive minimum).</summary>
+		public double Minimum {
+			get { return Convert.ToDouble(this.ValueConstraint?.MinInclusive ?? double.MinValue); }
+			set { this.ValueConstraint = new ValueConstraint { MinInclusive = value, MaxInclusive = this.ValueConstraint?.MaxInclusive }; }
+		}
+
+		/// <summary>Greatest value allowed (the constraint's inclusive maximum).</summary>
+		public double Maximum {
+			get { return Convert.ToDouble(this.ValueConstraint?.MaxInclusive ?? double.MaxValue); }
+			set { this.ValueConstraint = new ValueConstraint { MinInclusive = this.ValueConstraint?.MinInclusive, MaxInclusive = value }; }
+		}
+
+		private int _precision = -1;
+
+		/// <summary>Number of decimals a value is rounded to; negative keeps all of them.</summary>
+		public int Precision {
+			get { return _precision; }
+			set {
+				_precision = value;
+				this.ValueChanged -= this.Own_ValueChangedRound;
+				this.ValueChanged += this.Own_ValueChangedRound;
+				this.Own_ValueChangedRound(this, null);
+			}
+		}
+
+		private void Own_ValueChangedRound(Object sender, RoutedPropertyChangedEventArgs<Object> e) {
+			if (_precision >= 0 && this.Value is double number && Math.Round(number, _precision) != number) {
+				this.Value = Math.Round(number, _precision);
+			}
+		}
 	}
 }

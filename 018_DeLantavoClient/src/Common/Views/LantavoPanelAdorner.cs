@@ -40,6 +40,10 @@ namespace De.Lantavo.Client.Common.Views
             set => SetValue(UnitaryJobPageProperty, value);
         }
 
+        /// <summary>The area whose page is shown (for controls that know the area, not a unitary page).</summary>
+        public static readonly DependencyProperty JobAreaProperty = DependencyProperty.Register("JobArea", typeof(LantavoJobArea), typeof(LantavoPanelAdorner), new PropertyMetadata(null,
+            (d, e) => ((LantavoPanelAdorner)d).UnitaryJobPage = (e.NewValue as LantavoJobArea)?.JobPage is LantavoJobPage jobPage ? new LantavoUnitaryJobPage(jobPage) : null));
+
         private readonly VisualCollection _visualCollection;
 
         private List<LantavoUnitaryJobPanel> _unitaryJobPanels;
@@ -141,11 +145,12 @@ namespace De.Lantavo.Client.Common.Views
                 foreach (var unitaryJobPanel in _unitaryJobPanels)
                 {
                     unitaryJobPanel.PropertyChanged -= UnitaryJobPanel_PropertyChanged;
+                    unitaryJobPanel.Dispose();
                 }
             }
-            // The list is copied, so the later unsubscribe hits exactly the panels that were
-            // subscribed here.
-            _unitaryJobPanels = UnitaryJobPage?.UnitaryJobPanels?.ToList();
+            // One view model per model panel of the page; the later unsubscribe hits exactly the
+            // panels that were subscribed here.
+            _unitaryJobPanels = UnitaryJobPage?.UnitaryJobPanels?.Select(x => new LantavoUnitaryJobPanel(x, UnitaryJobPage)).ToList();
             if (_unitaryJobPanels != null)
             {
                 foreach (var unitaryJobPanel in _unitaryJobPanels)
@@ -163,15 +168,15 @@ namespace De.Lantavo.Client.Common.Views
             // rendering each read a different one.
             _rectangleShapes.Clear();
             _visualCollection.Clear();
-            if (UnitaryJobPage?.UnitaryJobPanels != null)
+            if (_unitaryJobPanels != null)
             {
                 // A page with 50 or more panels gets no rectangles at all.
-                if (UnitaryJobPage?.UnitaryJobPanels.Count < 50)
+                if (_unitaryJobPanels.Count < 50)
                 {
                     var size = AdornedElement.RenderSize;
                     var panelIndex = 0;
                     // Loop on clone, to work around page refresh removing panels
-                    foreach (var page in new List<LantavoUnitaryJobPanel>(UnitaryJobPage.UnitaryJobPanels))
+                    foreach (var page in new List<LantavoUnitaryJobPanel>(_unitaryJobPanels))
                     {
                         panelIndex++;
                         // Panel coordinates are fractions of the element's size. For example, Left
@@ -269,6 +274,9 @@ namespace De.Lantavo.Client.Common.Views
                 adornedFrameworkElement.Clip = null;
                 adornedFrameworkElement.SizeChanged -= AdornedElement_SizeChanged;
             }
+            // The panel view models made for the page go with the adorner.
+            _unitaryJobPanels?.ForEach(x => { x.PropertyChanged -= UnitaryJobPanel_PropertyChanged; x.Dispose(); });
+            _unitaryJobPanels = null;
         }
 
         // ------------------------------------------------------------------------

@@ -1060,7 +1060,7 @@ namespace De.Lantavo.Client.Common.Views
                 else
                 {
                     // Requires UnitaryJobPage to be set whenever JobArea is set.
-                    uJobPageControl.UnitaryJobPage.ApplyAoi(uJobPageControl.AoiOffsetX, uJobPageControl.AoiOffsetY, uJobPageControl.AoiWidth, uJobPageControl.AoiHeight);
+                    uJobPageControl.UnitaryJobPage.ApplyAoi(new LantavoRelativeRectangle(uJobPageControl.AoiOffsetX, uJobPageControl.AoiOffsetY, uJobPageControl.AoiWidth, uJobPageControl.AoiHeight));
 
                     if (uJobPageControl.UseStampSetting && uJobPageControl.StampSetting != null && uJobPageControl.StampSetting.HasContent && uJobPageControl._aoiHasChanged)
                     {
@@ -1643,7 +1643,7 @@ namespace De.Lantavo.Client.Common.Views
             _eicPreview.SetBinding(LantavoEnhancedImageControl.ScalingFactorProperty, UnitaryJobPageBinding(nameof(LantavoUnitaryJobPage.UnitaryScalingPercentage), PercentageToFactorExtension.Converter, null));
             _eicPreview.SetBinding(LantavoEnhancedImageControl.ScaleHorizontalProperty, JobAreaBinding(nameof(LantavoJobArea.Mirroring), MirroringToScaleExtension.Converter, LantavoMirroring.Both));
             _eicPreview.SetBinding(LantavoEnhancedImageControl.RotationAngleProperty, OwnBinding(nameof(RotationAngle)));
-            _eicPreview.SetBinding(LantavoEnhancedImageControl.ColorModeProperty, UnitaryJobPageBinding($"{nameof(LantavoUnitaryJobPage.UnitaryPrintQualitySetting)}.{nameof(LantavoPrintQualitySetting.EffectiveColorMode)}"));
+            _eicPreview.SetBinding(LantavoEnhancedImageControl.ColorModeProperty, UnitaryJobPageBinding($"{nameof(LantavoUnitaryJobPage.UnitaryPrintQualitySetting)}.{nameof(LantavoUnitaryPrintQualitySetting.EffectiveColorMode)}"));
             _eicPreview.SetBinding(LantavoEnhancedImageControl.HighlightedCornerProperty, JobAreaMultiBinding(LegendLocationToCornerExtension.Converter, null,
                 $"{nameof(LantavoJobArea.JobPage)}.{nameof(LantavoJobPage.PageDetail)}.{nameof(LantavoPageDetail.LegendLocation)}",
                 $"{nameof(LantavoJobArea.Finishing)}.Folding.UseLegendPosition"));
@@ -1716,7 +1716,7 @@ namespace De.Lantavo.Client.Common.Views
         {
             LantavoTaskExtensions.WaitNot(LantavoDispatcherHelper.RunNormalPriorityAsync(() =>
                                 {
-                                    var useThumbnail = UseThumbnail ?? (JobPage == null || !JobPage.IsSimplePreviewAvailable());
+                                    var useThumbnail = UseThumbnail ?? (JobPage == null || !JobPage.IsSimplePreviewAvailable);
 
                                     if ((_useThumbnail != useThumbnail || forceSetBinding) && IsVisible)
                                     {
@@ -2205,7 +2205,7 @@ namespace De.Lantavo.Client.Common.Views
             {
                 if (e.PropertyName == nameof(LantavoPrintQualitySetting.ColorMode))
                     if (_usingOwnUnitaryJobPage)
-                        await UnitaryJobPage.UpdateAsync(LantavoJobChangeCategory.ConverterFilterChains).ConfigureAwait(false);
+                        await UnitaryJobPage.UpdateAsync().ConfigureAwait(false);
             }
             catch (Exception xSc)
             {

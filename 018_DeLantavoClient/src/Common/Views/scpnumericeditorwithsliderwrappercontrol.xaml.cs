@@ -69,6 +69,40 @@ namespace De.Lantavo.Client.Common.Views
 
         #endregion
 
+        #region Own value and limits (used when the content is no editor)
+
+        public static readonly DependencyProperty ValueWithoutConfirmOnSubmissionProperty = DependencyProperty.Register(nameof(ValueWithoutConfirmOnSubmission), typeof(object), typeof(LantavoNumericEditorWithSliderWrapperControl),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public static readonly DependencyProperty ButtonRefreshVisibilityProperty = DependencyProperty.Register(nameof(ButtonRefreshVisibility), typeof(Visibility), typeof(LantavoNumericEditorWithSliderWrapperControl), new PropertyMetadata(Visibility.Visible));
+
+        public static readonly DependencyProperty MinValueProperty = DependencyProperty.Register(nameof(MinValue), typeof(object), typeof(LantavoNumericEditorWithSliderWrapperControl), new PropertyMetadata(null, OwnLimitChanged));
+
+        public static readonly DependencyProperty MaxValueProperty = DependencyProperty.Register(nameof(MaxValue), typeof(object), typeof(LantavoNumericEditorWithSliderWrapperControl), new PropertyMetadata(null, OwnLimitChanged));
+
+        /// <summary>The value the slider shows and sets when the content is no editor.</summary>
+        public object ValueWithoutConfirmOnSubmission { get => GetValue(ValueWithoutConfirmOnSubmissionProperty); set => SetValue(ValueWithoutConfirmOnSubmissionProperty, value); }
+
+        /// <summary>Visibility of a refresh button (the template here has none).</summary>
+        public Visibility ButtonRefreshVisibility { get => (Visibility)GetValue(ButtonRefreshVisibilityProperty); set => SetValue(ButtonRefreshVisibilityProperty, value); }
+
+        /// <summary>Lower limit of the slider when the content is no editor.</summary>
+        public object MinValue { get => GetValue(MinValueProperty); set => SetValue(MinValueProperty, value); }
+
+        /// <summary>Upper limit of the slider when the content is no editor.</summary>
+        public object MaxValue { get => GetValue(MaxValueProperty); set => SetValue(MaxValueProperty, value); }
+
+        private static void OwnLimitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var control = (LantavoNumericEditorWithSliderWrapperControl)d;
+            if (control._slider != null && control._editor == null)
+            {
+                AdjustSliderByValueConstraint(control._slider, new ValueConstraint { MinInclusive = control.MinValue, MaxInclusive = control.MaxValue });
+            }
+        }
+
+        #endregion
+
         #region Private Fields
 
         private Slider _slider;
@@ -120,6 +154,12 @@ namespace De.Lantavo.Client.Common.Views
                     _valueConstraint.PropertyChanged += ValueConstraint_PropertyChanged;
                 }
                 AdjustSliderByValueConstraint(_slider, _valueConstraint);
+            }
+            else if (_slider != null)
+            {
+                // No editor inside: the slider works on the own value (a whole number) and limits.
+                _slider.SetBinding(RangeBase.ValueProperty, new Binding { Source = this, Path = new PropertyPath(ValueWithoutConfirmOnSubmissionProperty), Mode = BindingMode.TwoWay, Converter = new LantavoNumericEditorWithSliderWrapperValueConverter(typeof(int)) });
+                OwnLimitChanged(this, default(DependencyPropertyChangedEventArgs));
             }
         }
 

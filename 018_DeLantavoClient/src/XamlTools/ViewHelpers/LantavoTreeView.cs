@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using De.Lantavo.Client.XamlTools.ViewModelHelpers;
 
 namespace De.Lantavo.Client.XamlTools.ViewHelpers
 {

@@ -3,6 +3,7 @@ using De.Lantavo.Common.Model;
 namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
 {
     using System.Collections.Generic;
+    using Common = De.Lantavo.Common;
     using System.Linq;
 
     /// <summary>

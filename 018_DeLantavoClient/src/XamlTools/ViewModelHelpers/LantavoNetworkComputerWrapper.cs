@@ -130,7 +130,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                             // Only reachability is tested here. An UnauthorizedAccessException
                             // still means the share exists, so it is listed. IO, platform and
                             // other system errors drop the share without tracing.
-                            Directory.GetAccessControl(currentShareInfo.Root.FullName);
+                            currentShareInfo.Root.GetAccessControl();
                             tryOpenDirectory = true;
                         }
                         catch (System.UnauthorizedAccessException)

@@ -1,4 +1,5 @@
 using De.Lantavo.Common;
+using De.Lantavo.Client.Common;
 using De.Lantavo.Common.Model;
 using System;
 using System.Collections.Generic;

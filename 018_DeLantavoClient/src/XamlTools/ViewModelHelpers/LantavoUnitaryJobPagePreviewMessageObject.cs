@@ -1,5 +1,6 @@
 using De.Lantavo.Client.XamlTools.ViewModels;
 using De.Lantavo.Common;
+using De.Lantavo.Common.Model;
 
 namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
 {

@@ -3,6 +3,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
     using System;
 
     using De.Lantavo.Common;
+    using De.Lantavo.Common.Model;
 
     /// <summary>
     /// Message carrying the object whose selected items are being asked for. Target is not checked

@@ -82,7 +82,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             _targetController = targetController ?? throw new ArgumentNullException("targetController");
 
             // register at the messenger center to provide LantavoJobArea-preview-messages
-            Messenger.Default.Register<LantavoAreaPreviewMessageObject>(this, HandleMessageObject);
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<LantavoAreaPreviewMessageObject>(this, HandleMessageObject);
 
             // register at PropertyChanged of self
             PropertyChanged += This_PropertyChanged;
@@ -125,12 +125,12 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             // UpdateSettingObjects always runs. The explicit refresh message is sent only when
             // auto update is off; with auto update on, the preview follows the setting changes on
             // its own.
-            get { return _refreshCommand ?? (_refreshCommand = new RelayCommand(() => { try { UpdateSettingObjects(); if (!this.UseAutoUpdate) { Messenger.Default.Send(new LantavoPreviewRefreshMessageObject()); } } catch (Exception ex) { LantavoTracer.TraceException(ex); } return; })); }
+            get { return _refreshCommand ?? (_refreshCommand = new RelayCommand(() => { try { UpdateSettingObjects(); if (!this.UseAutoUpdate) { GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new LantavoPreviewRefreshMessageObject()); } } catch (Exception ex) { LantavoTracer.TraceException(ex); } return; })); }
         }
 
         public RelayCommand ZoomToFitCommand
         {
-            get { return _zoomToFitCommand ?? (_zoomToFitCommand = new RelayCommand(() => { try { Messenger.Default.Send(new LantavoPreviewZoomToFitMessageObject()); } catch (Exception ex) { LantavoTracer.TraceException(ex); } return; })); }
+            get { return _zoomToFitCommand ?? (_zoomToFitCommand = new RelayCommand(() => { try { GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(new LantavoPreviewZoomToFitMessageObject()); } catch (Exception ex) { LantavoTracer.TraceException(ex); } return; })); }
         }
 
         public ObservableCollection<LantavoJobArea> JobAreas { get; } = new ObservableCollection<LantavoJobArea>();
@@ -983,7 +983,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             // unregister self
             PropertyChanged -= This_PropertyChanged;
 
-            Messenger.Default.Unregister<LantavoAreaPreviewMessageObject>(this, HandleMessageObject);
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Unregister<LantavoAreaPreviewMessageObject>(this, HandleMessageObject);
 
             base.Cleanup();
         }

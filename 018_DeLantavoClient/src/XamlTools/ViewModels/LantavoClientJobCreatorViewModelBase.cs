@@ -163,7 +163,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                     {
                         try
                         {
-                            await OpenFilePickerDialogAsync(LantavoFilePickerType.ClassicFilePicker).ConfigureAwait(true);
+                            await OpenFilePickerDialogAsync(LantavoFilePickerType.WindowsFilePicker).ConfigureAwait(true);
                         }
                         catch (Exception exception)
                         {
@@ -188,7 +188,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                     {
                         try
                         {
-                            await OpenFilePickerDialogAsync(LantavoFilePickerType.NewMailbox).ConfigureAwait(true);
+                            await OpenFilePickerDialogAsync(LantavoFilePickerType.KipFilePicker).ConfigureAwait(true);
                         }
                         catch (Exception exception)
                         {
@@ -1466,7 +1466,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                             pages = UnitaryJobPages.ToList();
                             // panels is a lazy SelectMany. It is enumerated only later in the
                             // worker, so it reflects each page's panel list at that time.
-                            panels = pages.SelectMany(x => x.UnitaryJobPanels);
+                            panels = pages.SelectMany(x => x.UnitaryJobPanels.Select(p => new LantavoUnitaryJobPanel(p, x)));
                             if (pages is not null && pages.Any())
                             {
                                 _ = Task.Run(() =>
@@ -1606,10 +1606,10 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                 IReadOnlyList<ILantavoFileInfoBasic>? addedFiles = null;
                 switch (filePickerType)
                 {
-                    case LantavoFilePickerType.NewMailbox:
+                    case LantavoFilePickerType.KipFilePicker:
                         addedFiles = await new LantavoFilePicker(LantavoFilePickerMode.FilePickMode, _filePickerWindowProvider, null, true).PickSelectedFilesAsync().ConfigureAwait(true);
                         break;
-                    case LantavoFilePickerType.ClassicFilePicker:
+                    case LantavoFilePickerType.WindowsFilePicker:
                         addedFiles = await new LantavoFileDialog(true, FileFilter, FileFilterIndex).PickSelectedFilesAsync().ConfigureAwait(true);
                         break;
                 }
@@ -1981,7 +1981,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
         {
             if (selectedFiles?.Any() == true)
             {
-                if (_clientSettingController.ClientSetting.FileImportMode.HasFlag(LantavoFileImportMode.SortByFilenameFirst))
+                if (_clientSettingController.ClientSetting.FileImportMode.HasFlag(LantavoFileImportMode.NumericalOrder))
                 {
                     selectedFiles = selectedFiles.OrderBy(x => x, _windowsSortComparer).ToArray();
                 }
@@ -2507,7 +2507,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                                 _ = LantavoDispatcherHelper.RunNormalPriorityAsync(() =>
                                 {
                                     pages = UnitaryJobPages.ToList();
-                                    panels = pages.SelectMany(x => x.UnitaryJobPanels);
+                                    panels = pages.SelectMany(x => x.UnitaryJobPanels.Select(p => new LantavoUnitaryJobPanel(p, x)));
                                     if (pages is not null && pages.Any())
                                     {
                                         _ = Task.Run(() =>

@@ -63,7 +63,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 			MediaInfo = new LantavoObservableCollection<LantavoJobInfoDataContainer>();
 
 		    _pageSizeProvider = pageSizeProvider ?? throw new ArgumentNullException(nameof(pageSizeProvider));
-			_pageSizeProvider.PageSizeHelperProvider.ActiveListEntries.CollectionChanged += ActivePageSizes_CollectionChanged;
+			((INotifyCollectionChanged)_pageSizeProvider.PageSizeHelperProvider.ActiveListEntries).CollectionChanged += ActivePageSizes_CollectionChanged;
 
 			_settingController = settingController ?? throw new ArgumentNullException(nameof(settingController));
 			_settingController.Setting.HostPrinterSetting.PropertyChanged += HostPrinterSetting_PropertyChanged;
@@ -659,7 +659,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 		/// </summary>
 		public override void Cleanup()
 		{
-			_pageSizeProvider.PageSizeHelperProvider.ActiveListEntries.CollectionChanged -= ActivePageSizes_CollectionChanged;
+			((INotifyCollectionChanged)_pageSizeProvider.PageSizeHelperProvider.ActiveListEntries).CollectionChanged -= ActivePageSizes_CollectionChanged;
 			_calculateValuesDelayTimer?.Stop();
 			base.Cleanup();
 		}

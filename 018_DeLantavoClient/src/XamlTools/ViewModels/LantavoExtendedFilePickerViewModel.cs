@@ -374,7 +374,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
               // In selection mode a file that is already selected is skipped, because adding one
               // to it would toggle it off. In counter mode every file gets one more pick, capped
               // at 9.
-              if (FileSelectionMode == LantavoFileSelectionMode.Counter || !x.IsSelected)
+              if (FileSelectionMode == LantavoFileSelectionMode.Multiple || !x.IsSelected)
               {
                 IncrementSelectionCounter(1, x, false);
               }
@@ -410,7 +410,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
               var wrapper = item as ILantavoFileWrapper;
               // Same rule as select-all, but this follows the order of the items passed in. Items
               // that are not file wrappers are ignored.
-              if (wrapper != null && (FileSelectionMode == LantavoFileSelectionMode.Counter || !wrapper.IsSelected))
+              if (wrapper != null && (FileSelectionMode == LantavoFileSelectionMode.Multiple || !wrapper.IsSelected))
               {
                 IncrementSelectionCounter(1, wrapper, false);
               }
@@ -1663,7 +1663,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
     {
       try
       {
-        if (e.Reason == LantavoFindPathCanceledReason.NotFound)
+        if (e.Reason == LantavoFindPathCancellationReason.PathNotFound)
         {
           string messageText = string.Format(CultureInfo.InvariantCulture, "Can't find path: {0}", e.Path);
           LantavoDispatcherHelper.RunNormalPriorityAsync(() => MessageBox.Show(messageText, "", MessageBoxButton.OK, MessageBoxImage.Error));
@@ -2019,7 +2019,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
       int oldSelectionCounter = wrappedFile.SelectionCounter;
       int newSelectionCounter = oldSelectionCounter;
 
-      if (this.FileSelectionMode == LantavoFileSelectionMode.Selection)
+      if (this.FileSelectionMode == LantavoFileSelectionMode.Single)
       {
         // In selection mode the counter only toggles between 0 and 1. In C# the % operator keeps
         // the sign of the left operand, so a negative step needs the correction below. For
@@ -2031,7 +2031,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
           newSelectionCounter += 2;
         }
       }
-      else if (this.FileSelectionMode == LantavoFileSelectionMode.Counter)
+      else if (this.FileSelectionMode == LantavoFileSelectionMode.Multiple)
       {
         if (incrementUsingModulo)
         {
@@ -2400,7 +2400,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 
       // Each excluded extension pattern becomes an anchored, upper-case regex. "?" maps to one
       // character and "*" to any run. For example, "*.tmp" becomes "^.*\.TMP$".
-      this._regexesForExcludedFileExtensions = this._settingController.Setting.FileFormatSetting.ExcludedFileExtensions.Select(x =>
+      this._regexesForExcludedFileExtensions = this._settingController.Setting.FileFormatSetting.ExcludedFileExtensions.Split(';', StringSplitOptions.RemoveEmptyEntries).Select(x =>
         new Regex("^" + Regex.Escape(x).Replace("\\?", ".").Replace("\\*", ".*").ToUpperInvariant() + "$"));
 
       // Links use the same wildcard conversion for "*.lnk", giving "^.*\.LNK$".

@@ -350,9 +350,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                                     vmMapping.LegendLocation = LantavoCorner.NorthEast;
                                     // Null when the printer reports no folding programs.
                                     vmMapping.FoldingProgram = AvailableFoldingPrograms.FirstOrDefault();
-                                    vmMapping.ShortEdgeRange.Reset();
-                                    vmMapping.LongEdgeRange.Reset();
-                                    vmMapping.SnapToLength = "";
+                                    vmMapping.ShortEdgeRange = 0;
+                                    vmMapping.LongEdgeRange = 0;
+                                    vmMapping.SnapToLength = 0;
                                     vmMapping.DelayForNextPage = 0;
                                 }
                             }

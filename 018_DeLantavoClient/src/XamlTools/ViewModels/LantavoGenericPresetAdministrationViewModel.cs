@@ -161,7 +161,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
         {
             base.CopyDataFromViewModelToItem(item);
             item.DisplayName = PresetName;
-            item.IsPrivate = IsPrivate;
+            item.UserSid = IsPrivate ? (item.IsPrivate ? item.UserSid : _userAccountingController?.Authentication?.User?.Sid) : null;
         }
     }
 }

@@ -7,6 +7,7 @@ using System.Collections.Specialized;
 
 using De.Lantavo.Common;
 using De.Lantavo.Common.Model;
+using De.Lantavo.Client.Common.Controllers;
 
 namespace De.Lantavo.Client.XamlTools.ViewModels
 {
@@ -395,6 +396,23 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
       LantavoHpglSetting hpglSetting = new LantavoHpglSetting();
       CopyDataFromViewModelToHpglSetting (hpglSetting);
       CurrentHpglSetting = hpglSetting;
+    }
+
+    [Ninject.Inject]
+    public LantavoHpglPresetAdministrationViewModel(
+      ILantavoListEntryController<LantavoHpglPreset> controller,
+      ILantavoUserAccountingController userAccountingController,
+      ILantavoFeatureManager featureManager,
+      ILantavoJobItemsController jobItemsController)
+      : base(controller, userAccountingController, featureManager, jobItemsController)
+    {
+      // Choice lists offered to the view; the pens are watched so that a pen change updates the setting.
+      LineRasterModes = (LantavoHpglLineRasterMode[])Enum.GetValues(typeof(LantavoHpglLineRasterMode));
+      RtlRasterModes = (LantavoHpglRtlRasterMode[])Enum.GetValues(typeof(LantavoHpglRtlRasterMode));
+      FillDitherModes = (LantavoHpglFillDitherMode[])Enum.GetValues(typeof(LantavoHpglFillDitherMode));
+      HpglPens = new ObservableCollection<LantavoHpglPen>();
+      HpglPens.CollectionChanged += HpglPens_CollectionChanged;
+      PropertyChanged += This_PropertyChanged;
     }
 
     public override void Initialize ()

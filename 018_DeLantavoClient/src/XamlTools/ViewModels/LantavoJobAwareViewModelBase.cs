@@ -224,10 +224,10 @@ namespace De.Lantavo.Client.XamlTools.ViewModels {
             // actions leave it unchanged.
             if (jobKey == this.JobKey) {
                 switch (action) {
-                case LantavoJobInfoChangedAction.Replaced:
+                case LantavoJobInfoChangedAction.Add:
                     this.CurrentJobInfo = newJobInfo;
                     break;
-                case LantavoJobInfoChangedAction.Removed:
+                case LantavoJobInfoChangedAction.Remove:
                     this.CurrentJobInfo = null;
                     break;
                 }

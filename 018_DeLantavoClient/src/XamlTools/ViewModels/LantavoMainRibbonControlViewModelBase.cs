@@ -975,19 +975,19 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
       _fileImportModeChangedInClientSetting = true;
       // Reverse order is read before numerical order; with the guard raised the order does not
       // matter for the stored value, because nothing is written back until the guard drops.
-      UseReversePrintOrder = _clientSettingController.ClientSetting.FileImportMode.HasFlag(LantavoFileImportMode.ReversePrintOrder);
-      UseNumericalOrder = _clientSettingController.ClientSetting.FileImportMode.HasFlag(LantavoFileImportMode.NumericFileSorting);
+      UseReversePrintOrder = _clientSettingController.ClientSetting.FileImportMode.HasFlag(LantavoFileImportMode.Reverse);
+      UseNumericalOrder = _clientSettingController.ClientSetting.FileImportMode.HasFlag(LantavoFileImportMode.NumericalOrder);
       _fileImportModeChangedInClientSetting = false;
     }
 
     private void CalculateAndSetFileImportMode()
     {
-      var fileImportMode = LantavoFileImportMode.None;
-      // Both flags start from None and are OR-ed in, so the stored mode always reflects exactly
-      // the two check boxes; for example numerical on and reverse off gives NumericFileSorting
-      // alone, and both off gives None.
-      fileImportMode = UseNumericalOrder ? fileImportMode | LantavoFileImportMode.NumericFileSorting : fileImportMode;
-      fileImportMode = UseReversePrintOrder ? fileImportMode | LantavoFileImportMode.ReversePrintOrder : fileImportMode;
+      var fileImportMode = LantavoFileImportMode.Normal;
+      // Both flags start from Normal and are OR-ed in, so the stored mode always reflects exactly
+      // the two check boxes; for example numerical on and reverse off gives NumericalOrder
+      // alone, and both off gives Normal.
+      fileImportMode = UseNumericalOrder ? fileImportMode | LantavoFileImportMode.NumericalOrder : fileImportMode;
+      fileImportMode = UseReversePrintOrder ? fileImportMode | LantavoFileImportMode.Reverse : fileImportMode;
       _clientSettingController.ClientSetting.FileImportMode = fileImportMode;
     }
 

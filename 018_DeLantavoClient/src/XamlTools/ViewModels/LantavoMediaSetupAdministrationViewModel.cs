@@ -388,9 +388,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             // events.
             _mediaPresetController.ListEntriesUpdated -= MediaPresetController_ListEntriesUpdated;
             _fileTransferController.FileUploadSenderEvents.FileTransferEnded -= FileUploadSenderEvents_FileTransferEnded;
-            _printQualityPresetProvider.ActiveListEntries.CollectionChanged -= PrintQualityPresetProvider_ActiveListEntries_CollectionChanged;
+            ((INotifyCollectionChanged)_printQualityPresetProvider.ActiveListEntries).CollectionChanged -= PrintQualityPresetProvider_ActiveListEntries_CollectionChanged;
             PropertyChanged -= This_PropertyChanged;
-            _mediaPresetController.MediaTemplates.CollectionChanged -= MediaInfoAndTemplates_CollectionChanged;
+            ((INotifyCollectionChanged)_mediaPresetController.MediaTemplates).CollectionChanged -= MediaInfoAndTemplates_CollectionChanged;
             base.Cleanup();
         }
 
@@ -400,9 +400,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 
             _mediaPresetController.ListEntriesUpdated += MediaPresetController_ListEntriesUpdated;
             PropertyChanged += This_PropertyChanged;
-            _mediaPresetController.MediaTemplates.CollectionChanged += MediaInfoAndTemplates_CollectionChanged;
+            ((INotifyCollectionChanged)_mediaPresetController.MediaTemplates).CollectionChanged += MediaInfoAndTemplates_CollectionChanged;
             _fileTransferController.FileUploadSenderEvents.FileTransferEnded += FileUploadSenderEvents_FileTransferEnded;
-            _printQualityPresetProvider.ActiveListEntries.CollectionChanged += PrintQualityPresetProvider_ActiveListEntries_CollectionChanged;
+            ((INotifyCollectionChanged)_printQualityPresetProvider.ActiveListEntries).CollectionChanged += PrintQualityPresetProvider_ActiveListEntries_CollectionChanged;
 
             // The templates are loaded before the wizard check, because the MediaTemplate change
             // raised here already triggers that check.
@@ -483,7 +483,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             }
         }
 
-        protected override Task<IEnumerable<(string Name, int Id, bool OptimizeWorkFlow)>> SaveEditorItemAsync(bool isActive)
+        protected override Task<IEnumerable<(string Value, int Id, bool IsActive)>> SaveEditorItemAsync(bool isActive)
         {
             // Listeners are told before the base save starts.
             OnItemSavePending();

@@ -66,7 +66,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 
             // Keeps the group list in step with the controller. This handler is detached in
             // Cleanup, so Cleanup must run or the controller keeps this view model alive.
-            this._pageSizeController.PageSizeGroupHelperController.ActiveListEntries.CollectionChanged += ActiveUserPageSizeGroupHelpers_CollectionChanged;
+            ((System.Collections.Specialized.INotifyCollectionChanged)this._pageSizeController.PageSizeGroupHelperController.ActiveListEntries).CollectionChanged += ActiveUserPageSizeGroupHelpers_CollectionChanged;
 
             // Any property change recomputes whether Reset and Save are enabled.
             this.PropertyChanged += This_PropertyChanged;
@@ -90,7 +90,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 
         public override void Cleanup()
         {
-            this._pageSizeController.PageSizeGroupHelperController.ActiveListEntries.CollectionChanged -= ActiveUserPageSizeGroupHelpers_CollectionChanged;
+            ((System.Collections.Specialized.INotifyCollectionChanged)this._pageSizeController.PageSizeGroupHelperController.ActiveListEntries).CollectionChanged -= ActiveUserPageSizeGroupHelpers_CollectionChanged;
 
             this.PropertyChanged -= This_PropertyChanged;
 

@@ -1,3 +1,19 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Media.Imaging;
+using CommunityToolkit.Mvvm.Messaging;
+using Infragistics.Windows.Ribbon;
+using De.Lantavo.Client.Common;
+using De.Lantavo.Client.XamlTools.ViewModelHelpers;
+using De.Lantavo.Common;
+using De.Lantavo.Common.Localization;
+using De.Lantavo.Common.Model;
 namespace De.Lantavo.Client.XamlTools.ViewModels;
 
 /// <summary>
@@ -89,7 +105,7 @@ public abstract class LantavoPrintQualitySettingViewModelBase : LantavoJobSelect
         }
 
         _printQualityPresetProvider = providers.PrintQualityPresetProvider;
-        _printQualityPresetProvider.ActiveListEntries.CollectionChanged += ActivePrintQualityPresets_CollectionChanged;
+        ((INotifyCollectionChanged)_printQualityPresetProvider.ActiveListEntries).CollectionChanged += ActivePrintQualityPresets_CollectionChanged;
 
         _colorGalleryItems = new ObservableCollection<GalleryItem>();
 
@@ -198,7 +214,7 @@ public abstract class LantavoPrintQualitySettingViewModelBase : LantavoJobSelect
 
     public override void Cleanup()
     {
-        this._printQualityPresetProvider.ActiveListEntries.CollectionChanged -= ActivePrintQualityPresets_CollectionChanged;
+        ((INotifyCollectionChanged)this._printQualityPresetProvider.ActiveListEntries).CollectionChanged -= ActivePrintQualityPresets_CollectionChanged;
         SelectedItemsHolder2.PropertyChanged -= SelectedItemsHolder2_PropertyChanged;
         base.PropertyChanged -= LantavoPrintQualitySettingViewModelBase_PropertyChanged;
         LantavoLocalization.StaticPropertyChanged -= Localization_StaticPropertyChanged;

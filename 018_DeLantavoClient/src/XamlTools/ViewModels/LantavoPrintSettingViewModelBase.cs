@@ -1,3 +1,8 @@
+using System;
+using System.ComponentModel;
+using De.Lantavo.Client.XamlTools.ViewModelHelpers;
+using De.Lantavo.Common;
+using De.Lantavo.Common.Model;
 using System.Diagnostics.CodeAnalysis;
 
 namespace De.Lantavo.Client.XamlTools.ViewModels;

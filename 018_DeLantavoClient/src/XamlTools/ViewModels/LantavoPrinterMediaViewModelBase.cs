@@ -1,3 +1,14 @@
+using System;
+using System.Collections.ObjectModel;
+using CommunityToolkit.Mvvm.Messaging;
+using De.Lantavo.Client.Common;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading.Tasks;
+using De.Lantavo.Client.Common.Controllers;
+using De.Lantavo.Client.XamlTools.ViewModelHelpers;
+using De.Lantavo.Common;
+using De.Lantavo.Common.Model;
 namespace De.Lantavo.Client.XamlTools.ViewModels;
 
 /// <summary>
@@ -197,7 +208,7 @@ public abstract class LantavoPrinterMediaViewModelBase : LantavoJobSelectedItems
         {
             // A new selection of job areas can have a different common media, so the displayed
             // pick is recalculated.
-            if (e.PropertyName == nameof(LantavoJobSelectedItemsHolderViewModelBase.SelectedItems))
+            if (e.PropertyName == nameof(LantavoJobSelectedItemsHolder2.SelectedItems))
             {
                 UpdateCurrentMediaInfoSubset();
             }

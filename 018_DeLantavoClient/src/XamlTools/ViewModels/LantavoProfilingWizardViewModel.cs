@@ -565,10 +565,10 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 			{
 				switch (e.PropertyName)
 				{
-					case nameof(LantavoClientSetting.CalibrationWizardShowIntro):
+					case nameof(LantavoWpfClientSettingBase.CalibrationWizardShowIntro):
 						this.IsIntroNotVisible = !this._clientSettingController.ClientSetting.CalibrationWizardShowIntro;
 						break;
-					case nameof(LantavoClientSetting.CalibrationWizardTarget):
+					case nameof(LantavoWpfClientSettingBase.CalibrationWizardTarget):
 						UpdateTarget(this._clientSettingController.ClientSetting.CalibrationWizardTarget);
 						break;
 					default:

@@ -69,7 +69,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 				SourceItems = _psPresetProvider.ActiveListEntries
 			};
 			
-			_psPresetProvider.ActiveListEntries.CollectionChanged += PsPresetProviderActivePresets_CollectionChanged;
+			((INotifyCollectionChanged)_psPresetProvider.ActiveListEntries).CollectionChanged += PsPresetProviderActivePresets_CollectionChanged;
 			
 			SelectedItemsHolder2.PropertyChanged += SelectedItemsHolder2_PropertyChanged;
 			PsPresetsWrapper.PropertyChanged += PsPresetsWrapper_PropertyChanged;
@@ -195,7 +195,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 		public override void Cleanup()
 		{
 			SelectedItemsHolder2.PropertyChanged -= SelectedItemsHolder2_PropertyChanged;
-			_psPresetProvider.ActiveListEntries.CollectionChanged -= PsPresetProviderActivePresets_CollectionChanged;
+			((INotifyCollectionChanged)_psPresetProvider.ActiveListEntries).CollectionChanged -= PsPresetProviderActivePresets_CollectionChanged;
 			if (_selectedPsPreset != null)
 			{
 				_selectedPsPreset.PropertyChanged -= SelectedPsPreset_PropertyChanged;

@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using De.Lantavo.Client.Common.Controllers;
+using De.Lantavo.Client.Common;
 using De.Lantavo.Client.XamlTools.ViewModelHelpers;
 using De.Lantavo.Common;
 using De.Lantavo.Common.Model;
@@ -163,7 +164,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                 // A new job item being added, while another one existed before, is taken as the
                 // old job having been submitted. Its authenticated entries are then forgotten
                 // according to the controller's per-job-type settings.
-                if (e.Action == LantavoJobItemChangedAction.Added)
+                if (e.Action == LantavoJobItemChangedAction.Add)
                 {
                     if (e.OldJobItem != null)
                     {

@@ -375,7 +375,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
         {
             try
             {
-                if (e.PropertyName == nameof(LantavoClientSetting.FileImportMode))
+                if (e.PropertyName == nameof(LantavoWpfClientSettingBase.FileImportMode))
                 {
                     UpdateJobItemImportOrderFromClientSettingImportMode();
                 }
@@ -485,7 +485,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                                         CurrentJobItem.SetCount = SetCount;
                                         WeakReferenceMessenger.Default.Send(
                                             new LantavoUpdateViewModelJobMessageObject(
-                                                CurrentJobItem.Id,
+                                                CurrentJobItem.JobKey,
                                                 LantavoJobChangeCategory.ParentRelatedValueChange));
                                     });
                         }

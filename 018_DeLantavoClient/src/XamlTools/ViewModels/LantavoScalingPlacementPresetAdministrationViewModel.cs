@@ -10,6 +10,7 @@ using De.Lantavo.Common;
 using De.Lantavo.Common.Localization;
 using De.Lantavo.Common.Model;
 using De.Lantavo.Client.Common.Controllers;
+using De.Lantavo.Client.Common;
 using De.Lantavo.Client.Common.Helpers;
 
 using Ninject;

@@ -651,10 +651,10 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 
             // Subscriptions are made before the first fill and calculation, so changes that arrive
             // during construction are not missed. Cleanup undoes them.
-            _pageSizeProvider.PageSizeHelperProvider.ActiveListEntries.CollectionChanged
+            ((INotifyCollectionChanged)_pageSizeProvider.PageSizeHelperProvider.ActiveListEntries).CollectionChanged
                 += PageSizeProvider_ActivePageSizesCollectionChanged;
 
-            _scalingPlacementPresetProvider.ActiveListEntries.CollectionChanged
+            ((INotifyCollectionChanged)_scalingPlacementPresetProvider.ActiveListEntries).CollectionChanged
                 += ScalingPlacementPresetProviderActivePresets_CollectionChanged;
 
             ScalingPercentages = new ObservableCollection<string>();
@@ -1452,14 +1452,14 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
         public override void Cleanup()
         {
             //Remote the handlers the other way around the direction the messages are "sended" and "registered"
-            _scalingPlacementPresetProvider.ActiveListEntries.CollectionChanged -=
+            ((INotifyCollectionChanged)_scalingPlacementPresetProvider.ActiveListEntries).CollectionChanged -=
                     ScalingPlacementPresetProviderActivePresets_CollectionChanged;
 
             // Only the page size subscription is guarded, so the preset provider's list must still
             // be non-null when Cleanup runs.
             if (_pageSizeProvider != null && _pageSizeProvider.PageSizeHelperProvider.ActiveListEntries != null)
             {
-                _pageSizeProvider.PageSizeHelperProvider.ActiveListEntries.CollectionChanged -=
+                ((INotifyCollectionChanged)_pageSizeProvider.PageSizeHelperProvider.ActiveListEntries).CollectionChanged -=
                     PageSizeProvider_ActivePageSizesCollectionChanged;
             }
 

@@ -301,7 +301,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                 _connectionController.TrySendWakeOnLanPacket(connectionSetting);
                 var connected = _connectionController.IsAlive(connectionSetting);
 
-                var version = connected ? LantavoSnmpHelper.GetHostVersion(connectionSetting.ServerHost) : null;
+                var version = connected ? LantavoSnmpHelper.GetHostVersion(connectionSetting.ServerHost, "public") : null;
                 if (string.IsNullOrWhiteSpace(version))
                 {
                   var title = LantavoLocalization.CurrentCulture.Culture.GetLocalizedStringForKey("_EditorString_VersionCheckNotpossible");

@@ -11,7 +11,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
   /// <summary>
   /// Statische Helfer-Klasse für die Ermittlung von konsistenten <see cref="LantavoUnitaryJobPage"/>-Eigenschaften
   /// </summary>
-  public static class LantavoUnitaryJobPageHelperStatic
+  public static partial class LantavoUnitaryJobPageHelperStatic
   {
     /// <summary>
     /// Ermittelt die einheitliche <see cref="LantavoMirroring"/>

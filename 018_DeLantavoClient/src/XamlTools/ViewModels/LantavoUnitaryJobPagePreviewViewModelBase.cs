@@ -184,7 +184,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                 {
                     // The job info may be null. In that case the warning is still shown, but the
                     // "whole job" answer cannot be stored.
-                    ILantavoClientJobInfoReadOnly clientJobInfo = _jobItemsController.GetJobInfoOrNullByJobId(jobPage.JobItem.Id);
+                    ILantavoClientJobInfoReadOnly clientJobInfo = _jobItemsController.GetJobInfoOrNullByKey(jobPage.JobItem.JobKey);
                     if (!string.IsNullOrEmpty(jobPage.MissingLocalFonts) && !jobPage.MissingLocalFontsSeen
                         && !_clientSettingController.ClientSetting.SuppressMissingFontsWarning)
                     {
@@ -1218,19 +1218,19 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             {
                 switch (e.PropertyName)
                 {
-                    case nameof(LantavoClientSetting.UsePrintQualityFilter):
+                    case nameof(LantavoWpfClientSettingBase.UsePrintQualityFilter):
                         UsePrintQualitySetting = _clientSettingController.ClientSetting.UsePrintQualityFilter;
                         break;
-                    case nameof(LantavoClientSetting.UseStampFilter):
+                    case nameof(LantavoWpfClientSettingBase.UseStampFilter):
                         UseStampSetting = _clientSettingController.ClientSetting.UseStampFilter;
                         break;
-                    case nameof(LantavoClientSetting.UseHpglFilter):
+                    case nameof(LantavoWpfClientSettingBase.UseHpglFilter):
                         UseHpglSetting = _clientSettingController.ClientSetting.UseHpglFilter;
                         break;
-                    case nameof(LantavoClientSetting.UsePsFilter):
+                    case nameof(LantavoWpfClientSettingBase.UsePsFilter):
                         UsePsSetting = _clientSettingController.ClientSetting.UsePsFilter;
                         break;
-                    case nameof(LantavoClientSetting.UseScanQualityFilter):
+                    case nameof(LantavoWpfClientSettingBase.UseScanQualityFilter):
                         UseScanQualitySetting = _clientSettingController.ClientSetting.UseScanQualityFilter;
                         break;
                     case UseScannerIccPropertyName:
@@ -1336,12 +1336,12 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             {
                 switch (e.PropertyName)
                 {
-                    case nameof(LantavoScalingPlacement.OutputAnchorRoll):
-                    case nameof(LantavoScalingPlacement.OutputImageSize):
+                    case nameof(LantavoScalingPlacementSetting.OutputAnchorRoll):
+                    case nameof(LantavoScalingPlacementSetting.OutputImageSize):
                         // The anchor side and the image width are the inputs of AdjustRollSpaces.
                         AdjustRollSpaces();
                         break;
-                    case nameof(LantavoScalingPlacement.OutputRotation):
+                    case nameof(LantavoScalingPlacementSetting.OutputRotation):
                         await SendWithDelay(UpdateSettingObjects, DELAY_AFTER_UNITARY_PROPERTY_CHANGED).ConfigureAwait(true);
                         break;
                 }

@@ -217,7 +217,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels {
                                     UnitaryJobPage.UpdateAsync(LantavoJobChangeCategory.UnitaryActive).WaitNot();
                                     // The item id falls back to -1 when any link from panel to job
                                     // item is missing.
-                                    WeakReferenceMessenger.Default.Send(new LantavoUpdateViewModelJobMessageObject(ModelJobPanel?.JobArea?.JobPage?.JobFile?.JobItem?.Id ?? -1, LantavoJobChangeCategory.UnitaryActive, LantavoJobChangeRange.Any));
+                                    WeakReferenceMessenger.Default.Send(new LantavoUpdateViewModelJobMessageObject(ModelJobPanel?.JobArea?.JobPage?.JobFile?.JobItem?.JobKey ?? Guid.Empty, LantavoJobChangeCategory.UnitaryActive, LantavoJobChangeRange.Any));
                                 });
                             }
                         }

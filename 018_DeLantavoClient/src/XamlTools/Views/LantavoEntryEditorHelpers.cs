@@ -55,6 +55,23 @@ namespace De.Lantavo.Client.XamlTools.Views
             return FieldInfoBase(groupingOrderNumber, resourceKey, bindingConstructor, LantavoNewToolsPortable.GetMemberName<TEntry, T1>(expression1), LantavoNewToolsPortable.GetMemberName<TEntry, T2>(expression2), LantavoNewToolsPortable.GetMemberName<TEntry, T3>(expression3));
         }
 
+        // Overloads with named levels, as the scan quality, stamp and scaling/placement editors call
+        // them. The grid is read-only (AllowEdit false), so isEditable only documents the column.
+        protected static FieldInfo FieldInfo<T1>(bool isEditable, Expression<Func<TEntry, T1>> firstLevelPropertyExpression, Func<string, BindingBase> createBindingForXamlFile = null)
+        {
+            return FieldInfo<T1>(0, null, createBindingForXamlFile, firstLevelPropertyExpression);
+        }
+
+        protected static FieldInfo FieldInfo<T1, T2>(bool isEditable, Expression<Func<TEntry, T1>> firstLevelPropertyExpression, Expression<Func<TEntry, T2>> secondLevelPropertyExpression, Func<string, BindingBase> createBindingForXamlFile = null)
+        {
+            return FieldInfo<T1, T2>(0, null, createBindingForXamlFile, firstLevelPropertyExpression, secondLevelPropertyExpression);
+        }
+
+        protected static FieldInfo FieldInfo<T1, T2, T3>(bool isEditable, Expression<Func<TEntry, T1>> firstLevelPropertyExpression, Expression<Func<TEntry, T2>> secondLevelPropertyExpression, Expression<Func<TEntry, T3>> thirdLevelPropertyExpression, Func<string, BindingBase> createBindingForXamlFile = null)
+        {
+            return FieldInfo<T1, T2, T3>(0, null, createBindingForXamlFile, firstLevelPropertyExpression, secondLevelPropertyExpression, thirdLevelPropertyExpression);
+        }
+
         protected static FieldInfo FieldInfo<T1,T2,T3,T4>(byte groupingOrderNumber, string resourceKey, Func<string, BindingBase> bindingConstructor, Expression<Func<TEntry, T1>> expression1, Expression<Func<TEntry, T2>> expression2, Expression<Func<TEntry, T3>> expression3, Expression<Func<TEntry, T4>> expression4)
         {
             return FieldInfoBase(groupingOrderNumber, resourceKey, bindingConstructor, LantavoNewToolsPortable.GetMemberName<TEntry, T1>(expression1), LantavoNewToolsPortable.GetMemberName<TEntry, T2>(expression2), LantavoNewToolsPortable.GetMemberName<TEntry, T3>(expression3), LantavoNewToolsPortable.GetMemberName<TEntry, T4>(expression4));
@@ -75,8 +92,8 @@ namespace De.Lantavo.Client.XamlTools.Views
     /// </summary>
     public abstract class LantavoEntryEditorWithTypeAndNameCore<TEntry> : LantavoEntryEditorCore<TEntry> where TEntry : ILantavoIdAndTagType
     {
-        protected LantavoEntryEditorWithTypeAndNameCore(string titleLocalizationKey, string name, FieldLayout layout)
-            : base(titleLocalizationKey, name, layout)
+        protected LantavoEntryEditorWithTypeAndNameCore(string resourceKeyForTitle, string entryTypeName, FieldLayout dataGridFieldLayout)
+            : base(resourceKeyForTitle, entryTypeName, dataGridFieldLayout)
         {
         }
                 

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Data;
 using De.Lantavo.Client.Common.Converters;
 using De.Lantavo.Common;
+using De.Lantavo.Common.Model;
 
 namespace De.Lantavo.Common.Localization
 {
