@@ -7,7 +7,7 @@ namespace De.Lantavo.Client.Common
     /// <summary>
     /// One choice of feeder and media size of the host printer, as offered to the user.
     /// </summary>
-    public sealed partial class LantavoRollSizeInfoHelper : INotifyPropertyChanged
+    public sealed partial class LantavoRollSizeInfoHelper : INotifyPropertyChanged, IComparable<LantavoRollSizeInfoHelper>
     {
         /// <summary>A feeder without a size of its own, such as the automatic selection.</summary>
         public LantavoRollSizeInfoHelper(LantavoFeederType feederType, string displayName)
@@ -56,6 +56,23 @@ namespace De.Lantavo.Client.Common
         }
 
         public override string ToString() => DisplayName;
+
+        /// <summary>
+        /// The menu order (feeder, then width and height); equal only for the same size of the same
+        /// feeder, which is how the sorted menu lists find the entry to update.
+        /// </summary>
+        public int CompareTo(LantavoRollSizeInfoHelper other)
+        {
+            if (other == null)
+            {
+                return 1;
+            }
+            int result = FeederType.CompareTo(other.FeederType);
+            if (result == 0) result = FeederMediaSizeWidth.CompareTo(other.FeederMediaSizeWidth);
+            if (result == 0) result = FeederMediaSizeHeight.CompareTo(other.FeederMediaSizeHeight);
+            if (result == 0) result = FeederMediaSizeId.CompareTo(other.FeederMediaSizeId);
+            return result;
+        }
 
         public event PropertyChangedEventHandler PropertyChanged;
 

@@ -266,14 +266,14 @@ namespace De.Lantavo.Common.Model
     }
 
     [DataContract]
-    public class LantavoDitherParameterMetaInfoInt
+    public class LantavoDitherParameterMetaInfoInt : LantavoDitherParameterMetaInfo
     {
         [DataMember] public int MinimumValue { get; set; }
         [DataMember] public int MaximumValue { get; set; }
     }
 
     [DataContract]
-    public class LantavoDitherParameterMetaInfoFloat
+    public class LantavoDitherParameterMetaInfoFloat : LantavoDitherParameterMetaInfo
     {
         [DataMember] public double MinimumValue { get; set; }
         [DataMember] public double MaximumValue { get; set; }
@@ -283,7 +283,7 @@ namespace De.Lantavo.Common.Model
     /// Allowed ranges of a per-colour value: one for the colours, one for black.
     /// </summary>
     [DataContract]
-    public class LantavoDitherParameterMetaInfoColor
+    public class LantavoDitherParameterMetaInfoColor : LantavoDitherParameterMetaInfo
     {
         [DataMember] public double ColorMinimumValue { get; set; }
         [DataMember] public double ColorMaximumValue { get; set; }

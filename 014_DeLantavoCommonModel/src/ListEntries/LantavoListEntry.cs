@@ -6,7 +6,7 @@ using System.Runtime.Serialization;
 namespace De.Lantavo.Common.Model
 {
     /// <summary>An entry of a preset list (id, name, visibility, owner).</summary>
-    public interface ILantavoListEntry : ILantavoIdAndTagType, INotifyPropertyChanged
+    public interface ILantavoListEntry : ILantavoIdAndTagType, INotifyPropertyChanged, ILantavoLocalizedDisplayName
     {
         new int Id { get; set; }
         string DisplayName { get; set; }
