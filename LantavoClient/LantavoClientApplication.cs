@@ -79,6 +79,17 @@ namespace De.Lantavo.Client.RichClient
             typeof(ILantavoListEntryProvider<LantavoFileFormatOutputPreset>),
         };
 
+        /// <summary>The resource dictionaries of 018 (VelbeNia) whose keys the views and editors look up.</summary>
+        private static readonly string[] _resourceDictionaries =
+        {
+            "/VelbeNia;component/views/resource/kcswpfwindowresourcedictionary.xaml",
+            "/VelbeNia;component/views/resource/scpentryeditorresourcedictionary.xaml",
+            "/VelbeNia;component/resources/scpcomboeditorresourcedictionary.xaml",
+            "/VelbeNia;component/resources/scppagecopieseditorresourcedictionary.xaml",
+            "/VelbeNia;component/resources/scppageanchoreditorresourcedictionary.xaml",
+            "/VelbeNia;component/resources/scpanonymizingtexteditorresourcedictionary.xaml",
+        };
+
         /// <summary>The composed client; set by HandleStartupAsync before the main window is created.</summary>
         public static IKernel Kernel { get; private set; }
 
@@ -93,6 +104,9 @@ namespace De.Lantavo.Client.RichClient
             TryCreateMutex(typeof(LantavoClientApplication).Assembly, null);
 
             LantavoClientApplication application = new LantavoClientApplication();
+            // The editors look their styles and templates up in the application resources.
+            foreach (string dictionary in _resourceDictionaries)
+                application.Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri(dictionary, UriKind.Relative) });
             application.Exit += Application_Exit;
             return application.Run();
         }
