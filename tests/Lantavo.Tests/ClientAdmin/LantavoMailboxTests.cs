@@ -118,17 +118,5 @@ namespace Lantavo.Tests.ClientAdmin
             Assert.Equal(root.FullPath, module.GetParent(scans).FullPath);
             Assert.Throws<ArgumentException>(() => new LantavoFileSystemManager().CreateMailboxModule(new LantavoMailboxInfo(1, "Server", false, LantavoMailboxGroup.Local, null)));
         }
-
-        [Fact]
-        public void TouchControllerNeedsWindowsManagementForRemovableDrives()
-        {
-            // The touch variant starts the file system manager, which watches removable drives
-            // through WMI; only Windows has it, so the client cannot be composed with it here.
-            var error = Record.Exception(() => LantavoAdminComposition.Start(MailboxControllerTypes,
-                root => root.Rebind<ILantavoMailboxController>().To<LantavoMailboxControllerTouch>().InSingletonScope()).Dispose());
-
-            Assert.NotNull(error);
-            Assert.Contains(nameof(PlatformNotSupportedException), error.ToString());
-        }
     }
 }

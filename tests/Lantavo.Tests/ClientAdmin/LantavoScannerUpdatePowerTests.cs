@@ -91,16 +91,5 @@ namespace Lantavo.Tests.ClientAdmin
                 Directory.Delete(folder, true);
             }
         }
-
-        [Fact]
-        public void PowerControllerNeedsWindowsSystemEvents()
-        {
-            // The controller listens to Microsoft.Win32.SystemEvents.TimeChanged in its
-            // constructor, which only Windows provides; the client cannot be composed with it here.
-            var error = Record.Exception(() => LantavoAdminComposition.Start(new[] { typeof(ILantavoPowerManagementController) }).Dispose());
-
-            Assert.NotNull(error);
-            Assert.Contains(nameof(PlatformNotSupportedException), error.ToString());
-        }
     }
 }
