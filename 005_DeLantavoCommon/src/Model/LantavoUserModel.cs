@@ -74,10 +74,10 @@ namespace De.Lantavo.Common.Model
                 && IsActive == other.IsActive
                 && IsDeleted == other.IsDeleted
                 && Password == other.Password
-                && SameBytes(ServerAuthenticationSecret, other.ServerAuthenticationSecret)
-                && SameBytes(ServerAuthenticationSalt, other.ServerAuthenticationSalt)
-                && SameBytes(ClientAuthenticationSecret, other.ClientAuthenticationSecret)
-                && SameBytes(ClientAuthenticationSalt, other.ClientAuthenticationSalt);
+                && LantavoNewToolsPortable.ArraysEqual(ServerAuthenticationSecret, other.ServerAuthenticationSecret)
+                && LantavoNewToolsPortable.ArraysEqual(ServerAuthenticationSalt, other.ServerAuthenticationSalt)
+                && LantavoNewToolsPortable.ArraysEqual(ClientAuthenticationSecret, other.ClientAuthenticationSecret)
+                && LantavoNewToolsPortable.ArraysEqual(ClientAuthenticationSalt, other.ClientAuthenticationSalt);
         }
 
         protected void SecuredCopyContentFrom(LantavoPasswordAccountingBase other, bool ignoreId)
@@ -91,12 +91,6 @@ namespace De.Lantavo.Common.Model
             ServerAuthenticationSalt = other.ServerAuthenticationSalt?.ToArray();
             ClientAuthenticationSecret = other.ClientAuthenticationSecret?.ToArray();
             ClientAuthenticationSalt = other.ClientAuthenticationSalt?.ToArray();
-        }
-
-        private static bool SameBytes(byte[] left, byte[] right)
-        {
-            if (left == null || right == null) return left == right;
-            return left.SequenceEqual(right);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
