@@ -7,7 +7,7 @@ using Ninject;
 namespace De.Lantavo.Client.RichClient
 {
     /// <summary>
-    /// The main window shell: the server connection control and the log-on button above, the
+    /// The main window shell: the server connection control and the log-on area above, the
     /// pending-queue status below. Its view models come from the kernel the application composed
     /// before creating it. The ribbon's view model is kept for the ribbon (018 has no ribbon
     /// view); it applies the stored culture and units.
@@ -24,7 +24,7 @@ namespace De.Lantavo.Client.RichClient
             this.DataContext = kernel.Get<LantavoAppMainViewModel>();
             this.ctlServerConnection.DataContext = kernel.Get<LantavoServerConnectionViewModel>();
             this.RibbonViewModel = kernel.Get<LantavoMainRibbonControlViewModel>();
-            this.btnLogOn.Content = SolraNia.Language.Button_LogOn_Label;
+            this.pnlLogOn.DataContext = kernel.Get<LantavoLogOnViewModel>();
             this.Closed += this.This_Closed;
         }
 
@@ -33,16 +33,6 @@ namespace De.Lantavo.Client.RichClient
         private void This_Closed(object sender, System.EventArgs e)
         {
             this.RibbonViewModel.Cleanup();
-        }
-
-        private void BtnLogOn_Click(object sender, RoutedEventArgs e)
-        {
-            LantavoUserLogOnWindow logOnWindow = new LantavoUserLogOnWindow
-            {
-                Owner = this,
-                DataContext = LantavoClientApplication.Kernel.Get<LantavoUserLogOnWindowViewModel>()
-            };
-            logOnWindow.ShowDialog();
         }
     }
 }

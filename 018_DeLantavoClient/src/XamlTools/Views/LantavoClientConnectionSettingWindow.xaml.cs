@@ -9,6 +9,7 @@ namespace De.Lantavo.Client.XamlTools.Views
     using De.Lantavo.Client.Common.Resources;
     using De.Lantavo.Client.Common.Tools;
     using De.Lantavo.Client.Common;
+    using De.Lantavo.Client.XamlTools.ViewModels;
 
     /// <summary>
     /// Interaktionslogik für LantavoClientConnectionSettingWindow.xaml
@@ -24,6 +25,21 @@ namespace De.Lantavo.Client.XamlTools.Views
             this.InitializeComponent();
         }
         
+        /// <summary>
+        /// Shows the window modally: the window view model as its data context, the connection
+        /// setting control view model (given its setting by the caller) as the control's. Returns
+        /// when the window is closed.
+        /// </summary>
+        public static bool? ShowDialog(Window owner, LantavoClientConnectionSettingWindowViewModel windowViewModel, LantavoControlViewModel connectionSettingViewModel)
+        {
+            var window = new LantavoClientConnectionSettingWindow
+            {
+                Owner = owner,
+                DataContext = windowViewModel
+            };
+            window.usrcClientConnectionSetting.DataContext = connectionSettingViewModel;
+            return window.ShowDialog();
+        }
         
     }
 }
