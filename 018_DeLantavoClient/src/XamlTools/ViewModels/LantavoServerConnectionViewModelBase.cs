@@ -145,6 +145,8 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
       {
         if (UpdateSelectedConnectionSettings())
           OnPropertyChanged(SelectedConnectionSettingPropertyName);
+        // Which setting may be deleted depends on the active one.
+        _deleteConnectionCommand?.NotifyCanExecuteChanged();
       }
       catch (Exception ex)
       {
