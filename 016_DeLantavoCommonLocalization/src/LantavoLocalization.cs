@@ -572,6 +572,8 @@ namespace De.Lantavo.Common.Localization
                 // Enum.GetName returns null for values without a name, such as combined flags or
                 // undefined numbers. Those cases are handled below.
                 enumName = Enum.GetName(enumType, enumerator);
+                // A value with several names (aliases) takes the name that has a resource key.
+                enumName = Enum.GetNames(enumType).FirstOrDefault(n => enumerator.Equals(Enum.Parse(enumType, n)) && _invariantLocalizedObjects.ContainsKey(ComposeResourceKey(enumType, n, purpose, context))) ?? enumName;
             }
             catch (ArgumentException e)
             {

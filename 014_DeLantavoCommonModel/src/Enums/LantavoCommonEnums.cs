@@ -80,8 +80,8 @@ namespace De.Lantavo.Common
         Rotate180 = Rotation180, R180 = Rotation180, Rot180 = Rotation180,
         Rotate270 = Rotation270, R270 = Rotation270, Rot90ccw = Rotation270, MinusNinety = Rotation270, Rotate270Degrees = Rotation270, Left = Rotation270,
         r0 = Rotation0, r90 = Rotation90, r180 = Rotation180, r270 = Rotation270,
-        RotateAutomatic = Auto,
-        RotateNone = NoRotation, DeviceDefault = NoRotation,
+        RotateAutomatic = Auto, Automatic = Auto,
+        RotateNone = NoRotation, DeviceDefault = NoRotation, RotateNo = NoRotation,
         Undefined = ToBeDefined,
     }
 

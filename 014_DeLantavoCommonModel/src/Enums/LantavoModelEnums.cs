@@ -52,7 +52,7 @@ namespace De.Lantavo.Common.Model
         [EnumMember] Treated = 1L << 40,
         [EnumMember] Unfinished = 1L << 41,
 
-        Canceled = PrintCancelled,
+        None = Zero, Canceled = PrintCancelled,
     }
 
     [DataContract]
@@ -93,6 +93,7 @@ namespace De.Lantavo.Common.Model
         Grey = Grayscale, Gray = Grayscale, GrayScale = Grayscale,
         Bilevel = Black, BlackWhite = Black, Monochrome = Black,
         Colored = Color, Rgb = Color, ProcessColor = FourColor,
+        Automatic = Auto, Unknown = None,
     }
 
     [Flags]
@@ -412,7 +413,8 @@ namespace De.Lantavo.Common.Model
         [EnumMember] BottomMiddle = 8,
         [EnumMember] BottomRight = 9,
 
-        None = Undefined,
+        None = Undefined, Unknown = Undefined,
+        TopCenter = TopMiddle, CenterLeft = MiddleLeft, CenterRight = MiddleRight, BottomCenter = BottomMiddle,
         NorthWest = TopLeft, North = TopMiddle, Top = TopMiddle, NorthEast = TopRight,
         West = MiddleLeft, Left = MiddleLeft, Center = MiddleMiddle, East = MiddleRight, Right = MiddleRight,
         SouthWest = BottomLeft, South = BottomMiddle, Bottom = BottomMiddle, SouthEast = BottomRight,

@@ -103,5 +103,7 @@ namespace De.Lantavo.Common
         [EnumMember] NorthEast = 2,
         [EnumMember] SouthWest = 3,
         [EnumMember] SouthEast = 4,
+
+        Unknown = None, TopLeft = NorthWest, TopRight = NorthEast, BottomLeft = SouthWest, BottomRight = SouthEast,
     }
 }

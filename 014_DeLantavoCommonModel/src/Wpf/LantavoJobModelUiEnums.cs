@@ -21,7 +21,8 @@ namespace De.Lantavo.Common
         [EnumMember] ToMaximum = 8,
         [EnumMember] Undefined = 9,
 
-        ShortEdge = ByShortEdge,
+        ShortEdge = ByShortEdge, Unknown = None,
+        ScaleByFactor = ByFactor, ScaleByWidth = ByWidth, ScaleByHeight = ByHeight, ScaleByShortEdge = ByShortEdge, ScaleByLongEdge = ByLongEdge, ScaleToPage = ToPage, ScaleToMaximum = ToMaximum,
     }
 }
 

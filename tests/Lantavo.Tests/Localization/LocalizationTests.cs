@@ -1,7 +1,9 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using De.Lantavo.Common;
 using De.Lantavo.Common.Localization;
+using De.Lantavo.Common.Model;
 using Xunit;
 
 namespace Lantavo.Tests.Localization
@@ -31,6 +33,19 @@ namespace Lantavo.Tests.Localization
         public void EnumKeyDropsTheWholeProductPrefix()
         {
             Assert.Equal("LocalizationButton_Cancel_Name", LantavoLocalization.GetResourceKeyForEnum(LantavoLocalizationButton.Cancel, LantavoLocalizationPurpose.Name, LantavoLocalizationContext.General));
+        }
+
+        [Fact]
+        public void EveryValueOfTheEnumsShownByNameHasItsText()
+        {
+            // Values with several names (aliases) take the name that has a resource key.
+            var shownByName = new[] { typeof(LantavoRotation), typeof(LantavoScaleBy), typeof(LantavoColorMode), typeof(LantavoProcessingStatuses), typeof(LantavoAnchorPage), typeof(LantavoAnchorRoll), typeof(LantavoCorner), typeof(LantavoColorManagementColorSpace) };
+            var missing = shownByName.SelectMany(t => Enum.GetValues(t).Cast<Enum>())
+                .SelectMany(v => new[] { English, German }.Select(c => c.GetLocalizedStringForEnum(v, LantavoLocalizationPurpose.Name, LantavoLocalizationContext.General)))
+                .Where(text => text.StartsWith("Key: ", StringComparison.Ordinal)).ToList();
+            Assert.Empty(missing);
+            Assert.Equal("Rotate90", English.GetLocalizedStringForEnum(LantavoRotation.Rotation90, LantavoLocalizationPurpose.Name, LantavoLocalizationContext.General));
+            Assert.Equal("Automatisch", German.GetLocalizedStringForEnum(LantavoRotation.Auto, LantavoLocalizationPurpose.Name, LantavoLocalizationContext.General));
         }
 
         [Fact]
