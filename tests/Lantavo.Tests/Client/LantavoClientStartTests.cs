@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
@@ -72,8 +73,11 @@ namespace Lantavo.Tests.Client
 
             await server.DisposeAsync();
 
+            Tuple<string, object[]> status = null;
             Assert.True(LantavoClientComposition.WaitFor(() => !connection.IsLoggedOn && connection.ConnectionAttemptCounter >= 2
-                                                               && connection.ServerStatusTextTuple?.Item1 == "ServerStatus_Disconnected_Format"));
+                                                               && (status = connection.ServerStatusTextTuple)?.Item1 == "ServerStatus_Disconnected_Format"));
+            // The status text takes the arguments the controller passes with it (none here).
+            Assert.Equal("Disconnected", CultureInfo.GetCultureInfo("en").GetLocalizedStringForFormatKey(status.Item1, status.Item2));
         }
 
         [Fact]
