@@ -290,8 +290,7 @@ namespace De.Lantavo.Common
             lock (_syncLogFile)
             {
                 // With backup, the file is first moved to a name stamped with its last write time;
-                // if that move fails, for example because a history file from the same second
-                // exists, the delete below removes the content anyway.
+                // if that move fails, the delete below removes the content anyway.
                 if (backup && File.Exists(logFilePath))
                 {
                     // (2012.09.19, 1.2.5.0) Implement historization also for log file archive.

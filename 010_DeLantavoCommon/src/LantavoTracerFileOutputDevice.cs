@@ -24,8 +24,8 @@ namespace De.Lantavo.Common
 
         /// <summary>
         /// These two must stay in step: each digit of the format maps to one '?', so the mask finds
-        /// exactly the names GetHistoryFileName produces. With one-second resolution, two rotations
-        /// in the same second produce the same history name.
+        /// exactly the names GetHistoryFileName produces. With one-second resolution, a second
+        /// rotation in the same second takes the next free second.
         /// </summary>
         private const String _historyAppendageFormatOfDateTime = "yyyy-MM-dd-HH-mm-ss";
         private const String _historyAppendagePatternForSearch = "????-??-??-??-??-??";
@@ -187,9 +187,15 @@ namespace De.Lantavo.Common
         public static String GetHistoryFileName(String fileName)
         {
             // Uses the file's last write time in local time, not the current time, so the name
-            // reflects when its content ended.
-            String timeStamp = File.GetLastWriteTime(fileName).ToString(_historyAppendageFormatOfDateTime, CultureInfo.InvariantCulture);
-            return LantavoTracer.GetAdjustedFileName(fileName, timeStamp);
+            // reflects when its content ended; a name already taken moves on to the next second.
+            DateTime lastWriteTime = File.GetLastWriteTime(fileName);
+            String historyFileName;
+            while (File.Exists(historyFileName = LantavoTracer.GetAdjustedFileName(fileName, lastWriteTime.ToString(_historyAppendageFormatOfDateTime, CultureInfo.InvariantCulture))))
+            {
+                lastWriteTime = lastWriteTime.AddSeconds(1);
+            }
+
+            return historyFileName;
         }
 
         #endregion

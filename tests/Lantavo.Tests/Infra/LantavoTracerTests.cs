@@ -102,16 +102,23 @@ namespace Lantavo.Tests.Infra
             LantavoTracer.Initialize(null, Config(("File", "FILENAME=" + file + ";MAXFILESIZE=200;HISTORYFILEMAXCOUNT=2")));
             LantavoTracer.TraceInfo(new string('x', 200));
             LantavoTracer.TraceInfo("second");
+            // Rotates again within the same second.
+            LantavoTracer.TraceInfo(new string('y', 200));
+            LantavoTracer.TraceInfo("third");
             LantavoTracer.Shutdown();
 
             var history = Directory.GetFiles(_directory, "rot_*.log").Select(Path.GetFileName).OrderBy(x => x).ToList();
-            // Two oldest removed on open; the previous run and the first rotation are kept too.
+            // Two oldest removed on open; the previous run and both rotations are kept too.
             Assert.DoesNotContain("rot_2020-01-01-00-00-00.log", history);
             Assert.DoesNotContain("rot_2020-01-02-00-00-00.log", history);
             Assert.Contains("rot_2021-05-06-07-08-09.log", history);
             Assert.Equal("previous run", File.ReadAllText(Path.Combine(_directory, "rot_2021-05-06-07-08-09.log")));
-            Assert.Equal(4, history.Count);
-            Assert.EndsWith("second", File.ReadAllLines(file).Single());
+            Assert.Equal(5, history.Count);
+            Assert.EndsWith("third", File.ReadAllLines(file).Single());
+            // No line is lost when the file rotates twice in a second.
+            var lines = Directory.GetFiles(_directory, "rot_*.log").SelectMany(File.ReadAllLines).ToList();
+            Assert.Contains(lines, l => l.EndsWith("second", StringComparison.Ordinal));
+            Assert.Contains(lines, l => l.EndsWith(new string('y', 200), StringComparison.Ordinal));
         }
     }
 }
