@@ -672,7 +672,7 @@ namespace De.Lantavo.Mailbox
             {
                 result = new LantavoGetParentResult(backendResult.Item1, backendResult.Item3);
             }
-            SaveAuthenticatedStatus(result != null);
+            SaveAuthenticatedStatus(result.Error == null);
             return result;
         }
 
@@ -958,7 +958,7 @@ namespace De.Lantavo.Mailbox
             {
                 result = new LantavoGetChildrenResult(backendResult.Item1, backendResult.Item3);
             }
-            SaveAuthenticatedStatus(result != null);
+            SaveAuthenticatedStatus(result.Error == null);
             return result;
         }
 
@@ -985,8 +985,9 @@ namespace De.Lantavo.Mailbox
                             task.Start();
                             // Waiting here before taking the next task is what serialises the
                             // requests. Cancellation only stops this wait, not the task that is
-                            // already running.
-                            task.Wait(_consumerCancellationToken.Token);
+                            // already running. A faulted request reports its error through its
+                            // own task; WaitAny does not rethrow it, so the queue goes on.
+                            Task.WaitAny(new[] { task }, _consumerCancellationToken.Token);
                         }
                     }
                     catch (OperationCanceledException)

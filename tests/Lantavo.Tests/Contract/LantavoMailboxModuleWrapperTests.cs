@@ -82,7 +82,11 @@ namespace Lantavo.Tests.Contract
             public void UploadFile(LantavoMailboxRequest mailboxRequest) => throw new NotSupportedException();
             public void Initialize() => Initialized = true;
             public void EmptyMailbox() => Calls.Enqueue("EmptyMailbox");
-            public void DeleteMailbox() => Calls.Enqueue("DeleteMailbox");
+            public void DeleteMailbox()
+            {
+                Calls.Enqueue("DeleteMailbox");
+                throw new InvalidOperationException("mailbox in use");
+            }
             public Tuple<bool, Uri, LantavoMailboxError> TestConnection(LantavoMailboxRequest mailboxRequest) => Tuple.Create(true, (Uri)null, (LantavoMailboxError)null);
             public Tuple<bool, string, Uri, LantavoMailboxError, string, string, int> TestPath(LantavoMailboxRequest mailboxRequest) => throw new NotSupportedException();
             public bool ZipMailbox(string destinationArchiveName) => false;
@@ -99,15 +103,18 @@ namespace Lantavo.Tests.Contract
             using (var wrapper = new LantavoMailboxModuleWrapper(module, (id, request, url) => { }, (info, secret) => updates.Enqueue(Tuple.Create(info, secret)), 1000))
             {
                 var root = wrapper.GetRootAsync(Guid.NewGuid());
+                var delete = wrapper.DeleteMailboxAsync();
                 var children = wrapper.GetChildrenAsync(new LantavoFileInfoBasic(5, "/", 0, "Inbox"), Guid.NewGuid(), Request(LantavoMailboxRequestType.GetChildren));
                 var empty = wrapper.EmptyMailboxAsync();
 
                 Assert.True((await root).IsRoot);
-                var result = await children;
+                // A failed request reports its own error and the queue goes on.
+                Assert.Equal("mailbox in use", (await Assert.ThrowsAsync<InvalidOperationException>(() => delete)).Message);
+                var result = await children.WaitAsync(TimeSpan.FromSeconds(10));
                 Assert.Null(result.Error);
                 Assert.Equal("a.pdf", result.Children.Single().DisplayName);
-                await empty;
-                Assert.Equal(new[] { "GetRoot", "GetChildren", "EmptyMailbox" }, module.Calls);
+                await empty.WaitAsync(TimeSpan.FromSeconds(10));
+                Assert.Equal(new[] { "GetRoot", "DeleteMailbox", "GetChildren", "EmptyMailbox" }, module.Calls);
                 // A successful request marks the mailbox as logged on.
                 Assert.Contains(updates, u => !u.Item2 && u.Item1.Status.HasFlag(LantavoMailboxStatus.LogonOk));
             }
@@ -146,13 +153,17 @@ namespace Lantavo.Tests.Contract
         public async Task SignInWithoutAnswerTimesOut()
         {
             var module = new MemoryMailboxModule { NeedsSignIn = true };
-            using (var wrapper = new LantavoMailboxModuleWrapper(module, (id, request, url) => { }, (info, secret) => { }, 100))
+            module.MailboxInfo.Status |= LantavoMailboxStatus.LogonOk;
+            var updates = new ConcurrentQueue<LantavoMailboxInfo>();
+            using (var wrapper = new LantavoMailboxModuleWrapper(module, (id, request, url) => { }, (info, secret) => updates.Enqueue(info), 100))
             {
                 var result = await wrapper.GetParentAsync(new LantavoFileInfoBasic(5, "/a.pdf", 10, "a.pdf"), Guid.NewGuid(), Request(LantavoMailboxRequestType.GetParent));
 
                 Assert.Null(result.Parent);
                 Assert.Equal(LantavoMailboxErrorType.AuthenticationTimedOut, result.Error.ErrorType);
                 Assert.Equal(5, result.Error.MailboxId);
+                // A timed-out sign-in no longer counts as logged on.
+                Assert.False(updates.Single().Status.HasFlag(LantavoMailboxStatus.LogonOk));
             }
         }
 
@@ -160,14 +171,17 @@ namespace Lantavo.Tests.Contract
         public async Task FailedRequestReturnsTheBackendError()
         {
             var module = new MemoryMailboxModule { ChildrenError = new LantavoMailboxError(LantavoMailboxErrorType.NonSpecificConnectionError, "share offline", 5) };
-            using (var wrapper = new LantavoMailboxModuleWrapper(module, (id, request, url) => { }, (info, secret) => { }, 100))
+            module.MailboxInfo.Status |= LantavoMailboxStatus.LogonOk;
+            var updates = new ConcurrentQueue<LantavoMailboxInfo>();
+            using (var wrapper = new LantavoMailboxModuleWrapper(module, (id, request, url) => { }, (info, secret) => updates.Enqueue(info), 100))
             {
                 var result = await wrapper.GetChildrenAsync(new LantavoFileInfoBasic(5, "/", 0, "Inbox"), Guid.NewGuid(), Request(LantavoMailboxRequestType.GetChildren));
 
                 Assert.Null(result.Children);
                 Assert.Equal("share offline", result.Error.Message);
-                // A connection error is not retried.
+                // A connection error is not retried, and the mailbox no longer counts as logged on.
                 Assert.Single(module.Calls);
+                Assert.False(updates.Single().Status.HasFlag(LantavoMailboxStatus.LogonOk));
             }
         }
     }
