@@ -120,7 +120,12 @@ namespace De.Lantavo.Client.RichClient
                 LantavoWpfClientSettingBase.DefaultDirectoryName);
             LantavoClientNinjectModule<LantavoWpfClientSettingBase> module = new LantavoClientNinjectModule<LantavoWpfClientSettingBase>(
                 false, LantavoAccountingStorageKey.None, applicationDataPath,
-                root => root.Bind<ILantavoFeatureManager>().To<LantavoFeatureManager>().InSingletonScope(),
+                root =>
+                {
+                    root.Bind<ILantavoFeatureManager>().To<LantavoFeatureManager>().InSingletonScope();
+                    // The module binds no graphics engine; InitializeControllers starts this one.
+                    root.Rebind<ILantavoGraphicsEngineController>().To<LantavoGraphicsEngineController<LantavoWpfClientSettingBase>>().InSingletonScope();
+                },
                 _controllerTypes);
             LantavoClientApplication.Kernel = new StandardKernel(module);
             LantavoClientApplication.Kernel.InitializeControllers<LantavoWpfClientSettingBase>();

@@ -653,6 +653,24 @@ namespace De.Lantavo.Client.Common
             return false;
         }
 
+        /// <summary>
+        /// The placeholder image of the resources; null where GDI+ is missing (System.Drawing runs
+        /// on Windows only), so that the existence check decides the result as after a failed
+        /// save.
+        /// </summary>
+        private static System.Drawing.Bitmap Placeholder(Func<System.Drawing.Bitmap> resource)
+        {
+            try
+            {
+                return resource();
+            }
+            catch (TypeInitializationException e)
+            {
+                LantavoTracer.TraceExceptionMessageAndType(e);
+                return null;
+            }
+        }
+
         private string CheckOrCreateDefaultPreviewPath(LantavoStandardPreviewSize standardPreviewSize)
         {
             string defaultPreviewPath = DefaultPreviewFilePath(standardPreviewSize);
@@ -665,13 +683,13 @@ namespace De.Lantavo.Client.Common
             switch (standardPreviewSize)
             {
                 case LantavoStandardPreviewSize.Small:
-                    bmp = Resources.DefaultPreview_Small;
+                    bmp = Placeholder(() => Resources.DefaultPreview_Small);
                     break;
                 case LantavoStandardPreviewSize.Middle:
-                    bmp = Resources.DefaultPreview_Middle;
+                    bmp = Placeholder(() => Resources.DefaultPreview_Middle);
                     break;
                 case LantavoStandardPreviewSize.Large:
-                    bmp = Resources.DefaultPreview_Large;
+                    bmp = Placeholder(() => Resources.DefaultPreview_Large);
                     break;
                 // Sizes without a bundled image, including None, produce no file, and the method
                 // returns null.
@@ -716,13 +734,13 @@ namespace De.Lantavo.Client.Common
             switch (standardPreviewSize)
             {
                 case LantavoStandardPreviewSize.Small:
-                    bmp = Resources.ErrorPreview_Small;
+                    bmp = Placeholder(() => Resources.ErrorPreview_Small);
                     break;
                 case LantavoStandardPreviewSize.Middle:
-                    bmp = Resources.ErrorPreview_Middle;
+                    bmp = Placeholder(() => Resources.ErrorPreview_Middle);
                     break;
                 case LantavoStandardPreviewSize.Large:
-                    bmp = Resources.ErrorPreview_Large;
+                    bmp = Placeholder(() => Resources.ErrorPreview_Large);
                     break;
                 default:
                     bmp = null;

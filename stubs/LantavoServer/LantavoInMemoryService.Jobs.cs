@@ -364,6 +364,7 @@ namespace LantavoServer
                 CustomId = customId,
                 Category = interactionCategory,
                 FileInfo = fileInfoBasic,
+                DetectionOption = fileDetectionOption,
             };
             _interactions[interactionId] = interaction;
             var inPool = fileInfoBasic?.Fingerprint != null && _filePool.ContainsKey(fileInfoBasic.Fingerprint);
@@ -592,6 +593,7 @@ namespace LantavoServer
             public Guid? CustomId;
             public LantavoInteractionCategory Category;
             public LantavoFileInfoBasic FileInfo;
+            public LantavoFileDetectionOption DetectionOption;
             public MemoryStream Data = new MemoryStream();
             public byte[] Outgoing;
         }
@@ -610,12 +612,16 @@ namespace LantavoServer
 
         private static bool IsInspection(LantavoInteractionCategory category)
         {
-            return category == LantavoInteractionCategory.FileInspection || category == LantavoInteractionCategory.FileExtendedInspection;
+            return category == LantavoInteractionCategory.FileInspection || category == LantavoInteractionCategory.FileExtendedInspection || IsClientInspection(category);
         }
 
         /// <summary>Hands the inspected file to the job it was added to.</summary>
         private void FinishIncomingFile(Guid interactionId, StandInInteraction interaction, string fingerprint)
         {
+            if (RequestClientDetection(interactionId, interaction, fingerprint))
+            {
+                return;
+            }
             if (!IsInspection(interaction.Category))
             {
                 _interactions.TryRemove(interactionId, out _);

@@ -1,0 +1,178 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using De.Lantavo.Client.Common;
+using De.Lantavo.Client.Common.Controllers;
+using De.Lantavo.Common;
+using De.Lantavo.Common.Model;
+using De.Lantavo.GraphicsEngine;
+using Lantavo.Tests.Client;
+using Lantavo.Tests.ClientAdmin;
+using Ninject;
+using Xunit;
+
+namespace Lantavo.Tests.ClientJobs
+{
+    /// <summary>
+    /// The client's local graphics engine, handed in through the module's additionalLoad as the
+    /// program does and started by InitializeControllers from the stand-in worker in
+    /// GraphicsEngine/: file and page details of the files it takes, previews and tile previews,
+    /// cancel.
+    /// </summary>
+    [Collection(LantavoClientCollection.Name)]
+    public sealed class LantavoLocalGraphicsEngineTests
+    {
+        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
+
+        [Fact]
+        public async Task FilesTheEngineTakesGetTheirDetailsFromItOthersFromTheServer()
+        {
+            await using var server = await LantavoJobsComposition.StartServerAsync();
+            using var kernel = Start();
+            var engine = kernel.Get<ILantavoGraphicsEngineController>();
+            var jobs = kernel.Get<ILantavoJobItemsController>();
+            var key = Guid.NewGuid();
+            var jobItem = await jobs.ConstructNewJobItemAsync(key, LantavoJobTypes.Printing);
+
+            // The engine started; it has no version record, so the log-on asked the server for it.
+            Assert.True(engine.GraphicsEngineProvider.Initialized);
+            Assert.True(LantavoClientComposition.WaitFor(() => server.Service().GraphicsEngineDownloadRequests.Count == 1));
+
+            var postScript = WritePostScript("Poster.ps", 3);
+            var pdf = LantavoJobsComposition.WritePdf("Plan.pdf", (612, 792), (792, 1224));
+            await jobs.TriggerAddFilesToJobItemAsync(key, LantavoJobTypes.None, jobs.CreateFileInfosFromFilePaths(new[] { postScript, pdf }), null, null);
+            Assert.True(LantavoClientComposition.WaitFor(() => jobItem.JobFiles.Count == 2 && jobItem.JobFiles.All(x => x.PreparationStatus == LantavoPreparationStatuses.Finished)));
+
+            // The server would make one page of a PostScript file; the engine found its three A4 pages.
+            var postScriptDetail = jobItem.JobFiles.Single(x => x.DisplayName == "Poster.ps").FileDetail;
+            Assert.Equal(LantavoFileType.Ps, postScriptDetail.FileType);
+            Assert.Equal(3, postScriptDetail.TotalNumberOfPages);
+            Assert.Equal(297.0, postScriptDetail.PageDetails[2].Size.Height, 1);
+            var pdfDetail = jobItem.JobFiles.Single(x => x.DisplayName == "Plan.pdf").FileDetail;
+            Assert.Equal(LantavoFileType.Pdf, pdfDetail.FileType);
+            Assert.Equal(new[] { 279.4, 431.8 }, pdfDetail.PageDetails.Select(x => x.Size.Height));
+        }
+
+        [Fact]
+        public async Task PreviewAndTilePreviewOfAPageAreRenderedByTheEngine()
+        {
+            await using var server = await LantavoJobsComposition.StartServerAsync();
+            using var kernel = Start(typeof(ILantavoPreviewController), typeof(ILantavoJobTransferManager));
+            var jobFile = await AddFileAsync(kernel, WriteRedWhitePpm());
+            var providers = kernel.Get<ILantavoProviders>();
+            var previews = Assert.IsType<LantavoClientPreviewManager>(providers.PreviewProvider);
+
+            // The server renders white pages; the engine renders the left half red. 40 x 20 mm fit 256 x 128 pixels.
+            var preview = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+            previews.RequestPreview(jobFile.FileDetail, 0, LantavoStandardPreviewSize.Middle, x => preview.TrySetResult(x));
+            var bitmap = File.ReadAllBytes(await preview.Task.WaitAsync(Timeout));
+            Assert.Equal(256, BitConverter.ToInt32(bitmap, 18));
+            Assert.Equal(128, BitConverter.ToInt32(bitmap, 22));
+            Assert.Equal(new byte[] { 0, 0, 255 }, bitmap.Skip(54).Take(3).ToArray());
+
+            using var tiles = new LantavoTilePreviewRequestManager(providers);
+            var customId = Guid.NewGuid();
+            var filterContainer = new LantavoTilePreviewFilterContainer(null, null, null, null, null, null, 1, LantavoRotation.Rotation0, null, LantavoColorMode.Color, jobFile);
+            Assert.True(tiles.InitializeManagerFor(customId, filterContainer));
+            var tile = new TaskCompletionSource<(string Path, bool Ready)>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var leftTile = new LantavoGffPreviewTileWithCallback(new LantavoGffPreviewTile(new LantavoPixelRectangle(0, 0, 8, 8), 1, "left", "tiff"), (x, y) => tile.TrySetResult((x, y)));
+            var previewSize = new LantavoPixelSizeWithScaling(new LantavoPixelSize(40, 20), 1, new LantavoRelativeRectangle(0, 0, 1, 1), false, false, null);
+            Assert.True(tiles.RequestTilePreview(jobFile.FileDetail, 0, customId, leftTile, previewSize));
+            var (tilePath, ready) = await tile.Task.WaitAsync(Timeout);
+            Assert.True(ready);
+            // An uncompressed RGB TIFF ends with its pixels.
+            var tiff = File.ReadAllBytes(tilePath);
+            Assert.Equal(new byte[] { 255, 0, 0 }, tiff.Skip(tiff.Length - 3).ToArray());
+        }
+
+        [Fact]
+        public async Task CanceledPreviewReportsFailureAndIsNotRendered()
+        {
+            await using var server = await LantavoJobsComposition.StartServerAsync();
+            using var kernel = Start();
+            var jobFile = await AddFileAsync(kernel, WriteRedWhitePpm());
+            var engine = kernel.Get<ILantavoGraphicsEngineController>().GraphicsEngineProvider;
+            var folder = Path.GetDirectoryName(jobFile.FileDetail.OriginalFileName);
+            bool? canceled = null, kept = null;
+
+            // Queued commands wait for the command manager's timer, so the cancel finds the first one still queued.
+            engine.CreatePreview(Guid.NewGuid(), jobFile.FileDetail, 0, Path.Combine(folder, "kept.bmp"), LantavoStandardPreviewSize.Small, x => kept = x);
+            var canceledId = Guid.NewGuid();
+            engine.CreatePreview(canceledId, jobFile.FileDetail, 0, Path.Combine(folder, "canceled.bmp"), LantavoStandardPreviewSize.Small, x => canceled = x);
+            engine.CancelPreviewCreation(new[] { canceledId });
+
+            Assert.True(LantavoClientComposition.WaitFor(() => canceled != null && kept != null));
+            Assert.False(canceled);
+            Assert.True(kept);
+            Assert.False(File.Exists(Path.Combine(folder, "canceled.bmp")));
+            Assert.True(File.Exists(Path.Combine(folder, "kept.bmp")));
+        }
+
+        /// <summary>
+        /// A client composed as the program composes it, with the job controllers and the given
+        /// ones, its graphics engine started from the stand-in worker beside the tests; logged on.
+        /// </summary>
+        private static IKernel Start(params Type[] controllerTypes)
+        {
+            LantavoGraphicsEngineFactoryFactory.GraphicsEngineFolder = Path.Combine(AppContext.BaseDirectory, "GraphicsEngine");
+            var kernel = LantavoAdminComposition.Start(LantavoJobsComposition.JobControllerTypes.Concat(controllerTypes).ToArray(),
+                root => root.Rebind<ILantavoGraphicsEngineController>().To<LantavoGraphicsEngineController<LantavoWpfClientSettingBase>>().InSingletonScope());
+            if (!LantavoClientComposition.WaitFor(() => kernel.Get<ILantavoConnectionController>().IsLoggedOn))
+            {
+                kernel.Dispose();
+                throw new TimeoutException("The client did not log on.");
+            }
+            return kernel;
+        }
+
+        /// <summary>Adds the file to a new job and returns its job file once its details are there.</summary>
+        private static async Task<LantavoJobFile> AddFileAsync(IKernel kernel, string path)
+        {
+            var jobs = kernel.Get<ILantavoJobItemsController>();
+            var key = Guid.NewGuid();
+            var jobItem = await jobs.ConstructNewJobItemAsync(key, LantavoJobTypes.Printing);
+            await jobs.TriggerAddFilesToJobItemAsync(key, LantavoJobTypes.None, jobs.CreateFileInfosFromFilePaths(new[] { path }), null, null);
+            Assert.True(LantavoClientComposition.WaitFor(() => jobItem.JobFiles.SingleOrDefault()?.PreparationStatus == LantavoPreparationStatuses.Finished));
+            return jobItem.JobFiles.Single();
+        }
+
+        /// <summary>40 x 20 pixels at 25.4 dpi (1 mm per pixel): the left half red, the right half white.</summary>
+        private static string WriteRedWhitePpm()
+        {
+            var pixels = new byte[40 * 20 * 3];
+            for (var i = 0; i < 40 * 20; i++)
+            {
+                var red = i % 40 < 20;
+                pixels[i * 3] = 255;
+                pixels[i * 3 + 1] = pixels[i * 3 + 2] = (byte)(red ? 0 : 255);
+            }
+            var path = NewPath("RedWhite.ppm");
+            File.WriteAllBytes(path, Encoding.ASCII.GetBytes("P6\n# dpi=25.4\n40 20\n255\n").Concat(pixels).ToArray());
+            return path;
+        }
+
+        /// <summary>A PostScript document of A4 pages (595 x 842 pt) with page comments.</summary>
+        private static string WritePostScript(string name, int pages)
+        {
+            var text = new StringBuilder("%!PS-Adobe-3.0\n%%BoundingBox: 0 0 595 842\n%%Pages: " + pages + "\n%%EndComments\n");
+            for (var i = 1; i <= pages; i++)
+            {
+                text.Append(string.Format(CultureInfo.InvariantCulture, "%%Page: {0} {0}\nnewpath 100 100 moveto (Page {0}) show\nshowpage\n", i));
+            }
+            text.Append("%%Trailer\n%%EOF\n");
+            var path = NewPath(name);
+            File.WriteAllText(path, text.ToString());
+            return path;
+        }
+
+        private static string NewPath(string name)
+        {
+            var path = Path.Combine(Path.GetTempPath(), "LantavoClientJobTests", Guid.NewGuid().ToString("N"), name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            return path;
+        }
+    }
+}
