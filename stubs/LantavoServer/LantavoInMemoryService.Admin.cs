@@ -5,7 +5,7 @@
 // the server's own files, emptied, sent as a zip through the file transfer), server settings with
 // time and network kept apart from this machine's, a key code it cannot check (so the licence stays
 // invalid), users with hashed passwords checked against passwords encrypted for the server's master
-// key, accounting items and tiers, the scan counter, update verification results and the printer
+// key, roles whose features every log-on is granted, accounting items and tiers, the scan counter, update verification results and the printer
 // power state. It pushes the change each stored item belongs to, and answers mailbox requests and
 // test e-mails (SMTP on this machine only) by callback to the caller while its call runs.
 using System;
@@ -30,6 +30,15 @@ namespace LantavoServer
     public sealed partial class LantavoInMemoryService
     {
         private const int LocalFolderMailboxTypeId = 1;
+
+        /// <summary>
+        /// The features a role may grant: the user rights the client's ribbon and job lists ask for
+        /// (preset, media and template setup, viewing, editing and administering the queues).
+        /// </summary>
+        private static readonly string[] FeatureResources =
+        {
+            LantavoFeature.PresetAdmin, LantavoFeature.PresetSetup, "CreateMedia", "TemplateSetup", "QueueView", "QueueEdit", "QueueAdmin",
+        };
 
         private readonly object _adminLock = new object();
         private readonly LantavoSimpleMasterSecretServerProvider _masterSecret = new LantavoSimpleMasterSecretServerProvider();
@@ -602,9 +611,22 @@ namespace LantavoServer
         {
             lock (_adminLock)
             {
-                var features = new List<LantavoFeature> { new LantavoFeature(LantavoFeature.PresetAdmin) { Id = 1 }, new LantavoFeature(LantavoFeature.PresetSetup) { Id = 2 } };
+                var features = FeatureResources.Select((resource, index) => new LantavoFeature(resource) { Id = index + 1 }).ToList();
                 return Task.FromResult(Tuple.Create<IEnumerable<LantavoUser>, IEnumerable<LantavoRole>, IEnumerable<LantavoFeature>>(
                     _users.Select(WithoutSecrets).ToList(), _roles.ToList(), features));
+            }
+        }
+
+        /// <summary>
+        /// A log-on comes from a client, not from a user, so it is granted the features of every
+        /// active role the server keeps, one claim per feature.
+        /// </summary>
+        private IEnumerable<LantavoClaim> CreateAllowedFeatureClaims()
+        {
+            lock (_adminLock)
+            {
+                return _roles.Where(r => r.IsActive && !r.IsDeleted).SelectMany(r => r.Features).Select(f => f.Resource).Distinct()
+                             .Select(resource => new LantavoClaim(LantavoClaim.AllowedFeatureClaimType, resource)).ToList();
             }
         }
 

@@ -1,7 +1,7 @@
 // Stand-in for the print server's service (replaces the real server behind ILantavoService):
 // keeps in memory what clients store and returns it when they fetch it, answers the log-on with
-// the version claim the client checks, and pushes ServiceInformChanges to every client when a
-// stored list changes.
+// the version claim the client checks and the allowed-feature claims its roles grant, and pushes
+// ServiceInformChanges to every client when a stored list changes.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -55,7 +55,9 @@ namespace LantavoServer
         {
             _loggedOn[_caller.Value?.ConnectionId ?? string.Empty] = (clientId, clientType);
             Console.WriteLine($"Client {clientId} ({clientType}) logged on.");
-            return new List<LantavoClaim> { CreateVersionClaim(Version) };
+            var claims = new List<LantavoClaim> { CreateVersionClaim(Version) };
+            claims.AddRange(CreateAllowedFeatureClaims());
+            return claims;
         }
 
         public void ServiceLogOff()

@@ -25,6 +25,9 @@ namespace De.Lantavo.Common
         /// <summary>Claim type whose resource is the server's program version.</summary>
         public const string VersionClaimType = "http://lantavo/claims/version";
 
+        /// <summary>Claim type whose resource is the key of a feature the server allows (LantavoFeature.Resource).</summary>
+        public const string AllowedFeatureClaimType = "http://lantavo/claims/allowedfeature";
+
         public LantavoClaim(string claimType, object resource)
         {
             ClaimType = claimType;

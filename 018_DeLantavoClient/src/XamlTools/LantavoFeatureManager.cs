@@ -18,7 +18,7 @@ namespace De.Lantavo.Client.XamlTools
 	public sealed class LantavoFeatureManager : ILantavoFeatureManager, INotifyPropertyChanged
 	{
 		#region Constants
-		public const string FeatureClaimType = "http://www.kip.com/claims/allowedfeature";
+		public const string FeatureClaimType = LantavoClaim.AllowedFeatureClaimType;
 		#endregion
 
 		#region Properties

@@ -16,7 +16,7 @@ namespace Lantavo.Tests.ClientAdmin
 {
     /// <summary>
     /// Job 19: server settings, time and network, the test e-mail with its result, the key code;
-    /// users, roles and features, a user authenticated with a password encrypted for the server's
+    /// users, roles and features (granted at the next log-on), a user authenticated with a password encrypted for the server's
     /// master key, accounting items and tiers.
     /// </summary>
     [Collection(LantavoClientCollection.Name)]
@@ -113,6 +113,14 @@ namespace Lantavo.Tests.ClientAdmin
             Assert.True(users.ApplyAccountingTierChanges(new LantavoAccountingTiersChanges { Tiers = { new LantavoAccountingTierEntry { DisplayName = "Base", FromSquareMeters = 0, PricePerSquareMeter = 2, IsDefault = true } } }));
             Assert.Equal("Base", users.GetAccountingTierEntries(true).Single().DisplayName);
             Assert.Equal(0, users.GetAccountingTiers(DateTime.Today).Single().Costs);
+
+            // The next log-on is granted the features of the stored roles, which the client feeds its feature manager.
+            var connection = kernel.Get<ILantavoConnectionController>();
+            LantavoLogOnSuccessfulEventArgs logOn = null;
+            connection.LogOnSuccessful += (sender, e) => logOn = e;
+            connection.LogOff();
+            Assert.True(LantavoClientComposition.WaitFor(() => logOn != null));
+            Assert.Equal(new object[] { LantavoFeature.PresetAdmin }, logOn.Claims.Where(c => c.ClaimType == LantavoClaim.AllowedFeatureClaimType).Select(c => c.Resource));
         }
     }
 }
