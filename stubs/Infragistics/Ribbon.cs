@@ -1,5 +1,6 @@
 // Stand-in for the Infragistics WPF ribbon (commercial, not served): plain WPF controls with only the
-// members the client uses (ribbon window, ribbon with tabs and quick access toolbar, tools, gallery items).
+// members the client uses (ribbon window, ribbon with tabs and quick access toolbar, tools, gallery items);
+// the ribbon and its groups get the plainest templates that show their content (Themes/Generic.xaml).
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -31,9 +32,17 @@ namespace Infragistics.Windows.Ribbon
         public XamRibbon Ribbon { get => (XamRibbon)GetValue(RibbonProperty); set => SetValue(RibbonProperty, value); }
     }
 
-    /// <summary>The ribbon: tabs, contextual tab groups, the selected tab and the quick access toolbar.</summary>
+    /// <summary>
+    /// The ribbon: tabs, contextual tab groups, the selected tab and the quick access toolbar. Its
+    /// template (Themes/Generic.xaml) shows the tabs and the content of the selected tab.
+    /// </summary>
     public class XamRibbon : Control
     {
+        static XamRibbon()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(XamRibbon), new FrameworkPropertyMetadata(typeof(XamRibbon)));
+        }
+
         public static readonly DependencyProperty SelectedTabProperty = DependencyProperty.Register(
             nameof(SelectedTab), typeof(RibbonTabItem), typeof(XamRibbon), new PropertyMetadata(null, OnSelectedTabChanged));
 
@@ -87,8 +96,13 @@ namespace Infragistics.Windows.Ribbon
     {
     }
 
+    /// <summary>A group of tools on a ribbon tab; its template (Themes/Generic.xaml) shows the header above the tools.</summary>
     public class RibbonGroup : HeaderedItemsControl
     {
+        static RibbonGroup()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(RibbonGroup), new FrameworkPropertyMetadata(typeof(RibbonGroup)));
+        }
     }
 
     public class ButtonTool : Button
