@@ -23,6 +23,12 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
         /// </summary>
         private const int _IssueBuilderMaxLength = 1000;
 
+        /// <summary>
+        /// The token the log-on and the server connection send LantavoCheckDirtyIssuesMessageObject
+        /// with.
+        /// </summary>
+        private const string CheckDirtyIssuesMessageToken = "CheckDirtyIssuesMessage";
+
         private readonly Collection<ILantavoDirtyIssuesProvider> _dirtyIssuesProviders =
                                             new Collection<ILantavoDirtyIssuesProvider>();
 
@@ -42,8 +48,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             // -------------------------------------------------
             CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.
                 Default.
-                Register<LantavoCheckDirtyIssuesMessageObject>(
+                Register<LantavoCheckDirtyIssuesMessageObject, string>(
                 this,
+                CheckDirtyIssuesMessageToken,
                 (r, m) => CheckDirtyIssuesMessageHandler(m));
         }
 
@@ -259,7 +266,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
         {
             //Unsubscribe from message which queries for unsaved contents.
             CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.
-                Default.Unregister<LantavoCheckDirtyIssuesMessageObject>(this);
+                Default.Unregister<LantavoCheckDirtyIssuesMessageObject, string>(this, CheckDirtyIssuesMessageToken);
 
             base.Cleanup();
         }
