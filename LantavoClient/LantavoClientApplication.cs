@@ -1,12 +1,18 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+
+using CommunityToolkit.Mvvm.Messaging;
 
 using De.Lantavo.Client.Common;
 using De.Lantavo.Client.Common.Controllers;
 using De.Lantavo.Client.Common.Views;
 using De.Lantavo.Client.XamlTools;
+using De.Lantavo.Client.XamlTools.ViewModelHelpers;
+using De.Lantavo.Client.XamlTools.ViewModels;
 using De.Lantavo.Common;
 using De.Lantavo.Common.Crypto;
 using De.Lantavo.Common.Localization;
@@ -18,8 +24,10 @@ namespace De.Lantavo.Client.RichClient
     /// <summary>
     /// The client program: a single-instance application (LantavoMutexApplication) that traces
     /// to the devices of its app config, installs the WPF dispatcher, composes the client core
-    /// with LantavoClientNinjectModule, starts its controllers (InitializeControllers, whose
-    /// reconnect timer connects and logs on) and then shows LantavoMainWindow.
+    /// with LantavoClientNinjectModule, feeds the feature manager from the log-on, starts its
+    /// controllers (InitializeControllers, whose reconnect timer connects and logs on), registers
+    /// the receivers that open windows for the view models' messages and then shows
+    /// LantavoMainWindow. It tells the view models when it is activated and deactivated.
     /// </summary>
     public sealed class LantavoClientApplication : LantavoMutexApplication<LantavoMainWindow>
     {
@@ -90,6 +98,12 @@ namespace De.Lantavo.Client.RichClient
             "/VelbeNia;component/resources/scpanonymizingtexteditorresourcedictionary.xaml",
         };
 
+        /// <summary>
+        /// The receivers of the messages by which view models ask for windows. The messenger holds
+        /// its recipients weakly, so they are kept here.
+        /// </summary>
+        private static readonly List<object> _receivers = new List<object>();
+
         /// <summary>The composed client; set by HandleStartupAsync before the main window is created.</summary>
         public static IKernel Kernel { get; private set; }
 
@@ -108,7 +122,32 @@ namespace De.Lantavo.Client.RichClient
             foreach (string dictionary in _resourceDictionaries)
                 application.Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri(dictionary, UriKind.Relative) });
             application.Exit += Application_Exit;
+            application.Activated += Application_Activated;
+            application.Deactivated += Application_Deactivated;
             return application.Run();
+        }
+
+        /// <summary>
+        /// A view model from the composed client. A feature part (each control and window view
+        /// model) is registered with the feature manager, which switches the parts marked
+        /// [LantavoFeaturePart] by the features of the log-on and hands claim set receivers the
+        /// claims. ReleaseViewModel undoes this when the view model's view has closed.
+        /// </summary>
+        public static T GetViewModel<T>() where T : class
+        {
+            T viewModel = LantavoClientApplication.Kernel.Get<T>();
+            if (viewModel is ILantavoFeaturePart featurePart)
+            {
+                LantavoClientApplication.Kernel.Get<ILantavoFeatureManager>().Register(featurePart);
+            }
+            return viewModel;
+        }
+
+        /// <summary>Unregisters a view model of GetViewModel from the feature manager and cleans it up.</summary>
+        public static void ReleaseViewModel(LantavoControlViewModelBase viewModel)
+        {
+            LantavoClientApplication.Kernel.Get<ILantavoFeatureManager>().Unregister(viewModel);
+            viewModel.Cleanup();
         }
 
         protected override Task<Int32?> HandleStartupAsync()
@@ -123,9 +162,49 @@ namespace De.Lantavo.Client.RichClient
                 root => root.Bind<ILantavoFeatureManager>().To<LantavoFeatureManager>().InSingletonScope(),
                 _controllerTypes);
             LantavoClientApplication.Kernel = new StandardKernel(module);
+            // Before the controllers start, so that the first log-on reaches the feature manager.
+            FeedFeatureManager(LantavoClientApplication.Kernel);
             LantavoClientApplication.Kernel.InitializeControllers<LantavoWpfClientSettingBase>();
+            RegisterReceivers();
 
             return base.HandleStartupAsync();
+        }
+
+        /// <summary>
+        /// The feature manager holds the features of the log-on: none before the first log-on and
+        /// after a log-off or a faulted connection, the allowed-feature claims of the server while
+        /// logged on. The view models ask it for features when they are created.
+        /// </summary>
+        private static void FeedFeatureManager(IKernel kernel)
+        {
+            ILantavoFeatureManager featureManager = kernel.Get<ILantavoFeatureManager>();
+            ILantavoConnectionController connectionController = kernel.Get<ILantavoConnectionController>();
+
+            featureManager.ApplyFeatures(Enumerable.Empty<LantavoFeature>());
+            connectionController.LogOnSuccessful += (sender, e) => featureManager.ApplyFeatures(new LantavoClaimSet(e.Claims.ToArray()));
+            EventHandler<EventArgs> noFeatures = (sender, e) => featureManager.ApplyFeatures(Enumerable.Empty<LantavoFeature>());
+            connectionController.LogOffSuccessful += noFeatures;
+            connectionController.LogOffFailed += noFeatures;
+            connectionController.ConnectionFaulted += noFeatures;
+        }
+
+        /// <summary>
+        /// Creates the receivers that open windows for the view models' messages; each registers
+        /// itself with the messenger. One line for each receiver.
+        /// </summary>
+        private static void RegisterReceivers()
+        {
+            _receivers.Add(new LantavoLoadStoredJobReceiver());
+        }
+
+        private static void Application_Activated(object sender, EventArgs e)
+        {
+            WeakReferenceMessenger.Default.Send(new LantavoApplicationActivatedMessageObject());
+        }
+
+        private static void Application_Deactivated(object sender, EventArgs e)
+        {
+            WeakReferenceMessenger.Default.Send(new LantavoApplicationDeactivatedMessageObject());
         }
 
         private static void Application_Exit(object sender, ExitEventArgs e)

@@ -7,13 +7,18 @@ using Ninject;
 namespace De.Lantavo.Client.RichClient
 {
     /// <summary>
-    /// The main window shell: the server connection control and the log-on button above, the
-    /// pending-queue status below. Its view models come from the kernel the application composed
-    /// before creating it. The ribbon's view model is kept for the ribbon (018 has no ribbon
-    /// view); it applies the stored culture and units.
+    /// The main window shell: the server connection control and the log-on button above, then the
+    /// main ribbon, the panes (job creator, preview, job queue, job history, printer and scanner
+    /// status, each in a named host) and the status line (pending-queue and server status). Its
+    /// view models come from the kernel the application composed before creating it; those that
+    /// are feature parts are registered with the feature manager (LantavoClientApplication.GetViewModel).
     /// </summary>
     public partial class LantavoMainWindow : LantavoWindow
     {
+        private readonly LantavoClientJobMonitorViewModel _jobMonitorViewModel;
+        private readonly LantavoClientJobHistoryViewModel _jobHistoryViewModel;
+        private readonly LantavoServerStatusViewModel _serverStatusViewModel;
+
         public LantavoMainWindow() : base()
         {
             InitializeComponent();
@@ -21,9 +26,13 @@ namespace De.Lantavo.Client.RichClient
             // This window is Application.MainWindow from here on, which the server connection
             // view model needs when it is created.
             IKernel kernel = LantavoClientApplication.Kernel;
-            this.DataContext = kernel.Get<LantavoAppMainViewModel>();
+            this.DataContext = LantavoClientApplication.GetViewModel<LantavoAppMainViewModel>();
             this.ctlServerConnection.DataContext = kernel.Get<LantavoServerConnectionViewModel>();
-            this.RibbonViewModel = kernel.Get<LantavoMainRibbonControlViewModel>();
+            this.RibbonViewModel = LantavoClientApplication.GetViewModel<LantavoMainRibbonControlViewModel>();
+            this.ribMain.DataContext = this.RibbonViewModel;
+            this.ctlJobMonitor.DataContext = _jobMonitorViewModel = LantavoClientApplication.GetViewModel<LantavoClientJobMonitorViewModel>();
+            this.ctlJobHistory.DataContext = _jobHistoryViewModel = LantavoClientApplication.GetViewModel<LantavoClientJobHistoryViewModel>();
+            this.pnlServerStatus.DataContext = _serverStatusViewModel = LantavoClientApplication.GetViewModel<LantavoServerStatusViewModel>();
             this.btnLogOn.Content = SolraNia.Language.Button_LogOn_Label;
             this.Closed += this.This_Closed;
         }
@@ -32,7 +41,10 @@ namespace De.Lantavo.Client.RichClient
 
         private void This_Closed(object sender, System.EventArgs e)
         {
-            this.RibbonViewModel.Cleanup();
+            LantavoClientApplication.ReleaseViewModel(this.RibbonViewModel);
+            LantavoClientApplication.ReleaseViewModel(_jobMonitorViewModel);
+            LantavoClientApplication.ReleaseViewModel(_jobHistoryViewModel);
+            LantavoClientApplication.ReleaseViewModel(_serverStatusViewModel);
         }
 
         private void BtnLogOn_Click(object sender, RoutedEventArgs e)

@@ -1,0 +1,25 @@
+using System.Linq;
+using System.Windows.Controls;
+
+using De.Lantavo.Client.XamlTools.ViewModels;
+using De.Lantavo.Common.Model;
+
+namespace De.Lantavo.Client.RichClient
+{
+    /// <summary>
+    /// View of the job history pane (LantavoClientJobHistoryViewModel): the finished jobs and a
+    /// button per command. The jobs selected in the list are the view model's selection.
+    /// </summary>
+    public partial class LantavoJobHistoryControl : UserControl
+    {
+        public LantavoJobHistoryControl()
+        {
+            InitializeComponent();
+        }
+
+        private void LstJobs_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (this.DataContext as LantavoClientJobCollectionViewModelBase)?.SetSelectedItems(this.lstJobs.SelectedItems.Cast<ILantavoJobMonitorListItem>().ToList());
+        }
+    }
+}
