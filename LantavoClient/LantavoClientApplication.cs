@@ -13,6 +13,7 @@ using De.Lantavo.Client.Common.Views;
 using De.Lantavo.Client.XamlTools;
 using De.Lantavo.Client.XamlTools.ViewModelHelpers;
 using De.Lantavo.Client.XamlTools.ViewModels;
+using De.Lantavo.Client.XamlTools.Views;
 using De.Lantavo.Common;
 using De.Lantavo.Common.Crypto;
 using De.Lantavo.Common.Localization;
@@ -104,6 +105,9 @@ namespace De.Lantavo.Client.RichClient
         /// </summary>
         private static readonly List<object> _receivers = new List<object>();
 
+        /// <summary>The view model of the last preset selection window of the ribbon's preset import.</summary>
+        private static LantavoPresetSelectionWindowViewModel _presetSelectionViewModel;
+
         /// <summary>The composed client; set by HandleStartupAsync before the main window is created.</summary>
         public static IKernel Kernel { get; private set; }
 
@@ -190,11 +194,24 @@ namespace De.Lantavo.Client.RichClient
 
         /// <summary>
         /// Creates the receivers that open windows for the view models' messages; each registers
-        /// itself with the messenger. One line for each receiver.
+        /// itself with the messenger (one line for each receiver). Then sets the view model factories
+        /// of the windows that 018 creates itself.
         /// </summary>
         private static void RegisterReceivers()
         {
             _receivers.Add(new LantavoLoadStoredJobReceiver());
+
+            // The ribbon's preset import opens a LantavoPresetSelectionWindow, which takes its view
+            // model (a feature part) from this factory, and closes it before the next import; the
+            // view model of the closed window is released then.
+            LantavoPresetSelectionWindow.ViewModelFactory = () =>
+            {
+                if (_presetSelectionViewModel != null)
+                {
+                    ReleaseViewModel(_presetSelectionViewModel);
+                }
+                return _presetSelectionViewModel = GetViewModel<LantavoPresetSelectionWindowViewModel>();
+            };
         }
 
         private static void Application_Activated(object sender, EventArgs e)
