@@ -16,10 +16,9 @@ namespace De.Lantavo.Client.XamlTools.Views {
     /// </summary>
     public sealed class LantavoFileFormatOutputPresetEditorWindow : LantavoEntryEditorWindow<LantavoFileFormatOutputPreset, LantavoFileFormatOutputPresetEditorCore> {
         /// <summary>
-        /// The private constructor means callers cannot create this window with new; instances must
-        /// come through some other path.
+        /// Created by the preset administration receiver of the program.
         /// </summary>
-        private LantavoFileFormatOutputPresetEditorWindow() {
+        public LantavoFileFormatOutputPresetEditorWindow() {
         }
     }
 }

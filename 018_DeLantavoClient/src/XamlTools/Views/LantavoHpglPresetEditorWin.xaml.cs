@@ -37,6 +37,6 @@ namespace De.Lantavo.Client.XamlTools.Views {
   }
 
   public sealed class LantavoHpglPresetEditorWindow : LantavoEntryEditorWindow<LantavoHpglPreset, LantavoHpglPresetEditorCore> {
-    private LantavoHpglPresetEditorWindow() { }
+    public LantavoHpglPresetEditorWindow() { }
   }
 }

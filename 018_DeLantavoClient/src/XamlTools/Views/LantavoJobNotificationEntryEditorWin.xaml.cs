@@ -10,7 +10,7 @@ namespace De.Lantavo.Client.XamlTools.Views {
     }
   }
   public sealed class LantavoJobNotificationEntryEditorWindow : LantavoEntryEditorWindow<LantavoNotificationEntry, LantavoJobNotificationEntryEditorCore> {
-    private LantavoJobNotificationEntryEditorWindow() { }
+    public LantavoJobNotificationEntryEditorWindow() { }
     /// <summary>
     /// Limits this editor to the job triggers. The value is a flag set, so further job events must
     /// be added here with a bitwise OR.

@@ -10,7 +10,7 @@ namespace De.Lantavo.Client.XamlTools.Views {
     }
   }
   public sealed class LantavoMachineNotificationEntryEditorWindow : LantavoEntryEditorWindow<LantavoNotificationEntry, LantavoMachineNotificationEntryEditorCore> {
-    private LantavoMachineNotificationEntryEditorWindow() { }
+    public LantavoMachineNotificationEntryEditorWindow() { }
     /// <summary>
     /// Limits this editor to machine events. Each trigger is one flag in the combined set, and an
     /// event left out here cannot be chosen for a machine notification.

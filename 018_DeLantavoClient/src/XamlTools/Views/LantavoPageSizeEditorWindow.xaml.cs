@@ -12,9 +12,9 @@ namespace De.Lantavo.Client.XamlTools.Views
 		#region Construction & Destruction
 
 		/// <summary>
-		/// Private, so no outside code can create this window with new.
+		/// Created by the preset administration receiver of the program.
 		/// </summary>
-		private LantavoPageSizeEditorWindow() { }
+		public LantavoPageSizeEditorWindow() { }
 
 		#endregion Construction & Destruction
 	}

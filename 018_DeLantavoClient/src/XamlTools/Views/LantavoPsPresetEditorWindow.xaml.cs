@@ -10,14 +10,14 @@ using System.Windows.Controls;
 namespace De.Lantavo.Client.XamlTools.Views
 {
 	/// <summary>
-	/// Pairs the PostScript preset with its editor core; the private constructor blocks creation
-	/// from outside code.
+	/// Pairs the PostScript preset with its editor core; the preset administration receiver of the
+	/// program creates it.
 	/// </summary>
 	public sealed class LantavoPsPresetEditorWindow : LantavoEntryEditorWindow<LantavoPsPreset, LantavoPsPresetEditorCore>
 	{
 		#region Construction & Destruction
 
-		private LantavoPsPresetEditorWindow() { }
+		public LantavoPsPresetEditorWindow() { }
 
 		#endregion Construction & Destruction
 	}
