@@ -393,42 +393,33 @@ namespace De.Lantavo.Common.Model
     }
 
     /// <summary>
-    /// A placeholder a notification text may hold, e.g. the job name.
+    /// A placeholder a notification text may hold, e.g. the job name: a placeholder (its variable
+    /// text goes into the message) for the notifications it can be used in.
     /// </summary>
     [DataContract]
-    public class LantavoNotificationPlaceholder : LantavoListEntry<LantavoNotificationPlaceholder, LantavoPresetIconKey>
+    public class LantavoNotificationPlaceholder : LantavoPlaceholder
     {
         public LantavoNotificationPlaceholder()
         {
-            IsActive = true;
             IsVisible = true;
         }
-
-        [DataMember] public string Key { get; set; }
-        [DataMember] public string LocalizationKey { get; set; }
-        [DataMember] public string Example { get; set; }
 
         /// <summary>The notifications the placeholder can be used in.</summary>
         [DataMember] public LantavoNotificationTypes NotificationEvents { get; set; }
 
-        public override bool ValueEquals(LantavoNotificationPlaceholder other, bool ignoreId, bool ignoreIsActive)
-            => ValueEqualsBase(other, ignoreId, ignoreIsActive) && ContentEquals(other);
+        public override bool ValueEquals(LantavoPlaceholder other, bool ignoreId, bool ignoreIsActive)
+            => base.ValueEquals(other, ignoreId, ignoreIsActive) && NotificationEvents == (other as LantavoNotificationPlaceholder)?.NotificationEvents;
 
-        public override bool ContentEquals(LantavoNotificationPlaceholder other)
-            => other != null && Key == other.Key && LocalizationKey == other.LocalizationKey && Example == other.Example
-               && NotificationEvents == other.NotificationEvents;
+        public override bool ContentEquals(LantavoPlaceholder other)
+            => base.ContentEquals(other) && NotificationEvents == ((LantavoNotificationPlaceholder)other).NotificationEvents;
 
-        public override bool CopyContentFrom(LantavoNotificationPlaceholder sourceEntry, bool ignoreId)
+        public override bool CopyContentFrom(LantavoPlaceholder sourceEntry, bool ignoreId)
         {
-            if (!CopyContentFromBase(sourceEntry, ignoreId)) return false;
-            Key = sourceEntry.Key;
-            LocalizationKey = sourceEntry.LocalizationKey;
-            Example = sourceEntry.Example;
-            NotificationEvents = sourceEntry.NotificationEvents;
+            if (!base.CopyContentFrom(sourceEntry, ignoreId)) return false;
+            if (sourceEntry is LantavoNotificationPlaceholder notificationPlaceholder)
+                NotificationEvents = notificationPlaceholder.NotificationEvents;
             return true;
         }
-
-        public override string ToString() => Key;
     }
 
     /// <summary>

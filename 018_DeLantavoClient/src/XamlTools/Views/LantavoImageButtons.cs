@@ -62,8 +62,56 @@ namespace De.Lantavo.Client.XamlTools.Views
     {
     }
 
-    /// <summary>Text box of the editors that shows a bound selection (multi-line in places).</summary>
+    /// <summary>
+    /// Text box of the editors that shows a bound selection (multi-line in places): the selection
+    /// goes to BoundSelectionStart/BoundSelectionLength, and values set there select the text.
+    /// </summary>
     public class LantavoSelectionBindingTextBox : TextBox
     {
+        public static readonly DependencyProperty BoundSelectionStartProperty = DependencyProperty.Register(
+            nameof(BoundSelectionStart), typeof(int), typeof(LantavoSelectionBindingTextBox),
+            new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, BoundSelectionChanged));
+
+        public static readonly DependencyProperty BoundSelectionLengthProperty = DependencyProperty.Register(
+            nameof(BoundSelectionLength), typeof(int), typeof(LantavoSelectionBindingTextBox),
+            new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, BoundSelectionChanged));
+
+        private bool _updatingBoundSelection;
+
+        public LantavoSelectionBindingTextBox()
+        {
+            SelectionChanged += (s, e) =>
+            {
+                _updatingBoundSelection = true;
+                try
+                {
+                    BoundSelectionStart = SelectionStart;
+                    BoundSelectionLength = SelectionLength;
+                }
+                finally
+                {
+                    _updatingBoundSelection = false;
+                }
+            };
+        }
+
+        public int BoundSelectionStart
+        {
+            get { return (int)GetValue(BoundSelectionStartProperty); }
+            set { SetValue(BoundSelectionStartProperty, value); }
+        }
+
+        public int BoundSelectionLength
+        {
+            get { return (int)GetValue(BoundSelectionLengthProperty); }
+            set { SetValue(BoundSelectionLengthProperty, value); }
+        }
+
+        private static void BoundSelectionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var textBox = (LantavoSelectionBindingTextBox)d;
+            if (!textBox._updatingBoundSelection && (textBox.SelectionStart != textBox.BoundSelectionStart || textBox.SelectionLength != textBox.BoundSelectionLength))
+                textBox.Select(textBox.BoundSelectionStart, textBox.BoundSelectionLength);
+        }
     }
 }
