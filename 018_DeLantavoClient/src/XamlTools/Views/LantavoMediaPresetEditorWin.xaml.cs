@@ -29,8 +29,18 @@ namespace De.Lantavo.Client.XamlTools.Views
     }
 
     /// <summary>
-    /// Opens the profiling wizard without blocking, as a child of this editor's window. The owner
-    /// is disabled while the wizard is open, and Wizard_Closing enables it again.
+    /// The view model of the print mode parameters shown beside the print modes; its parent is the
+    /// media setup view model of this core (the data context).
+    /// </summary>
+    public LantavoPrintModeAdministrationViewModel PrintModeViewModel {
+      get { return grpPrintMode.DataContext as LantavoPrintModeAdministrationViewModel; }
+      set { grpPrintMode.DataContext = value; }
+    }
+
+    /// <summary>
+    /// Opens the profiling wizard without blocking, as a child of this editor's window; the media
+    /// setup view model of this editor is the parent of the wizard's view model. The owner is
+    /// disabled while the wizard is open, and Wizard_Closing enables it again.
     /// </summary>
     private void btnLoadProfLib_Click(object sender, RoutedEventArgs e) {
       try {
@@ -43,6 +53,7 @@ namespace De.Lantavo.Client.XamlTools.Views
           // The owner is disabled only once the wizard's view model is known to exist, so a wizard
           // that is never shown cannot leave the editor disabled.
           _wizard.Owner.IsEnabled = false;
+          profilingWizardViewModel.ParentViewModel = DataContext as LantavoMediaSetupAdministrationViewModel;
           profilingWizardViewModel.UpdateFromParentViewModel();
           _wizard.Show();
         }
@@ -54,19 +65,20 @@ namespace De.Lantavo.Client.XamlTools.Views
 
     /// <summary>
     /// Runs when the wizard closes. Its values go back to the parent view model only when
-    /// WindowResult is true; otherwise they are dropped. The wizard's view model is reset in either
-    /// case.
+    /// WindowResult is true; otherwise they are dropped. The wizard's view model is reset and
+    /// cleaned up in either case.
     /// </summary>
     private void Wizard_Closing(object sender, EventArgs e) {
       try {
         if (_wizard != null) {
-          _wizard.Closed -= Wizard_Closing;
+          _wizard.Closing -= Wizard_Closing;
           var profilingWizardViewModel = _wizard.DataContext as LantavoProfilingWizardViewModel;
           if (profilingWizardViewModel != null) {
             if (_wizard.WindowResult) {
               profilingWizardViewModel.UpdateToParentViewModel();
             }
             profilingWizardViewModel.Reset();
+            profilingWizardViewModel.Cleanup();
           }
 
           _wizard.Owner = null;
@@ -84,6 +96,6 @@ namespace De.Lantavo.Client.XamlTools.Views
   }
 
   public sealed class LantavoMediaPresetEditorWindow : LantavoEntryEditorWindow<LantavoMediaPreset, LantavoMediaPresetEditorCore> {
-    private LantavoMediaPresetEditorWindow() { }
+    public LantavoMediaPresetEditorWindow() { }
   }
 }

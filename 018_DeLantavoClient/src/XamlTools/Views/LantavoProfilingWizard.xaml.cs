@@ -1,15 +1,20 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using De.Lantavo.Client.XamlTools.ViewModels;
 using De.Lantavo.Common;
 
 namespace De.Lantavo.Client.XamlTools.Views
 {
 	/// <summary>
-	/// Interaction logic for LantavoProfilingWizard
+	/// Interaction logic for LantavoProfilingWizard: its data context is a
+	/// <see cref="LantavoProfilingWizardViewModel"/> made by <see cref="ViewModelFactory"/>.
 	/// </summary>
 	public partial class LantavoProfilingWizard : Window
 	{
+		/// <summary>Makes the view model of new wizards; the application sets it when it composes the client.</summary>
+		public static Func<LantavoProfilingWizardViewModel> ViewModelFactory { get; set; }
+
 		/// <summary>
 		/// False until Save is pressed. Cancel, or closing the window any other way, leaves it
 		/// false.
@@ -19,6 +24,7 @@ namespace De.Lantavo.Client.XamlTools.Views
 		public LantavoProfilingWizard()
 		{
 			InitializeComponent();
+			DataContext = ViewModelFactory?.Invoke();
 		}
 
 		#region Button events
