@@ -124,6 +124,7 @@ namespace De.Lantavo.Client.RichClient
                 _controllerTypes);
             LantavoClientApplication.Kernel = new StandardKernel(module);
             LantavoClientApplication.Kernel.InitializeControllers<LantavoWpfClientSettingBase>();
+            LantavoPresetAdministrationReceiver.Register(LantavoClientApplication.Kernel);
 
             return base.HandleStartupAsync();
         }

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+
+using CommunityToolkit.Mvvm.Messaging;
+using De.Lantavo.Client.XamlTools;
+using De.Lantavo.Client.XamlTools.ViewModelHelpers;
+using De.Lantavo.Client.XamlTools.ViewModels;
+using De.Lantavo.Client.XamlTools.Views;
+using De.Lantavo.Common;
+using De.Lantavo.Common.Model;
+using Ninject;
+
+namespace De.Lantavo.Client.RichClient
+{
+    /// <summary>
+    /// Receives the <see cref="LantavoPresetAdministrationMessageObject"/> the main ribbon's
+    /// administration commands send: for the message's list-entry type (and, for notifications, its
+    /// notification types) it creates the administration view model from the kernel, calls
+    /// Initialize() and shows the matching editor window with it over the main window; closing
+    /// the window cleans the view model up. It also gives the preset selection window (the ribbon's
+    /// import) and the profiling wizard (the media preset editor) their view models.
+    /// </summary>
+    public sealed class LantavoPresetAdministrationReceiver
+    {
+        /// <summary>The messenger holds its recipients weakly; this keeps the receiver.</summary>
+        private static LantavoPresetAdministrationReceiver _receiver;
+
+        private readonly IKernel _kernel;
+
+        /// <summary>Opens the administration of a list-entry type.</summary>
+        private readonly Dictionary<Type, Action> _administrations;
+
+        /// <summary>Opens the administration of the notifications of the given types.</summary>
+        private readonly Dictionary<LantavoNotificationTypes, Action> _notificationAdministrations;
+
+        private LantavoPresetAdministrationReceiver(IKernel kernel)
+        {
+            _kernel = kernel ?? throw new ArgumentNullException(nameof(kernel));
+            _administrations = new Dictionary<Type, Action>
+            {
+                { typeof(LantavoHpglPreset), () => Show<LantavoHpglPresetAdministrationViewModel, LantavoHpglPresetEditorWindow>() },
+                { typeof(LantavoPsPreset), () => Show<LantavoPsPresetAdministrationViewModel, LantavoPsPresetEditorWindow>() },
+                { typeof(LantavoStampPreset), () => Show<LantavoStampPresetAdministrationViewModel, LantavoStampPresetEditorWindow>() },
+                { typeof(LantavoScalingPlacementPreset), () => Show<LantavoScalingPlacementPresetAdministrationViewModel, LantavoScalingPlacementPresetEditorWindow>() },
+                { typeof(LantavoPageSizeHelper), () => Show<LantavoPageSizeAdministrationViewModel, LantavoPageSizeEditorWindow>() },
+                { typeof(LantavoFileFormatOutputPreset), () => Show<LantavoFileFormatOutputPresetAdministrationViewModel, LantavoFileFormatOutputPresetEditorWindow>() },
+                { typeof(LantavoMediaPreset), ShowMediaSetup },
+            };
+            _notificationAdministrations = new Dictionary<LantavoNotificationTypes, Action>
+            {
+                { LantavoNotificationTypes.MachineNotifications, () => Show<LantavoMachineNotificationAdministrationViewModel, LantavoMachineNotificationEntryEditorWindow>() },
+                { LantavoNotificationTypes.JobNotifications, () => Show<LantavoJobNotificationAdministrationViewModel, LantavoJobNotificationEntryEditorWindow>() },
+            };
+        }
+
+        /// <summary>
+        /// Starts receiving the administration messages and sets the view model factories of the
+        /// preset selection window and the profiling wizard; called once the kernel is composed.
+        /// </summary>
+        public static void Register(IKernel kernel)
+        {
+            LantavoPresetSelectionWindow.ViewModelFactory = () => kernel.Get<LantavoPresetSelectionWindowViewModel>();
+            LantavoProfilingWizard.ViewModelFactory = () =>
+            {
+                var viewModel = kernel.Get<LantavoProfilingWizardViewModel>();
+                viewModel.Initialize();
+                return viewModel;
+            };
+
+            _receiver = new LantavoPresetAdministrationReceiver(kernel);
+            WeakReferenceMessenger.Default.Register<LantavoPresetAdministrationMessageObject>(_receiver, (r, m) => ((LantavoPresetAdministrationReceiver)r).Receive(m));
+        }
+
+        private void Receive(LantavoPresetAdministrationMessageObject message)
+        {
+            if (message.PresetAdministrationAction != LantavoPresetAdministrationAction.OpenPresetAdministrationWindow)
+                return;
+
+            Action open;
+            bool found = message.ListEntryType == typeof(LantavoNotificationEntry)
+                ? _notificationAdministrations.TryGetValue(message.NotificationTypes, out open)
+                : _administrations.TryGetValue(message.ListEntryType, out open);
+            if (found)
+                open();
+            else
+                LantavoTracer.TraceWarning("No administration window for {0} ({1}).", message.ListEntryType, message.NotificationTypes);
+        }
+
+        /// <summary>Media setup: the print mode parameters beside it have the media setup view model as parent.</summary>
+        private void ShowMediaSetup()
+        {
+            Show<LantavoMediaSetupAdministrationViewModel, LantavoMediaPresetEditorWindow>((mediaSetupViewModel, window) =>
+            {
+                var printModeViewModel = _kernel.Get<LantavoPrintModeAdministrationViewModel>();
+                printModeViewModel.ParentViewModel = mediaSetupViewModel;
+                printModeViewModel.Initialize();
+                window.Core.PrintModeViewModel = printModeViewModel;
+                window.Closed += (s, e) => printModeViewModel.Cleanup();
+            });
+        }
+
+        private void Show<TViewModel, TWindow>(Action<TViewModel, TWindow> prepare = null)
+            where TViewModel : LantavoEntryEditorViewModel
+            where TWindow : Window, new()
+        {
+            var viewModel = _kernel.Get<TViewModel>();
+            viewModel.Initialize();
+
+            var window = new TWindow { DataContext = viewModel, Owner = Application.Current.MainWindow };
+            prepare?.Invoke(viewModel, window);
+            window.Closed += (s, e) =>
+            {
+                viewModel.Cleanup();
+                (viewModel as IDisposable)?.Dispose();
+            };
+            window.ShowDialog();
+        }
+    }
+}
