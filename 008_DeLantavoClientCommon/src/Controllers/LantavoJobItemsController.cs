@@ -859,6 +859,9 @@ namespace De.Lantavo.Client.Common.Controllers
 
                                 jf.MergeJobFileIntoJobFile(jobFile);
 
+                                // The merged pages come from the server without providers.
+                                jf.SetProvidersRecursively(Providers);
+
                                 ReorderDuringReconstruction(jf.JobItem, gotBackup);
 
                                 if (!jf.SetPreparationStatusFinished())

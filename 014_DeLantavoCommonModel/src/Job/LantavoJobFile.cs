@@ -88,7 +88,10 @@ namespace De.Lantavo.Common.Model
             jobPage.RefreshPageDetail();
         }
 
-        /// <summary>Takes file name, fingerprint, detail and preparation of <paramref name="jobFile"/> (the file as prepared).</summary>
+        /// <summary>
+        /// Takes file name, fingerprint, detail and preparation of <paramref name="jobFile"/> (the file as prepared);
+        /// its pages, when it has any, take the place of this file's pages (the placeholder) in the job's page list.
+        /// </summary>
         public void MergeJobFileIntoJobFile(LantavoJobFile jobFile)
         {
             if (jobFile == null) throw new ArgumentNullException(nameof(jobFile));
@@ -97,6 +100,21 @@ namespace De.Lantavo.Common.Model
             FileDetail = jobFile.FileDetail ?? FileDetail;
             ScanSetting = jobFile.ScanSetting ?? ScanSetting;
             if (!string.IsNullOrEmpty(jobFile.DisplayName)) DisplayName = jobFile.DisplayName;
+            if (jobFile != this && jobFile.JobPages.Any())
+            {
+                var place = JobItem?.JobPages.IndexOf(JobPages.FirstOrDefault()) ?? -1;
+                foreach (var jobPage in JobPages.ToList())
+                {
+                    JobPages.Remove(jobPage);
+                    JobItem?.JobPages.Remove(jobPage);
+                }
+                foreach (var jobPage in jobFile.JobPages.ToList())
+                {
+                    // In reverse import order each page goes before the one merged before it, as the placeholders do.
+                    if (place >= 0) JobItem.JobPages.Insert(JobItem.ReverseImportOrder ? place : place++, jobPage);
+                    MergeJobPageIntoJobFile(jobPage, null);
+                }
+            }
             foreach (var jobPage in JobPages)
             {
                 jobPage.RefreshPageDetail();

@@ -39,11 +39,13 @@ namespace Lantavo.Tests.ClientJobs
             Assert.Equal(2, jobFile.FileDetail.TotalNumberOfPages);
             Assert.Equal(new[] { 279.4, 431.8 }, jobFile.FileDetail.PageDetails.Select(p => p.Size.Height));
             Assert.Equal(215.9, jobItem.JobPages.First().PageDetail.Size.Width);
+            Assert.Equal(new[] { 0, 1 }, jobItem.JobPages.Select(p => p.PageIndex));
 
             Assert.True(jobs.SubmitJobItem(key, LantavoSubmissionMode.Default, Guid.Empty));
             Assert.Null(jobs.GetJobItemOrNullByKey(key));
             var submitted = server.Service().ServiceGetJobsInQueue(LantavoJobQueue.Pending).Single();
             Assert.Equal("Plan.pdf", submitted.JobTitle);
+            Assert.Equal(2, submitted.JobFileSubsets.Single().JobPageSubsets.Count);
 
             // Opened, the saved job comes back under its id; copied, it is a new job with the same file.
             var openKey = Guid.NewGuid();

@@ -40,7 +40,7 @@ namespace Lantavo.Tests.ClientJobs
             Assert.True(LantavoClientComposition.WaitFor(() => jobs.JobTemplateSubsets.Any(t => t.DisplayName == "Three sets")));
 
             var handler = kernel.Get<LantavoSingleFileJobHandlerForHostPrinter>();
-            handler.FileName = LantavoJobsComposition.WritePdf("Unattended.pdf", (792, 1224));
+            handler.FileName = LantavoJobsComposition.WritePdf("Unattended.pdf", (792, 1224), (612, 792));
             handler.JobType = LantavoJobTypes.Printing;
             handler.JobName = "Unattended";
             handler.TemplateName = "Three sets";
@@ -53,6 +53,7 @@ namespace Lantavo.Tests.ClientJobs
             Assert.Equal("Unattended", submitted.JobTitle);
             Assert.Equal(3, submitted.SetCount);
             Assert.Equal("Unattended.pdf", submitted.JobFileSubsets.Single().OriginalFileName);
+            Assert.Equal(2, submitted.JobFileSubsets.Single().JobPageSubsets.Count);
             Assert.Null(jobs.GetJobItemOrNullByKey(handler.JobKey));
         }
     }
