@@ -7,11 +7,11 @@ namespace De.Lantavo.Client.Common.Controllers
     public partial class LantavoJobItemsController
     {
         /// <summary>
-        /// Returns one file info per path, in the order of the paths.
+        /// Returns one file info per path of an existing file, in the order of the paths.
         /// </summary>
         public List<ILantavoFileInfo> CreateFileInfosFromFilePaths(IEnumerable<string> filePaths)
         {
-            return (filePaths ?? Enumerable.Empty<string>()).Select(path => _fileSystemFactory.CreateFileInfo(path)).ToList();
+            return (filePaths ?? Enumerable.Empty<string>()).Select(path => _fileSystemFactory.CreateFileInfo(path)).Where(fileInfo => fileInfo.Exists).ToList();
         }
     }
 }

@@ -32,7 +32,8 @@ namespace Lantavo.Tests.ClientJobs
             Assert.NotEqual(Guid.Empty, jobs.GetJobInfoOrNullByKey(key).TemplateId);
 
             var path = LantavoJobsComposition.WritePdf("Plan.pdf", (612, 792), (792, 1224));
-            Assert.Equal(1, await jobs.TriggerAddFilesToJobItemAsync(key, LantavoJobTypes.None, jobs.CreateFileInfosFromFilePaths(new[] { path }), null, null));
+            // A file that is not there is not added.
+            Assert.Equal(1, await jobs.TriggerAddFilesToJobItemAsync(key, LantavoJobTypes.None, jobs.CreateFileInfosFromFilePaths(new[] { path, path + ".gone" }), null, null));
             Assert.True(LantavoClientComposition.WaitFor(() => jobItem.JobFiles.SingleOrDefault()?.PreparationStatus == LantavoPreparationStatuses.Finished));
             var jobFile = jobItem.JobFiles.Single();
             Assert.Equal("Plan.pdf", jobItem.JobTitle);

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using De.Lantavo.Client.Common;
@@ -55,6 +56,23 @@ namespace Lantavo.Tests.ClientJobs
             Assert.Equal("Unattended.pdf", submitted.JobFileSubsets.Single().OriginalFileName);
             Assert.Equal(2, submitted.JobFileSubsets.Single().JobPageSubsets.Count);
             Assert.Null(jobs.GetJobItemOrNullByKey(handler.JobKey));
+        }
+
+        [Fact]
+        public async Task JobWhoseFilesAreAllMissingIsCancelled()
+        {
+            await using var server = await LantavoJobsComposition.StartServerAsync();
+            using var kernel = LantavoJobsComposition.Start();
+            var handler = kernel.Get<LantavoMultiFileJobHandlerForHostPrinter>();
+            handler.FileNames.Add(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "Gone.pdf"));
+            handler.JobType = LantavoJobTypes.Printing;
+            var cancelled = false;
+            handler.JobNotAuthenticated += (sender, e) => cancelled = true;
+            handler.StartFileUpload(false, false);
+
+            Assert.True(LantavoClientComposition.WaitFor(() => cancelled));
+            Assert.Null(kernel.Get<ILantavoJobItemsController>().GetJobItemOrNullByKey(handler.JobKey));
+            Assert.Empty(server.Service().ServiceGetJobsInQueue(LantavoJobQueue.Pending));
         }
     }
 }
