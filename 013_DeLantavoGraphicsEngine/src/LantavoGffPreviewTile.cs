@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Runtime.Serialization;
 using De.Lantavo.Common.Model;
+using Newtonsoft.Json;
 
 namespace De.Lantavo.GraphicsEngine
 {
@@ -26,6 +27,15 @@ namespace De.Lantavo.GraphicsEngine
         /// <summary>Gets the image file extension, such as "tiff" or "jpg".</summary>
         [DataMember]
         public string Extension { get; private set; }
+
+        /// <summary>
+        /// Parameterless constructor used by Json.NET when deserializing: the output file name
+        /// arrives with its extension already appended.
+        /// </summary>
+        [JsonConstructor]
+        private LantavoGffPreviewTile()
+        {
+        }
 
         /// <summary>Initializes a new instance of the <see cref="LantavoGffPreviewTile" /> class.</summary>
         public LantavoGffPreviewTile(LantavoPixelRectangle rectangle, double scaling, string outputFileName, string extension)
