@@ -211,7 +211,7 @@ namespace De.Lantavo.Client.Common
             await _pageSizeController.PageSizeHelperController.AddOrUpdateListEntriesAsync(listEntries.Entries).ConfigureAwait(false);
           result = UpdateResult(result, resultInner);
         }
-        if (listEntries.FullName == typeof(LantavoPrintQualityPreset).FullName && _printQualityPresetController != null)
+        else if (listEntries.FullName == typeof(LantavoPrintQualityPreset).FullName && _printQualityPresetController != null)
         {
           var resultInner =
             await _printQualityPresetController.AddOrUpdateListEntriesAsync(listEntries.Entries).ConfigureAwait(false);
@@ -511,13 +511,13 @@ namespace De.Lantavo.Client.Common
 
     #region Helper
 
-    private static bool UpdateResult(bool result, System.Collections.Generic.IEnumerable<(string name, int objectId, bool success)> innerResult)
+    private static bool UpdateResult(bool result, System.Collections.Generic.IEnumerable<(string name, int objectId, bool isError)> innerResult)
     {
       if (result)
       {
-        foreach (var (_, _, success) in innerResult)
+        foreach (var (_, _, isError) in innerResult)
         {
-          if (!success)
+          if (isError)
           {
             LantavoTracer.TraceWarning("Import of entry failed");
             result = false;

@@ -95,7 +95,7 @@ namespace Lantavo.Tests.ClientAdmin
                 Assert.Equal((true, false), await importExport.PrepareImportPresetsAsync(file, enabled, additional));
                 // A stamp whose font the server lacks is left out of the import.
                 Assert.Equal("NoSuchFont", await importExport.CheckResourcesAsync(enabled));
-                await importExport.ApplyImportPresetsAsync(enabled, additional, Path.GetTempPath());
+                Assert.True(await importExport.ApplyImportPresetsAsync(enabled, additional, Path.GetTempPath()));
                 Assert.True(LantavoClientComposition.WaitFor(() => printQuality.AllListEntries.Select(x => x.DisplayName).OrderBy(x => x).SequenceEqual(new[] { "Draft", "Draft (1)" })));
                 Assert.True(LantavoClientComposition.WaitFor(() => stamps.AllListEntries.Select(x => x.DisplayName).OrderBy(x => x).SequenceEqual(new[] { "Copy", "Copy (1)", "Draft stamp" })));
             }
