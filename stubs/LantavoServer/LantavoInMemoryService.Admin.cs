@@ -707,7 +707,8 @@ namespace LantavoServer
             double squareMeters;
             lock (_adminLock)
             {
-                squareMeters = _scanCounter.ColorArea + _scanCounter.MonoArea;
+                // The scan counter adds up square millimetres.
+                squareMeters = (_scanCounter.ColorArea + _scanCounter.MonoArea) / 1e6;
             }
             var tier = ServiceGetAccountingTierEntries(false).LastOrDefault(t => t.FromSquareMeters <= squareMeters);
             return tier == null

@@ -113,6 +113,8 @@ namespace Lantavo.Tests.ClientAdmin
             Assert.True(users.ApplyAccountingTierChanges(new LantavoAccountingTiersChanges { Tiers = { new LantavoAccountingTierEntry { DisplayName = "Base", FromSquareMeters = 0, PricePerSquareMeter = 2, IsDefault = true } } }));
             Assert.Equal("Base", users.GetAccountingTierEntries(true).Single().DisplayName);
             Assert.Equal(0, users.GetAccountingTiers(DateTime.Today).Single().Costs);
+            server.Service().ServiceUpdateScanCounter(new LantavoScanCounter { ColorArea = 146450 });
+            Assert.Equal(0.2929, users.GetAccountingTiers(DateTime.Today).Single().Costs, 6);
         }
     }
 }
