@@ -142,30 +142,8 @@ namespace De.Lantavo.GraphicsEngine.StandIn
                                        FilePoolFileName = command.InputFile,
                                        FileSizeInBytes = new FileInfo(command.InputFile).Length
                                      };
-      List<LantavoPageDetail> pages = new List<LantavoPageDetail>();
-      if (LantavoStandInPostScript.IsPostScript(command.InputFile))
-      {
-        fileDetail.FileType = LantavoFileType.Ps;
-        LantavoStandInPostScript postScript = LantavoStandInPostScript.Load(command.InputFile);
-        for (int i = 0; i < postScript.Pages.Count; i++)
-        {
-          pages.Add(new LantavoVectorPageDetail { PageIndex = i, Size = new LantavoMillimeterSize(postScript.WidthMm, postScript.HeightMm), InkedArea = new LantavoMillimeterRectangle(0, 0, postScript.WidthMm, postScript.HeightMm), ColorMode = LantavoColorMode.Black, Title = postScript.Pages[i].Label });
-        }
-      }
-      else
-      {
-        LantavoStandInImage image = LantavoStandInImage.Load(command.InputFile);
-        fileDetail.FileType = LantavoFileType.Raster;
-        pages.Add(new LantavoRasterPageDetail
-                  {
-                    PageIndex = 0,
-                    Size = new LantavoMillimeterSize(image.WidthMm, image.HeightMm),
-                    InkedArea = InkedArea(image),
-                    Resolution = new LantavoResolution(image.Dpi),
-                    ColorMode = command.DetectColor ? (image.IsColor ? LantavoColorMode.Color : LantavoColorMode.Grayscale) : LantavoColorMode.Auto
-                  });
-      }
-
+      List<LantavoPageDetail> pages = LantavoStandInPageDetection.DetectPages(command.InputFile, command.DetectColor, out LantavoFileType fileType);
+      fileDetail.FileType = fileType;
       fileDetail.TotalNumberOfPages = pages.Count;
       Send(new LantavoIpcReplySizeDetect(fileDetail, false, command.Info, null));
       for (int i = 0; i < pages.Count; i++)
@@ -177,33 +155,6 @@ namespace De.Lantavo.GraphicsEngine.StandIn
 
       string logFile = WriteLog(command.Info, string.Format(CultureInfo.InvariantCulture, "Size detect {0}: {1} page(s), type {2}", command.InputFile, pages.Count, fileDetail.FileType));
       Send(new LantavoIpcReplySizeDetect(fileDetail, true, command.Info, logFile));
-    }
-
-    /// <summary>The rectangle around all pixels that are not white, in millimeters.</summary>
-    private static LantavoMillimeterRectangle InkedArea(LantavoStandInImage image)
-    {
-      int left = image.Width, top = image.Height, right = -1, bottom = -1;
-      for (int y = 0; y < image.Height; y++)
-      {
-        for (int x = 0; x < image.Width; x++)
-        {
-          if (image.Gray(x, y) < 255)
-          {
-            left = Math.Min(left, x);
-            right = Math.Max(right, x);
-            top = Math.Min(top, y);
-            bottom = Math.Max(bottom, y);
-          }
-        }
-      }
-
-      if (right < 0)
-      {
-        return new LantavoMillimeterRectangle(0, 0, 0, 0);
-      }
-
-      double mm = 25.4 / image.Dpi;
-      return new LantavoMillimeterRectangle(left * mm, top * mm, (right - left + 1) * mm, (bottom - top + 1) * mm);
     }
 
     #endregion

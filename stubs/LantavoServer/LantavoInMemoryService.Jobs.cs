@@ -1,7 +1,8 @@
 // Stand-in for the print server's job module, file pool, previews and print-service link
 // (replaces the real server's job queues, file inspection, preview renderer and the host
 // printer side): builds new jobs from templates, takes uploaded files into a pool and inspects
-// them (pages and page sizes of PDF files, one page otherwise), keeps submitted jobs in the
+// them (pages and page sizes of PDF files; of PostScript and PPM/PGM/BMP files as the stand-in
+// worker reads them; no pages for a file it cannot read), keeps submitted jobs in the
 // pending, finished and stored queues and changes them as asked, renders previews as plain
 // page-shaped bitmaps and sends them to the client, and keeps what the print service reports.
 using System;
@@ -18,6 +19,7 @@ using De.Lantavo.Common;
 using De.Lantavo.Common.FileSystem;
 using De.Lantavo.Common.Model;
 using De.Lantavo.GraphicsEngine;
+using De.Lantavo.GraphicsEngine.StandIn;
 using De.Lantavo.Printer;
 using Newtonsoft.Json;
 
@@ -364,6 +366,7 @@ namespace LantavoServer
                 CustomId = customId,
                 Category = interactionCategory,
                 FileInfo = fileInfoBasic,
+                DetectColor = fileDetectionOption?.DetectColor ?? false,
             };
             _interactions[interactionId] = interaction;
             var inPool = fileInfoBasic?.Fingerprint != null && _filePool.ContainsKey(fileInfoBasic.Fingerprint);
@@ -399,7 +402,7 @@ namespace LantavoServer
             var interaction = Interaction(interactionId);
             var data = interaction.Data.ToArray();
             var fingerprint = Convert.ToHexString(SHA256.HashData(data));
-            _filePool.TryAdd(fingerprint, (data, Inspect(data, interaction.FileInfo, fingerprint)));
+            _filePool.TryAdd(fingerprint, (data, Inspect(data, interaction.FileInfo, fingerprint, interaction.DetectColor)));
             FinishIncomingFile(interactionId, interaction, fingerprint);
         }
 
@@ -592,6 +595,7 @@ namespace LantavoServer
             public Guid? CustomId;
             public LantavoInteractionCategory Category;
             public LantavoFileInfoBasic FileInfo;
+            public bool DetectColor;
             public MemoryStream Data = new MemoryStream();
             public byte[] Outgoing;
         }
@@ -640,15 +644,15 @@ namespace LantavoServer
         }
 
         /// <summary>
-        /// Pages of a PDF file with the size of their media box; any other file is one page of
-        /// A4.
+        /// Pages of a PDF file with the size of their media box; the pages of any other file as
+        /// the stand-in worker reads them (PostScript page structure, PPM/PGM/BMP).
         /// </summary>
-        private static LantavoFileDetail Inspect(byte[] data, ILantavoFileInfoBasic fileInfo, string fingerprint)
+        private static LantavoFileDetail Inspect(byte[] data, ILantavoFileInfoBasic fileInfo, string fingerprint, bool detectColor)
         {
             var name = fileInfo?.DisplayName ?? Path.GetFileName(fileInfo?.FullPath ?? string.Empty);
             var text = Encoding.Latin1.GetString(data);
             var isPdf = text.StartsWith("%PDF", StringComparison.Ordinal);
-            var pageCount = isPdf ? Math.Max(1, PdfPage.Matches(text).Count) : 1;
+            var pageCount = isPdf ? Math.Max(1, PdfPage.Matches(text).Count) : 0;
             var boxes = isPdf ? PdfMediaBox.Matches(text).Select(m => m).ToList() : new List<Match>();
             var detail = new LantavoFileDetail
             {
@@ -659,6 +663,10 @@ namespace LantavoServer
                 TotalNumberOfPages = pageCount,
                 PageDetails = new List<LantavoPageDetail>(),
             };
+            if (!isPdf)
+            {
+                ReadPages(data, detail, detectColor);
+            }
             for (var i = 0; i < pageCount; i++)
             {
                 var size = new LantavoMillimeterSize(210, 297);
@@ -678,6 +686,30 @@ namespace LantavoServer
                 });
             }
             return detail;
+        }
+
+        /// <summary>
+        /// Reads the pages with the stand-in worker's code; a file it cannot read keeps no pages
+        /// (its type stays independent).
+        /// </summary>
+        private static void ReadPages(byte[] data, LantavoFileDetail detail, bool detectColor)
+        {
+            var path = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllBytes(path, data);
+                detail.PageDetails = LantavoStandInPageDetection.DetectPages(path, detectColor, out var fileType);
+                detail.FileType = fileType;
+                detail.TotalNumberOfPages = detail.PageDetails.Count;
+            }
+            catch (Exception exception)
+            {
+                Console.WriteLine($"File '{detail.OriginalFileName}' cannot be read: {exception.Message}");
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
 
         private LantavoMillimeterSize PageSize(string fileFingerprint, int pageIndex)

@@ -90,7 +90,8 @@ namespace De.Lantavo.Common.Model
 
         /// <summary>
         /// Takes file name, fingerprint, detail and preparation of <paramref name="jobFile"/> (the file as prepared);
-        /// its pages, when it has any, take the place of this file's pages (the placeholder) in the job's page list.
+        /// its pages, when they are all the pages of its file detail (none for a file that cannot be read), take the
+        /// place of this file's pages (the placeholder) in the job's page list.
         /// </summary>
         public void MergeJobFileIntoJobFile(LantavoJobFile jobFile)
         {
@@ -100,7 +101,7 @@ namespace De.Lantavo.Common.Model
             FileDetail = jobFile.FileDetail ?? FileDetail;
             ScanSetting = jobFile.ScanSetting ?? ScanSetting;
             if (!string.IsNullOrEmpty(jobFile.DisplayName)) DisplayName = jobFile.DisplayName;
-            if (jobFile != this && jobFile.JobPages.Any())
+            if (jobFile.JobPages.Count == jobFile.FileDetail?.TotalNumberOfPages)
             {
                 var place = JobItem?.JobPages.IndexOf(JobPages.FirstOrDefault()) ?? -1;
                 foreach (var jobPage in JobPages.ToList())

@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using De.Lantavo.Client.Common.Controllers;
 using De.Lantavo.Common;
@@ -65,6 +67,34 @@ namespace Lantavo.Tests.ClientJobs
             jobs.RemoveJobItemByKey(copyKey);
             Assert.True(LantavoClientComposition.WaitFor(() => jobs.GetJobInfoOrNullByKey(copyKey) == null));
         }
+        [Fact]
+        public async Task FileDetailsAreReadFromTheFiles()
+        {
+            await using var server = await LantavoJobsComposition.StartServerAsync();
+            using var kernel = LantavoJobsComposition.Start();
+            var jobs = kernel.Get<ILantavoJobItemsController>();
+            var key = Guid.NewGuid();
+            var jobItem = await jobs.ConstructNewJobItemAsync(key, LantavoJobTypes.Printing);
+            var folder = Directory.CreateTempSubdirectory("lantavo-details-").FullName;
+            var postScript = Path.Combine(folder, "Letter.ps");
+            File.WriteAllText(postScript, "%!PS-Adobe-3.0\n%%BoundingBox: 0 0 612 792\n%%Pages: 2\n%%Page: 1 1\nshowpage\n%%Page: 2 2\nshowpage\n%%EOF\n");
+            var image = Path.Combine(folder, "Gray.pgm");
+            File.WriteAllBytes(image, Encoding.ASCII.GetBytes("P5\n# dpi=254\n20 10\n255\n").Concat(new byte[200]).ToArray());
+            var unreadable = Path.Combine(folder, "Notes.txt");
+            File.WriteAllText(unreadable, "No pages here.");
+
+            Assert.Equal(3, await jobs.TriggerAddFilesToJobItemAsync(key, LantavoJobTypes.None, jobs.CreateFileInfosFromFilePaths(new[] { postScript, image, unreadable }), null, null));
+            Assert.True(LantavoClientComposition.WaitFor(() => jobItem.JobFiles.Count == 3 && jobItem.JobFiles.All(f => f.PreparationStatus == LantavoPreparationStatuses.Finished)));
+            var details = jobItem.JobFiles.Select(f => f.FileDetail).ToList();
+            Assert.Equal(new[] { LantavoFileType.Ps, LantavoFileType.Raster, LantavoFileType.Independent }, details.Select(d => d.FileType));
+            Assert.Equal(new[] { 2, 1, 0 }, details.Select(d => d.TotalNumberOfPages));
+            Assert.Equal(279.4, details[0].PageDetails[1].Size.Height, 1);
+            // 20 x 10 pixels at 254 dpi.
+            Assert.Equal(2, details[1].PageDetails[0].Size.Width, 6);
+            // The job holds the pages of the files that could be read, in the order of the files.
+            Assert.Equal(new[] { "Letter.ps", "Letter.ps", "Gray.pgm" }, jobItem.JobPages.Select(p => p.JobFile.DisplayName));
+        }
+
         [Fact]
         public async Task JobWithoutFilesIsNotSubmittedAndASecuredJobNeedsItsToken()
         {
