@@ -2,7 +2,8 @@
 // (replaces the real server's job queues, file inspection, preview renderer and the host
 // printer side): builds new jobs from templates, takes uploaded files into a pool and inspects
 // them (pages and page sizes of PDF files; of PostScript and PPM/PGM/BMP files as the stand-in
-// worker reads them; no pages for a file it cannot read), keeps submitted jobs in the
+// worker reads them; no pages for a file it cannot read; passing on what the client's own
+// engine reads of a file it inspects itself), keeps submitted jobs in the
 // pending, finished and stored queues and changes them as asked, renders previews as plain
 // page-shaped bitmaps and sends them to the client, and keeps what the print service reports.
 using System;
@@ -402,6 +403,14 @@ namespace LantavoServer
             var interaction = Interaction(interactionId);
             var data = interaction.Data.ToArray();
             var fingerprint = Convert.ToHexString(SHA256.HashData(data));
+            if (IsClientInspection(interaction.Category) && !_filePool.ContainsKey(fingerprint))
+            {
+                // The client's own graphics engine reads the file; its details come back through ServiceClientFileDetail*.
+                interaction.Fingerprint = fingerprint;
+                JobCallback(_caller.Value, nameof(ILantavoServiceCallback.ServiceCallbackRequestFileDetailDetection), interactionId, interaction.CustomId, interaction.FileInfo,
+                    interaction.Category == LantavoInteractionCategory.ClientFileExtendedInspection, interaction.DetectColor);
+                return;
+            }
             _filePool.TryAdd(fingerprint, (data, Inspect(data, interaction.FileInfo, fingerprint, interaction.DetectColor)));
             FinishIncomingFile(interactionId, interaction, fingerprint);
         }
@@ -409,6 +418,29 @@ namespace LantavoServer
         public void ServiceCancelSaveFile(Guid interactionId)
         {
             _interactions.TryRemove(interactionId, out _);
+        }
+
+        /// <summary>The client's engine began a file: the client's job file gets its detail.</summary>
+        public void ServiceClientFileDetailInit(Guid interactionId, Guid? customId, LantavoFileDetail fileDetail)
+        {
+            var name = Interaction(interactionId).FileInfo?.DisplayName ?? fileDetail.OriginalFileName;
+            JobCallback(_caller.Value, nameof(ILantavoServiceCallback.ServiceCallbackHandleFileDetailInitialized), interactionId, customId,
+                new LantavoJobFile { OriginalFileName = fileDetail.OriginalFileName, DisplayName = name, FileDetail = fileDetail });
+        }
+
+        /// <summary>The client's engine read a page: it is handed back as a job page.</summary>
+        public void ServiceClientPageDetailDone(Guid interactionId, Guid? customId, LantavoPageDetail pageDetail, int indexWithinPageDetails)
+        {
+            JobCallback(_caller.Value, nameof(ILantavoServiceCallback.ServiceCallbackHandlePageDetailFinished), interactionId, customId, NewJobPage(pageDetail), pageDetail, indexWithinPageDetails);
+        }
+
+        /// <summary>The client's engine read the whole file: its detail goes into the pool with the file, and the job file to the client.</summary>
+        public void ServiceClientFileDetailDone(Guid interactionId, Guid? customId, LantavoFileDetail fileDetail)
+        {
+            var interaction = Interaction(interactionId);
+            fileDetail.FileFingerprint = interaction.Fingerprint;
+            _filePool.TryAdd(interaction.Fingerprint, (interaction.Data.ToArray(), fileDetail));
+            FinishIncomingFile(interactionId, interaction, interaction.Fingerprint);
         }
 
         /// <summary>
@@ -596,6 +628,7 @@ namespace LantavoServer
             public LantavoInteractionCategory Category;
             public LantavoFileInfoBasic FileInfo;
             public bool DetectColor;
+            public string Fingerprint;
             public MemoryStream Data = new MemoryStream();
             public byte[] Outgoing;
         }
@@ -614,7 +647,12 @@ namespace LantavoServer
 
         private static bool IsInspection(LantavoInteractionCategory category)
         {
-            return category == LantavoInteractionCategory.FileInspection || category == LantavoInteractionCategory.FileExtendedInspection;
+            return category == LantavoInteractionCategory.FileInspection || category == LantavoInteractionCategory.FileExtendedInspection || IsClientInspection(category);
+        }
+
+        private static bool IsClientInspection(LantavoInteractionCategory category)
+        {
+            return category == LantavoInteractionCategory.ClientFileInspection || category == LantavoInteractionCategory.ClientFileExtendedInspection;
         }
 
         /// <summary>Hands the inspected file to the job it was added to.</summary>
@@ -636,9 +674,7 @@ namespace LantavoServer
             };
             foreach (var pageDetail in detail.PageDetails)
             {
-                var jobPage = new LantavoJobPage { PageIndex = pageDetail.PageIndex, Title = pageDetail.Title };
-                jobPage.JobAreas.Add(NewJobArea());
-                jobFile.JobPages.Add(jobPage);
+                jobFile.JobPages.Add(NewJobPage(pageDetail));
             }
             JobCallback(_caller.Value, nameof(ILantavoServiceCallback.ServiceCallbackHandleFileDetailFinished), interactionId, interaction.CustomId, jobFile);
         }
@@ -782,6 +818,14 @@ namespace LantavoServer
         }
 
         private static string GeneralTemplateName(LantavoJobTypes jobType) => $"General ({jobType})";
+
+        /// <summary>A page of a new job for the page detail, with one new area.</summary>
+        private static LantavoJobPage NewJobPage(LantavoPageDetail pageDetail)
+        {
+            var jobPage = new LantavoJobPage { PageIndex = pageDetail.PageIndex, Title = pageDetail.Title };
+            jobPage.JobAreas.Add(NewJobArea());
+            return jobPage;
+        }
 
         /// <summary>An area with the print quality settings and filter chains of a new job.</summary>
         private static LantavoJobArea NewJobArea()
