@@ -35,7 +35,7 @@ namespace Lantavo.Tests.ClientJobs
             var key = Guid.NewGuid();
             var jobItem = await jobs.ConstructNewJobItemAsync(key, LantavoJobTypes.Printing);
             await jobs.TriggerAddFilesToJobItemAsync(key, LantavoJobTypes.None, jobs.CreateFileInfosFromFilePaths(new[] { LantavoJobsComposition.WritePdf("Template.pdf", (612, 792)) }), null, null);
-            Assert.True(LantavoClientComposition.WaitFor(() => jobItem.JobPages.Any(p => !p.IsPlaceholderItem)));
+            Assert.True(LantavoClientComposition.WaitFor(() => jobItem.JobFiles.SingleOrDefault()?.PreparationStatus == LantavoPreparationStatuses.Finished));
             jobItem.SetCount = 3;
             jobs.CreateTemplateFromJob(key, "Three sets", jobItem.JobPages.First(), null, false);
             Assert.True(LantavoClientComposition.WaitFor(() => jobs.JobTemplateSubsets.Any(t => t.DisplayName == "Three sets")));
