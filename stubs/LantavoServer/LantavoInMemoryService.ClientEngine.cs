@@ -37,9 +37,7 @@ namespace LantavoServer
 
         public void ServiceClientPageDetailDone(Guid interactionId, Guid? customId, LantavoPageDetail pageDetail, int indexWithinPageDetails)
         {
-            var jobPage = new LantavoJobPage { PageIndex = pageDetail.PageIndex, Title = pageDetail.Title };
-            jobPage.JobAreas.Add(NewJobArea());
-            JobCallback(_caller.Value, nameof(ILantavoServiceCallback.ServiceCallbackHandlePageDetailFinished), interactionId, customId, jobPage, pageDetail, indexWithinPageDetails);
+            JobCallback(_caller.Value, nameof(ILantavoServiceCallback.ServiceCallbackHandlePageDetailFinished), interactionId, customId, NewJobPage(pageDetail), pageDetail, indexWithinPageDetails);
         }
 
         /// <summary>
@@ -74,7 +72,7 @@ namespace LantavoServer
                 return false;
             }
             JobCallback(_caller.Value, nameof(ILantavoServiceCallback.ServiceCallbackRequestFileDetailDetection), interactionId, interaction.CustomId, interaction.FileInfo,
-                interaction.Category == LantavoInteractionCategory.ClientFileExtendedInspection, interaction.DetectionOption?.DetectColor ?? false);
+                interaction.Category == LantavoInteractionCategory.ClientFileExtendedInspection, interaction.DetectColor);
             return true;
         }
     }

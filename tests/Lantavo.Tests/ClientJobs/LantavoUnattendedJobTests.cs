@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using De.Lantavo.Client.Common;
@@ -34,13 +35,13 @@ namespace Lantavo.Tests.ClientJobs
             var key = Guid.NewGuid();
             var jobItem = await jobs.ConstructNewJobItemAsync(key, LantavoJobTypes.Printing);
             await jobs.TriggerAddFilesToJobItemAsync(key, LantavoJobTypes.None, jobs.CreateFileInfosFromFilePaths(new[] { LantavoJobsComposition.WritePdf("Template.pdf", (612, 792)) }), null, null);
-            Assert.True(LantavoClientComposition.WaitFor(() => jobItem.JobPages.Any(p => !p.IsPlaceholderItem)));
+            Assert.True(LantavoClientComposition.WaitFor(() => jobItem.JobFiles.SingleOrDefault()?.PreparationStatus == LantavoPreparationStatuses.Finished));
             jobItem.SetCount = 3;
             jobs.CreateTemplateFromJob(key, "Three sets", jobItem.JobPages.First(), null, false);
             Assert.True(LantavoClientComposition.WaitFor(() => jobs.JobTemplateSubsets.Any(t => t.DisplayName == "Three sets")));
 
             var handler = kernel.Get<LantavoSingleFileJobHandlerForHostPrinter>();
-            handler.FileName = LantavoJobsComposition.WritePdf("Unattended.pdf", (792, 1224));
+            handler.FileName = LantavoJobsComposition.WritePdf("Unattended.pdf", (792, 1224), (612, 792));
             handler.JobType = LantavoJobTypes.Printing;
             handler.JobName = "Unattended";
             handler.TemplateName = "Three sets";
@@ -53,7 +54,25 @@ namespace Lantavo.Tests.ClientJobs
             Assert.Equal("Unattended", submitted.JobTitle);
             Assert.Equal(3, submitted.SetCount);
             Assert.Equal("Unattended.pdf", submitted.JobFileSubsets.Single().OriginalFileName);
+            Assert.Equal(2, submitted.JobFileSubsets.Single().JobPageSubsets.Count);
             Assert.Null(jobs.GetJobItemOrNullByKey(handler.JobKey));
+        }
+
+        [Fact]
+        public async Task JobWhoseFilesAreAllMissingIsCancelled()
+        {
+            await using var server = await LantavoJobsComposition.StartServerAsync();
+            using var kernel = LantavoJobsComposition.Start();
+            var handler = kernel.Get<LantavoMultiFileJobHandlerForHostPrinter>();
+            handler.FileNames.Add(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "Gone.pdf"));
+            handler.JobType = LantavoJobTypes.Printing;
+            var cancelled = false;
+            handler.JobNotAuthenticated += (sender, e) => cancelled = true;
+            handler.StartFileUpload(false, false);
+
+            Assert.True(LantavoClientComposition.WaitFor(() => cancelled));
+            Assert.Null(kernel.Get<ILantavoJobItemsController>().GetJobItemOrNullByKey(handler.JobKey));
+            Assert.Empty(server.Service().ServiceGetJobsInQueue(LantavoJobQueue.Pending));
         }
     }
 }
