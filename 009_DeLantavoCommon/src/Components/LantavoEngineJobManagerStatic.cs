@@ -228,6 +228,43 @@ namespace De.Lantavo.Common.Components
             return printObject;
         }
 
+        /// <summary>
+        /// The prints of <paramref name="jobPanels"/> as the roll preview shows them: a print object
+        /// for every copy and set of each printable panel, nested and ordered into a print set on
+        /// <paramref name="printer"/> as for printing; one list per nested print task (a piece of the
+        /// roll between two cuts), each print at its nested position with its size for nesting.
+        /// </summary>
+        public static IEnumerable<IEnumerable<LantavoRollPreviewObject>> CreateRollPreviewObjects(IEnumerable<LantavoJobPanel> jobPanels, LantavoJobItem jobItem,
+            LantavoInstalledPrinter printer, LantavoHostPrinterSetting hostPrinterSetting, LantavoWorkflowSetting workflowSetting)
+        {
+            if (jobPanels == null || jobItem == null || printer == null || hostPrinterSetting == null || workflowSetting == null)
+            {
+                return null;
+            }
+
+            // Print objects carry only the id of their panel, so each one is mapped to its panel here.
+            var jobPanelsOfPrintObjects = new Dictionary<LantavoPrintObject, LantavoJobPanel>(ReferenceEqualityComparer.Instance);
+            foreach (var jobPanel in jobPanels.Where(x => x.IsPrintable(hostPrinterSetting)))
+            {
+                foreach (var jobObject in LantavoJobItemHelperStatic.CreateNewJobObjects(jobPanel.JobObjects.First(), jobPanel.Copies, jobItem.SetCount))
+                {
+                    var printObject = CreatePrintObject(jobObject, jobPanel, printer, hostPrinterSetting);
+                    if (printObject != null)
+                    {
+                        jobPanelsOfPrintObjects.Add(printObject, jobPanel);
+                    }
+                }
+            }
+
+            var printObjects = jobPanelsOfPrintObjects.Keys.ToList();
+            var printSet = CreatePrintSet(CreatePrintTasks(printObjects, jobItem, printer.MaximumSize.Y, workflowSetting), jobItem, printer.Id, printObjects.Count, workflowSetting);
+            return printSet.PrintTasks
+                .Select(printTask => printTask.PrintObjects
+                    .Select(x => new LantavoRollPreviewObject(jobPanelsOfPrintObjects[x], x.PrintPosition, x.SizeForNesting))
+                    .ToList())
+                .ToList();
+        }
+
         private static IReadOnlyList<LantavoPrintTask> SplitCompatiblePrintObjects(IEnumerable<LantavoPrintObject> printObjects)
         {
             var printTasks = new List<LantavoPrintTask>();

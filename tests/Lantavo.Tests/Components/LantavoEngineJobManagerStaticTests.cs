@@ -81,6 +81,28 @@ namespace Lantavo.Tests.Components
             Assert.Equal(new[] { "2/0.0@0", "1/0.0@0 1/0.1@210", "2/1.0@0", "1/1.0@0 1/1.1@210" }, Tasks(set));
         }
 
+        // The roll preview (LantavoRollPreviewViewModel of the client) shows each nested print task as a piece of the roll.
+        [Fact]
+        public void RollPreviewShowsEachNestedTaskOfTheGivenPanelsWithItsPanelsAtTheirNestedPlaces()
+        {
+            var job = Job(1, false, LantavoJobOrdering.LifoTopUp);
+            var panels = job.AllJobPanels().ToList();
+
+            var sections = LantavoEngineJobManagerStatic.CreateRollPreviewObjects(panels, job, Printer(), new LantavoHostPrinterSetting(), new LantavoWorkflowSetting())
+                .Select(s => s.ToList()).ToList();
+
+            Assert.Equal(2, sections.Count);
+            Assert.Equal(new[] { panels[0], panels[0] }, sections[0].Select(o => o.JobPanel));
+            Assert.Equal(new[] { 0.0, 210.0 }, sections[0].Select(o => o.PrintPosition.Left));
+            Assert.All(sections[0], o => Assert.Equal((200.0, 300.0), (o.PrintSize.Width, o.PrintSize.Height)));
+            Assert.Same(panels[1], Assert.Single(sections[1]).JobPanel);
+            Assert.Equal(400, sections[1][0].PrintSize.Width);
+
+            // Only the panels given (those on the roll the preview shows) are placed.
+            var onlySecond = LantavoEngineJobManagerStatic.CreateRollPreviewObjects(new[] { panels[1] }, job, Printer(), new LantavoHostPrinterSetting(), new LantavoWorkflowSetting());
+            Assert.Same(panels[1], Assert.Single(Assert.Single(onlySecond)).JobPanel);
+        }
+
         [Fact]
         public void UncollatedSetsStayTogetherPerPanelAndGetNoSetSeparator()
         {
