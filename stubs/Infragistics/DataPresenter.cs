@@ -1,5 +1,5 @@
 // Stand-in for the Infragistics WPF data grid (commercial, not served): a plain WPF ItemsControl that shows
-// one record per item of its DataSource, with field layouts, field settings, sorting, record selection,
+// one record per item of its DataSource, with field layouts, field settings, sorting, record selection, the active (clicked) data item,
 // the delete command and saving/loading of the sort customizations; only the members the client uses.
 using System;
 using System.Collections;
@@ -217,6 +217,8 @@ namespace Infragistics.Windows.DataPresenter
             nameof(FieldLayoutSettings), typeof(FieldLayoutSettings), typeof(DataPresenterBase));
         public static readonly DependencyProperty FieldSettingsProperty = DependencyProperty.Register(
             nameof(FieldSettings), typeof(FieldSettings), typeof(DataPresenterBase));
+        public static readonly DependencyProperty ActiveDataItemProperty = DependencyProperty.Register(
+            nameof(ActiveDataItem), typeof(object), typeof(DataPresenterBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
 
         public static readonly RoutedEvent InitializeRecordEvent = EventManager.RegisterRoutedEvent(
             nameof(InitializeRecord), RoutingStrategy.Direct, typeof(EventHandler<InitializeRecordEventArgs>), typeof(DataPresenterBase));
@@ -231,11 +233,19 @@ namespace Infragistics.Windows.DataPresenter
             FieldLayouts.CollectionChanged += (s, e) => SubscribeSortedFields(e);
             CommandBindings.Add(new CommandBinding(DataPresenterCommands.DeleteSelectedDataRecords,
                 (s, e) => DeleteSelectedDataRecords(), (s, e) => e.CanExecute = CanDeleteSelectedDataRecords()));
+            // A click on a record makes its data item the active one.
+            AddHandler(PreviewMouseLeftButtonUpEvent, new MouseButtonEventHandler((s, e) =>
+            {
+                if (ContainerFromElement(this, e.OriginalSource as DependencyObject) is DataRecordPresenter presenter && presenter.DataRecord != null)
+                    ActiveDataItem = presenter.DataRecord.DataItem;
+            }));
         }
 
         public IEnumerable DataSource { get => (IEnumerable)GetValue(DataSourceProperty); set => SetValue(DataSourceProperty, value); }
         public FieldLayoutSettings FieldLayoutSettings { get => (FieldLayoutSettings)GetValue(FieldLayoutSettingsProperty); set => SetValue(FieldLayoutSettingsProperty, value); }
         public FieldSettings FieldSettings { get => (FieldSettings)GetValue(FieldSettingsProperty); set => SetValue(FieldSettingsProperty, value); }
+        /// <summary>The data item of the record last clicked.</summary>
+        public object ActiveDataItem { get => GetValue(ActiveDataItemProperty); set => SetValue(ActiveDataItemProperty, value); }
         public ObservableCollection<FieldLayout> FieldLayouts { get; } = new ObservableCollection<FieldLayout>();
         public ReadOnlyObservableCollection<Record> ViewableRecords { get; }
 

@@ -12,6 +12,8 @@ using De.Lantavo.Client.XamlTools.ViewModels;
 using De.Lantavo.Client.XamlTools.ViewHelpers;
 using De.Lantavo.Common;
 using De.Lantavo.Common.FileSystem;
+using Ninject;
+using Ninject.Syntax;
 
 namespace De.Lantavo.Client.XamlTools.Views
 {
@@ -25,12 +27,14 @@ namespace De.Lantavo.Client.XamlTools.Views
 
 		#region constructor
 
-		public LantavoExtendedFilePickerWindow()
+		public LantavoExtendedFilePickerWindow(LantavoExtendedFilePickerViewModel filePickerViewModel)
 		{
+			// The view model comes from the kernel (LantavoFilePickerWindowProvider); it is the
+			// DataContext before the bindings of InitializeComponent are made.
+			DataContext = filePickerViewModel;
 			InitializeComponent();
 
-			// The view model comes from the XAML DataContext, so this must follow
-			// InitializeComponent; every later handler relies on it being non-null.
+			// Every later handler relies on the view model being non-null.
 			_filePickerViewModel = DataContext as LantavoExtendedFilePickerViewModel;
 			if (_filePickerViewModel == null)
 				throw new InvalidOperationException(LantavoNewToolsPortable.ExceptionFormat("The DataContext isn't of the type {0} but is {1}.", nameof(LantavoExtendedFilePickerViewModel), DataContext?.GetType().Name ?? "null"));
@@ -225,11 +229,19 @@ namespace De.Lantavo.Client.XamlTools.Views
 
 	public class LantavoFilePickerWindowProvider : ILantavoFilePickerWindowProvider
 	{
+		private readonly IResolutionRoot _resolutionRoot;
+
+		[Inject]
+		public LantavoFilePickerWindowProvider(IResolutionRoot resolutionRoot)
+		{
+			_resolutionRoot = resolutionRoot ?? throw new ArgumentNullException(nameof(resolutionRoot));
+		}
+
 		public ILantavoFilePickerWindow CreateFilePickerWindow(LantavoFilePickerMode mode, LantavoMailboxInfo defaultMailbox, bool allowToSwitchMailbox)
 		{
 			// The mode, mailbox and switching arguments are not passed on; every call yields the
-			// same dialog owned by the main window.
-			return new LantavoExtendedFilePickerWindow { Owner = Application.Current.MainWindow };
+			// same dialog owned by the main window, with a view model of its own from the kernel.
+			return new LantavoExtendedFilePickerWindow(_resolutionRoot.Get<LantavoExtendedFilePickerViewModel>()) { Owner = Application.Current.MainWindow };
 		}
 	}
 }
