@@ -168,6 +168,11 @@ namespace De.Lantavo.Client.RichClient
                     root.Bind<ILantavoFeatureManager>().To<LantavoFeatureManager>().InSingletonScope();
                     // The module binds no graphics engine; InitializeControllers starts this one.
                     root.Rebind<ILantavoGraphicsEngineController>().To<LantavoGraphicsEngineController<LantavoWpfClientSettingBase>>().InSingletonScope();
+                    // The file picker of the job creator, and the setting controller its view model asks for.
+                    root.Bind<ILantavoFilePickerWindowProvider>().To<LantavoFilePickerWindowProvider>().InSingletonScope();
+                    root.Bind<ILantavoClientSettingController<ILantavoFilePickerClientSetting>>().ToMethod(c => c.Kernel.Get<ILantavoClientSettingController<LantavoWpfClientSettingBase>>());
+                    // One job creator for its pane and the roll preview.
+                    root.Bind<LantavoClientJobCreatorViewModel>().ToSelf().InSingletonScope();
                 },
                 _controllerTypes);
             LantavoClientApplication.Kernel = new StandardKernel(module);
@@ -205,6 +210,7 @@ namespace De.Lantavo.Client.RichClient
         private static void RegisterReceivers()
         {
             _receivers.Add(new LantavoLoadStoredJobReceiver());
+            _receivers.Add(new LantavoEnhancedPreviewReceiver());
             LantavoDialogMessageReceiver.Register(LantavoClientApplication.Kernel);
 
             // The ribbon's preset import opens a LantavoPresetSelectionWindow, which takes its view

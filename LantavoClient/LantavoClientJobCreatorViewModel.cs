@@ -3,6 +3,7 @@ using De.Lantavo.Client.Common.Controllers;
 using De.Lantavo.Client.Common.Views;
 using De.Lantavo.Client.XamlTools;
 using De.Lantavo.Client.XamlTools.ViewModels;
+using De.Lantavo.Common;
 using De.Lantavo.Common.Model;
 using Ninject;
 
@@ -41,6 +42,26 @@ namespace De.Lantavo.Client.RichClient
         {
             this.ShowEnhancedPreviewSpecifier = EnhancedPreviewSpecifier;
             this.UpdateIsActive();
+        }
+
+        /// <summary>
+        /// Whether the preview command can run depends on the selection, and its command does not
+        /// ask again by itself.
+        /// </summary>
+        protected override void DoWorkAfterSelectedItemsChanged()
+        {
+            base.DoWorkAfterSelectedItemsChanged();
+            this.ShowPreviewCommand.NotifyCanExecuteChanged();
+        }
+
+        /// <summary>
+        /// The jobs of this creator are made of files: their job type carries File besides the
+        /// colour mode (the submit group submits jobs of files or clipboard text only).
+        /// </summary>
+        protected override void UpdateIsColor()
+        {
+            base.UpdateIsColor();
+            this.JobType |= LantavoJobTypes.File;
         }
     }
 }

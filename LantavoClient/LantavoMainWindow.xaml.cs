@@ -35,6 +35,11 @@ namespace De.Lantavo.Client.RichClient
             this.ctlJobMonitor.DataContext = _jobMonitorViewModel = LantavoClientApplication.GetViewModel<LantavoClientJobMonitorViewModel>();
             this.ctlJobHistory.DataContext = _jobHistoryViewModel = LantavoClientApplication.GetViewModel<LantavoClientJobHistoryViewModel>();
             this.pnlServerStatus.DataContext = _serverStatusViewModel = LantavoClientApplication.GetViewModel<LantavoServerStatusViewModel>();
+            // The job workspace (job creator and information, previews, job ribbon tab), after the main
+            // ribbon's view model.
+            this.ctlJobCreator.Initialize();
+            this.ctlPreview.Initialize();
+            this.rtiJob.Initialize();
             this.Closed += this.This_Closed;
         }
 
@@ -47,6 +52,9 @@ namespace De.Lantavo.Client.RichClient
             LantavoClientApplication.ReleaseViewModel(_jobMonitorViewModel);
             LantavoClientApplication.ReleaseViewModel(_jobHistoryViewModel);
             LantavoClientApplication.ReleaseViewModel(_serverStatusViewModel);
+            this.rtiJob.Release();
+            this.ctlPreview.Release();
+            this.ctlJobCreator.Release();
         }
     }
 }

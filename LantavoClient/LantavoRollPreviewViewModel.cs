@@ -11,9 +11,10 @@ namespace De.Lantavo.Client.RichClient
 {
     /// <summary>
     /// View model of the roll preview in the preview pane: 018's roll preview base with the host
-    /// printer's feeders (the view picks the roll feeder) and the job creator of the kernel. The
-    /// roll shows the panels of the job whose areas request the selected roll (feeder type, media
-    /// size and media), nested as they will be printed: one piece of the roll per nested print task.
+    /// printer's feeders (the view picks the roll feeder) and the job creator of the kernel (the one
+    /// of the job creator pane). The roll shows the panels of the job whose areas request the
+    /// selected roll (feeder type, media size and media), nested as they will be printed: one piece
+    /// of the roll per nested print task.
     /// </summary>
     /// <remarks>
     /// The base constructor already reads both abstract properties, so they are kept in fields
@@ -22,7 +23,7 @@ namespace De.Lantavo.Client.RichClient
     public sealed class LantavoRollPreviewViewModel(
         ILantavoSettingController settingController,
         LantavoHostPrinterViewModel hostPrinterViewModel,
-        LantavoClientJobCreatorViewModelBase jobCreatorViewModel)
+        LantavoClientJobCreatorViewModel jobCreatorViewModel)
         : LantavoRollPreviewViewModelBase(settingController)
     {
         private readonly LantavoHostPrinterViewModel _hostPrinterViewModel = hostPrinterViewModel ?? throw new ArgumentNullException(nameof(hostPrinterViewModel));

@@ -38,6 +38,7 @@ namespace LantavoServer
         private static readonly string[] FeatureResources =
         {
             LantavoFeature.PresetAdmin, LantavoFeature.PresetSetup, "CreateMedia", "TemplateSetup", "QueueView", "QueueEdit", "QueueAdmin",
+            "MonoPrint", "ColorPrint", "HoldJobsForUserLogin",
         };
 
         private readonly object _adminLock = new object();
