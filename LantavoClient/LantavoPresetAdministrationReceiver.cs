@@ -51,6 +51,7 @@ namespace De.Lantavo.Client.RichClient
             {
                 { LantavoNotificationTypes.MachineNotifications, () => Show<LantavoMachineNotificationAdministrationViewModel, LantavoMachineNotificationEntryEditorWindow>() },
                 { LantavoNotificationTypes.JobNotifications, () => Show<LantavoJobNotificationAdministrationViewModel, LantavoJobNotificationEntryEditorWindow>() },
+                { LantavoNotificationTypes.MeteredJobNotifications, () => Show<LantavoMeteredNotificationAdministrationViewModel, LantavoMeteredNotificationEntryEditorWindow>() },
             };
         }
 

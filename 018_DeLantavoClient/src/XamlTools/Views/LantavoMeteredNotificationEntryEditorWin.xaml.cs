@@ -10,7 +10,7 @@ namespace De.Lantavo.Client.XamlTools.Views {
     }
   }
   public sealed class LantavoMeteredNotificationEntryEditorWindow : LantavoEntryEditorWindow<LantavoNotificationEntry, LantavoMeteredNotificationEntryEditorCore> {
-    private LantavoMeteredNotificationEntryEditorWindow() { }
+    public LantavoMeteredNotificationEntryEditorWindow() { }
     /// <summary>
     /// Metering notifications fire only for the weekly and monthly report events; the threshold
     /// option in the layout adds no trigger flag of its own.
