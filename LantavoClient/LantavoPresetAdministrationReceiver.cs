@@ -46,6 +46,8 @@ namespace De.Lantavo.Client.RichClient
                 { typeof(LantavoPageSizeHelper), () => Show<LantavoPageSizeAdministrationViewModel, LantavoPageSizeEditorWindow>() },
                 { typeof(LantavoFileFormatOutputPreset), () => Show<LantavoFileFormatOutputPresetAdministrationViewModel, LantavoFileFormatOutputPresetEditorWindow>() },
                 { typeof(LantavoMediaPreset), ShowMediaSetup },
+                { typeof(LantavoFoldingPreset), () => Show<LantavoFoldingPresetAdministrationViewModel, LantavoFoldingPresetEditorWindow>() },
+                { typeof(LantavoTechnicalLabelPreset), () => Show<LantavoTechnicalLabelPresetAdministrationViewModel, LantavoTechnicalLabelPresetEditorWindow>() },
             };
             _notificationAdministrations = new Dictionary<LantavoNotificationTypes, Action>
             {
