@@ -48,6 +48,7 @@ namespace De.Lantavo.Client.RichClient
                 { typeof(LantavoMediaPreset), ShowMediaSetup },
                 { typeof(LantavoFoldingPreset), () => Show<LantavoFoldingPresetAdministrationViewModel, LantavoFoldingPresetEditorWindow>() },
                 { typeof(LantavoTechnicalLabelPreset), () => Show<LantavoTechnicalLabelPresetAdministrationViewModel, LantavoTechnicalLabelPresetEditorWindow>() },
+                { typeof(LantavoJobTemplateSubset), ShowTemplateAdministration },
             };
             _notificationAdministrations = new Dictionary<LantavoNotificationTypes, Action>
             {
@@ -100,6 +101,15 @@ namespace De.Lantavo.Client.RichClient
                 window.Core.PrintModeViewModel = printModeViewModel;
                 window.Closed += (s, e) => LantavoClientApplication.ReleaseViewModel(printModeViewModel);
             });
+        }
+
+        /// <summary>Job templates are no list entries: their administration has a window of its own.</summary>
+        private void ShowTemplateAdministration()
+        {
+            var viewModel = LantavoClientApplication.GetViewModel<LantavoTemplateAdministrationViewModel>();
+            var window = new LantavoTemplateAdministrationWindow { DataContext = viewModel, Owner = Application.Current.MainWindow };
+            window.Closed += (s, e) => LantavoClientApplication.ReleaseViewModel(viewModel);
+            window.ShowDialog();
         }
 
         private void Show<TViewModel, TWindow>(Action<TViewModel, TWindow> prepare = null)

@@ -672,6 +672,7 @@ namespace LantavoServer
             {
                 return Task.FromResult<LantavoAuthenticationContainer>(null);
             }
+            _authenticatedUserSids[_caller.Value?.ConnectionId ?? string.Empty] = user.Sid;
             return Task.FromResult(new LantavoAuthenticationContainer(WithoutSecrets(user),
                 new[] { new LantavoClaim(LantavoClaim.AuthenticationClaimType, Guid.NewGuid().ToString()) }));
         }

@@ -34,6 +34,8 @@ namespace LantavoServer
         private readonly List<StandInJob> _jobs = new List<StandInJob>();
         private readonly Dictionary<Guid, LantavoJobTemplate> _templates = new Dictionary<Guid, LantavoJobTemplate>();
         private readonly Dictionary<Guid, string> _templateOwners = new Dictionary<Guid, string>();
+        /// <summary>The user authenticated last on each connection (owner of the templates it makes private).</summary>
+        private readonly ConcurrentDictionary<string, string> _authenticatedUserSids = new ConcurrentDictionary<string, string>();
         private readonly ConcurrentDictionary<Guid, StandInInteraction> _interactions = new ConcurrentDictionary<Guid, StandInInteraction>();
         private readonly ConcurrentDictionary<string, (byte[] Data, LantavoFileDetail Detail)> _filePool = new ConcurrentDictionary<string, (byte[], LantavoFileDetail)>();
         private readonly Dictionary<long, LantavoInstalledPrinter> _printers = new Dictionary<long, LantavoInstalledPrinter>();
@@ -347,6 +349,45 @@ namespace LantavoServer
 
         public void ServiceRetireWorkingTemplate(Guid templateId)
         {
+        }
+
+        public void ServiceDeleteTemplate(Guid templateId)
+        {
+            lock (_templates)
+            {
+                _templates.Remove(templateId);
+                _templateOwners.Remove(templateId);
+            }
+            Inform(LantavoChanges.JobTemplateChanged);
+        }
+
+        public void ServiceRenameTemplate(Guid templateId, string newName)
+        {
+            lock (_templates)
+            {
+                if (_templates.TryGetValue(templateId, out var template))
+                {
+                    template.DisplayName = newName;
+                }
+            }
+            Inform(LantavoChanges.JobTemplateChanged);
+        }
+
+        /// <summary>
+        /// A private template belongs to the user authenticated on the calling connection (with
+        /// none, it stays public); a public one belongs to nobody.
+        /// </summary>
+        public void ServiceSetTemplatePrivacy(Guid templateId, bool isPrivate)
+        {
+            _authenticatedUserSids.TryGetValue(_caller.Value?.ConnectionId ?? string.Empty, out var userSid);
+            lock (_templates)
+            {
+                if (_templates.ContainsKey(templateId))
+                {
+                    _templateOwners[templateId] = isPrivate ? userSid : null;
+                }
+            }
+            Inform(LantavoChanges.JobTemplateChanged);
         }
 
         #endregion

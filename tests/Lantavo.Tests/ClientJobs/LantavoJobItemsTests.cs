@@ -84,5 +84,26 @@ namespace Lantavo.Tests.ClientJobs
             jobs.OpenJobItem(openKey, secured.Id, "1234");
             Assert.True(LantavoClientComposition.WaitFor(() => jobs.GetJobItemOrNullByKey(openKey)?.JobTitle == "Secured"));
         }
+
+        /// <summary>The template administration's calls: each change reaches the server and comes back as the changed list.</summary>
+        [Fact]
+        public async Task TemplateIsRenamedMadePublicAndDeleted()
+        {
+            await using var server = await LantavoJobsComposition.StartServerAsync();
+            using var kernel = LantavoJobsComposition.Start();
+            var jobs = kernel.Get<ILantavoJobItemsController>();
+            var key = Guid.NewGuid();
+            await jobs.ConstructNewJobItemAsync(key, LantavoJobTypes.Printing);
+            var id = jobs.CreateTemplateFromJob(key, "Mine", null, "S-1-5-21-7", true);
+            Assert.True(LantavoClientComposition.WaitFor(() => jobs.JobTemplateSubsets.Any(t => t.Id == id && t.IsPrivate)));
+            var template = jobs.JobTemplateSubsets.Single(t => t.Id == id);
+
+            jobs.RenameTemplate(id, "Ours");
+            Assert.True(LantavoClientComposition.WaitFor(() => template.DisplayName == "Ours"));
+            jobs.SetTemplatePrivacy(id, false);
+            Assert.True(LantavoClientComposition.WaitFor(() => !template.IsPrivate));
+            jobs.DeleteTemplate(id);
+            Assert.True(LantavoClientComposition.WaitFor(() => jobs.JobTemplateSubsets.All(t => t.Id != id)));
+        }
     }
 }
