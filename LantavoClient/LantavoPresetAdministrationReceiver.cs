@@ -18,8 +18,8 @@ namespace De.Lantavo.Client.RichClient
     /// administration commands send: for the message's list-entry type (and, for notifications, its
     /// notification types) it creates the administration view model from the kernel, calls
     /// Initialize() and shows the matching editor window with it over the main window; closing
-    /// the window cleans the view model up. It also gives the profiling wizard (the media preset
-    /// editor) its view model.
+    /// the window cleans the view model up (job templates: the template administration window). It
+    /// also gives the profiling wizard (the media preset editor) its view model.
     /// </summary>
     public sealed class LantavoPresetAdministrationReceiver
     {
@@ -48,6 +48,8 @@ namespace De.Lantavo.Client.RichClient
                 { typeof(LantavoMediaPreset), ShowMediaSetup },
                 { typeof(LantavoFoldingPreset), () => Show<LantavoFoldingPresetAdministrationViewModel, LantavoFoldingPresetEditorWindow>() },
                 { typeof(LantavoTechnicalLabelPreset), () => Show<LantavoTechnicalLabelPresetAdministrationViewModel, LantavoTechnicalLabelPresetEditorWindow>() },
+                { typeof(LantavoPrintQualityPreset), () => Show<LantavoPrintQualityPresetAdministrationViewModel, LantavoPrintQualityPresetEditorWindow>() },
+                { typeof(LantavoScanQualityPreset), () => Show<LantavoScanQualityPresetAdministrationViewModel, LantavoScanQualityPresetEditorWindow>() },
                 { typeof(LantavoJobTemplateSubset), ShowTemplateAdministration },
             };
             _notificationAdministrations = new Dictionary<LantavoNotificationTypes, Action>

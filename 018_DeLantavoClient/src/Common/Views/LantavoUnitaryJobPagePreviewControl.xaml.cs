@@ -592,7 +592,7 @@ namespace De.Lantavo.Client.Common.Views
 
         public static readonly DependencyProperty EnableColorPickerProperty =
             DependencyProperty.Register("EnableColorPicker", typeof(bool), typeof(LantavoUnitaryJobPagePreviewControl),
-                new PropertyMetadata(null));
+                new PropertyMetadata(false));
         public bool EnableColorPicker
         {
             get => (bool)GetValue(EnableColorPickerProperty);

@@ -10,14 +10,14 @@ using System.Windows.Controls;
 namespace De.Lantavo.Client.XamlTools.Views
 {
 	/// <summary>
-	/// Pairs the print-quality preset with its editor core; the private constructor blocks creation
-	/// from outside code.
+	/// Pairs the print-quality preset with its editor core; the preset administration receiver of the
+	/// program creates it.
 	/// </summary>
 	public sealed class LantavoPrintQualityPresetEditorWindow : LantavoEntryEditorWindow<LantavoPrintQualityPreset, LantavoPrintQualityPresetEditorCore>
 	{
 		#region Construction & Destruction
 
-		private LantavoPrintQualityPresetEditorWindow() { }
+		public LantavoPrintQualityPresetEditorWindow() { }
 
 		#endregion Construction & Destruction
 	}

@@ -62,11 +62,11 @@ namespace De.Lantavo.Client.XamlTools.Views
         #region Constructors
 
         /// <summary>
-        /// Only used internally to create a DETACHED editor. This window is required to make
+        /// Creates a DETACHED editor (the preset administration receiver of the program does). This window is required to make
         /// data binding and popup menus available in the embedded editor without the need for
         /// specifying the complete set of required resource templates.
         /// </summary>
-        private LantavoScanQualityPresetEditorWindow()
+        public LantavoScanQualityPresetEditorWindow()
         {
         }
 
