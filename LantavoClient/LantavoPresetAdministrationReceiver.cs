@@ -18,8 +18,8 @@ namespace De.Lantavo.Client.RichClient
     /// administration commands send: for the message's list-entry type (and, for notifications, its
     /// notification types) it creates the administration view model from the kernel, calls
     /// Initialize() and shows the matching editor window with it over the main window; closing
-    /// the window cleans the view model up. It also gives the profiling wizard (the media preset
-    /// editor) its view model.
+    /// the window cleans the view model up (job templates: the template administration window). It
+    /// also gives the profiling wizard (the media preset editor) its view model.
     /// </summary>
     public sealed class LantavoPresetAdministrationReceiver
     {
@@ -46,11 +46,17 @@ namespace De.Lantavo.Client.RichClient
                 { typeof(LantavoPageSizeHelper), () => Show<LantavoPageSizeAdministrationViewModel, LantavoPageSizeEditorWindow>() },
                 { typeof(LantavoFileFormatOutputPreset), () => Show<LantavoFileFormatOutputPresetAdministrationViewModel, LantavoFileFormatOutputPresetEditorWindow>() },
                 { typeof(LantavoMediaPreset), ShowMediaSetup },
+                { typeof(LantavoFoldingPreset), () => Show<LantavoFoldingPresetAdministrationViewModel, LantavoFoldingPresetEditorWindow>() },
+                { typeof(LantavoTechnicalLabelPreset), () => Show<LantavoTechnicalLabelPresetAdministrationViewModel, LantavoTechnicalLabelPresetEditorWindow>() },
+                { typeof(LantavoPrintQualityPreset), () => Show<LantavoPrintQualityPresetAdministrationViewModel, LantavoPrintQualityPresetEditorWindow>() },
+                { typeof(LantavoScanQualityPreset), () => Show<LantavoScanQualityPresetAdministrationViewModel, LantavoScanQualityPresetEditorWindow>() },
+                { typeof(LantavoJobTemplateSubset), ShowTemplateAdministration },
             };
             _notificationAdministrations = new Dictionary<LantavoNotificationTypes, Action>
             {
                 { LantavoNotificationTypes.MachineNotifications, () => Show<LantavoMachineNotificationAdministrationViewModel, LantavoMachineNotificationEntryEditorWindow>() },
                 { LantavoNotificationTypes.JobNotifications, () => Show<LantavoJobNotificationAdministrationViewModel, LantavoJobNotificationEntryEditorWindow>() },
+                { LantavoNotificationTypes.MeteredJobNotifications, () => Show<LantavoMeteredNotificationAdministrationViewModel, LantavoMeteredNotificationEntryEditorWindow>() },
             };
         }
 
@@ -97,6 +103,15 @@ namespace De.Lantavo.Client.RichClient
                 window.Core.PrintModeViewModel = printModeViewModel;
                 window.Closed += (s, e) => LantavoClientApplication.ReleaseViewModel(printModeViewModel);
             });
+        }
+
+        /// <summary>Job templates are no list entries: their administration has a window of its own.</summary>
+        private void ShowTemplateAdministration()
+        {
+            var viewModel = LantavoClientApplication.GetViewModel<LantavoTemplateAdministrationViewModel>();
+            var window = new LantavoTemplateAdministrationWindow { DataContext = viewModel, Owner = Application.Current.MainWindow };
+            window.Closed += (s, e) => LantavoClientApplication.ReleaseViewModel(viewModel);
+            window.ShowDialog();
         }
 
         private void Show<TViewModel, TWindow>(Action<TViewModel, TWindow> prepare = null)
