@@ -286,9 +286,10 @@ namespace De.Lantavo.GraphicsEngine
         private void AddNewGraphicsCore()
         {
             // This is called while a caller holds the upgradeable read lock
-            // (CreateAllGraphicsEngineCores, GetAvailableCoreInstance) or holds no lock
-            // (CoreInstanceFailure). ReaderWriterLockSlim lets an upgradeable holder take the read
-            // and write locks used here.
+            // (CreateAllGraphicsEngineCores, GetAvailableCoreInstance, CoreInstanceFailure), so the
+            // free id found here is not taken by another core before this one is added.
+            // ReaderWriterLockSlim lets an upgradeable holder take the read and write locks used
+            // here.
             var id = GetNextFreeGraphicsEngineId();
 
             LantavoGraphicsCoreIpc core = null;
@@ -445,42 +446,53 @@ namespace De.Lantavo.GraphicsEngine
                     // remove instance from list
                     var removed = false;
                     var wasForScan = false;
-                    _listCoresLock.EnterWriteLock();
+                    // Failures are handled one at a time under the upgradeable lock, as every other
+                    // creation of a core is, so a dying core is gone before its id is taken again and
+                    // no two replacements take the same free id (the id names the pipe).
+                    _listCoresLock.EnterUpgradeableReadLock();
                     try
                     {
-                        // removed is false for the scanner core, because it is never in
-                        // _listCores. That core is replaced by RequestCoreForScanner below, not by
-                        // AddNewGraphicsCore.
-                        removed = _listCores.Remove(core);
+                        _listCoresLock.EnterWriteLock();
+                        try
+                        {
+                            // removed is false for the scanner core, because it is never in
+                            // _listCores. That core is replaced by RequestCoreForScanner below, not by
+                            // AddNewGraphicsCore.
+                            removed = _listCores.Remove(core);
+                        }
+                        finally
+                        {
+                            _listCoresLock.ExitWriteLock();
+                        }
+
+                        // unregister core
+                        UnregisterCore(core);
+
+                        // check if this is the core for the scanner
+                        wasForScan = ReferenceEquals(core, _coreForScanner);
+                        if (wasForScan)
+                        {
+                            core.ScannerStatusReceived -= CoreForScanner_ScannerStatusReceived;
+                            _coreForScanner = null;
+                        }
+
+                        LantavoTracer.TraceWarning("Graphics engine core with id {0} stopped unexpectedly", core.Id);
+                        // Handlers are detached before disposal, so events raised during teardown no
+                        // longer reach this manager.
+                        LantavoNewToolsPortable.DisposeIfDisposable(core);
+
+                        // Replacement happens only in always-running mode. In kill-idle mode the pool
+                        // is refilled on demand by GetAvailableCoreInstance.
+                        if (!_killIdleGraphicsEngines && removed)
+                        {
+                            // a core was removed, and we don'T want to kill idle graphics engines
+                            // create new core to replace removed core
+                            AddNewGraphicsCore();
+                        }
                     }
                     finally
                     {
-                        _listCoresLock.ExitWriteLock();
-                    }
-
-                    // unregister core
-                    UnregisterCore(core);
-
-                    // check if this is the core for the scanner
-                    wasForScan = ReferenceEquals(core, _coreForScanner);
-                    if (wasForScan)
-                    {
-                        core.ScannerStatusReceived -= CoreForScanner_ScannerStatusReceived;
-                        _coreForScanner = null;
-                    }
-
-                    LantavoTracer.TraceWarning("Graphics engine core with id {0} stopped unexpectedly", core.Id);
-                    // Handlers are detached before disposal, so events raised during teardown no
-                    // longer reach this manager.
-                    LantavoNewToolsPortable.DisposeIfDisposable(core);
-
-                    // Replacement happens only in always-running mode. In kill-idle mode the pool
-                    // is refilled on demand by GetAvailableCoreInstance.
-                    if (!_killIdleGraphicsEngines && removed)
-                    {
-                        // a core was removed, and we don'T want to kill idle graphics engines
-                        // create new core to replace removed core
-                        AddNewGraphicsCore();
+                        _listCoresLock.ExitUpgradeableReadLock();
                     }
 
                     // check if a new core should be created for scanner
@@ -792,27 +804,38 @@ namespace De.Lantavo.GraphicsEngine
                 throw new InvalidOperationException(LantavoNewToolsPortable.ExceptionFormat(LantavoCommonResource.SingletonNotInitialized, GetType().FullName));
             }
 
-            // At most one scanner core exists. A repeated call while one is present does nothing.
-            if (_coreForScanner == null)
+            // The check and the creation run under the upgradeable lock, so two callers (a failure
+            // of the scanner core and a request) never create two scanner cores, and the new core's
+            // id is not taken by a pool core created meanwhile.
+            _listCoresLock.EnterUpgradeableReadLock();
+            try
             {
-                // no scanner core available, create a new one, but do NOT lock up the engine
-                // to prevent occupation probably forever by broken scanner (hardware disconnected, permanently called status etc.)
-                LantavoGraphicsCoreIpc core = null;
-                try
+                // At most one scanner core exists. A repeated call while one is present does nothing.
+                if (_coreForScanner == null)
                 {
-                    // This core is deliberately kept out of the pool (see the note below), so pool
-                    // capacity and idle-kill never depend on scanner behaviour.
-                    core = CreateNewGraphicsCore();
-                    core.ScannerStatusReceived += CoreForScanner_ScannerStatusReceived;
-                    _coreForScanner = core;
-                    // From here _coreForScanner owns the core, so the finally block only disposes
-                    // it if the event subscription threw.
-                    core = null;
+                    // no scanner core available, create a new one, but do NOT lock up the engine
+                    // to prevent occupation probably forever by broken scanner (hardware disconnected, permanently called status etc.)
+                    LantavoGraphicsCoreIpc core = null;
+                    try
+                    {
+                        // This core is deliberately kept out of the pool (see the note below), so pool
+                        // capacity and idle-kill never depend on scanner behaviour.
+                        core = CreateNewGraphicsCore();
+                        core.ScannerStatusReceived += CoreForScanner_ScannerStatusReceived;
+                        _coreForScanner = core;
+                        // From here _coreForScanner owns the core, so the finally block only disposes
+                        // it if the event subscription threw.
+                        core = null;
+                    }
+                    finally
+                    {
+                        core?.Dispose();
+                    }
                 }
-                finally
-                {
-                    core?.Dispose();
-                }
+            }
+            finally
+            {
+                _listCoresLock.ExitUpgradeableReadLock();
             }
         }
 

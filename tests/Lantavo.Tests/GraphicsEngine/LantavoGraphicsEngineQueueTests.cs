@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using De.Lantavo.Common.Model;
@@ -83,6 +84,25 @@ namespace Lantavo.Tests.GraphicsEngine
             var next = run.Run(Histogram(file, LantavoGffCommandPriority.Medium));
             Assert.Equal(1, Assert.IsType<LantavoHistogramRgb>(next.Result).RedChannel.HistogramData[10]);
             Assert.NotEqual(worker, Assert.Single(run.WorkerProcessIds()));
+
+            // The pool's and the scanner's idle workers, killed at once, get one replacement each, and both answer.
+            run.Manager.RequestCoreForScanner();
+            var status = new LantavoGffCommandParameterScanner(LantavoGffCommandPriority.High, LantavoScannerCommand.Status, new LantavoScannerInfo { ResourceDirectory = run.Folder }, null, null, null);
+            run.Run(status);
+            var killedAtOnce = run.WorkerProcessIds();
+            foreach (var process in killedAtOnce.Select(Process.GetProcessById).ToList())
+            {
+                process.Kill();
+                process.Dispose();
+            }
+
+            Assert.True(SpinWait.SpinUntil(() => run.WorkerProcessIds().Except(killedAtOnce).Count() >= 2, TimeSpan.FromSeconds(10)));
+            run.Run(new LantavoGffCommandParameterScanner(LantavoGffCommandPriority.High, LantavoScannerCommand.Status, status.ScannerInfo, null, null, null));
+            Assert.IsType<LantavoHistogramRgb>(run.Run(Histogram(file, LantavoGffCommandPriority.Medium)).Result);
+            // Two workers, each on a pipe of its own (the pipe name is on the command line).
+            var workers = run.WorkerProcessIds();
+            Assert.Equal(2, workers.Select(x => File.ReadAllText("/proc/" + x + "/cmdline")).Distinct().Count());
+            Assert.Equal(2, workers.Count);
         }
     }
 }
