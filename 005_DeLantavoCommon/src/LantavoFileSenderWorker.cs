@@ -348,6 +348,8 @@ namespace De.Lantavo.Common {
         private void UploadFile(LantavoFileSenderWorkerUploadCard uploadCard, Func<bool> isCanceled, Action<double> reportFraction) {
             var fileInfo = _fileSystemFactory.CreateFileInfo(uploadCard.FileInfoBasic.FullPath);
             if(!fileInfo.Exists) {//only returns false for the RootDirectory (C:\) in .NET 35, but always true in .NET 45 as the DriveInfo would be true
+                // The receiver has already sized its target file, so it is told to discard it.
+                _fileReceiverProxy.CallCancelSaveFile(uploadCard.ReceiverId, uploadCard.UploadId, uploadCard.CustomId);
                 throw new FileNotFoundException(LantavoNewToolsPortable.ExceptionFormat("The file does not exist or is a directory."), fileInfo.FullPath);
             }
             

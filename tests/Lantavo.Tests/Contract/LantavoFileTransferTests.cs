@@ -122,6 +122,25 @@ namespace Lantavo.Tests.Contract
         }
 
         [Fact]
+        public void AMissingSourceFileFailsTheUploadAndRemovesThePartialFile()
+        {
+            var source = Write("gone.bin", new byte[100]);
+            var target = Path.Combine(_dir, "gone-received.bin");
+
+            using (var link = new Link(target))
+            {
+                var sourceInfo = new LantavoFileInfoBasic(0, source, 100, "gone.bin");
+                File.Delete(source);
+                link.Sender.InitiateFileInteraction(Guid.NewGuid(), Guid.NewGuid(), LantavoInteractionCategory.JobSubmit, sourceInfo, null, null);
+                Assert.True(link.Finished.Wait(TimeSpan.FromSeconds(10)));
+
+                Assert.IsType<FileNotFoundException>(link.Ended.Exception);
+                Assert.True(link.ReceiverCanceled);
+                Assert.False(File.Exists(target));
+            }
+        }
+
+        [Fact]
         public void CanceledUploadRemovesThePartialFile()
         {
             var source = Write("big.bin", new byte[4096]);
