@@ -194,14 +194,6 @@ namespace De.Lantavo.BroadcastSearch
 					catch (SocketException se)
 					{
 						LantavoTracer.TraceExceptionMessageAndType(se);
-						// A socket error still yields an agent, carrying the error text as its
-						// display name, so the caller can show the failure.
-						agent = new LantavoKipAgent()
-						{
-							DisplayName = se.Message,
-							FullQualifiedDomainName = ipOrHostName,
-							Model = "unknown"
-						};
 					}
 					catch (Dart.Snmp.DecodingException de)
 					{

@@ -72,6 +72,8 @@ namespace Lantavo.Tests.Net
 
             Assert.Equal("KIP 7170", agent.Model);
             Assert.Equal("127.0.0.1", agent.IpAddress);
+            // The agent drops requests of another community, as a host that does not answer: none is found.
+            Assert.Null(LantavoAddressGetter.FindAgent("localhost", "private"));
         }
 
         [LoopbackOnlyFact]
