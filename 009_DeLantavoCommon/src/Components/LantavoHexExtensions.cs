@@ -8,15 +8,11 @@ namespace De.Lantavo.Common.Components
     public static class LantavoHexExtensions
     {
         /// <summary>
-        /// Throws <see cref="ArgumentNullException"/> for null; the export traces that and skips the line.
+        /// Gives an empty text for null (a secret or salt not set), which the import reads back as not set.
         /// </summary>
         public static string ByteArrayToHex(this byte[] bytes)
         {
-            if (bytes == null)
-            {
-                throw new ArgumentNullException(nameof(bytes));
-            }
-            return Convert.ToHexString(bytes);
+            return bytes == null ? string.Empty : Convert.ToHexString(bytes);
         }
 
         /// <summary>

@@ -616,12 +616,13 @@ namespace De.Lantavo.Common.Components
                         user.IsActive.ToString(CultureInfo.InvariantCulture)
                     };
 
-                    // Roles are concatenated on a single column.
+                    // Roles are concatenated on a single column; each name and the column are
+                    // escaped, so separators within role names survive the import.
                     string allRoles = string.Join(
                         secondSeparator.ToString(CultureInfo.InvariantCulture), 
-                        user.Roles.Select(x => x.DisplayName)
+                        user.Roles.Select(x => EscapeField(x.DisplayName, firstSeparator, secondSeparator, ESCAPE))
                         );
-                    parts.Add(allRoles);
+                    parts.Add(EscapeField(allRoles, firstSeparator, secondSeparator, ESCAPE));
 
                     line = string.Join(firstSeparator.ToString(CultureInfo.InvariantCulture), parts);
                 }
@@ -803,7 +804,7 @@ namespace De.Lantavo.Common.Components
                     s = data.ElementAtOrDefault(13);
                     if (!string.IsNullOrWhiteSpace(s))
                     {
-                        var roles = s.Split(secondSeparator).ToList();
+                        var roles = InterpretLine(s, secondSeparator).ToList();
                         foreach (var roleName in roles)
                         {
                             var role = findRoleByName(roleName);
@@ -882,7 +883,7 @@ namespace De.Lantavo.Common.Components
         /// <returns>Returns extended from of the field content if needed, or returns the unmodified field.</returns>
         private static string EscapeField(string field, char firstSeparator, char secondSeparator, string escape)
         {
-            if (!field.Contains(firstSeparator) && !field.Contains(secondSeparator))
+            if (field == null || (!field.Contains(firstSeparator) && !field.Contains(secondSeparator)))
                 return field;
 
             return escape + field + escape;

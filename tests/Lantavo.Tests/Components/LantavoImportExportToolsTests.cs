@@ -59,6 +59,36 @@ namespace Lantavo.Tests.Components
             Assert.Equal(Salt, item.ServerAuthenticationSalt);
         }
 
+        [Fact]
+        public void UsersAndAccountsWithoutSecretsOrNamesAndRolesWithSeparatorsRoundTrip()
+        {
+            var north = new LantavoRole { DisplayName = "Sales, North", IsActive = true };
+            var printScan = new LantavoRole { DisplayName = "Print; Scan", IsActive = true };
+            // bob has no secret, salt, first or last name; carl only a server secret.
+            var bob = new LantavoUser { DisplayName = "bob", Password = "pw" };
+            bob.Roles.Add(north);
+            bob.Roles.Add(printScan);
+            var carl = new LantavoUser { DisplayName = "carl", Password = "pw", LastName = "Kern", ServerAuthenticationSecret = Secret };
+            carl.Roles.Add(printScan);
+
+            var roles = RoundTrip(new[] { north, printScan }, LantavoImportExportTools.ConvertRoleToLine,
+                (l, a, b) => LantavoImportExportTools.ConvertRoleFromLine(l, a, b, n => null));
+            var users = RoundTrip(new[] { bob, carl }, LantavoImportExportTools.ConvertUserToLine,
+                (l, a, b) => LantavoImportExportTools.ConvertUserFromLine(l, a, b, n => roles.FirstOrDefault(r => r.DisplayName == n)));
+
+            Assert.Equal(new[] { "Sales, North", "Print; Scan" }, roles.Select(r => r.DisplayName));
+            Assert.Equal(new[] { "bob", "carl" }, users.Select(u => u.DisplayName));
+            Assert.Equal(roles, users[0].Roles);
+            Assert.Same(roles[1], Assert.Single(users[1].Roles));
+            Assert.Equal((null, null, null, null), (users[0].FirstName, users[0].LastName, users[0].ServerAuthenticationSecret, users[0].ClientAuthenticationSalt));
+            Assert.Equal(("Kern", null), (users[1].LastName, users[1].ServerAuthenticationSalt));
+            Assert.Equal(Secret, users[1].ServerAuthenticationSecret);
+
+            var account = new LantavoAccountingItem { DisplayName = "project 8", Password = "pin" };
+            var item = Assert.Single(RoundTrip(new[] { account }, (a, x, y) => LantavoImportExportTools.ConvertAccountingItemToLine(a, x, y), LantavoImportExportTools.ConvertAccountingItemFromLine));
+            Assert.Equal(("project 8", "pin", null, null), (item.DisplayName, item.Password, item.ServerAuthenticationSecret, item.ClientAuthenticationSalt));
+        }
+
         private List<T> RoundTrip<T>(IEnumerable<T> items, Func<T, char, char, string> toLine, Func<string, char, char, (T, bool)> fromLine)
         {
             var path = Path.Combine(_dir, typeof(T).Name + ".csv");
