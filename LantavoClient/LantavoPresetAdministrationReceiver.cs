@@ -26,6 +26,9 @@ namespace De.Lantavo.Client.RichClient
         /// <summary>The messenger holds its recipients weakly; this keeps the receiver.</summary>
         private static LantavoPresetAdministrationReceiver _receiver;
 
+        /// <summary>The view model of the last profiling wizard opened.</summary>
+        private static LantavoProfilingWizardViewModel _profilingWizardViewModel;
+
         private readonly IKernel _kernel;
 
         /// <summary>Opens the administration of a list-entry type.</summary>
@@ -66,11 +69,17 @@ namespace De.Lantavo.Client.RichClient
         /// </summary>
         public static void Register(IKernel kernel)
         {
+            // The wizard's view model (a feature part) is released when the next wizard opens, as
+            // the wizard closes before that.
             LantavoProfilingWizard.ViewModelFactory = () =>
             {
-                var viewModel = kernel.Get<LantavoProfilingWizardViewModel>();
-                viewModel.Initialize();
-                return viewModel;
+                if (_profilingWizardViewModel != null)
+                {
+                    LantavoClientApplication.ReleaseViewModel(_profilingWizardViewModel);
+                }
+                _profilingWizardViewModel = LantavoClientApplication.GetViewModel<LantavoProfilingWizardViewModel>();
+                _profilingWizardViewModel.Initialize();
+                return _profilingWizardViewModel;
             };
 
             _receiver = new LantavoPresetAdministrationReceiver(kernel);
