@@ -1,6 +1,7 @@
 using System.Windows;
 
 using De.Lantavo.Client.Common.Views;
+using De.Lantavo.Client.XamlTools;
 using De.Lantavo.Client.XamlTools.ViewModels;
 using Ninject;
 
@@ -27,7 +28,8 @@ namespace De.Lantavo.Client.RichClient
             // This window is Application.MainWindow from here on, which the server connection
             // view model needs when it is created.
             IKernel kernel = LantavoClientApplication.Kernel;
-            this.DataContext = LantavoClientApplication.GetViewModel<LantavoAppMainViewModel>();
+            LantavoAppMainViewModel viewModel = LantavoClientApplication.GetViewModel<LantavoAppMainViewModel>();
+            this.DataContext = viewModel;
             this.ctlServerConnection.DataContext = kernel.Get<LantavoServerConnectionViewModel>();
             this.RibbonViewModel = LantavoClientApplication.GetViewModel<LantavoMainRibbonControlViewModel>();
             this.ribMain.DataContext = this.RibbonViewModel;
@@ -40,6 +42,13 @@ namespace De.Lantavo.Client.RichClient
             this.ctlJobCreator.Initialize();
             this.ctlPreview.Initialize();
             this.rtiJob.Initialize();
+            // The layout (size, position, state) is saved beside the client setting when the window closes
+            // and loaded after its first render; a load that succeeded refreshes the panes' visibility.
+            new LantavoWindowLayoutPersistor(this, null).OperationExecuted += (sender, e) =>
+            {
+                if (e.LoadOperation && e.Succeeded)
+                    viewModel.HandleLayoutLoadedFromXml();
+            };
             this.Closed += this.This_Closed;
         }
 
