@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -13,13 +14,17 @@ namespace De.Lantavo.Client.Common.Views
     /// <summary>
     /// Shows a page preview image: scaled (scaling factor, mirroring, zoom) and rotated, cropped,
     /// with its white borders, the placement offset, a frame, the stamp and the area of interest.
-    /// The preview controls bind their job page to its properties.
+    /// The preview controls bind their job page to its properties. While ShowNavigationWindow and
+    /// ShowNavigationWindowIsEnabled are set, the navigation window lies over the image; Viewport is
+    /// the visible part of the zoomed page (fractions of it) and moves the view when it is set.
     /// </summary>
     public class LantavoEnhancedImageControl : UserControl
     {
         /// <summary>Part of the navigation viewport that stays inside the preview while it is dragged.</summary>
         public const double MinViewportCoverageInPercent = 0.1;
 
+        private readonly Grid _root;
+        private readonly ScrollViewer _scroll;
         private readonly Border _border;
         private readonly Grid _page;
         private readonly Image _image;
@@ -31,6 +36,7 @@ namespace De.Lantavo.Client.Common.Views
         private readonly RotateTransform _rotate = new RotateTransform();
         private Func<FrameworkElement, Adorner> _imageDecorator;
         private Adorner _imageAdorner;
+        private LantavoNavigationControlForEnhancedImageControl _navigation;
         private bool _handleLayoutRefresh = true;
 
         public LantavoEnhancedImageControl()
@@ -48,8 +54,17 @@ namespace De.Lantavo.Client.Common.Views
             _page.Children.Add(_frame);
             _page.LayoutTransform = new TransformGroup { Children = { _scale, _rotate } };
             _border = new Border { Child = _page, HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
-            Content = _border;
+            _scroll = new ScrollViewer { Content = _border, HorizontalScrollBarVisibility = ScrollBarVisibility.Hidden, VerticalScrollBarVisibility = ScrollBarVisibility.Hidden };
+            _scroll.ScrollChanged += (s, e) =>
+            {
+                if (e.ExtentWidth > 0 && e.ExtentHeight > 0)
+                    Viewport = new Rect(e.HorizontalOffset / e.ExtentWidth, e.VerticalOffset / e.ExtentHeight,
+                        Math.Min(1d, e.ViewportWidth / e.ExtentWidth), Math.Min(1d, e.ViewportHeight / e.ExtentHeight));
+            };
+            _root = new Grid { Children = { _scroll } };
+            Content = _root;
             _image.Loaded += (s, e) => ApplyImageDecorator();
+            Loaded += (s, e) => RefreshNavigationWindow();
         }
 
         /// <summary>Whether property changes update the layout at once (off while the owner sets up its bindings).</summary>
@@ -222,10 +237,10 @@ namespace De.Lantavo.Client.Common.Views
         public static readonly DependencyProperty ShowGamutWarningIsEnabledProperty = DependencyProperty.Register(nameof(ShowGamutWarningIsEnabled), typeof(bool), typeof(LantavoEnhancedImageControl), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.None));
         public bool ShowGamutWarningIsEnabled { get => (bool)GetValue(ShowGamutWarningIsEnabledProperty); set => SetValue(ShowGamutWarningIsEnabledProperty, value); }
 
-        public static readonly DependencyProperty ShowNavigationWindowProperty = DependencyProperty.Register(nameof(ShowNavigationWindow), typeof(bool), typeof(LantavoEnhancedImageControl), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+        public static readonly DependencyProperty ShowNavigationWindowProperty = DependencyProperty.Register(nameof(ShowNavigationWindow), typeof(bool), typeof(LantavoEnhancedImageControl), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnNavigationWindowChanged));
         public bool ShowNavigationWindow { get => (bool)GetValue(ShowNavigationWindowProperty); set => SetValue(ShowNavigationWindowProperty, value); }
 
-        public static readonly DependencyProperty ShowNavigationWindowIsEnabledProperty = DependencyProperty.Register(nameof(ShowNavigationWindowIsEnabled), typeof(bool), typeof(LantavoEnhancedImageControl), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+        public static readonly DependencyProperty ShowNavigationWindowIsEnabledProperty = DependencyProperty.Register(nameof(ShowNavigationWindowIsEnabled), typeof(bool), typeof(LantavoEnhancedImageControl), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnNavigationWindowChanged));
         public bool ShowNavigationWindowIsEnabled { get => (bool)GetValue(ShowNavigationWindowIsEnabledProperty); set => SetValue(ShowNavigationWindowIsEnabledProperty, value); }
 
         public static readonly DependencyProperty ShowSoftProofProperty = DependencyProperty.Register(nameof(ShowSoftProof), typeof(bool), typeof(LantavoEnhancedImageControl), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
@@ -285,7 +300,7 @@ namespace De.Lantavo.Client.Common.Views
         public static readonly DependencyProperty StampProperty = DependencyProperty.Register(nameof(Stamp), typeof(ImageSource), typeof(LantavoEnhancedImageControl), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.None, OnVisualPropertyChanged));
         public ImageSource Stamp { get => (ImageSource)GetValue(StampProperty); set => SetValue(StampProperty, value); }
 
-        public static readonly DependencyProperty ViewportProperty = DependencyProperty.Register(nameof(Viewport), typeof(Rect), typeof(LantavoEnhancedImageControl), new FrameworkPropertyMetadata(Rect.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+        public static readonly DependencyProperty ViewportProperty = DependencyProperty.Register(nameof(Viewport), typeof(Rect), typeof(LantavoEnhancedImageControl), new FrameworkPropertyMetadata(Rect.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnViewportChanged));
         public Rect Viewport { get => (Rect)GetValue(ViewportProperty); set => SetValue(ViewportProperty, value); }
 
         public static readonly DependencyProperty ColorModeProperty = DependencyProperty.Register(nameof(ColorMode), typeof(object), typeof(LantavoEnhancedImageControl), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.None));
@@ -353,6 +368,42 @@ namespace De.Lantavo.Client.Common.Views
             var control = (LantavoEnhancedImageControl)d;
             control._image.Source = LoadImage(e.NewValue, false);
             control.RefreshLayout();
+        }
+
+        private static void OnViewportChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var control = (LantavoEnhancedImageControl)d;
+            var viewport = (Rect)e.NewValue;
+            if (viewport.IsEmpty)
+                return;
+            control._scroll.ScrollToHorizontalOffset(viewport.X * control._scroll.ExtentWidth);
+            control._scroll.ScrollToVerticalOffset(viewport.Y * control._scroll.ExtentHeight);
+        }
+
+        private static void OnNavigationWindowChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((LantavoEnhancedImageControl)d).RefreshNavigationWindow();
+        }
+
+        /// <summary>
+        /// Shows the navigation window while both switches are set. It is made once the control is
+        /// loaded, with its page preview showing the page of the preview control around this one
+        /// and without a navigation window of its own.
+        /// </summary>
+        private void RefreshNavigationWindow()
+        {
+            var show = ShowNavigationWindow && ShowNavigationWindowIsEnabled;
+            if (_navigation == null && show && IsLoaded)
+            {
+                _navigation = new LantavoNavigationControlForEnhancedImageControl();
+                _navigation.jppPreviewForNavigationWindow.ShowNavigationWindowIsEnabled = false;
+                _navigation.jppPreviewForNavigationWindow.SetBinding(LantavoUnitaryJobPagePreviewControl.DataSourceProperty, new Binding(nameof(LantavoUnitaryJobPagePreviewControl.DataSource))
+                    { RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(LantavoUnitaryJobPagePreviewControl), 1) });
+                _navigation.SetBinding(LantavoNavigationControlForEnhancedImageControl.ViewportProperty, new Binding(nameof(Viewport)) { Source = this, Mode = BindingMode.TwoWay });
+                _root.Children.Add(_navigation);
+            }
+            if (_navigation != null)
+                _navigation.Visibility = show ? Visibility.Visible : Visibility.Collapsed;
         }
 
         private static void OnVisualPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
