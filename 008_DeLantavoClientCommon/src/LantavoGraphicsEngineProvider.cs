@@ -308,6 +308,8 @@ namespace De.Lantavo.Client.Common
         private void CommandManager_ExecutingCommandError(object sender, LantavoExecutingCommandEventArgs e)
         {
             LantavoTracer.TraceWarning("The graphics engine command {0} failed: {1}", e.CommandParameter, e.Result);
+            // A file the engine cannot read ends with no pages, as a file the server cannot read.
+            (e.CommandParameter as LantavoGffCommandParameterSizeDetect)?.SizeDetectFinishedEventHandler(this, new LantavoFileDetailDetectEventArgs(new LantavoFileDetail { OriginalFileName = e.CommandParameter.OriginalFileName }, e.CommandParameter.Tag, null));
             EndCommand(e.CommandParameter, false);
         }
 

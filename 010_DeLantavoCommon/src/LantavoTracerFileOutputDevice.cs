@@ -282,7 +282,8 @@ namespace De.Lantavo.Common
         /// </summary>
         private void DeleteOldHistoryFile()
         {
-            String directoryName = Path.GetDirectoryName(_fileName)!;
+            // A bare file name lies in the working folder.
+            String directoryName = Path.GetDirectoryName(Path.GetFullPath(_fileName!))!;
             // The appendage is replaced by '?' wildcards, so only history files of this exact base
             // name match, never the live file.
             String mask = Path.GetFileName(LantavoTracer.GetAdjustedFileName(_fileName!, _historyAppendagePatternForSearch));

@@ -43,8 +43,11 @@ namespace Lantavo.Tests.ClientJobs
 
             var postScript = WritePostScript("Poster.ps", 3);
             var pdf = LantavoJobsComposition.WritePdf("Plan.pdf", (612, 792), (792, 1224));
-            await jobs.TriggerAddFilesToJobItemAsync(key, LantavoJobTypes.None, jobs.CreateFileInfosFromFilePaths(new[] { postScript, pdf }), null, null);
-            Assert.True(LantavoClientComposition.WaitFor(() => jobItem.JobFiles.Count == 2 && jobItem.JobFiles.All(x => x.PreparationStatus == LantavoPreparationStatuses.Finished)));
+            // The engine takes a .ps file by its name but cannot read this one.
+            var notPostScript = NewPath("Broken.ps");
+            File.WriteAllText(notPostScript, "not PostScript");
+            await jobs.TriggerAddFilesToJobItemAsync(key, LantavoJobTypes.None, jobs.CreateFileInfosFromFilePaths(new[] { postScript, pdf, notPostScript }), null, null);
+            Assert.True(LantavoClientComposition.WaitFor(() => jobItem.JobFiles.Count == 3 && jobItem.JobFiles.All(x => x.PreparationStatus == LantavoPreparationStatuses.Finished)));
 
             // The server would make one page of a PostScript file; the engine found its three A4 pages.
             var postScriptDetail = jobItem.JobFiles.Single(x => x.DisplayName == "Poster.ps").FileDetail;
@@ -54,6 +57,8 @@ namespace Lantavo.Tests.ClientJobs
             var pdfDetail = jobItem.JobFiles.Single(x => x.DisplayName == "Plan.pdf").FileDetail;
             Assert.Equal(LantavoFileType.Pdf, pdfDetail.FileType);
             Assert.Equal(new[] { 279.4, 431.8 }, pdfDetail.PageDetails.Select(x => x.Size.Height));
+            // Its inspection ends with no pages, as for a file the server cannot read.
+            Assert.Empty(jobItem.JobFiles.Single(x => x.DisplayName == "Broken.ps").FileDetail.PageDetails);
         }
 
         [Fact]

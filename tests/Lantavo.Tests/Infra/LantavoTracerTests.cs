@@ -30,6 +30,7 @@ namespace Lantavo.Tests.Infra
     public class LantavoTracerTests : IDisposable
     {
         private readonly string _directory = Path.Combine(Path.GetTempPath(), "lantavo-tracer-" + Guid.NewGuid().ToString("N"));
+        private readonly string _previousDirectory = Directory.GetCurrentDirectory();
 
         public LantavoTracerTests()
         {
@@ -39,6 +40,7 @@ namespace Lantavo.Tests.Infra
         public void Dispose()
         {
             LantavoTracer.Shutdown();
+            Directory.SetCurrentDirectory(_previousDirectory);
             try { Directory.Delete(_directory, true); } catch (IOException) { }
         }
 
@@ -88,7 +90,9 @@ namespace Lantavo.Tests.Infra
         [Fact]
         public void FileDeviceRotatesAndKeepsTheNewestHistoryFiles()
         {
-            string file = Path.Combine(_directory, "rot.log");
+            // A bare name, as the program's setting gives it, lies in the working folder.
+            Directory.SetCurrentDirectory(_directory);
+            string file = "rot.log";
             // Old history files of this trace file, oldest first.
             for (int i = 0; i < 4; i++)
             {
