@@ -3,11 +3,13 @@ using System.Linq;
 using De.Lantavo.Client.Common.Controllers;
 using De.Lantavo.Client.Common.Controllers.ListEntriesAdministration;
 using De.Lantavo.Common;
+using De.Lantavo.Common.Components;
 using De.Lantavo.Common.Crypto;
 using De.Lantavo.Common.FileSystem;
 using De.Lantavo.Common.Model;
 using De.Lantavo.Common.Service;
 using De.Lantavo.Common.Service.NamedPipes;
+using De.Lantavo.GraphicsEngine;
 using Ninject;
 using Ninject.Modules;
 using Ninject.Syntax;
@@ -59,6 +61,11 @@ namespace De.Lantavo.Client.Common
       // This is null unless additionalLoad rebinds it. The same holds for the ICC manager on the
       // next line.
       Bind<ILantavoGraphicsEngineController>().ToConstant<ILantavoGraphicsEngineController>(null);
+      // The colour picker's histograms are computed on the command manager of the local graphics
+      // engine that has started; without one there is no filter chain manager.
+      Bind<ILantavoFilterChainManager>().ToMethod(context =>
+        (context.Kernel.Get<ILantavoGraphicsEngineController>()?.GraphicsEngineProvider as LantavoGraphicsEngineProvider)?.CommandManager is ILantavoGraphicsCoreCommandManager commandManager
+          ? new LantavoFilterChainManager(commandManager, context.Kernel.Get<ILantavoColorProfileProvider>()) : null);
       Bind<ILantavoClientMediaIccManager>().ToConstant<ILantavoClientMediaIccManager>(null);
     }
 

@@ -65,6 +65,12 @@ namespace De.Lantavo.Client.Common
         public bool Initialized { get; private set; }
 
         /// <summary>
+        /// The command manager of the started engine (null until Initialize); the client's filter
+        /// chain manager computes the colour picker's histograms on it.
+        /// </summary>
+        public ILantavoGraphicsCoreCommandManager CommandManager => _commandManager;
+
+        /// <summary>
         /// The version the installed engine came with; null when the engine folder holds no
         /// version record.
         /// </summary>

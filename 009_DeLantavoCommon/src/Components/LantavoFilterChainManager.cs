@@ -10,7 +10,7 @@ namespace De.Lantavo.Common.Components
     /// <summary>
     /// Manager for interactions with filter chains
     /// </summary>
-    public sealed class LantavoFilterChainManager : ILantavoFilterChainManager
+    public sealed class LantavoFilterChainManager : ILantavoFilterChainManager, IDisposable
     {
         #region Fields
 

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using De.Lantavo.Client.Common;
 using De.Lantavo.Client.Common.Controllers;
 using De.Lantavo.Common;
+using De.Lantavo.Common.Components;
 using De.Lantavo.Common.Model;
 using De.Lantavo.GraphicsEngine;
 using Lantavo.Tests.Client;
@@ -20,7 +21,7 @@ namespace Lantavo.Tests.ClientJobs
     /// The client's local graphics engine, handed in through the module's additionalLoad as the
     /// program does and started by InitializeControllers from the stand-in worker in
     /// GraphicsEngine/: file and page details of the files it takes, previews and tile previews,
-    /// cancel.
+    /// cancel, the colour picker's histograms.
     /// </summary>
     [Collection(LantavoClientCollection.Name)]
     public sealed class LantavoLocalGraphicsEngineTests
@@ -109,6 +110,25 @@ namespace Lantavo.Tests.ClientJobs
             Assert.True(kept);
             Assert.False(File.Exists(Path.Combine(folder, "canceled.bmp")));
             Assert.True(File.Exists(Path.Combine(folder, "kept.bmp")));
+        }
+
+        [Fact]
+        public async Task APickedBlackPointFollowsThePixelsOfTheLocalPage()
+        {
+            await using var server = await LantavoJobsComposition.StartServerAsync();
+            using var kernel = Start(typeof(ILantavoListEntryController<LantavoColorProfile>));
+            var jobFile = await AddFileAsync(kernel, WriteRedWhitePpm());
+            var manager = kernel.Get<ILantavoFilterChainManager>();
+            var histogram = new TaskCompletionSource<LantavoHistogram>(TaskCreationOptions.RunContinuationsAsynchronously);
+
+            // A point in the red half, as the print quality editor's preview picks it.
+            manager.EnqueueColorPickerCalculation(jobFile.JobPages[0].JobAreas[0], new LantavoRelativeRectangle(0.25, 0.5, 0, 0), (h, a) => histogram.TrySetResult(h));
+            var setting = new LantavoPrintQualitySetting();
+            setting.CreateFilters();
+            LantavoFilterChainManager.ApplyColorPickerRgbBlackPoint(await histogram.Task.WaitAsync(Timeout), setting);
+
+            var black = setting.FilterChainRgb.BlackWhitePoint.BlackPoint.Value;
+            Assert.Equal((255, 0, 0), ((int)black.Value0, (int)black.Value1, (int)black.Value2));
         }
 
         /// <summary>

@@ -36,6 +36,7 @@ namespace De.Lantavo.Client.Common.Views
         public LantavoEnhancedImageControl()
         {
             _image = new Image { Stretch = Stretch.Uniform };
+            _image.MouseLeftButtonUp += Image_MouseLeftButtonUp;
             _stamp = new Image { Stretch = Stretch.Fill };
             _aoi = new Rectangle { Stroke = Brushes.Red, StrokeThickness = 1, Visibility = Visibility.Collapsed };
             _overlay = new Canvas { ClipToBounds = true };
@@ -346,6 +347,21 @@ namespace De.Lantavo.Client.Common.Views
             _imageAdorner = _imageDecorator(_image);
             if (_imageAdorner != null)
                 layer.Add(_imageAdorner);
+        }
+
+        /// <summary>
+        /// While the colour picker is on, a click on the image picks the point under the mouse: the
+        /// result command gets it as a rectangle of no size relative to the image (0..1).
+        /// </summary>
+        private void Image_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            if (!EnableColorPicker || ColorPickerResultCommand == null || _image.ActualWidth <= 0 || _image.ActualHeight <= 0)
+                return;
+            var point = e.GetPosition(_image);
+            var rectangle = new Rect(point.X / _image.ActualWidth, point.Y / _image.ActualHeight, 0d, 0d);
+            if (ColorPickerResultCommand.CanExecute(rectangle))
+                ColorPickerResultCommand.Execute(rectangle);
+            e.Handled = true;
         }
 
         private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -389,6 +389,13 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             return (RenderingIntent != LantavoRenderingIntent.None) && (RgbInputProfile != null) && (CmykInputProfile != null) &&
                 (this._rgbUseEmbeddedProfile != null) && (this._cmykUseEmbeddedProfile != null);
         }
+
+        /// <summary>Stops following the profile provider's list, which outlives the editor.</summary>
+        public override void Cleanup()
+        {
+            ((INotifyCollectionChanged)this._colorProfileProvider.ActiveListEntries).CollectionChanged -= ProfileProviderActiveListEntries_CollectionChanged;
+            base.Cleanup();
+        }
         #endregion // Methods
 
         #region Private Methods

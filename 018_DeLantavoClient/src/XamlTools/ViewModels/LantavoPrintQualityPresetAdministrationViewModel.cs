@@ -1,9 +1,11 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using CommunityToolkit.Mvvm.Input;
 using De.Lantavo.Client.Common.Controllers;
 using De.Lantavo.Common;
+using De.Lantavo.Common.Components;
 using De.Lantavo.Common.Model;
 using Ninject;
 
@@ -13,7 +15,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
     /// Editor of the print quality presets: the print mode tag a preset is made for, its colour
     /// space and the filters of its RGB and Lab filter chains, edited in a working copy of the
     /// preset's setting that the preview shows (CurrentSetting). The filter view models pick their
-    /// colours on the preview through the colour picker of this view model.
+    /// colours on the preview through the colour picker of this view model; the local graphics
+    /// engine measures the picked area (filter chain manager). The ICC options of the setting are
+    /// edited in ColorManagement.
     /// </summary>
     [LantavoFeaturePart("PresetAdmin", "PresetSetup")]
     public class LantavoPrintQualityPresetAdministrationViewModel : LantavoColorPickerPresetAdministrationViewModel<LantavoPrintQualityPreset>
@@ -23,6 +27,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
         public const string CurrentSettingPropertyName = "CurrentSetting";
 
         private readonly ILantavoMediaTagController _mediaTagController;
+        private readonly ILantavoFilterChainManager _filterChainManager;
         private LantavoPrintQualitySetting _setting = new LantavoPrintQualitySetting();
         private LantavoPrintQualitySetting _currentSetting;
         private int _printModeTagId;
@@ -39,10 +44,15 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             ILantavoUserAccountingController userAccountingController,
             ILantavoFeatureManager featureManager,
             ILantavoJobItemsController jobItemsController,
-            ILantavoMediaTagController mediaTagController)
+            ILantavoMediaTagController mediaTagController,
+            ILantavoFilterChainManager filterChainManager,
+            LantavoColorManagementPresetAdministrationViewModel colorManagement)
             : base(controller, userAccountingController, featureManager, jobItemsController)
         {
             _mediaTagController = mediaTagController ?? throw new ArgumentNullException(nameof(mediaTagController));
+            // Null while the local graphics engine has not started: picks then change nothing.
+            _filterChainManager = filterChainManager;
+            ColorManagement = colorManagement ?? throw new ArgumentNullException(nameof(colorManagement));
 
             RgbBlackWhite = new LantavoPresetAdministrationFilterRgbBlackWhiteViewModel();
             RgbGammaCorrection = new LantavoPresetAdministrationFilterRgbGammaCorrectionViewModel();
@@ -50,7 +60,10 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             RgbSpecial = new LantavoPresetAdministrationFilterSpecialViewModel();
             LabSpecial = new LantavoPresetAdministrationFilterSpecialViewModel();
             foreach (var filterViewModel in FilterViewModels)
+            {
                 filterViewModel.PropertyChanged += FilterViewModel_PropertyChanged;
+                filterViewModel.ColorPickerRequested += FilterViewModel_ColorPickerRequested;
+            }
 
             PropertyChanged += This_PropertyChanged;
         }
@@ -104,6 +117,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             }
         }
 
+        /// <summary>The ICC options of the edited setting.</summary>
+        public LantavoColorManagementPresetAdministrationViewModel ColorManagement { get; }
+
         public LantavoPresetAdministrationFilterRgbBlackWhiteViewModel RgbBlackWhite { get; }
 
         public LantavoPresetAdministrationFilterRgbGammaCorrectionViewModel RgbGammaCorrection { get; }
@@ -148,19 +164,27 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             PrintModeTagId = item?.PrintModeTagId ?? 0;
             _colorManagementColorSpace = _setting.ColorManagementColorSpace;
             OnPropertyChanged(nameof(ColorManagementColorSpace));
+            ColorManagement.CopyDataFromItemToViewModel(_setting.IccSetting);
 
-            RgbBlackWhite.Load(_setting.FilterChainRgb);
-            RgbGammaCorrection.Load(_setting.FilterChainRgb);
-            RgbGrayCorrection.Load(_setting.FilterChainRgb);
-            RgbSpecial.Load(_setting.FilterChainRgb);
-            LabSpecial.Load(_setting.FilterChainLab);
+            LoadFilterViewModels();
         }
 
         protected override void CopyDataFromViewModelToItem(LantavoPrintQualityPreset item)
         {
             base.CopyDataFromViewModelToItem(item);
             item.PrintModeTagId = PrintModeTagId;
+            ColorManagement.CopyDataFromViewModelToItem(_setting.IccSetting);
             item.Setting.CopyContentFrom(_setting);
+        }
+
+        /// <summary>The filter view models show the chains of the edited setting.</summary>
+        private void LoadFilterViewModels()
+        {
+            RgbBlackWhite.Load(_setting.FilterChainRgb);
+            RgbGammaCorrection.Load(_setting.FilterChainRgb);
+            RgbGrayCorrection.Load(_setting.FilterChainRgb);
+            RgbSpecial.Load(_setting.FilterChainRgb);
+            LabSpecial.Load(_setting.FilterChainLab);
         }
 
         /// <summary>Runs on the timer thread; the copy is made where the filters are edited.</summary>
@@ -175,8 +199,11 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             foreach (var filterViewModel in FilterViewModels)
             {
                 filterViewModel.PropertyChanged -= FilterViewModel_PropertyChanged;
+                filterViewModel.ColorPickerRequested -= FilterViewModel_ColorPickerRequested;
                 filterViewModel.Cleanup();
             }
+            ColorManagement.Cleanup();
+            (_filterChainManager as IDisposable)?.Dispose();
             base.Cleanup();
         }
 
@@ -207,6 +234,56 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             try
             {
                 TriggerSettingUpdate();
+            }
+            catch (Exception ex)
+            {
+                LantavoTracer.TraceException(ex);
+            }
+        }
+
+        /// <summary>
+        /// A colour picked on the preview: the local graphics engine computes the histogram of the
+        /// picked part of the area of the page chosen in the preview (in Lab for a colour exchange),
+        /// the method of the mode applies it to the edited setting, and the filters and the preview
+        /// show the result. A page whose file the engine cannot read gives no histogram (the
+        /// engine's error is traced), so the pick then changes nothing.
+        /// </summary>
+        private void FilterViewModel_ColorPickerRequested(object sender, LantavoColorPickerEventArgs e)
+        {
+            try
+            {
+                var jobArea = JobInfoHolder?.SelectedUnitaryJobPage?.ModelJobPage?.JobAreas.FirstOrDefault();
+                if (_filterChainManager == null || jobArea == null)
+                {
+                    LantavoTracer.TraceWarning("The colour picker has no {0}.", _filterChainManager == null ? "local graphics engine" : "page");
+                    return;
+                }
+                Action<LantavoHistogram, LantavoPrintQualitySetting> apply = e.Mode switch
+                {
+                    LantavoColorPickerMode.BlackPoint => LantavoFilterChainManager.ApplyColorPickerRgbBlackPoint,
+                    LantavoColorPickerMode.WhitePoint => LantavoFilterChainManager.ApplyColorPickerRgbWhitePoint,
+                    LantavoColorPickerMode.GrayCorrection => LantavoFilterChainManager.ApplyColorPickerGrayCorrection,
+                    LantavoColorPickerMode.ColorExchange => LantavoFilterChainManager.ApplyColorPickerLabColorExchange,
+                    _ => throw new ArgumentOutOfRangeException(nameof(e), e.Mode, null),
+                };
+                // The histogram arrives on a thread of the engine's command manager.
+                Action<LantavoHistogram, LantavoJobArea> finished = (histogram, area) => LantavoDispatcherHelper.RunNormalPriorityAsync(() =>
+                {
+                    try
+                    {
+                        apply(histogram, _setting);
+                        LoadFilterViewModels();
+                        TriggerSettingUpdate();
+                    }
+                    catch (Exception ex)
+                    {
+                        LantavoTracer.TraceException(ex);
+                    }
+                });
+                if (e.Mode == LantavoColorPickerMode.ColorExchange)
+                    _filterChainManager.EnqueueLabColorPickerCalculation(jobArea, _setting, e.Rectangle, finished);
+                else
+                    _filterChainManager.EnqueueColorPickerCalculation(jobArea, e.Rectangle, finished);
             }
             catch (Exception ex)
             {

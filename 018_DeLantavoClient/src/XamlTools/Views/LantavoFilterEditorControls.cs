@@ -53,8 +53,12 @@ namespace De.Lantavo.Client.XamlTools.Views
         }
     }
 
-    /// <summary>ICC options of the colour management; its settings are edited in the preset editor itself.</summary>
-    public class LantavoIccOptionsEditorControl : UserControl
+    /// <summary>ICC options of the colour management (LantavoIccOptionsEditorControl.xaml), bound to the editor's ColorManagement.</summary>
+    public partial class LantavoIccOptionsEditorControl : UserControl
     {
+        public LantavoIccOptionsEditorControl()
+        {
+            InitializeComponent();
+        }
     }
 }
