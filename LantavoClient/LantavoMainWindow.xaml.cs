@@ -1,5 +1,6 @@
 using System.Windows;
 
+using De.Lantavo.Client.Common.Controllers;
 using De.Lantavo.Client.Common.Views;
 using De.Lantavo.Client.XamlTools.ViewModels;
 using Ninject;
@@ -19,6 +20,7 @@ namespace De.Lantavo.Client.RichClient
         private readonly LantavoClientJobMonitorViewModel _jobMonitorViewModel;
         private readonly LantavoClientJobHistoryViewModel _jobHistoryViewModel;
         private readonly LantavoServerStatusViewModel _serverStatusViewModel;
+        private readonly LantavoHostPrinterViewModel _hostPrinterViewModel;
 
         public LantavoMainWindow() : base()
         {
@@ -35,6 +37,9 @@ namespace De.Lantavo.Client.RichClient
             this.ctlJobMonitor.DataContext = _jobMonitorViewModel = LantavoClientApplication.GetViewModel<LantavoClientJobMonitorViewModel>();
             this.ctlJobHistory.DataContext = _jobHistoryViewModel = LantavoClientApplication.GetViewModel<LantavoClientJobHistoryViewModel>();
             this.pnlServerStatus.DataContext = _serverStatusViewModel = LantavoClientApplication.GetViewModel<LantavoServerStatusViewModel>();
+            this.ctlPrinterStatus.DataContext = _hostPrinterViewModel = LantavoClientApplication.GetViewModel<LantavoHostPrinterViewModel>();
+            // The scanner status pane shows the scanner controller's own properties; no view model.
+            this.ctlScannerStatus.DataContext = kernel.Get<ILantavoScannerController>();
             // The job workspace (job creator and information, previews, job ribbon tab), after the main
             // ribbon's view model.
             this.ctlJobCreator.Initialize();
@@ -52,6 +57,7 @@ namespace De.Lantavo.Client.RichClient
             LantavoClientApplication.ReleaseViewModel(_jobMonitorViewModel);
             LantavoClientApplication.ReleaseViewModel(_jobHistoryViewModel);
             LantavoClientApplication.ReleaseViewModel(_serverStatusViewModel);
+            LantavoClientApplication.ReleaseViewModel(_hostPrinterViewModel);
             this.rtiJob.Release();
             this.ctlPreview.Release();
             this.ctlJobCreator.Release();

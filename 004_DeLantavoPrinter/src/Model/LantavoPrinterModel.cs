@@ -279,48 +279,96 @@ namespace De.Lantavo.Common.Model
     }
 
     /// <summary>
-    /// State of the folder of a printer.
+    /// Errors and activity of a finishing device as the printer reports them.
     /// </summary>
     [DataContract]
-    public class LantavoFolderState
+    public class LantavoFinishingDeviceState : LantavoBidiValueBase
     {
-        public LantavoFolderState()
+        private LantavoFinishingDeviceErrors _errors;
+        private LantavoFinishingDeviceActivity _activities;
+
+        [DataMember] public LantavoFinishingDeviceErrors Errors { get => _errors; set => Set(ref _errors, value, nameof(Errors)); }
+        [DataMember] public LantavoFinishingDeviceActivity Activities { get => _activities; set => Set(ref _activities, value, nameof(Activities)); }
+    }
+
+    /// <summary>
+    /// A finishing device of a printer (folder, stacker): whether it is installed and its state.
+    /// </summary>
+    [DataContract]
+    public class LantavoFinishingDevice
+    {
+        public LantavoFinishingDevice()
         {
             Installed = new LantavoInstalledState();
-            Info = new LantavoFolderInfo();
+            State = new LantavoFinishingDeviceState();
         }
 
         [DataMember] public LantavoInstalledState Installed { get; set; }
-        [DataMember] public LantavoFolderInfo Info { get; set; }
-        [DataMember] public LantavoFinishingDeviceActivity Activity { get; set; }
-        [DataMember] public LantavoFinishingDeviceErrors Errors { get; set; }
-        [DataMember] public long FoldedSheets { get; set; }
+        [DataMember] public LantavoFinishingDeviceState State { get; set; }
 
-        public bool ValueEquals(LantavoFolderState other)
+        public bool ValueEquals(LantavoFinishingDevice other)
         {
             if (other == null) return false;
             if (ReferenceEquals(this, other)) return true;
             return (Installed?.Installed ?? false) == (other.Installed?.Installed ?? false)
-                && Activity == other.Activity
-                && Errors == other.Errors
-                && FoldedSheets == other.FoldedSheets;
+                && State.Activities == other.State.Activities
+                && State.Errors == other.State.Errors;
+        }
+
+        /// <summary>
+        /// Takes over the other device's values into this instance and its state, which views bind.
+        /// </summary>
+        public void Merge(LantavoFinishingDevice other)
+        {
+            if (other == null) throw new ArgumentNullException(nameof(other));
+            Installed.Installed = other.Installed?.Installed ?? false;
+            State.Activities = other.State.Activities;
+            State.Errors = other.State.Errors;
+        }
+    }
+
+    /// <summary>
+    /// State of the folder of a printer.
+    /// </summary>
+    [DataContract]
+    public class LantavoFolderState : LantavoFinishingDevice
+    {
+        public LantavoFolderState()
+        {
+            Info = new LantavoFolderInfo();
+        }
+
+        [DataMember] public LantavoFolderInfo Info { get; set; }
+        [DataMember] public long FoldedSheets { get; set; }
+
+        public bool ValueEquals(LantavoFolderState other)
+        {
+            return base.ValueEquals(other) && FoldedSheets == other.FoldedSheets;
         }
 
         public void Merge(LantavoFolderState other)
         {
-            if (other == null) throw new ArgumentNullException(nameof(other));
-            Installed.Installed = other.Installed?.Installed ?? false;
-            Activity = other.Activity;
-            Errors = other.Errors;
+            base.Merge(other);
             FoldedSheets = other.FoldedSheets;
             Info = other.Info;
         }
     }
 
+    /// <summary>
+    /// The finishing devices of a printer; each is there, installed or not, unless the printer
+    /// reports none.
+    /// </summary>
     [DataContract]
     public class LantavoFinishingDevices
     {
+        public LantavoFinishingDevices()
+        {
+            Folder = new LantavoFolderState();
+            Stacker = new LantavoFinishingDevice();
+        }
+
         [DataMember] public LantavoFolderState Folder { get; set; }
+        [DataMember] public LantavoFinishingDevice Stacker { get; set; }
     }
 
     /// <summary>
@@ -338,15 +386,65 @@ namespace De.Lantavo.Common.Model
     }
 
     /// <summary>
-    /// What the printer reports about itself: feeders, state, finishing devices.
+    /// The errors, warnings and activities of a printer as its bidi channel reports them.
     /// </summary>
     [DataContract]
-    public class LantavoPrinterStateInfo
+    public class LantavoPrinterStateBidi : LantavoBidiValueBase
+    {
+        private LantavoPrinterErrors _errors;
+        private LantavoPrinterWarnings _warnings;
+        private LantavoPrinterActivities _activities;
+
+        [DataMember] public LantavoPrinterErrors Errors { get => _errors; set => Set(ref _errors, value, nameof(Errors)); }
+        [DataMember] public LantavoPrinterWarnings Warnings { get => _warnings; set => Set(ref _warnings, value, nameof(Warnings)); }
+        [DataMember] public LantavoPrinterActivities Activities { get => _activities; set => Set(ref _activities, value, nameof(Activities)); }
+
+        public bool ValueEquals(LantavoPrinterStateBidi other)
+        {
+            return other != null && Errors == other.Errors && Warnings == other.Warnings && Activities == other.Activities;
+        }
+
+        /// <summary>
+        /// Takes over the other state's values, keeping this instance.
+        /// </summary>
+        public void Merge(LantavoPrinterStateBidi other)
+        {
+            if (other == null) throw new ArgumentNullException(nameof(other));
+            Errors = other.Errors;
+            Warnings = other.Warnings;
+            Activities = other.Activities;
+        }
+    }
+
+    /// <summary>
+    /// A toner of a printer: its colorant, the errors of its cartridge and its level.
+    /// </summary>
+    [DataContract]
+    public class LantavoToner : LantavoBidiValueBase
+    {
+        private LantavoColorantColor _colorant;
+        private LantavoCartridgeErrors _cartridgeErrors;
+        private double _level = -1;
+
+        [DataMember] public LantavoColorantColor Colorant { get => _colorant; set => Set(ref _colorant, value, nameof(Colorant)); }
+        [DataMember] public LantavoCartridgeErrors CartridgeErrors { get => _cartridgeErrors; set => Set(ref _cartridgeErrors, value, nameof(CartridgeErrors)); }
+
+        /// <summary>The level between 0 and 1; negative when unknown.</summary>
+        [DataMember] public double Level { get => _level; set => Set(ref _level, value, nameof(Level)); }
+    }
+
+    /// <summary>
+    /// What the printer reports about itself: feeders, state, toners, finishing devices. It tells
+    /// of a merge, so that views bound through it follow the server.
+    /// </summary>
+    [DataContract]
+    public class LantavoPrinterStateInfo : INotifyPropertyChanged
     {
         public LantavoPrinterStateInfo()
         {
             Feeders = new ObservableCollection<LantavoFeeder>();
-            State = new LantavoBidiStateContainer();
+            State = new LantavoPrinterStateBidi();
+            Toners = new ObservableCollection<LantavoToner>();
             FinishingDevices = new LantavoFinishingDevices();
             MediaSizes = new LantavoMediaSizeContainer();
             PrinterSpecific = new LantavoPrinterSpecific();
@@ -355,12 +453,13 @@ namespace De.Lantavo.Common.Model
         [DataMember] public LantavoPrinterSpecific PrinterSpecific { get; set; }
         [DataMember] public LantavoPrinterProductInfo ProductInfo { get; set; }
         [DataMember] public ObservableCollection<LantavoFeeder> Feeders { get; set; }
-        [DataMember] public LantavoBidiStateContainer State { get; set; }
+        [DataMember] public LantavoPrinterStateBidi State { get; set; }
+        [DataMember] public ObservableCollection<LantavoToner> Toners { get; set; }
         [DataMember] public LantavoFinishingDevices FinishingDevices { get; set; }
         [DataMember] public LantavoMediaSizeContainer MediaSizes { get; set; }
 
         /// <summary>
-        /// The folder is one of the finishing devices; null when the printer has none.
+        /// The folder is one of the finishing devices; null when the printer reports none.
         /// </summary>
         public LantavoFolderState Folder
         {
@@ -369,16 +468,31 @@ namespace De.Lantavo.Common.Model
         }
 
         /// <summary>
-        /// Takes over the other state, keeping this instance and its state container.
+        /// The stacker is one of the finishing devices; null when the printer reports none.
+        /// </summary>
+        public LantavoFinishingDevice Stacker
+        {
+            get { return FinishingDevices?.Stacker; }
+            set { (FinishingDevices ??= new LantavoFinishingDevices()).Stacker = value; }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// Takes over the other state, keeping this instance, its feeder collection and its state
+        /// objects, which the host printer's view models and views follow; then tells that every
+        /// property may have changed.
         /// </summary>
         public void Merge(LantavoPrinterStateInfo other)
         {
             if (other == null) throw new ArgumentNullException(nameof(other));
             if (ReferenceEquals(other, this)) return;
-            Feeders = new ObservableCollection<LantavoFeeder>(other.Feeders ?? Enumerable.Empty<LantavoFeeder>());
+            var feeders = (other.Feeders ?? Enumerable.Empty<LantavoFeeder>()).ToList();
+            Feeders.Clear();
+            feeders.ForEach(Feeders.Add);
             if (other.State != null)
             {
-                State.Merge(other.State, other.State.UpdateMode);
+                State.Merge(other.State);
             }
             if (other.Folder == null)
             {
@@ -393,9 +507,19 @@ namespace De.Lantavo.Common.Model
             {
                 Folder.Merge(other.Folder);
             }
+            if (other.Stacker == null || Stacker == null)
+            {
+                Stacker = other.Stacker;
+            }
+            else
+            {
+                Stacker.Merge(other.Stacker);
+            }
+            Toners = other.Toners;
             MediaSizes = other.MediaSizes;
             PrinterSpecific = other.PrinterSpecific;
             ProductInfo = other.ProductInfo;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
         }
     }
 
@@ -418,11 +542,11 @@ namespace De.Lantavo.Common.Model
     [DataContract]
     public class LantavoOpenApiStatus
     {
-        [DataMember] public int CodeError { get; set; }
-        [DataMember] public int CodeDoorOpen { get; set; }
-        [DataMember] public int CodePaperJam { get; set; }
-        [DataMember] public int CodeOpCallWarning { get; set; }
-        [DataMember] public int CodeOpCallToner { get; set; }
+        [DataMember] public long CodeError { get; set; }
+        [DataMember] public long CodeDoorOpen { get; set; }
+        [DataMember] public long CodePaperJam { get; set; }
+        [DataMember] public long CodeOpCallWarning { get; set; }
+        [DataMember] public long CodeOpCallToner { get; set; }
         [DataMember] public LantavoOpenApiSpecialFunction SpecialFunctionAvailable { get; set; }
     }
 

@@ -611,10 +611,10 @@ namespace De.Lantavo.Common.Model
     }
 
     /// <summary>
-    /// Counters of the scanner.
+    /// Counters of the scanner. It tells of a merge, so that views bound to it follow the server.
     /// </summary>
     [DataContract]
-    public class LantavoScanCounter
+    public class LantavoScanCounter : INotifyPropertyChanged
     {
         [DataMember] public long Count { get; set; }
         [DataMember] public long ColorCount { get; set; }
@@ -635,6 +635,9 @@ namespace De.Lantavo.Common.Model
             ColorArea = other.ColorArea;
             MonoArea = other.MonoArea;
             RunLength = other.RunLength;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
         }
+
+        public event PropertyChangedEventHandler PropertyChanged;
     }
 }

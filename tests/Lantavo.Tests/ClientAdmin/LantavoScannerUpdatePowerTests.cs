@@ -32,9 +32,11 @@ namespace Lantavo.Tests.ClientAdmin
             Assert.True(LantavoClientComposition.WaitFor(() => kernel.Get<ILantavoConnectionController>().IsLoggedOn));
             Assert.Empty(scanner.AvailableScanners);
 
+            var counterChanged = false;
+            scanner.ScanCounter.PropertyChanged += (sender, e) => counterChanged = true;
             scanner.SetScannerSerialNumber("SN-4711");
             scanner.SetScanCounter(new LantavoScanCounter { Count = 10, ColorCount = 4, MonoCount = 6 });
-            Assert.True(LantavoClientComposition.WaitFor(() => scanner.ScannerSerialNumber == "SN-4711" && scanner.ScanCounter.Count == 10 && scanner.ScanCounter.ColorCount == 4));
+            Assert.True(LantavoClientComposition.WaitFor(() => scanner.ScannerSerialNumber == "SN-4711" && scanner.ScanCounter.Count == 10 && scanner.ScanCounter.ColorCount == 4 && counterChanged));
 
             var job = new LantavoJobItem { JobTitle = "Scan" };
             job.JobFiles.Add(new LantavoJobFile());

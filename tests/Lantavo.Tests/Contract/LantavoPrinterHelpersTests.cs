@@ -72,8 +72,14 @@ namespace Lantavo.Tests.Contract
         {
             var destination = new LantavoInstalledPrinter();
             var connections = destination.Connections;
+            var feeders = destination.PrinterStateInfo.Feeders;
+            var state = destination.PrinterStateInfo.State;
+            var merged = false;
+            destination.PrinterStateInfo.PropertyChanged += (sender, e) => merged = true;
             var source = Printer();
             source.IsPaused = true;
+            source.PrinterStateInfo.Feeders.Add(Roll("11", 50));
+            source.PrinterStateInfo.State.Errors = LantavoPrinterErrors.CoverOpen;
 
             destination.CopyPropertiesFrom(source);
 
@@ -81,6 +87,11 @@ namespace Lantavo.Tests.Contract
             Assert.Equal(new[] { "127.0.0.1" }, destination.Connections.Addresses);
             Assert.True(destination.IsPaused);
             Assert.Equal("Plotter", destination.DisplayName);
+            // The host printer's views follow its feeder collection and state, which stay, and the merge.
+            Assert.Equal("11", Assert.Single(feeders).LoadedMedia.MediaIdBidi.MediaId);
+            Assert.Same(state, destination.PrinterStateInfo.State);
+            Assert.Equal(LantavoPrinterErrors.CoverOpen, state.Errors);
+            Assert.True(merged);
             Assert.Throws<ArgumentException>(() => new LantavoPrinterInfo().CopyPropertiesFrom(source));
         }
 
