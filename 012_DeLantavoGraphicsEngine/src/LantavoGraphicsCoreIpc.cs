@@ -866,7 +866,14 @@ namespace De.Lantavo.GraphicsEngine
             {
                 if (disposing)
                 {
-                    _processhandlerlock?.Dispose();
+                    // A core that fails while this thread holds the lock (a send that finds the
+                    // worker gone, a failed init reply) is disposed from within it. Disposing a held
+                    // lock throws and would leave the server and its pipe name taken, so the lock is
+                    // then left to the collector.
+                    if (!_processhandlerlock.IsWriteLockHeld)
+                    {
+                        _processhandlerlock.Dispose();
+                    }
 
                     if (_ipcServer != null)
                     {
