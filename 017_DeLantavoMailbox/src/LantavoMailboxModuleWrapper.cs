@@ -974,20 +974,22 @@ namespace De.Lantavo.Mailbox
             {
                 if (_consumerCancellationToken != null)
                 {
+                    // The token is taken once: Dispose disposes its source, maybe while a request runs.
+                    var token = _consumerCancellationToken.Token;
                     try
                     {
                         // GetConsumingEnumerable blocks until a request is added. When the token
                         // is canceled it ends by throwing OperationCanceledException, which the
                         // catch below absorbs. The public methods create their tasks unstarted,
                         // and they are started only here, in the order they were added.
-                        foreach (var task in _requestQueue.GetConsumingEnumerable(_consumerCancellationToken.Token))
+                        foreach (var task in _requestQueue.GetConsumingEnumerable(token))
                         {
                             task.Start();
                             // Waiting here before taking the next task is what serialises the
                             // requests. Cancellation only stops this wait, not the task that is
                             // already running. A faulted request reports its error through its
                             // own task; WaitAny does not rethrow it, so the queue goes on.
-                            Task.WaitAny(new[] { task }, _consumerCancellationToken.Token);
+                            Task.WaitAny(new[] { task }, token);
                         }
                     }
                     catch (OperationCanceledException)
