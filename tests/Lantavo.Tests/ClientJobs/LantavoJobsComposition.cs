@@ -7,6 +7,7 @@ using De.Lantavo.Client.Common.Controllers;
 using Lantavo.Tests.Client;
 using Lantavo.Tests.ClientAdmin;
 using Ninject;
+using Ninject.Syntax;
 
 namespace Lantavo.Tests.ClientJobs
 {
@@ -36,12 +37,15 @@ namespace Lantavo.Tests.ClientJobs
         public static Task<LantavoStandInServer> StartServerAsync() => LantavoStandInServer.StartAsync(ServerPort);
 
         /// <summary>A started client, logged on, with the job controllers and the given ones.</summary>
-        public static IKernel Start(params Type[] controllerTypes)
+        public static IKernel Start(params Type[] controllerTypes) => Start(null, controllerTypes);
+
+        /// <summary>A started client, logged on, with the job controllers, the given ones and the bindings of <paramref name="additionalLoad"/>.</summary>
+        public static IKernel Start(Action<IBindingRoot> additionalLoad, params Type[] controllerTypes)
         {
             var types = new Type[JobControllerTypes.Length + controllerTypes.Length];
             JobControllerTypes.CopyTo(types, 0);
             controllerTypes.CopyTo(types, JobControllerTypes.Length);
-            var kernel = LantavoAdminComposition.Start(types);
+            var kernel = LantavoAdminComposition.Start(types, additionalLoad);
             if (!LantavoClientComposition.WaitFor(() => kernel.Get<ILantavoConnectionController>().IsLoggedOn))
             {
                 kernel.Dispose();
@@ -61,9 +65,16 @@ namespace Lantavo.Tests.ClientJobs
                     .Append(pages[i].Width).Append(' ').Append(pages[i].Height).Append("] >> endobj\n");
             }
             text.Append("%%EOF\n");
+            var path = NewPath(name);
+            File.WriteAllText(path, text.ToString(), Encoding.ASCII);
+            return path;
+        }
+
+        /// <summary>A path of the given file name in a new folder of its own.</summary>
+        public static string NewPath(string name)
+        {
             var path = Path.Combine(Path.GetTempPath(), "LantavoClientJobTests", Guid.NewGuid().ToString("N"), name);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, text.ToString(), Encoding.ASCII);
             return path;
         }
     }

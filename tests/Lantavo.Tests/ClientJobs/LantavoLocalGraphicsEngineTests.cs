@@ -1,8 +1,6 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading.Tasks;
 using De.Lantavo.Client.Common;
 using De.Lantavo.Client.Common.Controllers;
@@ -12,6 +10,7 @@ using De.Lantavo.Common.Model;
 using De.Lantavo.GraphicsEngine;
 using Lantavo.Tests.Client;
 using Lantavo.Tests.ClientAdmin;
+using Lantavo.Tests.GraphicsEngine;
 using Ninject;
 using Xunit;
 
@@ -42,15 +41,15 @@ namespace Lantavo.Tests.ClientJobs
             Assert.True(engine.GraphicsEngineProvider.Initialized);
             Assert.True(LantavoClientComposition.WaitFor(() => server.Service().GraphicsEngineDownloadRequests.Count == 1));
 
-            var postScript = WritePostScript("Poster.ps", 3);
+            var postScript = LantavoGraphicsEngineRun.WritePostScriptFile(LantavoJobsComposition.NewPath("Poster.ps"), 3);
             var pdf = LantavoJobsComposition.WritePdf("Plan.pdf", (612, 792), (792, 1224));
             // The engine takes a .ps file by its name but cannot read this one.
-            var notPostScript = NewPath("Broken.ps");
+            var notPostScript = LantavoJobsComposition.NewPath("Broken.ps");
             File.WriteAllText(notPostScript, "not PostScript");
             await jobs.TriggerAddFilesToJobItemAsync(key, LantavoJobTypes.None, jobs.CreateFileInfosFromFilePaths(new[] { postScript, pdf, notPostScript }), null, null);
             Assert.True(LantavoClientComposition.WaitFor(() => jobItem.JobFiles.Count == 3 && jobItem.JobFiles.All(x => x.PreparationStatus == LantavoPreparationStatuses.Finished)));
 
-            // The server would make one page of a PostScript file; the engine found its three A4 pages.
+            // The engine found the three A4 pages of the PostScript file.
             var postScriptDetail = jobItem.JobFiles.Single(x => x.DisplayName == "Poster.ps").FileDetail;
             Assert.Equal(LantavoFileType.Ps, postScriptDetail.FileType);
             Assert.Equal(3, postScriptDetail.TotalNumberOfPages);
@@ -143,14 +142,8 @@ namespace Lantavo.Tests.ClientJobs
         private static IKernel Start(params Type[] controllerTypes)
         {
             LantavoGraphicsEngineFactoryFactory.GraphicsEngineFolder = Path.Combine(AppContext.BaseDirectory, "GraphicsEngine");
-            var kernel = LantavoAdminComposition.Start(LantavoJobsComposition.JobControllerTypes.Concat(controllerTypes).ToArray(),
-                root => root.Rebind<ILantavoGraphicsEngineController>().To<LantavoGraphicsEngineController<LantavoWpfClientSettingBase>>().InSingletonScope());
-            if (!LantavoClientComposition.WaitFor(() => kernel.Get<ILantavoConnectionController>().IsLoggedOn))
-            {
-                kernel.Dispose();
-                throw new TimeoutException("The client did not log on.");
-            }
-            return kernel;
+            return LantavoJobsComposition.Start(root => root.Rebind<ILantavoGraphicsEngineController>().To<LantavoGraphicsEngineController<LantavoWpfClientSettingBase>>().InSingletonScope(),
+                controllerTypes);
         }
 
         /// <summary>Adds the file to a new job and returns its job file once its details are there.</summary>
@@ -165,39 +158,7 @@ namespace Lantavo.Tests.ClientJobs
         }
 
         /// <summary>40 x 20 pixels at 25.4 dpi (1 mm per pixel): the left half red, the right half white.</summary>
-        private static string WriteRedWhitePpm()
-        {
-            var pixels = new byte[40 * 20 * 3];
-            for (var i = 0; i < 40 * 20; i++)
-            {
-                var red = i % 40 < 20;
-                pixels[i * 3] = 255;
-                pixels[i * 3 + 1] = pixels[i * 3 + 2] = (byte)(red ? 0 : 255);
-            }
-            var path = NewPath("RedWhite.ppm");
-            File.WriteAllBytes(path, Encoding.ASCII.GetBytes("P6\n# dpi=25.4\n40 20\n255\n").Concat(pixels).ToArray());
-            return path;
-        }
-
-        /// <summary>A PostScript document of A4 pages (595 x 842 pt) with page comments.</summary>
-        private static string WritePostScript(string name, int pages)
-        {
-            var text = new StringBuilder("%!PS-Adobe-3.0\n%%BoundingBox: 0 0 595 842\n%%Pages: " + pages + "\n%%EndComments\n");
-            for (var i = 1; i <= pages; i++)
-            {
-                text.Append(string.Format(CultureInfo.InvariantCulture, "%%Page: {0} {0}\nnewpath 100 100 moveto (Page {0}) show\nshowpage\n", i));
-            }
-            text.Append("%%Trailer\n%%EOF\n");
-            var path = NewPath(name);
-            File.WriteAllText(path, text.ToString());
-            return path;
-        }
-
-        private static string NewPath(string name)
-        {
-            var path = Path.Combine(Path.GetTempPath(), "LantavoClientJobTests", Guid.NewGuid().ToString("N"), name);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            return path;
-        }
+        private static string WriteRedWhitePpm() =>
+            LantavoGraphicsEngineRun.WritePpmFile(LantavoJobsComposition.NewPath("RedWhite.ppm"), 40, 20, 25.4, (x, y) => x < 20 ? ((byte)255, (byte)0, (byte)0) : ((byte)255, (byte)255, (byte)255));
     }
 }

@@ -76,9 +76,11 @@ namespace Lantavo.Tests.GraphicsEngine
         public string File(string name) => Path.Combine(Folder, name);
 
         /// <summary>Writes a binary PPM of the given size and resolution, each pixel from the function.</summary>
-        public string WritePpm(string name, int width, int height, double dpi, Func<int, int, (byte R, byte G, byte B)> pixel)
+        public string WritePpm(string name, int width, int height, double dpi, Func<int, int, (byte R, byte G, byte B)> pixel) => WritePpmFile(File(name), width, height, dpi, pixel);
+
+        /// <summary>Writes a binary PPM at the given path.</summary>
+        public static string WritePpmFile(string path, int width, int height, double dpi, Func<int, int, (byte R, byte G, byte B)> pixel)
         {
-            var path = File(name);
             using var stream = System.IO.File.Create(path);
             var header = Encoding.ASCII.GetBytes(string.Format(CultureInfo.InvariantCulture, "P6\n# dpi={0}\n{1} {2}\n255\n", dpi, width, height));
             stream.Write(header);
@@ -95,7 +97,10 @@ namespace Lantavo.Tests.GraphicsEngine
         }
 
         /// <summary>Writes a PostScript document of A4 pages (595 x 842 pt) with page comments.</summary>
-        public string WritePostScript(string name, int pages)
+        public string WritePostScript(string name, int pages) => WritePostScriptFile(File(name), pages);
+
+        /// <summary>Writes the PostScript document at the given path.</summary>
+        public static string WritePostScriptFile(string path, int pages)
         {
             var text = new StringBuilder("%!PS-Adobe-3.0\n%%BoundingBox: 0 0 595 842\n%%Pages: " + pages + "\n%%EndComments\n");
             for (var i = 1; i <= pages; i++)
@@ -105,7 +110,6 @@ namespace Lantavo.Tests.GraphicsEngine
             }
 
             text.Append("%%Trailer\n%%EOF\n");
-            var path = File(name);
             System.IO.File.WriteAllText(path, text.ToString());
             return path;
         }
