@@ -52,14 +52,6 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             OnPropertyChanged(nameof(SmoothValue));
         }
 
-        private void SetDouble(ref double field, double value, string propertyName)
-        {
-            if (field == value)
-                return;
-            field = value;
-            OnPropertyChanged(propertyName);
-        }
-
         #endregion
 
         #region Properties
@@ -107,31 +99,31 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
         public double AdaptiveSmoothLevel
         {
             get => _adaptiveSmoothLevel;
-            set => SetDouble(ref _adaptiveSmoothLevel, value, nameof(AdaptiveSmoothLevel));
+            set => SetProperty(ref _adaptiveSmoothLevel, value);
         }
 
         public double AdaptiveSharpLevel
         {
             get => _adaptiveSharpLevel;
-            set => SetDouble(ref _adaptiveSharpLevel, value, nameof(AdaptiveSharpLevel));
+            set => SetProperty(ref _adaptiveSharpLevel, value);
         }
 
         public double AdaptiveSmoothLimit
         {
             get => _adaptiveSmoothLimit;
-            set => SetDouble(ref _adaptiveSmoothLimit, value, nameof(AdaptiveSmoothLimit));
+            set => SetProperty(ref _adaptiveSmoothLimit, value);
         }
 
         public double AdaptiveSharpLimit
         {
             get => _adaptiveSharpLimit;
-            set => SetDouble(ref _adaptiveSharpLimit, value, nameof(AdaptiveSharpLimit));
+            set => SetProperty(ref _adaptiveSharpLimit, value);
         }
 
         public double FilterRadius
         {
             get => _filterRadius;
-            set => SetDouble(ref _filterRadius, value, nameof(FilterRadius));
+            set => SetProperty(ref _filterRadius, value);
         }
 
         #endregion
