@@ -7,18 +7,13 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 {
     /// <summary>
     /// Editor of the scan quality presets: whether a preset is offered for colour scans and for
-    /// black-and-white or grey scans. The preset's scan setting is kept as it is and is the
-    /// setting a preview shows (CurrentSetting).
+    /// black-and-white or grey scans. The preset's scan setting is kept as it is.
     /// </summary>
     [LantavoFeaturePart("PresetAdmin", "PresetSetup")]
     public class LantavoScanQualityPresetAdministrationViewModel : LantavoColorPickerPresetAdministrationViewModel<LantavoScanQualityPreset>
     {
         #region Fields
 
-        public const string CurrentSettingPropertyName = "CurrentSetting";
-
-        private LantavoScanSetting _setting;
-        private LantavoScanSetting _currentSetting;
         private bool _colorActive;
         private bool _blackAndWhiteOrGrayActive;
 
@@ -64,19 +59,6 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             }
         }
 
-        /// <summary>The scan setting of the preset in the editor; replaced as a whole.</summary>
-        public LantavoScanSetting CurrentSetting
-        {
-            get => _currentSetting;
-            private set
-            {
-                if (ReferenceEquals(_currentSetting, value))
-                    return;
-                _currentSetting = value;
-                OnPropertyChanged(CurrentSettingPropertyName);
-            }
-        }
-
         #endregion
 
         #region Methods
@@ -87,8 +69,6 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             // A new preset is offered for all scans, as the preset's defaults say.
             ColorActive = item?.ColorActive ?? true;
             BlackAndWhiteOrGrayActive = item?.BlackAndWhiteOrGrayActive ?? true;
-            _setting = item?.Setting;
-            TriggerSettingUpdate();
         }
 
         protected override void CopyDataFromViewModelToItem(LantavoScanQualityPreset item)
@@ -98,11 +78,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             item.BlackAndWhiteOrGrayActive = BlackAndWhiteOrGrayActive;
         }
 
-        /// <summary>Runs on the timer thread; the copy is handed to the dispatcher thread.</summary>
+        /// <summary>The scan quality editor has no preview, so there is no setting to show.</summary>
         protected override void DoUpdateCurrentSetting()
         {
-            var setting = _setting == null ? null : LantavoPresetContent.DeepCopy(_setting);
-            _ = LantavoDispatcherHelper.RunNormalPriorityAsync(() => CurrentSetting = setting);
         }
 
         #endregion
