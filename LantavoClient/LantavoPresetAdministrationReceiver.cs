@@ -53,7 +53,8 @@ namespace De.Lantavo.Client.RichClient
                 { typeof(LantavoTechnicalLabelPreset), () => Show<LantavoTechnicalLabelPresetAdministrationViewModel, LantavoTechnicalLabelPresetEditorWindow>() },
                 { typeof(LantavoPrintQualityPreset), () => Show<LantavoPrintQualityPresetAdministrationViewModel, LantavoPrintQualityPresetEditorWindow>() },
                 { typeof(LantavoScanQualityPreset), () => Show<LantavoScanQualityPresetAdministrationViewModel, LantavoScanQualityPresetEditorWindow>() },
-                { typeof(LantavoJobTemplateSubset), ShowTemplateAdministration },
+                // Job templates are no list entries: their administration has a window of its own.
+                { typeof(LantavoJobTemplateSubset), () => Show<LantavoTemplateAdministrationViewModel, LantavoTemplateAdministrationWindow>() },
             };
             _notificationAdministrations = new Dictionary<LantavoNotificationTypes, Action>
             {
@@ -114,21 +115,12 @@ namespace De.Lantavo.Client.RichClient
             });
         }
 
-        /// <summary>Job templates are no list entries: their administration has a window of its own.</summary>
-        private void ShowTemplateAdministration()
-        {
-            var viewModel = LantavoClientApplication.GetViewModel<LantavoTemplateAdministrationViewModel>();
-            var window = new LantavoTemplateAdministrationWindow { DataContext = viewModel, Owner = Application.Current.MainWindow };
-            window.Closed += (s, e) => LantavoClientApplication.ReleaseViewModel(viewModel);
-            window.ShowDialog();
-        }
-
         private void Show<TViewModel, TWindow>(Action<TViewModel, TWindow> prepare = null)
-            where TViewModel : LantavoEntryEditorViewModel
+            where TViewModel : LantavoControlViewModel
             where TWindow : Window, new()
         {
             var viewModel = LantavoClientApplication.GetViewModel<TViewModel>();
-            viewModel.Initialize();
+            (viewModel as LantavoEntryEditorViewModel)?.Initialize();
 
             var window = new TWindow { DataContext = viewModel, Owner = Application.Current.MainWindow };
             prepare?.Invoke(viewModel, window);
