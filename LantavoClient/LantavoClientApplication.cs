@@ -211,8 +211,8 @@ namespace De.Lantavo.Client.RichClient
         {
             _receivers.Add(new LantavoLoadStoredJobReceiver());
             _receivers.Add(new LantavoEnhancedPreviewReceiver());
-            LantavoDialogMessageReceiver.Register(LantavoClientApplication.Kernel);
-            LantavoPresetAdministrationReceiver.Register(LantavoClientApplication.Kernel);
+            _receivers.Add(LantavoDialogMessageReceiver.Register(LantavoClientApplication.Kernel));
+            _receivers.Add(LantavoPresetAdministrationReceiver.Register(LantavoClientApplication.Kernel));
 
             // The ribbon's preset import opens a LantavoPresetSelectionWindow, which takes its view
             // model (a feature part) from this factory, and closes it before the next import; the

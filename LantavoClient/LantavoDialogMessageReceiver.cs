@@ -32,9 +32,6 @@ namespace De.Lantavo.Client.RichClient
     /// </summary>
     public sealed class LantavoDialogMessageReceiver
     {
-        /// <summary>The messenger holds its recipients weakly, so the registered receiver is kept here.</summary>
-        private static LantavoDialogMessageReceiver _receiver;
-
         private readonly IKernel _kernel;
 
         /// <summary>The open user log-on window; a further request while it is open activates it.</summary>
@@ -52,16 +49,17 @@ namespace De.Lantavo.Client.RichClient
         /// <summary>
         /// Registers the receiver with the composed kernel. The server connection view model is
         /// made a singleton, and LantavoConnectionSwitchWindow gets it as its view model, so that the
-        /// overlay shows the one of the main window's LantavoServerConnectionControl.
+        /// overlay shows the one of the main window's LantavoServerConnectionControl. The caller keeps
+        /// the receiver, as the messenger holds it weakly.
         /// </summary>
-        public static void Register(IKernel kernel)
+        public static LantavoDialogMessageReceiver Register(IKernel kernel)
         {
             if (kernel == null) throw new ArgumentNullException(nameof(kernel));
 
             kernel.Bind<LantavoServerConnectionViewModel>().ToSelf().InSingletonScope();
             LantavoConnectionSwitchWindow.ViewModelFactory = () => kernel.Get<LantavoServerConnectionViewModel>();
 
-            _receiver = new LantavoDialogMessageReceiver(kernel);
+            return new LantavoDialogMessageReceiver(kernel);
         }
 
         /// <summary>The main window once it has been shown (an owner must have been), else none.</summary>

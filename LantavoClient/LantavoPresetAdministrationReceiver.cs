@@ -23,9 +23,6 @@ namespace De.Lantavo.Client.RichClient
     /// </summary>
     public sealed class LantavoPresetAdministrationReceiver
     {
-        /// <summary>The messenger holds its recipients weakly; this keeps the receiver.</summary>
-        private static LantavoPresetAdministrationReceiver _receiver;
-
         /// <summary>The view model of the last profiling wizard opened.</summary>
         private static LantavoProfilingWizardViewModel _profilingWizardViewModel;
 
@@ -66,9 +63,10 @@ namespace De.Lantavo.Client.RichClient
 
         /// <summary>
         /// Starts receiving the administration messages and sets the view model factory of the
-        /// profiling wizard; called once the kernel is composed.
+        /// profiling wizard; called once the kernel is composed. The caller keeps the receiver, as the
+        /// messenger holds it weakly.
         /// </summary>
-        public static void Register(IKernel kernel)
+        public static LantavoPresetAdministrationReceiver Register(IKernel kernel)
         {
             // The wizard's view model (a feature part) is released when the next wizard opens, as
             // the wizard closes before that.
@@ -83,8 +81,9 @@ namespace De.Lantavo.Client.RichClient
                 return _profilingWizardViewModel;
             };
 
-            _receiver = new LantavoPresetAdministrationReceiver(kernel);
-            WeakReferenceMessenger.Default.Register<LantavoPresetAdministrationMessageObject>(_receiver, (r, m) => ((LantavoPresetAdministrationReceiver)r).Receive(m));
+            var receiver = new LantavoPresetAdministrationReceiver(kernel);
+            WeakReferenceMessenger.Default.Register<LantavoPresetAdministrationMessageObject>(receiver, (r, m) => ((LantavoPresetAdministrationReceiver)r).Receive(m));
+            return receiver;
         }
 
         private void Receive(LantavoPresetAdministrationMessageObject message)
