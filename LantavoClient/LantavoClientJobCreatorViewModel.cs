@@ -45,16 +45,6 @@ namespace De.Lantavo.Client.RichClient
         }
 
         /// <summary>
-        /// Whether the preview command can run depends on the selection, and its command does not
-        /// ask again by itself.
-        /// </summary>
-        protected override void DoWorkAfterSelectedItemsChanged()
-        {
-            base.DoWorkAfterSelectedItemsChanged();
-            this.ShowPreviewCommand.NotifyCanExecuteChanged();
-        }
-
-        /// <summary>
         /// The jobs of this creator are made of files: their job type carries File besides the
         /// colour mode (the submit group submits jobs of files or clipboard text only).
         /// </summary>

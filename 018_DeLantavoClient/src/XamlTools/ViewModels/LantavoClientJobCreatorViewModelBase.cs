@@ -1695,6 +1695,8 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
         protected override void DoWorkAfterSelectedItemsChanged()
         {
             UpdateSelectionCommandsEnabled();
+            // Whether the preview can be shown depends on the selection.
+            ShowPreviewCommand.NotifyCanExecuteChanged();
         }
 
         /// <summary>
