@@ -81,8 +81,12 @@ namespace De.Lantavo.Common
             catch (Exception ex)
             {
                 // All failures, including a failed open after the card was added, surface as an
-                // upload exception. In the open-failure case the card stays in the catalog,
-                // disposed.
+                // upload exception. In the open-failure case the card is removed from the catalog
+                // and disposed.
+                if (uploadCard != null && _uploadCatalog.TryGetValue(uploadCard.InteractionId, out var storedCard) && ReferenceEquals(storedCard, uploadCard))
+                {
+                    RemoveUploadCard(uploadCard);
+                }
                 throw new LantavoFileUploadException(ex);
             }
             finally
@@ -184,8 +188,15 @@ namespace De.Lantavo.Common
 
                 if (uploadCanceled)
                 {
-                    uploadCard.DeleteFile();
-                    LantavoTracer.TraceDebug("Deleted file '{1}'. [ID '{0}']", uploadCard.InteractionId, uploadCard.TargetFilePath);
+                    try
+                    {
+                        uploadCard.DeleteFile();
+                        LantavoTracer.TraceDebug("Deleted file '{1}'. [ID '{0}']", uploadCard.InteractionId, uploadCard.TargetFilePath);
+                    }
+                    catch (Exception exDelete)
+                    {
+                        LantavoTracer.TraceException(exDelete, "Could not delete the canceled upload file.");
+                    }
                 }
                 else
                 {
@@ -391,9 +402,9 @@ namespace De.Lantavo.Common
                 // Exclusive access: no other handle may share the file while the upload runs. Any
                 // existing file is reused rather than replaced.
                 _targetFileStream = _targetFileInfo.Open(LantavoFileMode.OpenOrCreate, LantavoFileAccess.ReadWrite, LantavoFileShare.None);
-                // Presizing to the announced length also truncates a longer existing file; writes
-                // then fill it from position 0.
-                _targetFileStream.SetLength(SourceFileSize);
+                // Presizing to the announced length (zero when unknown) also truncates a longer
+                // existing file; writes then fill it from position 0.
+                _targetFileStream.SetLength(Math.Max(SourceFileSize, 0));
             }
 
             public void CloseFile()
