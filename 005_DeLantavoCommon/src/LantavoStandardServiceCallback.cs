@@ -114,7 +114,7 @@ namespace De.Lantavo.Common {
         }
 
         public void ServiceCallbackEndSaveFile(Guid interactionId, Guid? customId) {
-            ForwardCallback(_handlerFileTransfer, t => t.ServiceCallbackEndSaveFile(interactionId, customId), true);
+            ForwardCallback(_handlerFileTransfer, t => t.ServiceCallbackEndSaveFile(interactionId, customId), false);
         }
 
         public void ServiceCallbackCancelSaveFile(Guid interactionId, Guid? customId) {
