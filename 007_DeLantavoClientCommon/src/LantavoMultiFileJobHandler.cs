@@ -112,8 +112,8 @@ namespace De.Lantavo.Client.Common
 
             lock (_registeredHandlersLock)
             {
-                // After CancelJob or SubmitJob has unsubscribed, this flag stays true, so a later
-                // call will not subscribe again.
+                // CancelJob and SubmitJob clear this flag when they unsubscribe, so a later call
+                // subscribes again.
                 if (!_registeredJobHandler)
                 {
                     _registeredJobHandler = true;
@@ -376,10 +376,12 @@ namespace De.Lantavo.Client.Common
                             ApplySettings(jobFile);
                         }
 
-                        // Submits directly when every file was already prepared on arrival. Unlike
-                        // the status path, this skips the template, the accounting check and the
-                        // sign-in.
-                        SubmitJob(SubmissionMode);
+                        // When every file was already prepared on arrival, the job is decided
+                        // through the status path, including template, accounting and sign-in.
+                        lock (_syncLock)
+                        {
+                            JobFile_PreparationStatusChanged(jobFiles.First());
+                        }
                     }
 
                     // Only files that are still preparing are watched. Their transition to
@@ -502,7 +504,11 @@ namespace De.Lantavo.Client.Common
         /// </summary>
         private void CancelJob()
         {
-            _jobItemsController.JobItemChanged -= JobItemsController_JobItemChanged;
+            lock (_registeredHandlersLock)
+            {
+                _jobItemsController.JobItemChanged -= JobItemsController_JobItemChanged;
+                _registeredJobHandler = false;
+            }
             RegisterJobItem(null);
 
             _jobItemsController.RemoveJobItemByKey(JobKey);
@@ -526,7 +532,11 @@ namespace De.Lantavo.Client.Common
                 LantavoTracer.TraceWarning("No authentication, using empty authentication token for job submission");
             }
 
-            _jobItemsController.JobItemChanged -= JobItemsController_JobItemChanged;
+            lock (_registeredHandlersLock)
+            {
+                _jobItemsController.JobItemChanged -= JobItemsController_JobItemChanged;
+                _registeredJobHandler = false;
+            }
             RegisterJobItem(null);
             // A rejected submission removes the job item. JobSubmitFinished is still raised either
             // way.
