@@ -115,6 +115,7 @@ namespace De.Lantavo.Client.Common
             if (hostPrinter == null)
             {
                 LantavoTracer.TraceWarning("No printer installed.");
+                return;
             }
 
             // An empty page list is only logged, and the settings below are still applied to
