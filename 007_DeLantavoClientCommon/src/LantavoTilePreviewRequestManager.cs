@@ -154,6 +154,7 @@ namespace De.Lantavo.Client.Common
 
         // handle the source download
         var localFileExists = false;
+        var forceDownloadStateUpdate = false;
 
         // try download file detail path
         if (!string.IsNullOrWhiteSpace(fileDetail.DownloadFilePath))
@@ -229,7 +230,7 @@ namespace De.Lantavo.Client.Common
               }
 
               // forcefully update the value to cover the situation, where the download already finished (probably quite rare)
-              HandleDownloadingSourceFileChanged(fileDetail);
+              forceDownloadStateUpdate = true;
             }
             else
             {
@@ -250,6 +251,11 @@ namespace De.Lantavo.Client.Common
           {
             _isSourceLocallyAccessible[fileDetail.FileFingerprint] = localFileExists;
           }
+        }
+
+        if (forceDownloadStateUpdate)
+        {
+          HandleDownloadingSourceFileChanged(fileDetail);
         }
 
         try
@@ -381,8 +387,6 @@ namespace De.Lantavo.Client.Common
           }
         }
 
-        _providers.PreviewProvider.CancelTilePreviewRequest(new List<string> { filterContainer.JobFile.FileFingerprint });
-
         int customIdsWithTheSameFingerprint;
 
         lock (_idToFilterContainer)
@@ -394,6 +398,8 @@ namespace De.Lantavo.Client.Common
 
         if (customIdsWithTheSameFingerprint == 1)
         {
+          _providers.PreviewProvider.CancelTilePreviewRequest(new List<string> { filterContainer.JobFile.FileFingerprint });
+
           lock (_isSourceLocallyAccessible)
           {
             _isSourceLocallyAccessible.Remove(fileDetail.FileFingerprint);
@@ -559,11 +565,22 @@ namespace De.Lantavo.Client.Common
                   if (queue.Count != 0)
                   {
                     // copy over the requests to the temporary collection and remove them from the queue
-                    var requests = queue.ToList();
-                    queue.Clear();
+                    List<LantavoTilePreviewRequestHelper> requests;
+
+                    lock (_queueLock)
+                    {
+                      requests = queue.ToList();
+                      queue.Clear();
+                    }
 
                     // since the request might take a lot of time, run it on another thread in background
-                    Task.Run(() => SendRequests(requests, filterContainer));
+                    Task.Run(() =>
+                    {
+                      foreach (var pageRequests in requests.GroupBy(x => x.PageIndex))
+                      {
+                        SendRequests(pageRequests.ToList(), filterContainer);
+                      }
+                    });
                   }
                 }
                 else
@@ -1095,7 +1112,7 @@ namespace De.Lantavo.Client.Common
           result = new LantavoGffPreviewTileWithCallback(
             new LantavoGffPreviewTile(
                 tileWithCallback.GffPreviewTile.Rectangle,
-                (int)scalingFactor,
+                scalingFactor,
                 $"{customId}\\{Guid.NewGuid()}",
                 IMAGE_EXTENSION),
               (x, y) => TilePreviewCallback(tilePreviewIdentifier, x, y));
