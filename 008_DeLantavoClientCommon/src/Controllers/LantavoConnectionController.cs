@@ -577,11 +577,22 @@ namespace De.Lantavo.Client.Common.Controllers
                         {
                             LantavoTracer.TraceException(ex);
                         }
+                        finally
+                        {
+                            _pendingOperation = false;
+                        }
                     }), nameof(LantavoConnectionController<TSetting>) + @"." + nameof(DoLogOn));
                 }
                 else
                 {
-                    claims = DoLogOnSync(connectionSetting, false);
+                    try
+                    {
+                        claims = DoLogOnSync(connectionSetting, false);
+                    }
+                    finally
+                    {
+                        _pendingOperation = false;
+                    }
                 }
             }
 
