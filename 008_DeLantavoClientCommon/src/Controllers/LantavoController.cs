@@ -198,9 +198,9 @@ namespace De.Lantavo.Client.Common.Controllers
                 throw;
             }
 
-            // Login changes are watched only when there are helpers to rerun; without helpers only
-            // the state at startup is reported.
-            if(this._executionHelpers.Any())
+            // Login changes are watched whenever there is a connection controller, so helpers are
+            // rerun and a later log-on is reported.
+            if(this.ConnectionController != null)
             {
                 this.ConnectionController.PropertyChanged += this.ConnectionController_PropertyChanged;
             }
