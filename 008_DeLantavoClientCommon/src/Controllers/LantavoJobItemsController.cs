@@ -482,9 +482,12 @@ namespace De.Lantavo.Client.Common.Controllers
                 // this running total. Example: a first call with 5 files, 2 of them excluded,
                 // gives ExcludedCount 2 and a result of 3. A second call with 4 files, 1 excluded,
                 // gives ExcludedCount 3 and a result of 1.
-                jobItem.ExcludedCount += fileInfos.Count() - filteredFileInfos.Count();
+                if (jobItem != null)
+                {
+                    jobItem.ExcludedCount += fileInfos.Count() - filteredFileInfos.Count();
 
-                result = fileInfos.Count() - jobItem.ExcludedCount;
+                    result = fileInfos.Count() - jobItem.ExcludedCount;
+                }
             }
 
             return result;
@@ -1860,6 +1863,8 @@ namespace De.Lantavo.Client.Common.Controllers
                         if (result == LantavoJobItemResult.Cancelled || result == LantavoJobItemResult.Error)
                         {
                             RemoveJobInfo(jobKey, true, true);
+
+                            return;
                         }
                     }
                 }
@@ -2924,7 +2929,7 @@ namespace De.Lantavo.Client.Common.Controllers
                             break;
 
                         case LantavoAccountingStorageKey.JobType:
-                            _accountingSettingCatalogByType.TryGetValue(jobItem.JobType, out accountingData);
+                            _accountingSettingCatalogByType.TryGetValue(jobItem.JobType & ~LantavoJobTypes.Duplex, out accountingData);
                             break;
 
                         case LantavoAccountingStorageKey.None:
@@ -2990,9 +2995,9 @@ namespace De.Lantavo.Client.Common.Controllers
                 {
                     foreach (var item in _jobInfoCatalog)
                     {
-                        item.Value.JobItem?.AccountingSetting.Refresh();
+                        item.Value.JobItem?.AccountingSetting?.Refresh();
 
-                        item.Value.WorkingTemplate?.AccountingSetting.Refresh();
+                        item.Value.WorkingTemplate?.AccountingSetting?.Refresh();
                     }
                 }
             });
