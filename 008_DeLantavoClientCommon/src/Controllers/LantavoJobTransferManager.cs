@@ -120,7 +120,7 @@ namespace De.Lantavo.Client.Common.Controllers
 
                 // Set before the request goes out, so listeners see the pending state before the
                 // first download path is handed out.
-                DownloadPending = fingerprintsForTransfer.Any();
+                DownloadPending = fingerprintsForTransfer.Any() || _backupNonLocalFiles.Values.Any(string.IsNullOrEmpty) || _activeDownloads.Any();
 
                 foreach (var fingerpint in fingerprintsForTransfer)
                 {
@@ -360,6 +360,7 @@ namespace De.Lantavo.Client.Common.Controllers
                         else
                             LantavoTracer.TraceWarning("Can't set final file path, because the custom id is null.");
                         RemoveFromActiveDownloads(interactionId);
+                        DownloadPending = _backupNonLocalFiles.Values.Any(string.IsNullOrEmpty) || _activeDownloads.Any();
                     }
                     return true;
             }
