@@ -294,7 +294,7 @@ namespace De.Lantavo.Client.Common.Controllers
 
     private void WriteXmlFiles<TItem>(IEnumerable<T> entries) where TItem : class, ILantavoListEntry, new()
     {
-      // Null entries become null items, and with a null entries argument items is null too.
+      // Null entries are skipped, and with a null entries argument items is null too.
       var items = entries?.Select(entry =>
                      {
                        var item = default(TItem);
@@ -305,6 +305,7 @@ namespace De.Lantavo.Client.Common.Controllers
                        }
                        return item;
                      })
+            .Where(x => x != null)
             .OrderBy(x => x.Id)
             .ToList();
       // A null result means writing was not possible; it is only traced.
