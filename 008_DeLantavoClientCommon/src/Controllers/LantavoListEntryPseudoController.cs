@@ -135,6 +135,8 @@ namespace De.Lantavo.Client.Common.Controllers
          // Observable collections bound to the UI are changed on the dispatcher.
          var updateCollectionResult = await LantavoDispatcherHelper.RunNormalPriorityAsync(() =>
          {
+            lock (Synchronization)
+            {
             var result = new LantavoListEntryControllerDispatcherHelperResult();
             // Null entries are skipped here so the Id comparer never sees a null.
             var activeEntries = retrievedListEntries.Where(x => x != null).ToList();
@@ -149,6 +151,7 @@ namespace De.Lantavo.Client.Common.Controllers
             var activeVisibleEntries = _visibleListEntries.Where(x => x.IsActive).ToList();
             result.ActiveListEntriesUpdated = _activeListEntries.UpdateFrom(activeVisibleEntries, LantavoListEntry.IdComparer);
             return result;
+            }
          }).ConfigureAwait(false);
          // Change events fire after the dispatcher work is done, each only if its list changed.
          if (updateCollectionResult.AllListEntriesUpdated)
