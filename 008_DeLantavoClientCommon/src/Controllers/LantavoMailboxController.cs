@@ -1066,6 +1066,7 @@ namespace De.Lantavo.Client.Common.Controllers
                         {
                             LantavoTracer.TraceWarning("Target path for file transfer with transferId {0} not found.",
                                 customId.Value);
+                            return null;
                         }
                         // Downloads are written to the target path plus ".partial", so an
                         // unfinished transfer never shows up under the final name;
