@@ -291,8 +291,10 @@ namespace De.Lantavo.Client.Common.Controllers
             }
 
             // Without a directory the given mailbox is used. Otherwise the mailbox is looked up by
-            // the directory's mailbox Id.
-            var mailboxInfo = directory == null ? mailbox : AllMailboxes.FirstOrDefault(x => x.Id == directory.MailboxId);
+            // the directory's mailbox Id; every drive mailbox has the same Id, so the local mailbox
+            // whose drive path starts the directory's path is taken first.
+            var mailboxInfo = directory == null ? mailbox : AllMailboxes.FirstOrDefault(x => x.Id == directory.MailboxId && x.IsLocal && x.DisplayName != null && directory.FullPath.StartsWith(x.DisplayName, StringComparison.OrdinalIgnoreCase))
+                ?? AllMailboxes.FirstOrDefault(x => x.Id == directory.MailboxId);
             if (mailboxInfo == null)
             {
                 LantavoTracer.TraceError("Trying to change directory for mailbox {0} not in AllMailboxes list", directory?.MailboxId);
