@@ -166,6 +166,20 @@ namespace De.Lantavo.Client.Common.Controllers
     private void HandleScanServiceCallException()
     {
       // Scan related service call produced exception => set controller status as disconnected
+      lock (_serviceCallLock)
+      {
+        // A failed call may leave the channel faulted, so it is dropped and a fresh one is created.
+        var channel = ScanService as ICommunicationObject;
+        if (channel != null)
+        {
+          channel.Abort();
+        }
+        ScanService = null;
+        if (!_disposed)
+        {
+          CreateChannelFactoryAndChannel();
+        }
+      }
       ScanServiceConnectionStatus = ConnectionState.Disconnected;
     }
 
