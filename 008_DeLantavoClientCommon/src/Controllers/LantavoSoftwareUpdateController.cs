@@ -307,9 +307,9 @@ namespace De.Lantavo.Client.Common.Controllers
                             Directory.Delete(folderPath, true);
                             LantavoTracer.TraceInfo("{0} successfully deleted.", folderPath);
                         }
-                        catch (IOException ioException)
+                        catch (Exception deleteException)
                         {
-                            LantavoTracer.TraceError("Cannot delete {0}, Error: {1}", folderPath, ioException.Message);
+                            LantavoTracer.TraceError("Cannot delete {0}, Error: {1}", folderPath, deleteException.Message);
                         }
                     }
                 }
@@ -566,10 +566,13 @@ namespace De.Lantavo.Client.Common.Controllers
                 string packageFileName = fileNode.MsiFileName;
                 string packageHash = fileNode.MsiHash;
                 version = new Version(fileNode.Version);
-                comments.AddRange(controllerNode.Maintenance.FolderToDelete.Where(x => !string.IsNullOrEmpty(x.Comment)).Select(x => x.Comment));
-                comments.AddRange(controllerNode.Maintenance.FileToDelete.Where(x => !string.IsNullOrEmpty(x.Comment)).Select(x => x.Comment));
-                localizedComments.AddRange(controllerNode.Maintenance.FolderToDelete.Where(x => !string.IsNullOrEmpty(x.LocalizationKey)).Select(x => x.LocalizationKey));
-                localizedComments.AddRange(controllerNode.Maintenance.FileToDelete.Where(x => !string.IsNullOrEmpty(x.LocalizationKey)).Select(x => x.LocalizationKey));
+                if (controllerNode.Maintenance != null)
+                {
+                    comments.AddRange(controllerNode.Maintenance.FolderToDelete.Where(x => !string.IsNullOrEmpty(x.Comment)).Select(x => x.Comment));
+                    comments.AddRange(controllerNode.Maintenance.FileToDelete.Where(x => !string.IsNullOrEmpty(x.Comment)).Select(x => x.Comment));
+                    localizedComments.AddRange(controllerNode.Maintenance.FolderToDelete.Where(x => !string.IsNullOrEmpty(x.LocalizationKey)).Select(x => x.LocalizationKey));
+                    localizedComments.AddRange(controllerNode.Maintenance.FileToDelete.Where(x => !string.IsNullOrEmpty(x.LocalizationKey)).Select(x => x.LocalizationKey));
+                }
                 ZipArchiveEntry controllerPackage = updatePackage.GetEntry(packageFileName);
                 string downloadedMsiHash = string.Empty;
                 if (controllerPackage != null)
