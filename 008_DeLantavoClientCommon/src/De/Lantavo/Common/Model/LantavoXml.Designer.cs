@@ -212,7 +212,7 @@ namespace De.Lantavo.Common.Model {
         }
         
         [System.Xml.Serialization.XmlArrayItemAttribute("Code", IsNullable=false)]
-        [DataMember(Name="Code")]
+        [DataMember()]
         public ObservableCollection<string> CECallCodes {
             get {
                 return this._cECallCodes;
@@ -230,7 +230,7 @@ namespace De.Lantavo.Common.Model {
         }
         
         [System.Xml.Serialization.XmlArrayItemAttribute("Code", IsNullable=false)]
-        [DataMember(Name="Code")]
+        [DataMember()]
         public ObservableCollection<string> JamCodes {
             get {
                 return this._jamCodes;
@@ -248,7 +248,7 @@ namespace De.Lantavo.Common.Model {
         }
         
         [System.Xml.Serialization.XmlArrayItemAttribute("Code", IsNullable=false)]
-        [DataMember(Name="Code")]
+        [DataMember()]
         public ObservableCollection<string> DoorOpenCodes {
             get {
                 return this._doorOpenCodes;
