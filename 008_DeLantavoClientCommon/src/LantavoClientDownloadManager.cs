@@ -192,7 +192,7 @@ namespace De.Lantavo.Client.Common
                                 var accessibleFilePath = isLocallyAccessible ? filePoolFilePath : fileInfoBasic.FullPath;
                                 result = false;
                                 InitializeFileCopy(
-                                    filePoolFilePath,
+                                    finalFilePoolFilePath,
                                     accessibleFilePath,
                                     interactionId,
                                     customId,
