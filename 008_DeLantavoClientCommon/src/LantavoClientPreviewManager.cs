@@ -471,7 +471,16 @@ namespace De.Lantavo.Client.Common
                                     // The callback receives the request id. It comes back as
                                     // customId in GetDownloadPath, InformDownloadFinished or the
                                     // local engine call, which is how the card is found again.
-                                    var transferAvailable = requestCard.RequestPreviewTransferCallback.Invoke(requestCard.RequestId);
+                                    bool transferAvailable;
+                                    try
+                                    {
+                                        transferAvailable = requestCard.RequestPreviewTransferCallback.Invoke(requestCard.RequestId);
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        LantavoTracer.TraceException(ex);
+                                        transferAvailable = false;
+                                    }
                                     // A false result means no transfer will ever arrive for this
                                     // id, so the card is finished here as not ready. Otherwise it
                                     // would wait in the catalog forever.
