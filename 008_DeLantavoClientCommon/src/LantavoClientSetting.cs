@@ -349,6 +349,7 @@ namespace De.Lantavo.Client.Common {
             if (requested != null && (requested.DisplayName != newDisplayName)) {
                 requested.DisplayName = newDisplayName;
                 if (ActiveConnectionSetting == requested) {
+                    _activeConnectionSettingDisplayName = ActiveConnectionSetting.DisplayName;
                     OnActiveConnectionSettingChanged(ActiveConnectionSetting, newLogOnRequired: false);
                 }
                 OnClientSettingChanged();
