@@ -575,7 +575,7 @@ namespace De.Lantavo.Client.Common
                     var file = _imageEntryController.VisibleListEntries.FirstOrDefault(x => x.DisplayName == outFile);
                     if (file == null)
                       break;
-                    var sourcePathName = ResolveFilePath(stampImagePath, stamp.Setting.ImagePath);
+                    var sourcePathName = ResolveFilePath(stampImagePath, file.RelativeFileName);
                     var sourceBytes = File.ReadAllBytes(sourcePathName);
                     if (sourceBytes.SequenceEqual(resource.Data))
                       break;
