@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Castle.DynamicProxy;
 using De.Lantavo.Common;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace De.Lantavo.Client.Common
 {
@@ -25,8 +26,46 @@ namespace De.Lantavo.Client.Common
             s = s.Replace("System.Private.CoreLib", "mscorlib");
             return JsonConvert.DeserializeObject(s, t, new JsonSerializerSettings
             {
-                TypeNameHandling = TypeNameHandling.Auto
+                TypeNameHandling = TypeNameHandling.Auto,
+                SerializationBinder = new RestrictedBinder()
             });
+        }
+
+        internal sealed class RestrictedBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                if (!IsAllowed(type))
+                {
+                    throw new JsonSerializationException($"Type {type} is not allowed.");
+                }
+                return type;
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return IsAllowed(type.GetElementType());
+                }
+                if (type.IsGenericType && !type.IsGenericTypeDefinition)
+                {
+                    foreach (var arg in type.GetGenericArguments())
+                    {
+                        if (!IsAllowed(arg)) return false;
+                    }
+                    type = type.GetGenericTypeDefinition();
+                }
+                if (type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) ||
+                    type == typeof(DateTime) || type == typeof(DateTimeOffset) || type == typeof(TimeSpan) ||
+                    type == typeof(Guid) || type == typeof(Nullable<>))
+                {
+                    return true;
+                }
+                var ns = type.Namespace ?? "";
+                return ns == "De.Lantavo" || ns.StartsWith("De.Lantavo.") || ns == "System.Collections.Generic";
+            }
         }
 
         public void Intercept(IInvocation invocation)
