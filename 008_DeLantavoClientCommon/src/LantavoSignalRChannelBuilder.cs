@@ -148,7 +148,8 @@ namespace De.Lantavo.Client.Common
                 {
                     return JsonConvert.DeserializeObject(arg.ToString(), t, new JsonSerializerSettings
                     {
-                        TypeNameHandling = TypeNameHandling.Auto
+                        TypeNameHandling = TypeNameHandling.Auto,
+                        SerializationBinder = new LantavoServiceInterceptor.RestrictedBinder()
                     });
                 }
                 catch (Exception ex)
