@@ -221,8 +221,8 @@ namespace De.Lantavo.Common.Components
             var commandParameter = new LantavoGffCommandParameterHistogram(LantavoGffCommandPriority.Interactive, file, fileDetails.FileType,
                 fileDetails.ImageDataFormat, queueItem.JobArea.JobPage.PageIndex, area, queueItem, resolution, colorSpace, iccContainer, null);
 
-            // A relative rectangle of exactly 1 by 1 marks a single picked point. The command then
-            // gets a border so the histogram covers more than a single sample.
+            // A relative rectangle of exactly 1 by 1 is the whole area, as the adaptive pass gives.
+            // The command then gets a border so the histogram leaves out the image edges.
             if (queueItem != null && queueItem.Rectangle.Size.Width == 1 && queueItem.Rectangle.Size.Height == 1)
             {
                 commandParameter.AddBorderForRectangle();
@@ -257,7 +257,15 @@ namespace De.Lantavo.Common.Components
             var queueItem = new LantavoFilterChainManagerQueueItem(jobArea, rectangle, finishCallback);
             // The item is added before the command starts, so it can be found by the adaptive
             // duplicate check and removed by the result handlers.
-            _queue.Add(queueItem);
+            _workingTemplatesLock.EnterWriteLock();
+            try
+            {
+                _queue.Add(queueItem);
+            }
+            finally
+            {
+                _workingTemplatesLock.ExitWriteLock();
+            }
             // A null print quality setting makes InitiateHistogram use the one on the job area.
             InitiateHistogram(queueItem, null, LantavoColorManagementColorSpace.Rgb, true);
         }
@@ -291,7 +299,15 @@ namespace De.Lantavo.Common.Components
                 throw new ArgumentNullException(nameof(finishCallback));
 
             var queueItem = new LantavoFilterChainManagerQueueItem(jobArea, rectangle, finishCallback);
-            _queue.Add(queueItem);
+            _workingTemplatesLock.EnterWriteLock();
+            try
+            {
+                _queue.Add(queueItem);
+            }
+            finally
+            {
+                _workingTemplatesLock.ExitWriteLock();
+            }
             // The caller's print quality setting supplies the ICC settings that are used for the
             // Lab conversion.
             InitiateHistogram(queueItem, printQualitySetting, LantavoColorManagementColorSpace.Lab, true);
