@@ -336,9 +336,9 @@ namespace De.Lantavo.Common.Components
                     }
 
                     // Only color scans get a fresh GUID-named intermediate file next to the debug
-                    // logs. An empty name tells CleanupExtractedIccProfileFile that there is
-                    // nothing to delete.
-                    _extractedIccProfileFileName = jobFile.ScanSetting.ColorMode == LantavoColorMode.Color ? Path.Combine(GraphicsEngineDebugPath, Guid.NewGuid().ToString()) : string.Empty;
+                    // logs, or in the temp folder when no debug path is set. An empty name tells
+                    // CleanupExtractedIccProfileFile that there is nothing to delete.
+                    _extractedIccProfileFileName = jobFile.ScanSetting.ColorMode == LantavoColorMode.Color ? Path.Combine(string.IsNullOrEmpty(GraphicsEngineDebugPath) ? Path.GetTempPath() : GraphicsEngineDebugPath, Guid.NewGuid().ToString()) : string.Empty;
 
                     var stampSetting = GetExpandedStampSetting(jobFile);
                     var doDemoStamp = GetNeedDemoStamp(jobFile);
