@@ -47,6 +47,15 @@ namespace De.Lantavo.Common.Components
             ClearAccountingAfterSubmitScan = false;
         }
 
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            if(DomainSetting == null)
+            {
+                DomainSetting = LantavoDomainSetting.Create();
+            }
+        }
+
         /// <summary>
         /// Takes all flags and field restrictions from other, replacing rather than combining the
         /// restrictions; the domain setting is merged by its own rules.
