@@ -835,9 +835,9 @@ namespace De.Lantavo.Common
       //Trace if the saved file cannot be read
       try
       {
-        // The file is read back with no known types. If the read-back fails, this is only traced
+        // The file is read back with the same known types. If the read-back fails, this is only traced
         // and the save still counts as done, so callers are never told.
-        if (LantavoNewTools.FromFile<T>(path) == null)
+        if (LantavoNewTools.LoadFromFile<T, T>(path, knownTypes) == null)
         {
           LantavoTracer.TraceWarning("Couldn't save file {0}", path);
         }
@@ -1005,7 +1005,7 @@ namespace De.Lantavo.Common
       {
         try
         {
-          if (!String.Equals(path, Path.GetTempPath(), StringComparison.OrdinalIgnoreCase) && Directory.Exists(path))
+          if (!String.Equals(path?.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), StringComparison.OrdinalIgnoreCase) && Directory.Exists(path))
           {
             Directory.Delete(path, true);
             LantavoTracer.TraceInfo("Successfully deleted the path {0}.", path);
@@ -1040,7 +1040,7 @@ namespace De.Lantavo.Common
           LantavoTracer.TraceError("Could not delete directory at {0}. Error message: {1}.", path, LantavoNewToolsPortable.MessageAndType(ex));
         }
       }
-      return CheckOrCreateDirectory(path);
+      return CheckOrCreateDirectory(path, throwException);
     }
 
     public static DirectoryInfo CheckOrCreateDirectory(string path)
@@ -1703,6 +1703,11 @@ namespace De.Lantavo.Common
             fileNameIsUnique = true;
           }
         } while (!fileNameIsUnique && (maxCount <= 0 || startCount < maxCount));
+
+        if (!fileNameIsUnique)
+        {
+          unqiueFileName = null;
+        }
       }
 
       return unqiueFileName;
