@@ -63,7 +63,7 @@ namespace De.Lantavo.Common
 
             // No connection is made and nothing confirms delivery; each trace is sent to
             // _endPoint.
-            _udpClient = new UdpClient();
+            _udpClient = new UdpClient(ipAddress.AddressFamily);
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace De.Lantavo.Common
                 _udpClient!.Send(dataBytes, dataBytes.Length, _endPoint);
 #pragma warning restore CA1416 // This call site is reachable on all platforms. 'UdpClient.Send(byte[], int, IPEndPoint)' is unsupported on: 'maccatalyst', 'ios', 'tvos'
             }
-            catch (IOException)
+            catch (SocketException)
             {
                 // The connection to a remote tracer might break.
                 // This is irrelevant and should be handled silently.
