@@ -205,7 +205,7 @@ namespace De.Lantavo.Common.Model
                 if(tagType == null || TagType == tagType.Value)
                 {
                     if (PageSizeMainGroup.IsVisible && PageSizeMainGroup.IsActive)
-                        return MainGroupId != GroupUnknownId;
+                        return Id != GroupUnknownId && MainGroupId != LantavoPageSizeMainGroup.MainGroupUnknownId;
                 }
             }
             return false;
