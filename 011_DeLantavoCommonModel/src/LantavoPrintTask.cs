@@ -148,7 +148,9 @@ namespace De.Lantavo.Common.Model
             foreach (var printObject in PrintObjects)
             {
                 // Objects already in a finished state are left untouched.
-                if (printObject.Status.HasOnly(LantavoProcessingStatuses.FinishedOk | LantavoProcessingStatuses.FinishedCancelledByUser | LantavoProcessingStatuses.FinishedWithErrors | LantavoProcessingStatuses.FinishedEncrypted))
+                if (printObject.Status.HasOnly(LantavoProcessingStatuses.FinishedOk | LantavoProcessingStatuses.FinishedCancelledByUser | LantavoProcessingStatuses.FinishedWithErrors | LantavoProcessingStatuses.FinishedEncrypted)
+                    || (printObject.Status.HasAny(LantavoProcessingStatuses.FinishedOk | LantavoProcessingStatuses.FinishedCancelledByUser | LantavoProcessingStatuses.FinishedWithErrors | LantavoProcessingStatuses.FinishedEncrypted)
+                        && printObject.Status.HasOnly(LantavoProcessingStatuses.FinishedOk | LantavoProcessingStatuses.FinishedCancelledByUser | LantavoProcessingStatuses.FinishedWithErrors | LantavoProcessingStatuses.FinishedEncrypted | LantavoProcessingStatuses.CreateFailed)))
                 {
                     // Do not touch already finished file
                 }
