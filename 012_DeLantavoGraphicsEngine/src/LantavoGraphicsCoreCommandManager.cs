@@ -264,9 +264,9 @@ namespace De.Lantavo.GraphicsEngine
 			_priorityQueueLock.EnterWriteLock();
 			try
 			{
-				// The second argument asks for the command to be included as first. Refused
-				// commands are requeued with false in ProcessNextCommand.
-				_priorityQueue.Include(gffCommand, true);
+				// The second argument places the command after queued commands of equal priority.
+				// Refused commands are requeued with false in ProcessNextCommand.
+				_priorityQueue.Include(gffCommand, false);
 				// LowResRequest scanner commands are not logged, to avoid flooding the log.
 				if (!gffCommand.IsScannerCommand(LantavoScannerCommand.LowResRequest)) { // Too much logs on printers with many scanner...
 					LantavoTracer.TraceInfo("Enqueued graphics engine command {0} of type {1}", gffCommand.ReferenceId, gffCommand.CommandType); // To detect graphic engine hanging.
