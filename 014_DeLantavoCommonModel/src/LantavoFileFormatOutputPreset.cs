@@ -24,8 +24,8 @@ namespace De.Lantavo.Common.Model
         {
             this.Setting = new LantavoFileFormatOutputSetting();
             this.UpdateIconKey();
-            // The subscription is made only in the constructors; DataContractSerializer
-            // deserialization runs none of them.
+            // The subscription is made in the constructors and, as DataContractSerializer
+            // deserialization runs none of them, also in the deserialization callback.
             this.Setting.PropertyChanged += Setting_PropertyChanged;
         }
 
@@ -58,6 +58,15 @@ namespace De.Lantavo.Common.Model
 
             this.UpdateIconKey();
             this.Setting.PropertyChanged += Setting_PropertyChanged;
+        }
+
+        [OnDeserialized]
+        private void OnDeserializedAttachSettingHandler(StreamingContext context)
+        {
+            if (this.Setting != null)
+            {
+                this.Setting.PropertyChanged += Setting_PropertyChanged;
+            }
         }
 
         /// <summary>
