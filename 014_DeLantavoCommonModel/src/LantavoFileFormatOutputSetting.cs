@@ -129,6 +129,7 @@ namespace De.Lantavo.Common.Model
         }
 
         public LantavoFileFormatOutputSetting(LantavoFileFormatOutputSetting other)
+            : this()
         {
             UpdateFrom(other);
         }
