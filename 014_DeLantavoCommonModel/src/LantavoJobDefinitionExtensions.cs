@@ -627,7 +627,8 @@ namespace De.Lantavo.Common.Model
             // well as ones already DoNotPrint. The HasAll branch picks up objects that carry
             // Opened and DoNotPrint together.
             return jobItem.SetStatuses(LantavoProcessingStatuses.DoNotPrint,
-                                       status => status.HasAll(LantavoProcessingStatuses.Opened | LantavoProcessingStatuses.DoNotPrint) ||
+                                       status => status == LantavoProcessingStatuses.Opened ||
+                                                 status.HasAll(LantavoProcessingStatuses.Opened | LantavoProcessingStatuses.DoNotPrint) ||
                                                  status.HasOnly(LantavoProcessingStatuses.DoNotPrint));
         }
 
