@@ -525,8 +525,8 @@ namespace De.Lantavo.Common.Model
 
     public static LantavoProcessState CalculateUnitaryActive(this LantavoProcessingStatuses status)
       => status.HasAny(LantavoProcessingStatuses.ObjectAborted)
-           ? LantavoProcessState.True
-           : LantavoProcessState.False;
+           ? LantavoProcessState.False
+           : LantavoProcessState.True;
 
     /// <summary>
     /// Distinct lets an object reached through several panels count once. If the area or its panel
