@@ -141,6 +141,7 @@ namespace De.Lantavo.Common.Model
             }
 
             OutputRectangle = new LantavoMillimeterRectangle();
+            TotalScalingFactor = 1.0;
         }
 
         /// <summary>
