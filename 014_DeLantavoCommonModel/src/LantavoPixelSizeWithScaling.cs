@@ -57,10 +57,10 @@ namespace De.Lantavo.Common.Model
         private double _originalSizeToTargetSizeRatio;
 
         /// <summary>
-        /// Computed once in the constructor and not a data member; nothing recomputes it when the
-        /// ratio or size changes.
+        /// Computed in the constructor and after deserialization, and not a data member; nothing
+        /// recomputes it when the ratio or size changes.
         /// </summary>
-        public LantavoPixelSize TargetSize { get; }
+        public LantavoPixelSize TargetSize { get; private set; }
 
         public const string GamutWarningPropertyName = nameof(GamutWarning);
         [DataMember]
@@ -122,6 +122,14 @@ namespace De.Lantavo.Common.Model
             GamutWarning = gamutWarning;
             CurrentPrinterIcc = currentPrinterIcc;
             SoftProof = softProof;
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            if (OriginalPixelSize == null || OriginalSizeToTargetSizeRatio <= 0.0) return;
+            TargetSize = new LantavoPixelSize((long) (OriginalPixelSize.Width/OriginalSizeToTargetSizeRatio),
+                (long) (OriginalPixelSize.Height/OriginalSizeToTargetSizeRatio));
         }
 
         public override string ToString()
