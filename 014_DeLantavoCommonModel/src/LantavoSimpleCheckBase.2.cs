@@ -47,6 +47,8 @@ namespace De.Lantavo.Common.Model
             // Going through ResultBase lets the base class derive Result, which in turn refreshes
             // the text and information below.
             ResultBase = Function.Invoke(Data);
+            // Data may have changed while Result stayed the same, so rebuild the text here too.
+            UpdateResultString(false);
         }
 
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
