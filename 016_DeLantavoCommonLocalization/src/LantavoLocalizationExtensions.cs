@@ -277,8 +277,8 @@ namespace De.Lantavo.Common.Localization
                     var currentFlags = code;
                     var currentFlag = 1L;
                     // Flags are taken from the lowest bit upward. For example, code 5 with "X"
-                    // gives "(P-1)" and "(P-4)". A negative code never reaches zero, because the
-                    // right shift preserves the sign, so this loop does not end.
+                    // gives "(P-1)" and "(P-4)". A negative code is shifted as unsigned, so the
+                    // sign bit is cleared and this loop ends.
                     while (currentFlags != 0)
                     {
                         if (currentFlags % 2 != 0)
@@ -286,7 +286,7 @@ namespace De.Lantavo.Common.Localization
                             messages.Add(string.Format(CultureInfo.InvariantCulture, format, prefix, currentFlag));
                         }
 
-                        currentFlags = currentFlags >> 1;
+                        currentFlags = (long)((ulong)currentFlags >> 1);
                         currentFlag = currentFlag << 1;
                     }
                 }
