@@ -32,9 +32,9 @@ namespace De.Lantavo.Client.Common.Converters
 
          if (parameter != null)
          {
-            // The parameter must be a boxed double, because a string or int fails this cast. The
-            // cast sits outside the try, so that exception reaches the caller.
-            scale = (double)parameter;
+            // The parameter may be a boxed number or a numeric string, as XAML markup supplies it;
+            // strings are read with the invariant culture.
+            scale = System.Convert.ToDouble(parameter, CultureInfo.InvariantCulture);
          }
 
          try
@@ -73,7 +73,7 @@ namespace De.Lantavo.Client.Common.Converters
 
          if (parameter != null)
          {
-            scale = (double)parameter;
+            scale = System.Convert.ToDouble(parameter, CultureInfo.InvariantCulture);
          }
 
          try
