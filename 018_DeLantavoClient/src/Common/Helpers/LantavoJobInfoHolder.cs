@@ -44,7 +44,7 @@ namespace De.Lantavo.Client.Common.Helpers
         public virtual void Update()
         {
             // The list is always emptied first, so an unknown job key leaves it empty.
-            UnitaryJobPages.Clear();
+            Cleanup();
 
             ILantavoClientJobInfoReadOnly? jobInfo = _jobItemsController.GetJobInfoOrNullByKey(_jobKey);
             if (jobInfo != null)
