@@ -76,9 +76,9 @@ namespace De.Lantavo.Client.Common.Validation
 		{
 			var stringValue = value as string;
 
-			// A null value or a non-string value returns false, so it is reported as invalid
-			// rather than passed through. Both bounds are inclusive.
-			return stringValue != null && !(stringValue.Length < MinStringLength) && !(stringValue.Length > MaxStringLength);
+			// A null value is valid, so optional fields may be left empty. A non-string value
+			// returns false, so it is reported as invalid. Both bounds are inclusive.
+			return value == null || (stringValue != null && !(stringValue.Length < MinStringLength) && !(stringValue.Length > MaxStringLength));
 		}
 
 		private void PrepareErrorMessage()
