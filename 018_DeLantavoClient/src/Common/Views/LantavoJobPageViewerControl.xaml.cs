@@ -243,6 +243,10 @@ namespace De.Lantavo.Client.Common.Views
             {
                 PageRotation = JobPage.UnitaryUserRotation;
             }
+            else if (JobPage != null)
+            {
+                UpdateViewerRotation();
+            }
         }
 
         /// <summary>
