@@ -228,9 +228,17 @@ namespace De.Lantavo.Client.Common.Views
 
             public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
             {
-                // The editor value goes to the slider unchanged, and the binding system converts
-                // it to double.
-                return value;
+                // The editor value is converted to double, because the binding system does not
+                // convert a converter's result to the slider's value type.
+                try
+                {
+                    return value == null ? null : (object)System.Convert.ToDouble(value, LantavoLocalization.CurrentCulture.Culture);
+                }
+                catch (Exception ex) when (ex is InvalidCastException || ex is OverflowException || ex is FormatException)
+                {
+                    LantavoTracer.TraceException(ex);
+                    return DependencyProperty.UnsetValue;
+                }
             }
 
             public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
