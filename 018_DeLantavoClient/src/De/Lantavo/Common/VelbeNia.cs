@@ -457,9 +457,16 @@ namespace De.Lantavo.Common
         public static SolidColorBrush NewSolidColorBrush(string value, SolidColorBrush fallback)
         {
             // ConvertFromString accepts names such as "Orange" as well as "#AARRGGBB" strings. An
-            // unparsable string throws instead of returning the fallback; the fallback only covers
-            // a non-Color result.
-            var converter = ColorConverter.ConvertFromString(value);
+            // unparsable string or a non-Color result returns the fallback.
+            object converter;
+            try
+            {
+                converter = ColorConverter.ConvertFromString(value);
+            }
+            catch (FormatException)
+            {
+                return fallback;
+            }
             return converter is Color ? new SolidColorBrush((Color)converter) : fallback;
         }
 
