@@ -107,7 +107,7 @@ namespace De.Lantavo.Client.XamlTools
 			if (_featureInformationCollection != null)
 			{
 				// An enabled part is left as it is while the claim set instance is unchanged.
-				if (feature.IsFeatureEnabled && claimSet == _claimSet)
+				if (feature.IsFeatureEnabled && claimSet != null && claimSet == _claimSet)
 				{
 					return;
 				}
@@ -223,7 +223,7 @@ namespace De.Lantavo.Client.XamlTools
 			{
 				// No key passed
 				if (featureKeys == null) return true;
-				return featureKeys.Any(featureKey => _featureInformationCollection.Any(current => current.Key == featureKey));
+				return _featureInformationCollection != null && featureKeys.Any(featureKey => _featureInformationCollection.Any(current => current.Key == featureKey));
 			}
 		}
 
