@@ -239,9 +239,9 @@ namespace De.Lantavo.Client.XamlTools
     /// </summary>
     private void InformUI()
     {
-      _okCommand.RaiseCanExecuteChanged();
-      _selectAllCommand.RaiseCanExecuteChanged();
-      _selectNoneCommand.RaiseCanExecuteChanged();
+      _okCommand?.RaiseCanExecuteChanged();
+      _selectAllCommand?.RaiseCanExecuteChanged();
+      _selectNoneCommand?.RaiseCanExecuteChanged();
     }
 
     /// <summary>
