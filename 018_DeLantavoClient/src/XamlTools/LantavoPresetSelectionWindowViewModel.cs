@@ -110,7 +110,7 @@ namespace De.Lantavo.Client.XamlTools
             get { return _selectAllCommandEnabled; }
             private set { if (_selectAllCommandEnabled != value) { _selectAllCommandEnabled = value; OnPropertyChanged(); } }
         }
-        protected void CalculateSelectAllCommandEnabled() { SelectAllCommandEnabled = CanSelectAll(); }
+        protected void CalculateSelectAllCommandEnabled() { SelectAllCommandEnabled = CanSelectAll(); _selectAllCommand?.NotifyCanExecuteChanged(); }
 
         #endregion
         #region OkCommand
@@ -124,7 +124,12 @@ namespace De.Lantavo.Client.XamlTools
                 {
                     // Read by CalculateOkCommandEnabled. It is cleared in finally, so a failed
                     // import does not leave it set.
+                    if (_okCommandBusy)
+                    {
+                        return;
+                    }
                     _okCommandBusy = true;
+                    CalculateOkCommandEnabled();
                     try
                     {
                         // The wait cursor is disposed when the try block ends, including on an
@@ -147,6 +152,7 @@ namespace De.Lantavo.Client.XamlTools
                     finally
                     {
                         _okCommandBusy = false;
+                        CalculateOkCommandEnabled();
                     }
                 });
             }
