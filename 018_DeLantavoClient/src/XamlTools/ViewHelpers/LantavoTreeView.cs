@@ -101,7 +101,7 @@ namespace De.Lantavo.Client.XamlTools.ViewHelpers
                             nextItemsControl = null;
                             // The container is only generated after layout runs. Dispatcher.Invoke
                             // at Background priority lets layout run, and the loop retries until
-                            // ContainerFromIndex returns it.
+                            // ContainerFromIndex returns it or the panel is no longer visible.
                             while (nextItemsControl is null)
                             {
                                 foundVirtualizingStackPanel = true;
@@ -121,6 +121,12 @@ namespace De.Lantavo.Client.XamlTools.ViewHelpers
                                     nextItemsControl = (ItemsControl)itemsControl.ItemContainerGenerator.ContainerFromIndex(index);
                                     return null;
                                 }, null);
+
+                                // A panel that is not visible gets no layout, so its container is never generated.
+                                if (nextItemsControl is null && !virtualizingStackPanel.IsVisible)
+                                {
+                                    return null;
+                                }
                             }
                             result = nextItemsControl;
                         }
