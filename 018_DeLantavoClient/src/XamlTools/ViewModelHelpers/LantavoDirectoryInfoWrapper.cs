@@ -250,12 +250,12 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
 
 
 		/// <summary>
-		/// The task is returned cold, so callers must Start or await it. Its async lambda is an
-		/// async void, so the task finishes at the first await, before the refresh is done.
+		/// The task is returned cold, so callers must Start or await it. It finishes only after
+		/// the refresh is done.
 		/// </summary>
 		private Task UpdateChildren()
 		{
-			return new Task(async () =>
+			return new Task(() => Task.Run(async () =>
 			{
 					// The Pending flag stays set until the end, and Update uses it to avoid
 					// starting a second refresh. An exception midway would leave it set.
@@ -338,7 +338,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
 					).ConfigureAwait(false);
 
 					await LantavoDispatcherHelper.RunNormalPriorityAsync(() => UpdateStatus &= ~LantavoUpdateStatus.Pending).ConfigureAwait(false);
-			});
+			}).GetAwaiter().GetResult());
 		}
 
 		/// <summary>
@@ -542,6 +542,12 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
 			return UpdateChildren();
 		}
 
+		private static Task StartedTask(Task task)
+		{
+			task.Start();
+			return task;
+		}
+
 		#endregion
 
 		#region CRUD Support
@@ -599,12 +605,12 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
 											}
 											else
 											{
-												await CreateChildTask(path).ConfigureAwait(false);
+												await StartedTask(CreateChildTask(path)).ConfigureAwait(false);
 											}
 										}
 										else if (foundLinkWrapper != null)
 										{
-											await DeleteChildTask(path).ConfigureAwait(false);
+											await StartedTask(DeleteChildTask(path)).ConfigureAwait(false);
 										}
 										else
 										{
@@ -1364,7 +1370,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
 										if (RegexesForExcludedFileExtensions.Any(regex => regex.IsMatch(Path.GetFileName(newPath).ToUpperInvariant())))
 										{
 											// newName refers to an excluded file, must delete oldName from list
-											await DeleteChildTask(oldPath).ConfigureAwait(false);
+											await StartedTask(DeleteChildTask(oldPath)).ConfigureAwait(false);
 										}
 										else
 										{
@@ -1411,10 +1417,10 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
 													oldIndex = Files.IndexOf(oldFile);
 												}
 
-												// A gap of one or less means the item already sits
-												// next to its new neighbour, so moving it would not
+												// An item directly before its next bigger neighbour
+												// already sits in place, so moving it would not
 												// change the order.
-												if (Math.Abs(newIndex - oldIndex) > 1)
+												if (newIndex < oldIndex || newIndex - oldIndex > 1)
 												{
 													// Taking the item out first shifts every later index
 													// down by one, so the target drops by one when the
@@ -1446,7 +1452,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
 									{
 										LantavoTracer.TraceInfo("Can't rename FileWrapper, because it's not in the collection. (Old path: {0}; New path: {1}). Trying to create a new file wrapper.", oldPath, newPath);
 										// try to add a new wrapper
-										await CreateChildTask(newPath).ConfigureAwait(false);
+										await StartedTask(CreateChildTask(newPath)).ConfigureAwait(false);
 									}
 								}
 							}
@@ -1559,7 +1565,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
 													oldIndex = Directories.IndexOf(oldDirectoryWrapper);
 												}
 
-												if (Math.Abs(newIndex - oldIndex) > 1)
+												if (newIndex < oldIndex || newIndex - oldIndex > 1)
 												{
 													// Same shift as for files: with oldIndex 2 and the
 													// next bigger directory at 6, the item has to land
