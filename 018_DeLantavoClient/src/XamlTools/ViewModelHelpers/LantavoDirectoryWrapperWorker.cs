@@ -149,8 +149,8 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
         }
 
         /// <summary>
-        /// Reacts only to UpdateStatus. NotUpToDate resumes the search and Error ends it as not
-        /// found. Any other status keeps the subscription and keeps waiting.
+        /// Reacts only to UpdateStatus. None (the refresh has finished) resumes the search and Error
+        /// ends it as not found. Any other status keeps the subscription and keeps waiting.
         /// </summary>
         private void CurrentDirectoryWrapper_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -160,7 +160,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                 {
                     // _currentDirectoryWrapper does not change while a refresh is pending, so it
                     // is the node that was subscribed.
-                    if (_currentDirectoryWrapper.UpdateStatus == LantavoUpdateStatus.NotUpToDate)
+                    if (_currentDirectoryWrapper.UpdateStatus == LantavoUpdateStatus.None)
                     {
                         // Unsubscribe before resuming, so that a later refresh of the same node
                         // does not attach a second handler.
