@@ -181,14 +181,18 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                                             LantavoTracer.TraceInfo("Updated directory link (path: {0}).", path);
                                             return;
                                         }
-                                        await CreateChildTask(path).ConfigureAwait(false);
+                                        var createTask = CreateChildTask(path);
+                                        createTask.Start();
+                                        await createTask.ConfigureAwait(false);
                                         return;
                                     }
                                     // The shortcut now points to a file. If it is still listed as
                                     // a folder link, it is removed.
                                     if (foundLinkWrapper is { })
                                     {
-                                        await DeleteChildTask(path).ConfigureAwait(false);
+                                        var deleteTask = DeleteChildTask(path);
+                                        deleteTask.Start();
+                                        await deleteTask.ConfigureAwait(false);
                                         return;
                                     }
                                     // Shortcuts to files never appear in Files either, so nothing
@@ -952,7 +956,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                                     // old name.
                                     if (RegexesForExcludedFileExtensions.Any(regex => regex.IsMatch(Path.GetFileName(newPath).ToUpperInvariant())))
                                     {
-                                        await DeleteChildTask(oldPath).ConfigureAwait(false);
+                                        var deleteTask = DeleteChildTask(oldPath);
+                                        deleteTask.Start();
+                                        await deleteTask.ConfigureAwait(false);
                                         return;
                                     }
                                     await LantavoDispatcherHelper.RunNormalPriorityAsync(() =>
@@ -1023,7 +1029,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                                     // The old name was not listed, for example because it had an
                                     // excluded extension before. The new file is then added as a
                                     // new child.
-                                    await CreateChildTask(newPath).ConfigureAwait(false);
+                                    var createTask = CreateChildTask(newPath);
+                                    createTask.Start();
+                                    await createTask.ConfigureAwait(false);
                                 }
                             }
                         }
@@ -1384,7 +1392,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
         /// </summary>
         private Task UpdateChildren()
         {
-            return new Task(async () =>
+            return new Task(() => Task.Run(async () =>
             {
                 await
                     LantavoDispatcherHelper.RunNormalPriorityAsync(() =>
@@ -1483,7 +1491,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                 }).ConfigureAwait(false);
 
                 LantavoTracer.TraceInfo("Update children finished.");
-            });
+            }).GetAwaiter().GetResult());
         }
 
         /// <summary>
