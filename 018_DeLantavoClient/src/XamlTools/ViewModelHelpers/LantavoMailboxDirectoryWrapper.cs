@@ -135,7 +135,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers {
                 // instead of by the event's items. Move and any other action leave
                 // FilesAndDirectories unchanged.
                 case NotifyCollectionChangedAction.Reset:
-                    foreach (var item in FilesAndDirectories.Where(x => x is ILantavoFileWrapper).ToList()) {
+                    foreach (var item in FilesAndDirectories.Where(x => x is ILantavoDirectoryWrapper).ToList()) {
                         FilesAndDirectories.Remove(item);
                     }
                     break;
