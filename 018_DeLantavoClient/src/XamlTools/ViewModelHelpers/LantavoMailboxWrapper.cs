@@ -172,7 +172,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers {
                         }
                         break;
                     case NotifyCollectionChangedAction.Reset:
-                        foreach (var item in FilesAndDirectories.Where(x => x is ILantavoFileWrapper).ToList()) {
+                        foreach (var item in FilesAndDirectories.Where(x => x is ILantavoDirectoryWrapper).ToList()) {
                             FilesAndDirectories.Remove(item);
                         }
                         break;
