@@ -96,7 +96,14 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                                 // Each queued task must still be unstarted. Wait blocks the loop,
                                 // so one slow handler delays every later event.
                                 action.Start();
-                                action.Wait();
+                                try
+                                {
+                                    action.Wait();
+                                }
+                                catch (AggregateException ae)
+                                {
+                                    LantavoTracer.TraceException(ae);
+                                }
                             }
                         }
                         catch (OperationCanceledException)
