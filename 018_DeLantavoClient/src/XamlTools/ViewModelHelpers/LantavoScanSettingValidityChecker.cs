@@ -27,6 +27,8 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
 
     private LantavoScanSetting _registeredScanSetting;
 
+    private INotifyPropertyChanged _registeredScanSize;
+
     /// <summary>
     /// Ruft die <see cref="LantavoScanSetting"/> ab oder legt die <see cref="LantavoScanSetting"/> fest,
     /// deren Gültigkeit geprüft werden soll.
@@ -86,7 +88,6 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
       if (_registeredScanSetting is not null)
       {
         _registeredScanSetting.PropertyChanged -= ScanSetting_PropertyChanged;
-        _registeredScanSetting.ScanSize.PropertyChanged -= ScanSettingScanSize_PropertyChanged;
       }
 
       _registeredScanSetting = newScanSetting;
@@ -94,7 +95,23 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
       if (_registeredScanSetting is not null)
       {
         _registeredScanSetting.PropertyChanged += ScanSetting_PropertyChanged;
-        _registeredScanSetting.ScanSize.PropertyChanged += ScanSettingScanSize_PropertyChanged;
+      }
+
+      RegisterScanSize(_registeredScanSetting?.ScanSize);
+    }
+
+    private void RegisterScanSize(INotifyPropertyChanged newScanSize)
+    {
+      if (_registeredScanSize is not null)
+      {
+        _registeredScanSize.PropertyChanged -= ScanSettingScanSize_PropertyChanged;
+      }
+
+      _registeredScanSize = newScanSize;
+
+      if (_registeredScanSize is not null)
+      {
+        _registeredScanSize.PropertyChanged += ScanSettingScanSize_PropertyChanged;
       }
     }
 
@@ -123,6 +140,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
         {
           // Only these three properties affect validity. Other changes on the setting are ignored.
           case nameof(LantavoScanSetting.ScanSize):
+            RegisterScanSize(_registeredScanSetting?.ScanSize);
+            CalculateIsValid();
+            break;
           case nameof(LantavoScanSetting.AutomaticHeight):
           case nameof(LantavoScanSetting.AutomaticWidth):
             CalculateIsValid();
