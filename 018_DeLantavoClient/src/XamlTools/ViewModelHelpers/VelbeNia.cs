@@ -83,8 +83,13 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                 throw new ArgumentNullException("availableMediaInfoSubsets");
             // The handler is attached to the RemainingPaper instance present now; if LoadedMedia
             // or RemainingPaper is later replaced, the new instance is not observed, and Cleanup
-            // detaches from whatever instance is current then.
-            Feeder.LoadedMedia.RemainingPaper.PropertyChanged += RemainingPaper_PropertyChanged;
+            // detaches from the instance attached here.
+            var remainingPaper = Feeder.LoadedMedia?.RemainingPaper;
+            if (remainingPaper != null)
+            {
+                remainingPaper.PropertyChanged += RemainingPaper_PropertyChanged;
+                _detachRemainingPaper = () => remainingPaper.PropertyChanged -= RemainingPaper_PropertyChanged;
+            }
             RefreshRemainingPaper();
             RefreshRemainingPaperDisplayText();
             Feeder.State.PropertyChanged += State_PropertyChanged;
@@ -142,6 +147,8 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                 return;
             }
         }
+
+        private Action _detachRemainingPaper;
 
         public const string RemainingPaperDisplayTextPropertyName = "RemainingPaperDisplayText";
 
@@ -258,7 +265,8 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
             // The base cleanup runs first and its result is returned unchanged; the handlers are
             // then detached from the feeder and from the static localization event.
             bool flag = base.Cleanup(applyChanges);
-            Feeder.LoadedMedia.RemainingPaper.PropertyChanged -= RemainingPaper_PropertyChanged;
+            _detachRemainingPaper?.Invoke();
+            _detachRemainingPaper = null;
             Feeder.State.PropertyChanged -= State_PropertyChanged;
             LantavoLocalization.StaticPropertyChanged -= Localization_StaticPropertyChanged;
             return flag;
@@ -453,12 +461,11 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
 
         /// <summary>
         /// Forwards IsExpanded and IsSelected to the target directory wrapper. This needs
-        /// _linkDirectory to be set; for a link to a file it is null, and changing either property
-        /// would throw.
+        /// _linkDirectory to be set; for a link to a file it is null, and nothing is forwarded.
         /// </summary>
         private void This_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e == null)
+            if (e == null || _linkDirectory == null)
                 return;
             if (e.PropertyName == IsExpandedPropertyName)
                 _linkDirectory.IsExpanded = IsExpanded;
