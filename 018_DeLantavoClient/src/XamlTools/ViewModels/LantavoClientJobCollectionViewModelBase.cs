@@ -379,10 +379,10 @@ namespace De.Lantavo.Client.XamlTools.ViewModels {
                 // The limit above counts only open print jobs, taken from the JobItems entries
                 // that are KeyValuePair<Guid, LantavoJobItem> with a non-null value. A fourth one
                 // is refused. If the user is not allowed to see every selected item, the count
-                // here can be 1 while SelectedItems holds more, and the first selected item is the
+                // here can be 1 while SelectedItems holds more, and the single allowed item is the
                 // one that gets opened.
                 if(SelectedJobItemIds().Count() == 1) {
-                    if(SelectedItems.FirstOrDefault() is LantavoJobItemSubset subset) {
+                    if(SelectedItemsAllowedForUser().FirstOrDefault() is LantavoJobItemSubset subset) {
                         // A host printer PIN is not asked for here. The subset and the mode travel
                         // as the message Tag, and the reopen continues in HandleMessageObject once
                         // the answer with the PIN comes back.
