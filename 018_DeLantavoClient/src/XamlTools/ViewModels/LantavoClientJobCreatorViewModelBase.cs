@@ -1625,7 +1625,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
         {
             if (_removeFilesAllowed)
             {
-                var selectedItems = BindableSelectedItems?.Select(x => ((LantavoUnitaryJobPage)x).ModelJobPage).ToList();
+                var selectedItems = BindableSelectedItems?.OfType<LantavoUnitaryJobPage>().Select(x => x.ModelJobPage).ToList();
                 var jobFiles = selectedItems?.Select(x => x.JobFile).Distinct();
                 if (jobFiles?.Any() == true)
                 {
@@ -1741,11 +1741,11 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
         /// <summary>
         /// True when a selected page's file also has unselected pages. For example, 3 selected
         /// pages from two files with 2 and 4 pages give 3 against 6, so the result is true. Every
-        /// selected item is cast to LantavoUnitaryJobPage, so a selected panel throws here.
+        /// selected item that is not a LantavoUnitaryJobPage, such as a panel, is skipped here.
         /// </summary>
         private bool HasIncompletelySelectedJobFiles()
         {
-            var selectedItems = BindableSelectedItems?.Select(x => ((LantavoUnitaryJobPage)x).ModelJobPage).ToList();
+            var selectedItems = BindableSelectedItems?.OfType<LantavoUnitaryJobPage>().Select(x => x.ModelJobPage).ToList();
             var jobFiles = selectedItems?.Select(x => x.JobFile).Distinct();
             return selectedItems?.Count != jobFiles?.Sum(x => x?.JobPages?.Count ?? 0);
         }
