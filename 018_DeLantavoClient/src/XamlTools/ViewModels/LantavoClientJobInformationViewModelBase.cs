@@ -128,8 +128,8 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                                                            {
                                                                CalculateMediaInfo();
                                                                CalculateEstimatedPrintingTime();
-                                                               CalculatePageNumbers();
                                                                CalculatePageNumbersByPageSizes();
+                                                               CalculatePageNumbers();
                                                            });
 	            }
 	
@@ -278,7 +278,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 				data.PrintingAreaUnsure = jobAreasWithWideRoll.SelectMany(ja => ja.JobPanels).Any(jq => !jq.IsPrintable(hostPrinterSetting));
 
 
-				double maximumLength = _currentTarget.MaximumSize.Y;
+				double maximumLength = target.MaximumSize.Y;
 				if (hostPrinterSetting.MaximumImageLength > 0)
 				{
 					switch (hostPrinterSetting.MaximumImageLengthBehavior)
