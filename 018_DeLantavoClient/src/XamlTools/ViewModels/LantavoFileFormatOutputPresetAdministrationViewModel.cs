@@ -1280,7 +1280,15 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             FileCompressionColorMethodIsEnabled = setting.FileCompressionColor.Method != LantavoFileCompressionMethod.None;
             // The method lists are rebuilt only for depths whose method flag is now true, so this
             // call must come after the flags above.
-            FileCompressionMethods();
+            _updateItemAllowed = false;
+            try
+            {
+                FileCompressionMethods();
+            }
+            finally
+            {
+                _updateItemAllowed = true;
+            }
             UpdateCompressionEnableStates(LantavoColorDepths.Mono);
             UpdateCompressionEnableStates(LantavoColorDepths.Gray);
             UpdateCompressionEnableStates(LantavoColorDepths.Color);
@@ -1393,6 +1401,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                             // A new compression method resets that depth's compression to the
                             // method's defaults, then the screen is refreshed. The same pattern
                             // applies to gray and color below.
+                            CopyDataFromViewModelToSettingInternal(_setting);
                             _setting.ResetToDefaultCompression(FileCompressionMonoMethod, LantavoColorDepths.Mono);
                             copyDataToViewModelFromSettingInternal = true;
                         }
@@ -1416,6 +1425,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                         UpdateCompressionEnableStates(LantavoColorDepths.Gray);
                         if (_updateItemAllowed)
                         {
+                            CopyDataFromViewModelToSettingInternal(_setting);
                             _setting.ResetToDefaultCompression(FileCompressionGrayMethod, LantavoColorDepths.Gray);
                             copyDataToViewModelFromSettingInternal = true;
                         }
@@ -1435,6 +1445,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                         UpdateCompressionEnableStates(LantavoColorDepths.Color);
                         if (_updateItemAllowed)
                         {
+                            CopyDataFromViewModelToSettingInternal(_setting);
                             _setting.ResetToDefaultCompression(FileCompressionColorMethod, LantavoColorDepths.Color);
                             copyDataToViewModelFromSettingInternal = true;
                         }
