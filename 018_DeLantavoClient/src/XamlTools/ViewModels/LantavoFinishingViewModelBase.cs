@@ -405,15 +405,17 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
       {
         try
         {
-          // Suppresses propagation while the object is swapped, since attaching the new object
-          // must not write it back to the job areas.
+          // Suppresses propagation while the object is swapped and the check marks are adjusted,
+          // since neither must write the reloaded value back to the job areas.
           _updatingFinishing = true;
+          _updatingFoldingPreset = true;
           SelectedUnitaryFinishing = unitaryFinishing;
           UpdateSelectedItem(resultFinishing);
         }
         finally
         {
           _updatingFinishing = false;
+          _updatingFoldingPreset = false;
         }
       });
     }
