@@ -22,8 +22,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             ILantavoFeatureManager featureManager)
             : base(controller, userAccountingController, featureManager)
         {
-            // Only this constructor keeps the accounting controller. With the other constructor
-            // the field is null, so AllowIsPrivate always ends up false.
+            // The accounting controller is kept for the AllowIsPrivate check.
             _userAccountingController = userAccountingController ?? throw new ArgumentNullException(nameof(userAccountingController));
         }
 
@@ -37,6 +36,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             ILantavoFeatureManager featureManager)
             : base(controller, excludeFromSelectableItems, userAccountingController, featureManager)
         {
+            _userAccountingController = userAccountingController;
         }
 
         /// <summary>
