@@ -182,7 +182,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
       }
     }
 
-    // The attribute allows 0 to 1, but CheckDataOfViewModel only rejects values below 0.
+    // The attribute allows 0 to 1, and CheckDataOfViewModel rejects values outside that range.
     [Range(0.0, 1.0)]
     public Double RasterDensity
     {
@@ -438,7 +438,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 
       // The base check runs first; pens are checked only if everything so far passed, and the loop
       // stops at the first invalid pen.
-      result &= RasterDensity >= 0.0;
+      result &= RasterDensity >= 0.0 && RasterDensity <= 1.0;
       if (result)
       {
         foreach (LantavoHpglPen pen in HpglPens)
