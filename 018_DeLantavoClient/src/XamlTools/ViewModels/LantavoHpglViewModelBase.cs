@@ -238,9 +238,15 @@ namespace De.Lantavo.Client.XamlTools.ViewModels {
 
             // The wrapper and the checked flags are bound to the UI, so the result is applied on
             // the dispatcher, after this handler and its finally block have cleared
-            // _updatingHpglSetting.
+            // _updatingHpglSetting; the flag is therefore set again while the result is applied.
             LantavoDispatcherHelper.RunNormalPriorityAsync(() => {
-                UpdateSelectedItem(resultHpglPreset);
+                var wasUpdatingHpglSetting = this._updatingHpglSetting;
+                this._updatingHpglSetting = true;
+                try {
+                    UpdateSelectedItem(resultHpglPreset);
+                } finally {
+                    this._updatingHpglSetting = wasUpdatingHpglSetting;
+                }
             });
         }
 
