@@ -229,6 +229,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                 if (e.PropertyName == nameof(ILantavoTargetController.HostPrinter))
                 {
                     UpdateIsColor();
+                    AdjustJobItemToColorMode();
                 }
             }
             catch (Exception ex) { LantavoTracer.TraceException(ex); }
