@@ -99,6 +99,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             // Attaches the settings listener at once so that later setting changes recompute
             // command state.
             UpdateConnectionSetting(_connectionController.ConnectionSetting);
+            CalculateLogOnLogOffCommandEnabled();
 
             // Assigns the field directly, so no change notification is raised during construction.
             _loggedInUserName = GetLoggedInUserName();
@@ -139,6 +140,11 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                 {
                     OnPropertyChanged(nameof(ILantavoConnectionController.IsLoggedOn));
                     UpdateLoggedInUserName();
+                    CalculateLogOnLogOffCommandEnabled();
+                }
+                else if (e.PropertyName == nameof(ILantavoConnectionController.ConnectionSetting))
+                {
+                    UpdateConnectionSetting(_connectionController.ConnectionSetting);
                     CalculateLogOnLogOffCommandEnabled();
                 }
             }
