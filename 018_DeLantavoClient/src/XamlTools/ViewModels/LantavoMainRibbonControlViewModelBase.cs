@@ -1255,8 +1255,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
     }
 
     /// <summary>
-    /// Recomputes the enabled flags on login state changes. Page size, scaling placement and file
-    /// format output presets are not in this list and are only refreshed when features change.
+    /// Recomputes the enabled flags on login state changes.
     /// </summary>
     protected void TriggerPresetEditorCommandExecuteChange()
     {
@@ -1272,6 +1271,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
       CalculateStampPresetAdministrationCommandEnabled();
       CalculateMediaSetupAdministrationCommandEnabled();
       CalculateTemplateAdministrationCommandEnabled();
+      CalculateScalingPlacementPresetAdministrationCommandEnabled();
+      CalculatePageSizeAdministrationCommandEnabled();
+      CalculateFileFormatOutputPresetAdministrationCommandEnabled();
     }
 
     /// <summary>
