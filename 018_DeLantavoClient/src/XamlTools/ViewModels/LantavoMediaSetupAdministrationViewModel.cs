@@ -478,8 +478,8 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             if (item != null)
             {
                 //By Default the "Generic Media Type" will be taken
-                item.MediaTypeParameter = MediaTemplates.FirstOrDefault().MediaType.MediaTypeParameter;
-                item.MediaSubTypeParameter = MediaTemplates.FirstOrDefault().MediaType.MediaSubTypeParameter;
+                item.MediaTypeParameter = MediaTemplates.FirstOrDefault()?.MediaType.MediaTypeParameter ?? item.MediaTypeParameter;
+                item.MediaSubTypeParameter = MediaTemplates.FirstOrDefault()?.MediaType.MediaSubTypeParameter ?? item.MediaSubTypeParameter;
             }
         }
 
@@ -889,11 +889,13 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                     {
                         // The uploads are started on a pool thread. The calls to the file transfer
                         // controller and the grouping work therefore stay off the UI thread.
+                        var containersForCalibration = _printModeContainersForCalibration.ToList();
+                        var calibrationApplied = false;
                         var task = Task.Run(() =>
                         {
-                            if (_printModeContainersForCalibration.Any(x => x.IsChecked))
+                            if (containersForCalibration.Any(x => x.IsChecked))
                             {
-                                foreach (var container in _printModeContainersForCalibration)
+                                foreach (var container in containersForCalibration)
                                 {
                                     if (container.IsChecked)
                                     {
@@ -907,7 +909,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 
                                 // one file per group
                                 // there might be three files per media, e.g. different ICC profiles for different colorant types
-                                var profiles = _printModeContainersForCalibration.Where(x => x.IsChecked && !string.IsNullOrEmpty(x.ProfileFilename)).GroupBy(x => x.ProfileFilename);
+                                var profiles = containersForCalibration.Where(x => x.IsChecked && !string.IsNullOrEmpty(x.ProfileFilename)).GroupBy(x => x.ProfileFilename);
                                 foreach (var profile in profiles)
                                 {
                                     // Each upload gets a fresh Guid. The Guid is the only link
@@ -915,14 +917,11 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                                     // so no two entries in _iccTransfers can share a key.
                                     var customId = Guid.NewGuid();
                                     var fileInfo = new LantavoFileInfoBasic(profile.Key);
-                                    _fileTransferController.InitiateFileInteraction(customId, LantavoInteractionCategory.IccProfile, fileInfo, null, null);
                                     
-                                    // This Select is a deferred LINQ query. The identifiers,
-                                    // including the active print mode version, are produced only
-                                    // when the query is enumerated, which happens when
-                                    // AssignIccUpload runs after the transfer ends. Each print
-                                    // mode needs exactly one version with IsActive set at that
-                                    // point, or First throws.
+                                    // The identifiers, including the active print mode version,
+                                    // are built here by ToList, before the upload starts. Each
+                                    // print mode needs exactly one version with IsActive set at
+                                    // this point, or First throws.
                                     var printModeIdentifiers = profile.Select(x => new LantavoMediaPrintModeIdentifier
                                     {
                                         MediaId = x.MediaId.MediaId,
@@ -931,16 +930,17 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                                         PrintModeId = x.PrintMode.Id,
                                         PrintModeVersionId = x.PrintMode.PrintModeVersions.First(y => y.IsActive).Id,
                                         ColorantType = x.ColorantTypes,
-                                    });
-                                    // The identifiers are stored after the upload is initiated.
+                                    }).ToList();
+                                    // The identifiers are stored before the upload is initiated.
                                     // The ended handler removes them by the same Guid.
                                     _iccTransfers.TryAdd(customId, printModeIdentifiers);
+                                    _fileTransferController.InitiateFileInteraction(customId, LantavoInteractionCategory.IccProfile, fileInfo, null, null);
                                 }
 
                                 // The work list is emptied only when at least one container was
                                 // checked. An apply with nothing checked leaves the list
                                 // untouched.
-                                _printModeContainersForCalibration.Clear();
+                                calibrationApplied = true;
                             }
                         });
 
@@ -950,6 +950,14 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                             // the wait cursor callbacks then run on the UI thread that started the
                             // command.
                             await task.ConfigureAwait(true);
+
+                            if (calibrationApplied)
+                            {
+                                foreach (var container in containersForCalibration)
+                                {
+                                    _printModeContainersForCalibration.Remove(container);
+                                }
+                            }
                         }
                         catch (Exception exception)
                         {
