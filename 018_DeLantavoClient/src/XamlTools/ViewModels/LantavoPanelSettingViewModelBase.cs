@@ -195,6 +195,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels {
 				}
 				_handlingUpdateViewModelJobMessage = false;
 			} catch(Exception ex)  {
+				_handlingUpdateViewModelJobMessage = false;
 				LantavoTracer.TraceException(ex);
 			}
 		}
