@@ -818,6 +818,7 @@ public class LantavoPrintModeAdministrationViewModel : LantavoControlViewModel
                     DitherPatterns.Clear();
                 }
 
+                MetaInformation = _metaInfo?.DitherPatternMetaInformation.FirstOrDefault(x => x.DitherPattern == DitherPattern);
                 CopyDataToViewModelFromItem(ParentViewModel?.SelectedPrintMode?.PrintMode?.ActivePrintModeVersion());
             }
         }
