@@ -285,11 +285,13 @@ public abstract class LantavoPrinterMediaViewModelBase : LantavoJobSelectedItems
         // written back. This stops a change from echoing between the view and the job.
         if (mediaInfoSubset != null && !_updatingMediaInfoSubset)
         {
+            // The job areas are copied with ToList before the worker thread iterates them.
+            var jobAreas = SelectedItemsHolder2.SelectedJobAreas.ToList();
+            var jobId = SelectedItemsHolder2.JobId;
             _ = Task.Run(() =>
             {
-                // The job areas are copied with ToList before the worker thread iterates them.
-                LantavoJobItemHelperStatic.PropagateMediaInfoSubset(SelectedItemsHolder2.SelectedJobAreas.ToList(), mediaInfoSubset.Identifier);
-                WeakReferenceMessenger.Default.Send(new LantavoUpdateViewModelJobMessageObject(SelectedItemsHolder2.JobId, LantavoJobChangeCategory.MediaInfoSubset));
+                LantavoJobItemHelperStatic.PropagateMediaInfoSubset(jobAreas, mediaInfoSubset.Identifier);
+                WeakReferenceMessenger.Default.Send(new LantavoUpdateViewModelJobMessageObject(jobId, LantavoJobChangeCategory.MediaInfoSubset));
             });
         }
     }
