@@ -1260,6 +1260,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 			// whenever the setting changes, so the list and TargetFileName stay in step through
 			// the ", " format.
 			SeparateStringToStringList(newTargets, this._targetFileNames);
+			TargetFileName = ConcatenateStringListToString(this._targetFileNames);
 		}
 
 		/// <summary>
