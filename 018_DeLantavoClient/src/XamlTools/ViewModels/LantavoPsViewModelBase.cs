@@ -257,11 +257,19 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 					resultPsPreset = _psPresetProvider.FindActiveListEntryByUserSidAndSetting(psUserSid, psSetting);
 				}
 				// Selection and check state are changed on the dispatcher, after this method has
-				// returned, so the flag set by callers is already cleared when UpdateSelectedItem
-				// runs.
+				// returned, so the flag is set again around UpdateSelectedItem inside the queued
+				// work.
 				LantavoDispatcherHelper.RunNormalPriorityAsync(() =>
 				{
-					UpdateSelectedItem(resultPsPreset);
+					_updatingPsPreset = true;
+					try
+					{
+						UpdateSelectedItem(resultPsPreset);
+					}
+					finally
+					{
+						_updatingPsPreset = false;
+					}
 				});
 			}
 		}
