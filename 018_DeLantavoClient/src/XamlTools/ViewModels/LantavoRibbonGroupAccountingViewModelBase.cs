@@ -766,6 +766,10 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                 // Messages that carry no container are ignored. The field is found by its TagId,
                 // and the item by its Id within that field.
                 var helper = this.AccountingFields.FirstOrDefault(x => x.Container.TagId == messageObject.Container.TagId);
+                if (helper == null)
+                {
+                    return;
+                }
                 var item = helper.Container.Items.FirstOrDefault(x => x.Id == messageObject.AccountingItem.Id);
 
                 var accountingValue = GetOrCreateAccountingValue(helper);
@@ -903,6 +907,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             _connectionController.PropertyChanged -= ConnectionController_PropertyChanged;
             _userAccountingController.PropertyChanged -= UserAccountingController_PropertyChanged;
             _userAccountingController.AccountingFields.CollectionChanged -= AccountingFields_CollectionChanged;
+            JobItemsController.JobItemChanged -= JobItemsController_JobItemChanged;
 
             #region unregister events for accounting values
             try
