@@ -521,7 +521,15 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 			// The current selection is looked up by value, because the rebuild may have replaced
 			// or reordered the entries.
 			var saveFeederInfo = AllFeederInfos.SingleOrDefault(x => FeederTypeAndMediaSizeEqual(x.FeederType, x.FeederMediaSizeId, _unitaryFeederType, _unitaryFeederMediaSizeId));
-			UpdateFeederInfo(saveFeederInfo);
+			_updatingFeederInfoRelatedProperties = true;
+			try
+			{
+				UpdateFeederInfo(saveFeederInfo);
+			}
+			finally
+			{
+				_updatingFeederInfoRelatedProperties = false;
+			}
 		}
 
 		private void UpdateFeederInfoListInternal()
