@@ -186,7 +186,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                     // Reusing the existing instance rather than the new one keeps the
                     // ObservableCollection raising Move instead of Remove/Add, so the preview does
                     // not flicker when sections only change order.
-                    var existingSection = _rollSections.FirstOrDefault(x => x.ValueEquals(rollSection, true));
+                    var existingSection = _rollSections.Skip(counter).FirstOrDefault(x => x.ValueEquals(rollSection, true));
 
                     if (existingSection is null)
                     {                                    // _rollSections doesn't already contain this roll section.
@@ -204,6 +204,11 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                         }
                     }
                     counter++;
+                }
+
+                while (_rollSections.Count > counter)
+                {
+                    _rollSections.RemoveAt(counter);
                 }
             }
 
@@ -679,9 +684,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                 // Feeder selection is captured once so all added pages are tested against the same
                 // media, size and feeder type.
                 LantavoMediaIdentifier mediaIdentifier = SelectedFeeder?.SelectedMediaInfoSubset?.Identifier;
-                // SelectedSize is accessed without a null check, so a feeder with no selected size
-                // throws here and the exception is traced.
-                int? mediaSizeId = SelectedFeeder?.SelectedSize.Id;
+                // A feeder with no selected size yields no size id, so added pages are still
+                // registered.
+                int? mediaSizeId = SelectedFeeder?.SelectedSize?.Id;
                 LantavoFeederType? feederType = SelectedFeeder?.Feeder.Type;
 
                 switch (e.Action)
