@@ -1757,15 +1757,14 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 
                         try
                         {
-                            // The selected unitary page carries a PageIndex one higher than the
-                            // model pages, so 1 is subtracted; for example a selected PageIndex of
-                            // 3 matches the model page with PageIndex 2.
-                            modelPage = modelJobFile.JobPages.Single(x => x.PageIndex == (JobInfoHolder.SelectedUnitaryJobPage.PageIndex - 1));
+                            // The selected unitary page carries the same PageIndex as the model
+                            // page; for example a selected PageIndex of 3 matches the model page
+                            // with PageIndex 3.
+                            modelPage = modelJobFile.JobPages.Single(x => x.PageIndex == JobInfoHolder.SelectedUnitaryJobPage.PageIndex);
                         }
                         catch (InvalidOperationException)
                         {
-                            // The count traced here uses the PageIndex without subtracting one, so
-                            // it counts pages for a different index than the lookup above.
+                            // The count traced here uses the same PageIndex as the lookup above.
                             LantavoTracer.TraceThisCannotHappen("{0} JobPages have the selected PageIndex {1}.", modelJobFile.JobPages.Count(x => x.PageIndex == JobInfoHolder.SelectedUnitaryJobPage.PageIndex), JobInfoHolder.SelectedUnitaryJobPage.PageIndex);
                         }
                     }
