@@ -367,6 +367,8 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                 OnPropertyChanged(SelectedConnectionSettingPropertyName); //to reset the combo box if the feedback printer combo change was not allowed
 
                 UpdateShowControls(true);
+                LantavoDispatcherHelper.RunNormalPriorityAsync(() => UpdateOverlayState())
+                  .WaitNot("LantavoServerConnectionViewModelBase.HandleSelectedConnectionSettingChange-version-error");
               }
             }).WaitNot("LantavoServerConnectionViewModelBase.HandleSelectedConnectionSettingChange-version-check");
             return;
