@@ -170,7 +170,15 @@ public abstract class LantavoStampsViewModelBase : LantavoJobSelectedItemsHolder
         // Select the stampPreset from the presets view.
         LantavoDispatcherHelper.RunNormalPriorityAsync(() =>
         {
-            UpdateSelectedItem(resultStampPreset);
+            _updatingCurrentStampPreset = true;
+            try
+            {
+                UpdateSelectedItem(resultStampPreset);
+            }
+            finally
+            {
+                _updatingCurrentStampPreset = false;
+            }
         });
     }
 
