@@ -119,7 +119,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels {
     private void PresetsWrapper_PropertyChanged(object sender, PropertyChangedEventArgs e) {
       try {
         if (e.PropertyName == nameof(PresetsWrapper.SelectedItem)) {
-          if (PresetsWrapper.SelectedItem != null) {
+          if (PresetsWrapper.SelectedItem != null && _updatingUnitaryTechnicalLabel == false) {
             LantavoJobItemHelperStatic.PropagateUnitaryTechnicalLabelPreset(SelectedItemsHolder2.SelectedJobAreas, PresetsWrapper.SelectedItem.Value);
             WeakReferenceMessenger.Default.Send(new LantavoUpdateViewModelJobMessageObject(SelectedItemsHolder2.JobId, LantavoJobChangeCategory.SetTechnicalLabelPreset));
             // Keeps the chosen entry checked after applying it. The job-change message is sent
@@ -261,6 +261,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModels {
                 if (unitaryTechnicalLabel != null) {
                   var selectablePreset = _technicalLabelPresetProvider.FindActiveListEntryByUserSidAndSetting(checkablePreset.Value.UserSid, unitaryTechnicalLabel);
                   if (selectablePreset != null) {
+                    // Cleared first, so PresetsWrapper_PropertyChanged applies the checked preset to
+                    // the areas.
+                    _updatingUnitaryTechnicalLabel = false;
                     PresetsWrapper.SetSelectedItemViaSourceItem(selectablePreset);
                   }
                 }
