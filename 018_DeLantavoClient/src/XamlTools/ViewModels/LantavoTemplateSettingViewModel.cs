@@ -597,6 +597,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             if (existingSetting == null)
             {
                 existingSetting = new LantavoClientTemplateSetting(jobTypes);
+                existingSetting.UpdateFrom(workingTemplateSetting);
                 _connectionSetting.TemplateSettings.Add(existingSetting);
             }
 
