@@ -1063,7 +1063,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             double rollSpaceRight = 0;
             bool rollSpacesValid = false;
 
-            var hostPrinter = SelectedJobArea.CalculateUnitaryTarget() as LantavoInstalledPrinter;
+            var hostPrinter = SelectedJobArea?.CalculateUnitaryTarget() as LantavoInstalledPrinter;
             if (hostPrinter != null)
             {
                 LantavoMediaSize mediaSize = hostPrinter.PrinterStateInfo.MediaSizes.MediaSizes
