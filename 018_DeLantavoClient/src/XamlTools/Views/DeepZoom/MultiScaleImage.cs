@@ -608,10 +608,12 @@ namespace De.Lantavo.Client.XamlTools.Views.DeepZoom
 					var duration = TimeSpan.FromMilliseconds(relativeScale * _scaleAnimationRelativeDuration);
 
 					var ease = new CubicEase();
-					// Compose starts each animation from the current animated value, so a zoom
+					// SnapshotAndReplace starts each animation from the current animated value, so a zoom
 					// that begins during a running one continues from there instead of jumping.
-					_zoomableCanvas.BeginAnimation(ZoomableCanvas.ScaleProperty, new DoubleAnimation(absoluteScale, duration) { EasingFunction = ease }, HandoffBehavior.Compose);
-					_zoomableCanvas.BeginAnimation(ZoomableCanvas.OffsetProperty, new PointAnimation(newViewportTopLeft, duration) { EasingFunction = ease }, HandoffBehavior.Compose);
+					_zoomableCanvas.BeginAnimation(ZoomableCanvas.ScaleProperty, new DoubleAnimation(absoluteScale, duration) { EasingFunction = ease, FillBehavior = FillBehavior.Stop }, HandoffBehavior.SnapshotAndReplace);
+					_zoomableCanvas.BeginAnimation(ZoomableCanvas.OffsetProperty, new PointAnimation(newViewportTopLeft, duration) { EasingFunction = ease, FillBehavior = FillBehavior.Stop }, HandoffBehavior.SnapshotAndReplace);
+					_zoomableCanvas.Scale = absoluteScale;
+					_zoomableCanvas.Offset = newViewportTopLeft;
 				}
 				else
 				{
