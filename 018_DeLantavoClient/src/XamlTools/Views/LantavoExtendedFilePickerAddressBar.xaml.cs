@@ -91,11 +91,12 @@ namespace De.Lantavo.Client.XamlTools.Views
       // Checks in the event handler are required in case there where invalid calls to OnPreviewMouseDownEvent during the InitializeComponent()
       if (_mouseButtonEventHandler != null && _parentWindow != null)
       {
-        // The delegate fields are kept rather than cleared, so after a later Loaded the guard
-        // skips re-registration.
+        // The delegate fields are cleared below, so a later Loaded registers the handlers again.
         _parentWindow.RemoveHandler(PreviewMouseDownEvent, _mouseButtonEventHandler);
         _parentWindow.RemoveHandler(SizeChangedEvent, _windowSizeChangedHandler);
       }
+      _mouseButtonEventHandler = null;
+      _windowSizeChangedHandler = null;
     }
 
     private void popUpListBoxOfFilteredDirectories_SelectionChanged(object sender, SelectionChangedEventArgs e)
