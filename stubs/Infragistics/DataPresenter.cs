@@ -208,6 +208,24 @@ namespace Infragistics.Windows.DataPresenter
         public static readonly RoutedCommand DeleteSelectedDataRecords = new RoutedCommand(nameof(DeleteSelectedDataRecords), typeof(DataPresenterCommands));
     }
 
+    /// <summary>The selected records of a grid.</summary>
+    public class SelectedRecordCollection
+    {
+        private readonly IEnumerable<Record> _records;
+
+        internal SelectedRecordCollection(IEnumerable<Record> records)
+        {
+            _records = records;
+        }
+
+        /// <summary>Deselects every record.</summary>
+        public void Clear()
+        {
+            foreach (Record record in _records)
+                record.IsSelected = false;
+        }
+    }
+
     /// <summary>Base of the grid: records built from DataSource, shown in the sort order of the first field layout.</summary>
     public abstract class DataPresenterBase : ItemsControl
     {
@@ -229,6 +247,7 @@ namespace Infragistics.Windows.DataPresenter
         protected DataPresenterBase()
         {
             ViewableRecords = new ReadOnlyObservableCollection<Record>(_viewableRecords);
+            SelectedItems = new SelectedItemHolder(this);
             ItemsSource = ViewableRecords;
             FieldLayouts.CollectionChanged += (s, e) => SubscribeSortedFields(e);
             CommandBindings.Add(new CommandBinding(DataPresenterCommands.DeleteSelectedDataRecords,
@@ -248,6 +267,8 @@ namespace Infragistics.Windows.DataPresenter
         public object ActiveDataItem { get => GetValue(ActiveDataItemProperty); set => SetValue(ActiveDataItemProperty, value); }
         public ObservableCollection<FieldLayout> FieldLayouts { get; } = new ObservableCollection<FieldLayout>();
         public ReadOnlyObservableCollection<Record> ViewableRecords { get; }
+        /// <summary>What is selected; here only the records.</summary>
+        public SelectedItemHolder SelectedItems { get; }
 
         public event EventHandler<InitializeRecordEventArgs> InitializeRecord
         {
@@ -412,6 +433,13 @@ namespace Infragistics.Windows.DataPresenter
         }
 
         private void SortedFields_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => ApplySort();
+
+        public class SelectedItemHolder
+        {
+            internal SelectedItemHolder(DataPresenterBase dataPresenter) => Records = new SelectedRecordCollection(dataPresenter._records);
+
+            public SelectedRecordCollection Records { get; }
+        }
 
         private bool CanDeleteSelectedDataRecords() =>
             DataSource is IList list && !list.IsReadOnly && !list.IsFixedSize && _records.Any(r => r.IsSelected);

@@ -25,6 +25,7 @@ namespace De.Lantavo.Client.XamlTools.Views
         {
             // Select the record.
             DataRecordPresenter activeDataRecordPresenter = Utilities.GetAncestorFromType(sender as DependencyObject, typeof(DataRecordPresenter), false) as DataRecordPresenter;
+            igdgRgbGrayCorrectionsPresetAdministration.SelectedItems.Records.Clear();
             activeDataRecordPresenter.Record.IsSelected = true;
             // The delete command acts on the current selection, so the record has to be selected
             // before it runs.
