@@ -141,6 +141,24 @@ namespace Lantavo.Tests.Contract
         }
 
         [Fact]
+        public void AFailedOpenLeavesNoUploadBehindSoTheSameInteractionCanStartAgain()
+        {
+            var target = Path.Combine(_dir, "later", "target.bin");
+            var interactionId = Guid.NewGuid();
+
+            using (var receiver = new LantavoFileReceiverWorker(new LantavoFileSystemFactory()))
+            {
+                Assert.Throws<LantavoFileUploadException>(() => receiver.HandleInitiateSaveFile(interactionId, null, target, 3, null));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                receiver.HandleInitiateSaveFile(interactionId, null, target, 3, null);
+                receiver.HandleSaveFilePackage(interactionId, new byte[] { 1, 2, 3 });
+                receiver.HandleEndSaveFile(interactionId);
+            }
+
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(target));
+        }
+
+        [Fact]
         public void CanceledUploadRemovesThePartialFile()
         {
             var source = Write("big.bin", new byte[4096]);
