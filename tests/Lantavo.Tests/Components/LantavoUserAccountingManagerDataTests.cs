@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Xml.Linq;
 using De.Lantavo.Common;
 using De.Lantavo.Common.Components;
 using De.Lantavo.Common.Model;
@@ -61,6 +64,23 @@ namespace Lantavo.Tests.Components
 
             Assert.True(data.EnforceSecuredPrint);
             Assert.Equal(new[] { 3 }, data.FieldRestrictions.Keys);
+        }
+
+        [Fact]
+        public void StoredDataWithoutTheOptionalDomainSettingGetsADefaultOne()
+        {
+            var serializer = new DataContractSerializer(typeof(LantavoUserAccountingManagerData));
+            var document = new XDocument();
+            using (var writer = document.CreateWriter())
+            {
+                serializer.WriteObject(writer, new LantavoUserAccountingManagerData { EnforceSecuredPrint = true });
+            }
+            document.Root.Elements().Single(x => x.Name.LocalName == "DomainSetting").Remove();
+
+            var stored = (LantavoUserAccountingManagerData)serializer.ReadObject(document.CreateReader());
+
+            Assert.True(stored.EnforceSecuredPrint);
+            Assert.Equal((true, true), stored.MergeSetting2(new LantavoUserAccountingSetting { DomainServerName = "dc1.example.org" }));
         }
     }
 }
