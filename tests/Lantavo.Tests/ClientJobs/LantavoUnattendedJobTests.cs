@@ -59,6 +59,29 @@ namespace Lantavo.Tests.ClientJobs
         }
 
         [Fact]
+        public async Task TheSameHandlerPrintsASecondFileAfterTheFirst()
+        {
+            await using var server = await LantavoJobsComposition.StartServerAsync();
+            using var kernel = LantavoJobsComposition.Start();
+            var targets = kernel.Get<ILantavoTargetController>();
+            targets.UpdateTarget(new LantavoInstalledPrinter { Id = 7, DisplayName = "Plotter" });
+            Assert.True(LantavoClientComposition.WaitFor(() => targets.HostPrinter?.Id == 7));
+            var handler = kernel.Get<LantavoSingleFileJobHandlerForHostPrinter>();
+            handler.JobType = LantavoJobTypes.Printing;
+            var finished = 0;
+            handler.JobSubmitFinished += (sender, e) => finished++;
+
+            handler.FileName = LantavoJobsComposition.WritePdf("First.pdf", (612, 792));
+            handler.StartFileUpload(false, false);
+            Assert.True(LantavoClientComposition.WaitFor(() => finished == 1));
+            handler.FileName = LantavoJobsComposition.WritePdf("Second.pdf", (792, 1224));
+            handler.StartFileUpload(false, false);
+
+            Assert.True(LantavoClientComposition.WaitFor(() => finished == 2));
+            Assert.Equal(new[] { "First.pdf", "Second.pdf" }, server.Service().ServiceGetJobsInQueue(LantavoJobQueue.Pending).Select(x => x.JobFileSubsets.Single().OriginalFileName).OrderBy(x => x));
+        }
+
+        [Fact]
         public async Task JobWhoseFilesAreAllMissingIsCancelled()
         {
             await using var server = await LantavoJobsComposition.StartServerAsync();
