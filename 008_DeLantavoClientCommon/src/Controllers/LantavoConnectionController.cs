@@ -755,6 +755,10 @@ namespace De.Lantavo.Client.Common.Controllers
             {
                 exception = ex;
             }
+            catch (TimeoutException ex)
+            {
+                exception = ex;
+            }
 
             try
             {
