@@ -336,7 +336,7 @@ namespace De.Lantavo.Client.Common.Controllers
                         LantavoTracer.TraceInfo("Successfully deleted file {0}", file.Path);
                         success = true;
                     }
-                    catch (IOException ioException)
+                    catch (Exception ioException) when (ioException is IOException || ioException is UnauthorizedAccessException)
                     {
                         exceptionCounter++;
                         if (exceptionCounter >= 10)
@@ -370,7 +370,7 @@ namespace De.Lantavo.Client.Common.Controllers
                         LantavoTracer.TraceInfo("Successfully deleted folder {0}", folder.Path);
                         success = true;
                     }
-                    catch (IOException ioException)
+                    catch (Exception ioException) when (ioException is IOException || ioException is UnauthorizedAccessException)
                     {
                         exceptionCounter++;
                         if (exceptionCounter >= 10)
