@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using De.Lantavo.Client.Common.Controllers;
 using De.Lantavo.Common;
+using De.Lantavo.Common.FileSystem;
 using De.Lantavo.Common.Model;
 using Lantavo.Tests.Client;
 using Ninject;
@@ -41,6 +42,25 @@ namespace Lantavo.Tests.ClientJobs
             var downloaded = transfer.GetFilesForUpload(key).Single();
             Assert.NotEqual(path, downloaded);
             Assert.Equal(content, File.ReadAllBytes(downloaded));
+        }
+
+        [Fact]
+        public async Task DownloadPendingEndsWithTheLastDownloadOfEitherCategory()
+        {
+            await using var server = await LantavoJobsComposition.StartServerAsync();
+            using var kernel = LantavoJobsComposition.Start(typeof(ILantavoJobTransferManager));
+            var transfer = kernel.Get<ILantavoJobTransferManager>();
+            var acceptor = (ILantavoDownloadAcceptor)transfer;
+            Guid source = Guid.NewGuid(), forJob = Guid.NewGuid();
+
+            // A job file's source download is still running when a job download finishes.
+            acceptor.GetDownloadPath(source, null, LantavoInteractionCategory.DownloadSource, new LantavoFileInfoBasic("Source.pdf") { Fingerprint = "source" });
+            var path = acceptor.GetDownloadPath(forJob, null, LantavoInteractionCategory.DownloadForJob, new LantavoFileInfoBasic("Job.pdf") { Fingerprint = "job" }).Item1;
+            acceptor.InformDownloadFinished(forJob, null, LantavoInteractionCategory.DownloadForJob, false, path);
+            Assert.True(transfer.DownloadPending);
+
+            acceptor.InformDownloadFinished(source, null, LantavoInteractionCategory.DownloadSource, false, null);
+            Assert.False(transfer.DownloadPending);
         }
     }
 }
