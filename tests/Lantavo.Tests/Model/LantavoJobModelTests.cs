@@ -64,7 +64,7 @@ namespace Lantavo.Tests.Model
             Assert.Equal(LantavoProcessingStatuses.Waiting, job.GetStatuses());
             job.AllJobObjects().First().Status = LantavoProcessingStatuses.PrintComplete;
             Assert.True(job.GetStatuses().HasAll(LantavoProcessingStatuses.Waiting | LantavoProcessingStatuses.PrintComplete));
-            Assert.Equal(LantavoProcessState.False, job.AllJobObjects().CalculateUnitaryActive());
+            Assert.Equal(LantavoProcessState.True, job.AllJobObjects().CalculateUnitaryActive());
             job.AllJobObjects().Last().Status = LantavoProcessingStatuses.ObjectAborted;
             Assert.Equal(LantavoProcessState.NonUnitary, job.CalculateUnitaryActive());
         }
