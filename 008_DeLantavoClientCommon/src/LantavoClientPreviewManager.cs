@@ -522,7 +522,16 @@ namespace De.Lantavo.Client.Common
                             // For tiles the transfer callback is invoked while
                             // _tileRequestCardCatalogLock is held. Finishing a tile card also
                             // needs this lock, so it runs on a separate task.
-                            var transferAvailable = requestCard.RequestPreviewTransferCallback.Invoke(requestCard.RequestId);
+                            bool transferAvailable;
+                            try
+                            {
+                                transferAvailable = requestCard.RequestPreviewTransferCallback.Invoke(requestCard.RequestId);
+                            }
+                            catch (Exception ex)
+                            {
+                                LantavoTracer.TraceException(ex);
+                                transferAvailable = false;
+                            }
                             if (!transferAvailable)
                             {
                                 LantavoTracer.TraceInfo("Tile Preview not available.");
