@@ -57,6 +57,28 @@ namespace Lantavo.Tests.Client
         }
 
         [Fact]
+        public void RenamedActiveSettingIsStillActiveAfterTheNextStart()
+        {
+            using (var kernel = LantavoClientComposition.Start(signalR: false))
+            {
+                var setting = kernel.Get<ILantavoClientSettingController<LantavoWpfClientSettingBase>>().ClientSetting;
+                var added = setting.CreateNewConnectionSetting("Second server");
+                added.ServerHost = "127.0.0.1";
+                added.ServerPort = 5077;
+                added.ClientConnectionType = LantavoClientConnectionType.LantavoNetTcp;
+                setting.UpdateConnectionSetting(added);
+                setting.SetActiveConnectionSetting(added.DisplayName);
+                Assert.True(setting.RenameConnectionSetting(added.DisplayName, "Renamed server"));
+            }
+
+            using (var kernel = LantavoClientComposition.Start(signalR: false, keepSetting: true))
+            {
+                var setting = kernel.Get<ILantavoClientSettingController<LantavoWpfClientSettingBase>>().ClientSetting;
+                Assert.Equal("Renamed server", setting.ActiveConnectionSetting?.DisplayName);
+            }
+        }
+
+        [Fact]
         public async Task SwitchingTheActiveConnectionRebuildsTheChannel()
         {
             await using var first = await LantavoStandInServer.StartAsync();
