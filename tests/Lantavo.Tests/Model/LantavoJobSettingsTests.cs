@@ -40,6 +40,23 @@ namespace Lantavo.Tests.Model
         }
 
         [Fact]
+        public void AWarningForNewDataShowsTheNewData()
+        {
+            var check = new LantavoSimpleCheckClippingInPrinterMargins("Margins", "_Off", "Margins (panels)", "_On",
+                new Dictionary<LantavoSimpleCheckResult, LantavoSimpleCheckResultInformation>(), true)
+            {
+                Function = border => LantavoSimpleCheckResult.Warning,
+                Data = new LantavoMillimeterBorderPlain(5, 0, 0, 0),
+                Enabled = true,
+            };
+            check.Update();
+
+            check.Data = new LantavoMillimeterBorderPlain(7, 0, 0, 0);
+            check.Update();
+            Assert.EndsWith(check.Data.ToString(), check.ResultString);
+        }
+
+        [Fact]
         public void SwitchingAPreferenceRunsItsUpdateAction()
         {
             var switched = new List<bool>();
@@ -66,6 +83,16 @@ namespace Lantavo.Tests.Model
             Assert.Equal("/pack=JPG /quality=80 /access=60", preset.Setting.GetGraphicsEngineParameter(LantavoColorDepths.Color));
             Assert.Equal("/pack=RLC /access=60", preset.Setting.GetGraphicsEngineParameter(LantavoColorDepths.Bilevel));
             Assert.Throws<InvalidOperationException>(() => preset.Setting.GetGraphicsEngineParameter(LantavoColorDepths.All));
+        }
+
+        [Fact]
+        public void ACopiedOutputSettingGivesTheSameEngineParameters()
+        {
+            var pdf = new LantavoFileFormatOutputSetting();
+            pdf.ResetToDefault(LantavoImageDataOutputFormat.Pdf);
+
+            var copy = new LantavoFileFormatOutputSetting(pdf);
+            Assert.Equal(pdf.GetGraphicsEngineParameter(LantavoColorDepths.Color), copy.GetGraphicsEngineParameter(LantavoColorDepths.Color));
         }
 
         [Fact]
@@ -136,6 +163,15 @@ namespace Lantavo.Tests.Model
             Assert.Equal(350, stack.ImageRectangle.Width);
             Assert.Equal(-50, stack.ImageBorder.Left);
             Assert.Throws<ArgumentException>(() => stack.FinalizeCalculation(LantavoAnchorRoll.Undefined, 0, true, 0));
+        }
+
+        [Fact]
+        public void ScalingANewStackStartsFromFactorOne()
+        {
+            var stack = new LantavoMillimeterStackedRectangles();
+            stack.Scale(LantavoMillimeterStackedRectangles.IMAGE_RECTANGLE_INDEX, 0.5);
+
+            Assert.Equal(0.5, stack.TotalScalingFactor);
         }
 
         [Fact]
