@@ -996,12 +996,12 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                                             newIndex = Files.IndexOf(foundFile);
                                             oldIndex = Files.IndexOf(oldFile);
                                         }
-                                        // A distance of 0 or 1 is treated as already in place.
+                                        // An entry directly before the found one is already in place.
                                         // When moving down, the target index drops by one, because
                                         // taking the item out shifts everything after it. For
                                         // example, with old 1 and found 5, the item ends up at 4,
                                         // directly in front of the found entry.
-                                        if (Math.Abs(newIndex - oldIndex) > 1)
+                                        if (newIndex < oldIndex || newIndex - oldIndex > 1)
                                         {
                                             if (oldIndex < newIndex)
                                             {
@@ -1151,10 +1151,10 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                                                 newIndex = Directories.IndexOf(newIndirectSibling);
                                                 oldIndex = Directories.IndexOf(oldDirectoryWrapper);
                                             }
-                                            // Same rule as for files: adjacent entries are left
-                                            // alone, and the target is reduced by one when moving
-                                            // down.
-                                            if (Math.Abs(newIndex - oldIndex) > 1)
+                                            // Same rule as for files: an entry directly before
+                                            // the found one is left alone, and the target is
+                                            // reduced by one when moving down.
+                                            if (newIndex < oldIndex || newIndex - oldIndex > 1)
                                             {
                                                 if (oldIndex < newIndex)
                                                 {
