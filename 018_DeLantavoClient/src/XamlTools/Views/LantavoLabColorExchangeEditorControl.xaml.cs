@@ -34,6 +34,7 @@ namespace De.Lantavo.Client.XamlTools.Views
         /// </summary>
         private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            igdgLabExchanges.SelectedItems.Records.Clear();
             (Infragistics.Windows.Utilities.GetAncestorFromType(sender as DependencyObject, typeof(DataRecordPresenter), false) as DataRecordPresenter).Record.IsSelected = true;
             // The record is marked selected first because this command acts only on selected
             // records; without that step the click would not reach the clicked row.
