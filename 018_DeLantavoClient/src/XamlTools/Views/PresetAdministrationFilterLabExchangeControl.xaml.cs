@@ -22,6 +22,7 @@ namespace De.Lantavo.Client.XamlTools.Views
             // The icon lives inside a cell template, so its row is found by walking up the visual
             // tree from the clicked element.
             DataRecordPresenter activeDataRecordPresenter = Utilities.GetAncestorFromType(sender as DependencyObject, typeof(DataRecordPresenter), false) as DataRecordPresenter;
+            igdgLabExchanges.SelectedItems.Records.Clear();
             activeDataRecordPresenter.Record.IsSelected = true;
             // The delete command acts on the selected records, so the row must be selected first.
             igdgLabExchanges.ExecuteCommand(DataPresenterCommands.DeleteSelectedDataRecords);
