@@ -31,6 +31,7 @@ namespace De.Lantavo.Client.XamlTools.Views {
     /// selection, so the clicked row must be selected before the command runs.
     /// </summary>
     private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
+      igdgHpglPens.SelectedItems.Records.Clear();
       (Utilities.GetAncestorFromType(sender as DependencyObject, typeof(DataRecordPresenter), false) as DataRecordPresenter).Record.IsSelected = true;
       igdgHpglPens.ExecuteCommand(DataPresenterCommands.DeleteSelectedDataRecords);
     }
