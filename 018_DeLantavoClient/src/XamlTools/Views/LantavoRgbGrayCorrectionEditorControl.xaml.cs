@@ -29,9 +29,10 @@ namespace De.Lantavo.Client.XamlTools.Views
     /// <include file='Doc/VelbeNia.xml' path='docs/VelbeNia/member[@name="LantavoRgbGrayCorrectionEditorControl.Image_MouseLeftButtonDown"]/*'/>
     private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
     {
+      igdgRgbGrayCorrections.SelectedItems.Records.Clear();
       ((DataRecordPresenter)Utilities.GetAncestorFromType(sender as DependencyObject, typeof(DataRecordPresenter), false)).Record.IsSelected = true;
-      // Marking the clicked row selected first makes the delete command remove that row. It
-      // removes every selected record, so rows already selected are deleted too.
+      // Only the clicked row is selected, so the delete command, which removes every selected
+      // record, removes just that row.
       igdgRgbGrayCorrections.ExecuteCommand(DataPresenterCommands.DeleteSelectedDataRecords);
     }
 
