@@ -577,11 +577,22 @@ namespace De.Lantavo.Client.Common.Controllers
                         {
                             LantavoTracer.TraceException(ex);
                         }
+                        finally
+                        {
+                            _pendingOperation = false;
+                        }
                     }), nameof(LantavoConnectionController<TSetting>) + @"." + nameof(DoLogOn));
                 }
                 else
                 {
-                    claims = DoLogOnSync(connectionSetting, false);
+                    try
+                    {
+                        claims = DoLogOnSync(connectionSetting, false);
+                    }
+                    finally
+                    {
+                        _pendingOperation = false;
+                    }
                 }
             }
 
@@ -741,6 +752,10 @@ namespace De.Lantavo.Client.Common.Controllers
                 CommunicationContext.ExecuteNoCatch(service => service.ServiceLogOff(), @"service.ServiceLogOff()", nameof(DoLogOffSync));
             }
             catch (CommunicationException ex)
+            {
+                exception = ex;
+            }
+            catch (TimeoutException ex)
             {
                 exception = ex;
             }

@@ -181,14 +181,18 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                                             LantavoTracer.TraceInfo("Updated directory link (path: {0}).", path);
                                             return;
                                         }
-                                        await CreateChildTask(path).ConfigureAwait(false);
+                                        var createTask = CreateChildTask(path);
+                                        createTask.Start();
+                                        await createTask.ConfigureAwait(false);
                                         return;
                                     }
                                     // The shortcut now points to a file. If it is still listed as
                                     // a folder link, it is removed.
                                     if (foundLinkWrapper is { })
                                     {
-                                        await DeleteChildTask(path).ConfigureAwait(false);
+                                        var deleteTask = DeleteChildTask(path);
+                                        deleteTask.Start();
+                                        await deleteTask.ConfigureAwait(false);
                                         return;
                                     }
                                     // Shortcuts to files never appear in Files either, so nothing
@@ -952,7 +956,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                                     // old name.
                                     if (RegexesForExcludedFileExtensions.Any(regex => regex.IsMatch(Path.GetFileName(newPath).ToUpperInvariant())))
                                     {
-                                        await DeleteChildTask(oldPath).ConfigureAwait(false);
+                                        var deleteTask = DeleteChildTask(oldPath);
+                                        deleteTask.Start();
+                                        await deleteTask.ConfigureAwait(false);
                                         return;
                                     }
                                     await LantavoDispatcherHelper.RunNormalPriorityAsync(() =>
@@ -990,12 +996,12 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                                             newIndex = Files.IndexOf(foundFile);
                                             oldIndex = Files.IndexOf(oldFile);
                                         }
-                                        // A distance of 0 or 1 is treated as already in place.
+                                        // An entry directly before the found one is already in place.
                                         // When moving down, the target index drops by one, because
                                         // taking the item out shifts everything after it. For
                                         // example, with old 1 and found 5, the item ends up at 4,
                                         // directly in front of the found entry.
-                                        if (Math.Abs(newIndex - oldIndex) > 1)
+                                        if (newIndex < oldIndex || newIndex - oldIndex > 1)
                                         {
                                             if (oldIndex < newIndex)
                                             {
@@ -1023,7 +1029,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                                     // The old name was not listed, for example because it had an
                                     // excluded extension before. The new file is then added as a
                                     // new child.
-                                    await CreateChildTask(newPath).ConfigureAwait(false);
+                                    var createTask = CreateChildTask(newPath);
+                                    createTask.Start();
+                                    await createTask.ConfigureAwait(false);
                                 }
                             }
                         }
@@ -1143,10 +1151,10 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                                                 newIndex = Directories.IndexOf(newIndirectSibling);
                                                 oldIndex = Directories.IndexOf(oldDirectoryWrapper);
                                             }
-                                            // Same rule as for files: adjacent entries are left
-                                            // alone, and the target is reduced by one when moving
-                                            // down.
-                                            if (Math.Abs(newIndex - oldIndex) > 1)
+                                            // Same rule as for files: an entry directly before
+                                            // the found one is left alone, and the target is
+                                            // reduced by one when moving down.
+                                            if (newIndex < oldIndex || newIndex - oldIndex > 1)
                                             {
                                                 if (oldIndex < newIndex)
                                                 {
@@ -1384,7 +1392,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
         /// </summary>
         private Task UpdateChildren()
         {
-            return new Task(async () =>
+            return new Task(() => Task.Run(async () =>
             {
                 await
                     LantavoDispatcherHelper.RunNormalPriorityAsync(() =>
@@ -1483,7 +1491,7 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                 }).ConfigureAwait(false);
 
                 LantavoTracer.TraceInfo("Update children finished.");
-            });
+            }).GetAwaiter().GetResult());
         }
 
         /// <summary>
