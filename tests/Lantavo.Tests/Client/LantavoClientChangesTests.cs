@@ -8,7 +8,7 @@ using Xunit;
 namespace Lantavo.Tests.Client
 {
     /// <summary>
-    /// Job 12: a change the server pushes makes the controllers registered for it fetch again.
+    /// A change the server pushes makes the controllers registered for it fetch again.
     /// </summary>
     [Collection(LantavoClientCollection.Name)]
     public sealed class LantavoClientChangesTests

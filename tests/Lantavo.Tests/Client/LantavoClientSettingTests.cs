@@ -9,7 +9,7 @@ using Xunit;
 namespace Lantavo.Tests.Client
 {
     /// <summary>
-    /// Job 11: client and connection settings, created from the app config, persisted as XML,
+    /// Client and connection settings, created from the app config, persisted as XML,
     /// and switching the active connection.
     /// </summary>
     [Collection(LantavoClientCollection.Name)]

@@ -13,7 +13,7 @@ using Xunit;
 namespace Lantavo.Tests.Client
 {
     /// <summary>
-    /// Job 10: the client composed with the module and started by InitializeControllers connects
+    /// The client composed with the module and started by InitializeControllers connects
     /// to the stand-in server and logs on, refuses a newer server, logs off and reconnects.
     /// </summary>
     [Collection(LantavoClientCollection.Name)]

@@ -15,7 +15,7 @@ using Xunit;
 namespace Lantavo.Tests.ClientAdmin
 {
     /// <summary>
-    /// Job 19: server settings, time and network, the test e-mail with its result, the key code;
+    /// Server settings, time and network, the test e-mail with its result, the key code;
     /// users, roles and features (granted at the next log-on), a user authenticated with a password encrypted for the server's
     /// master key, accounting items and tiers.
     /// </summary>

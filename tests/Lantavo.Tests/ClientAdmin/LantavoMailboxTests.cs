@@ -15,7 +15,7 @@ using Xunit;
 namespace Lantavo.Tests.ClientAdmin
 {
     /// <summary>
-    /// Job 18: mailboxes the server offers are created, browsed (answers by callback), tested,
+    /// Mailboxes the server offers are created, browsed (answers by callback), tested,
     /// filled with the server's files and emptied; a mailbox that needs a sign-in is asked for it;
     /// a local folder is browsed as a mailbox by the file system module.
     /// </summary>

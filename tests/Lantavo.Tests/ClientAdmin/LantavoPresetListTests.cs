@@ -15,7 +15,7 @@ using Xunit;
 namespace Lantavo.Tests.ClientAdmin
 {
     /// <summary>
-    /// Job 17: every kind of preset list is stored and fetched back through its controller, a new
+    /// Every kind of preset list is stored and fetched back through its controller, a new
     /// entry with a taken name is renamed, the providers follow, and presets go to a file and back.
     /// </summary>
     [Collection(LantavoClientCollection.Name)]

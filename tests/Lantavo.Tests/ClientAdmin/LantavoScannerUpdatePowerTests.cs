@@ -17,7 +17,7 @@ using Xunit;
 namespace Lantavo.Tests.ClientAdmin
 {
     /// <summary>
-    /// Jobs 20 and 21: scanner counter, serial number and a scan accounted; an update package
+    /// Scanner counter, serial number and a scan accounted; an update package
     /// verified and the answer sent to the server; the printer power controller.
     /// </summary>
     [Collection(LantavoClientCollection.Name)]

@@ -11,7 +11,7 @@ using Xunit;
 namespace Lantavo.Tests.ClientAdmin
 {
     /// <summary>
-    /// Job 16: the host printer, print services and printer infos; media from templates, renamed,
+    /// The host printer, print services and printer infos; media from templates, renamed,
     /// cloned and deleted; media groups; page sizes with their groups and main groups.
     /// </summary>
     [Collection(LantavoClientCollection.Name)]

@@ -13,7 +13,7 @@ using Xunit;
 namespace Lantavo.Tests.ClientJobs
 {
     /// <summary>
-    /// Job 21 (file transfer): a job whose file is no longer on this machine is backed up by the
+    /// File transfer: a job whose file is no longer on this machine is backed up by the
     /// job transfer manager, which has the server send the file; the file transfer controller
     /// downloads it into the acceptor registered for its category.
     /// </summary>

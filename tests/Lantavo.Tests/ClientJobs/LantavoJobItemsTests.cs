@@ -14,7 +14,7 @@ using Xunit;
 namespace Lantavo.Tests.ClientJobs
 {
     /// <summary>
-    /// Job 13: a job is constructed on the server and comes back through the job item result; a
+    /// A job is constructed on the server and comes back through the job item result; a
     /// file is added through the file transfer controller and comes back with its file and page
     /// detail; the job is submitted, then opened, copied, reset and removed.
     /// </summary>

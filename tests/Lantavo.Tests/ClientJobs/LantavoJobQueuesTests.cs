@@ -12,7 +12,7 @@ using Xunit;
 namespace Lantavo.Tests.ClientJobs
 {
     /// <summary>
-    /// Job 14: the pending, history and stored queues are fetched once the host printer is known,
+    /// The pending, history and stored queues are fetched once the host printer is known,
     /// and every change the client asks for (move, reverse, hold, release, remove, reprint,
     /// delete, pause) reaches the server and comes back through the queues.
     /// </summary>

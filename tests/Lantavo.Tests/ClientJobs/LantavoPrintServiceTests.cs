@@ -13,7 +13,7 @@ using Xunit;
 namespace Lantavo.Tests.ClientJobs
 {
     /// <summary>
-    /// Job 15: the print-service host side. Print sets the server hands over reach the handler
+    /// The print-service host side. Print sets the server hands over reach the handler
     /// and are answered; progress, status and cost data reach the server; printers are added,
     /// updated and deleted by the server.
     /// </summary>

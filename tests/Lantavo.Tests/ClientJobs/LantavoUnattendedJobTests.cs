@@ -15,7 +15,7 @@ using Xunit;
 namespace Lantavo.Tests.ClientJobs
 {
     /// <summary>
-    /// Job 13 (unattended): a file is printed without a window for the host printer: the job is
+    /// Unattended: a file is printed without a window for the host printer: the job is
     /// constructed, the file uploaded, the named template applied and the job submitted.
     /// </summary>
     [Collection(LantavoClientCollection.Name)]

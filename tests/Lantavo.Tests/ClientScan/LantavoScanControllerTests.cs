@@ -16,7 +16,7 @@ using Xunit;
 namespace Lantavo.Tests.ClientScan
 {
     /// <summary>
-    /// Job 20: local scanning through the scan service, with the internal scan controller bound
+    /// Local scanning through the scan service, with the internal scan controller bound
     /// as the program binds it (additionalLoad) and the in-process scan service stand-in.
     /// </summary>
     [Collection(LantavoClientCollection.Name)]

@@ -10,7 +10,7 @@ using Xunit;
 namespace Lantavo.Tests.Contract
 {
     /// <summary>
-    /// Job 21 (tile previews over SignalR): the tiles of a tile preview request go over the wire as
+    /// Tile previews over SignalR: the tiles of a tile preview request go over the wire as
     /// the SignalR channel writes and reads the arguments of a service call.
     /// </summary>
     public sealed class LantavoSignalRWireTests
