@@ -192,8 +192,7 @@ namespace Lantavo.Tests.GraphicsEngine
 
         internal static LantavoPrintTask PrintTask(params LantavoPrintObject[] printObjects)
         {
-            var task = new LantavoPrintTask { PrintObjects = new Collection<LantavoPrintObject>(printObjects.ToList()) };
-            return task;
+            return new LantavoPrintTask { PrintObjects = new Collection<LantavoPrintObject>(printObjects.ToList()) };
         }
     }
 }
