@@ -13,7 +13,7 @@ using De.Lantavo.Common.Model;
 
 namespace De.Lantavo.Client.Common.Controllers
 {
-    public sealed class LantavoConnectionController<TSetting> : LantavoController, ILantavoConnectionController
+    public sealed class LantavoConnectionController<TSetting> : LantavoController, ILantavoConnectionController, IDisposable
         where TSetting : ILantavoClientSetting
     {
         private readonly ILantavoClientSettingController<TSetting> _clientSettingController;
