@@ -64,6 +64,21 @@ namespace Lantavo.Tests.Client
         }
 
         [Fact]
+        public async Task ControllerFinalizedBeforeTheServerCameReportsTheLaterLogOn()
+        {
+            using var kernel = LantavoClientComposition.Start(signalR: true);
+            var connection = kernel.Get<ILantavoConnectionController>();
+            var fileTransfer = kernel.Get<ILantavoFileTransferController>();
+            await fileTransfer.ConstructorFinalizationTask;
+            Assert.False(connection.IsLoggedOn);
+
+            await using var server = await LantavoStandInServer.StartAsync();
+
+            Assert.True(LantavoClientComposition.WaitFor(() => connection.IsLoggedOn));
+            Assert.True(await fileTransfer.ConnectionFinalizationTask.WaitAsync(TimeSpan.FromSeconds(20)));
+        }
+
+        [Fact]
         public async Task ServerGoingAwayRaisesTheReconnectCounter()
         {
             var server = await LantavoStandInServer.StartAsync();
