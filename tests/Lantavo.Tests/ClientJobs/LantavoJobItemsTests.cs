@@ -96,6 +96,18 @@ namespace Lantavo.Tests.ClientJobs
         }
 
         [Fact]
+        public async Task FilesForANewJobWhileLoggedOffAddNothing()
+        {
+            using var kernel = LantavoAdminComposition.Start(LantavoJobsComposition.JobControllerTypes);
+            var jobs = kernel.Get<ILantavoJobItemsController>();
+            await jobs.ConstructorFinalizationTask;
+            Assert.False(kernel.Get<ILantavoConnectionController>().IsLoggedOn);
+            var path = LantavoJobsComposition.WritePdf("Plan.pdf", (612, 792));
+
+            Assert.Equal(0, await jobs.TriggerAddFilesToJobItemAsync(Guid.NewGuid(), LantavoJobTypes.Printing, jobs.CreateFileInfosFromFilePaths(new[] { path }), null, null));
+        }
+
+        [Fact]
         public async Task JobWithoutFilesIsNotSubmittedAndASecuredJobNeedsItsToken()
         {
             await using var server = await LantavoJobsComposition.StartServerAsync();
