@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -128,6 +129,26 @@ namespace Lantavo.Tests.ClientJobs
             Assert.Null(jobs.GetJobItemOrNullByKey(openKey));
             jobs.OpenJobItem(openKey, secured.Id, "1234");
             Assert.True(LantavoClientComposition.WaitFor(() => jobs.GetJobItemOrNullByKey(openKey)?.JobTitle == "Secured"));
+        }
+
+        [Fact]
+        public async Task OpeningAJobTheServerDoesNotHaveRemovesTheKey()
+        {
+            await using var server = await LantavoJobsComposition.StartServerAsync();
+            using var kernel = LantavoJobsComposition.Start();
+            var jobs = kernel.Get<ILantavoJobItemsController>();
+            var key = Guid.NewGuid();
+            var actions = new ConcurrentQueue<LantavoJobItemChangedAction>();
+            jobs.JobItemChanged += (sender, e) => { if (e.JobKey == key) actions.Enqueue(e.Action); };
+
+            // The server answers a job id it does not know with Error and no job.
+            jobs.OpenJobItem(key, 4711, null);
+
+            Assert.True(LantavoClientComposition.WaitFor(() => actions.Contains(LantavoJobItemChangedAction.Remove)));
+            // Nothing puts the key back after its removal.
+            Assert.False(LantavoClientComposition.WaitFor(() => jobs.JobItems.ContainsKey(key), 1000));
+            Assert.Null(jobs.GetJobInfoOrNullByKey(key));
+            Assert.Equal(new[] { LantavoJobItemChangedAction.Add, LantavoJobItemChangedAction.Remove }, actions);
         }
 
         /// <summary>The template administration's calls: each change reaches the server and comes back as the changed list.</summary>
