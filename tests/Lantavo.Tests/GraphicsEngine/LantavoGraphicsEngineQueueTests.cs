@@ -38,6 +38,26 @@ namespace Lantavo.Tests.GraphicsEngine
         }
 
         [Fact]
+        public void CommandsOfEqualPriorityRunInTheOrderSent()
+        {
+            using var run = new LantavoGraphicsEngineRun();
+            var file = run.WritePpm("pixel.ppm", 1, 1, 25.4, (x, y) => (0, 0, 0));
+            // The worker is started first: a command it refuses while starting is put back behind its equals.
+            run.Run(Histogram(file, LantavoGffCommandPriority.Medium));
+            var sent = new[] { Histogram(file, LantavoGffCommandPriority.Medium), Histogram(file, LantavoGffCommandPriority.Medium) };
+            // Added within one timer period, so both are queued before the first one starts.
+            var tasks = sent.Select(x => run.Add(x)).ToArray();
+
+            foreach (var task in tasks)
+            {
+                LantavoGraphicsEngineRun.Wait(task);
+            }
+
+            // The positions in the order sent, in the order they ended.
+            Assert.Equal(new[] { 0, 1 }, run.Done.Skip(1).Select(x => Array.IndexOf(sent, x)));
+        }
+
+        [Fact]
         public void ClearingRemovesQueuedCommandsOfAReference()
         {
             using var run = new LantavoGraphicsEngineRun();
