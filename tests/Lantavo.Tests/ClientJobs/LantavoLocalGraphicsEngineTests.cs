@@ -94,6 +94,39 @@ namespace Lantavo.Tests.ClientJobs
         }
 
         [Fact]
+        public async Task EveryTileOfAPreviewAtHalfScaleIsRenderedAtThatScale()
+        {
+            await using var server = await LantavoJobsComposition.StartServerAsync();
+            using var kernel = Start(typeof(ILantavoPreviewController), typeof(ILantavoJobTransferManager));
+            var jobFile = await AddFileAsync(kernel, WriteRedWhitePpm());
+            using var tiles = new LantavoTilePreviewRequestManager(kernel.Get<ILantavoProviders>());
+            var customId = Guid.NewGuid();
+            Assert.True(tiles.InitializeManagerFor(customId, new LantavoTilePreviewFilterContainer(null, null, null, null, null, null, 1, LantavoRotation.Rotation0, null, LantavoColorMode.Color, jobFile)));
+            var previewSize = new LantavoPixelSizeWithScaling(new LantavoPixelSize(40, 20), 1, new LantavoRelativeRectangle(0, 0, 1, 1), false, false, null);
+
+            // At half scale the 40 x 20 preview is 20 x 10 pixels; its two tiles of 10 x 10 are requested together.
+            Task<(string Path, bool Ready)> RequestTile(string name, int left)
+            {
+                var tile = new TaskCompletionSource<(string Path, bool Ready)>(TaskCreationOptions.RunContinuationsAsynchronously);
+                var tileWithCallback = new LantavoGffPreviewTileWithCallback(new LantavoGffPreviewTile(new LantavoPixelRectangle(left, 0, 10, 10), 0.5, name, "tiff"), (x, y) => tile.TrySetResult((x, y)));
+                Assert.True(tiles.RequestTilePreview(jobFile.FileDetail, 0, customId, tileWithCallback, previewSize));
+                return tile.Task;
+            }
+
+            var leftTile = RequestTile("left", 0);
+            var rightTile = RequestTile("right", 10);
+
+            // An uncompressed RGB TIFF ends with its pixels: the left tile is red, the right one white.
+            foreach (var (tile, lastPixel) in new[] { (leftTile, new byte[] { 255, 0, 0 }), (rightTile, new byte[] { 255, 255, 255 }) })
+            {
+                var (path, ready) = await tile.WaitAsync(Timeout);
+                Assert.True(ready);
+                var tiff = File.ReadAllBytes(path);
+                Assert.Equal(lastPixel, tiff.Skip(tiff.Length - 3).ToArray());
+            }
+        }
+
+        [Fact]
         public async Task CanceledPreviewReportsFailureAndIsNotRendered()
         {
             await using var server = await LantavoJobsComposition.StartServerAsync();
