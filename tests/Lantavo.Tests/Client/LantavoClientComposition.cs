@@ -89,13 +89,29 @@ namespace Lantavo.Tests.Client
             var watch = Stopwatch.StartNew();
             while (watch.ElapsedMilliseconds < timeoutMilliseconds)
             {
-                if (condition())
+                if (Holds(condition))
                 {
                     return true;
                 }
                 Thread.Sleep(50);
             }
-            return condition();
+            return Holds(condition);
+        }
+
+        /// <summary>
+        /// The client changes its lists on its own threads (the program's dispatcher is not there):
+        /// a read that meets a change counts as not yet.
+        /// </summary>
+        private static bool Holds(Func<bool> condition)
+        {
+            try
+            {
+                return condition();
+            }
+            catch (Exception ex) when (ex is InvalidOperationException || ex is ArgumentException)
+            {
+                return false;
+            }
         }
     }
 
