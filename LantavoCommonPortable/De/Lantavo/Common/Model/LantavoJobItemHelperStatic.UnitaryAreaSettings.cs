@@ -5,8 +5,8 @@ using System.Linq;
 namespace De.Lantavo.Common.Model
 {
   /// <summary>
-  /// The members of <see cref="LantavoJobItemHelperStatic"/> that its callers use and neither of the
-  /// other two parts defines: the unitary ("same value across the selection") values of job areas
+  /// The members of <see cref="LantavoJobItemHelperStatic"/> that its callers use and none of the
+  /// other parts defines: the unitary ("same value across the selection") values of job areas
   /// and their propagation.
   /// </summary>
   public static partial class LantavoJobItemHelperStatic
