@@ -1856,7 +1856,7 @@ namespace De.Lantavo.Client.Common.Views
 
         #region color picker
         public static readonly DependencyProperty ColorPickerResultCommandProperty = DependencyProperty.Register("ColorPickerResultCommand", typeof(ICommand), typeof(LantavoJobPagePreviewControl), new PropertyMetadata(null));
-        public static readonly DependencyProperty EnableColorPickerProperty = DependencyProperty.Register("EnableColorPicker", typeof(bool), typeof(LantavoJobPagePreviewControl), new PropertyMetadata(null));
+        public static readonly DependencyProperty EnableColorPickerProperty = DependencyProperty.Register("EnableColorPicker", typeof(bool), typeof(LantavoJobPagePreviewControl), new PropertyMetadata(false));
         #endregion
 
         #region panel support
