@@ -107,16 +107,16 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 
     private void RefreshFeederList()
     {
-      // The old entries are cleaned up at once, but the collection is cleared only later on the
-      // dispatcher.
-      foreach (var feeder in Feeders)
-      {
-        feeder.Cleanup(false);
-      }
-
       // UI thread is required because the ObservableCollection will fire events
       LantavoDispatcherHelper.RunNormalPriorityAsync(() =>
       {
+        // The entries are cleaned up where they are cleared, so entries added by an earlier
+        // rebuild that ran after this refresh was requested are cleaned up as well.
+        foreach (var feeder in Feeders)
+        {
+          feeder.Cleanup(false);
+        }
+
         Feeders.Clear();
 
         if (_hostPrinter != null)
