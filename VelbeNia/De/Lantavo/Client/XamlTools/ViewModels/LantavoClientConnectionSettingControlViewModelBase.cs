@@ -416,18 +416,27 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                 // search is running does nothing.
                 if (Interlocked.Exchange(ref this._usingUpdateServerHosts, 1) == 0)
                 {
-                    this.ServerHosts.Clear();
-
-                    // Agents are listed in the order of their ToString text. The first one is
-                    // selected, which overwrites host data in ConnectionSetting.
-                    foreach (var ag in (await LantavoAddressGetter.FindAgentsAsync("public").ConfigureAwait(true)).OrderBy(x => x.ToString()))
+                    try
                     {
-                        this.ServerHosts.Add(ag);
+                        this.ServerHosts.Clear();
+
+                        // Agents are listed in the order of their ToString text. The first one is
+                        // selected, which overwrites host data in ConnectionSetting.
+                        foreach (var ag in (await LantavoAddressGetter.FindAgentsAsync("public").ConfigureAwait(true)).OrderBy(x => x.ToString()))
+                        {
+                            this.ServerHosts.Add(ag);
+                        }
+
+                        this.ServerHost = this.ServerHosts.FirstOrDefault();
                     }
-
-                    this.ServerHost = this.ServerHosts.FirstOrDefault();
-
-                    Interlocked.Exchange(ref this._usingUpdateServerHosts, 0);
+                    catch (Exception exc)
+                    {
+                        LantavoTracer.TraceException(exc);
+                    }
+                    finally
+                    {
+                        Interlocked.Exchange(ref this._usingUpdateServerHosts, 0);
+                    }
                 }
             }
         }
