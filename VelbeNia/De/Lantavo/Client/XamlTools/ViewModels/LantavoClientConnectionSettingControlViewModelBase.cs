@@ -359,27 +359,29 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
             // replaces the old entry.
             var originalConnectionSetting = new LantavoClientConnectionSetting(this.ConnectionSetting);
 
-            bool exceptionOccurred = true;
+            Exception saveError = null;
 
             try
             {
                 this._clientSettingController.ClientSetting.UpdateConnectionSetting(this._originalConnectionSetting.DisplayName, originalConnectionSetting);
-                exceptionOccurred = false;
             }
-            catch (ArgumentException)
+            catch (ArgumentException exc)
             {
+                saveError = exc;
             }
-            catch (InvalidOperationException)
+            catch (InvalidOperationException exc)
             {
+                saveError = exc;
             }
 
             // On ArgumentException or InvalidOperationException, the previous edited state is
-            // restored and nothing is backed up. Other exception types propagate. The window still
-            // closes.
-            if (exceptionOccurred)
+            // restored, nothing is backed up, the error is shown and the window stays open with
+            // the edits. Other exception types propagate.
+            if (saveError != null)
             {
                 // Zustand wiederherstellen
                 this.IsEdited = isEdited;
+                MessageBox.Show(win, saveError.Message, LantavoLocalization.CurrentCulture.Culture.GetLocalizedStringForKey("_DialogBox_Error_Header"), MessageBoxButton.OK, MessageBoxImage.Error);
             }
             else
             {
@@ -388,9 +390,9 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
 
                 // Neue originale Einstellung übernehmen
                 this.SetOriginalConnectionSetting(originalConnectionSetting);
-            }
 
-            win.Close();
+                win.Close();
+            }
         }
 
         private static void ValidateConnectionSetting()
