@@ -812,11 +812,11 @@ namespace De.Lantavo.Client.XamlTools.ViewModels
                 // to resume.
                 if (PendingJobsQueueStatus.HasFlag(LantavoPendingJobsQueueStatus.Playing))
                 {
-                    JobQueuesController.SetPendingJobsQueueStatusPaused(false);
+                    JobQueuesController.SetPendingJobsQueueStatusPaused(true);
                 }
                 else
                 {
-                    JobQueuesController.SetPendingJobsQueueStatusPaused(true);
+                    JobQueuesController.SetPendingJobsQueueStatusPaused(false);
                 }
             }
             catch (System.Exception exception)
