@@ -343,12 +343,19 @@ namespace De.Lantavo.Client.XamlTools.ViewModelHelpers
                 if (disposing)
                 {
                     CleanupWatcher();
-                    // Unlike StopConsumer, this path does not catch exceptions from Wait or from
-                    // disposing the task.
+                    // Unlike StopConsumer, this path does not catch exceptions from disposing the
+                    // task.
                     if (_consumerCancellationToken != null && _consumerTask != null)
                     {
                         _consumerCancellationToken.Cancel();
-                        _consumerTask.Wait();
+                        try
+                        {
+                            _consumerTask.Wait();
+                        }
+                        catch (AggregateException ae)
+                        {
+                            LantavoTracer.TraceException(LantavoTraceLevels.VeryVerbose, ae);
+                        }
                         _consumerCancellationToken.Dispose();
                         _consumerTask.Dispose();
                         _consumerCancellationToken = null;
