@@ -58,6 +58,26 @@ namespace Lantavo.Tests.GraphicsEngine
         }
 
         [Fact]
+        public void CommandsOfEqualPriorityRunByJobRankHighestFirst()
+        {
+            using var run = new LantavoGraphicsEngineRun();
+            var file = run.WritePpm("pixel.ppm", 1, 1, 25.4, (x, y) => (0, 0, 0));
+            run.Run(Histogram(file, LantavoGffCommandPriority.Medium));
+            var lower = Histogram(file, LantavoGffCommandPriority.Medium);
+            var higher = Histogram(file, LantavoGffCommandPriority.Medium);
+            higher.JobRank = 5;
+            // Added within one timer period, so both are queued before the first one starts.
+            var tasks = new[] { lower, higher }.Select(x => run.Add(x)).ToArray();
+
+            foreach (var task in tasks)
+            {
+                LantavoGraphicsEngineRun.Wait(task);
+            }
+
+            Assert.Equal(new LantavoGffCommandParameter[] { higher, lower }, run.Done.Skip(1).ToArray());
+        }
+
+        [Fact]
         public void ClearingRemovesQueuedCommandsOfAReference()
         {
             using var run = new LantavoGraphicsEngineRun();

@@ -73,10 +73,9 @@ namespace De.Lantavo.GraphicsEngine
                 result = CommandParameter.CommandPriority.CompareTo(other.CommandParameter.CommandPriority);
                 if (result == 0)
                 {
-                    // JobRank breaks ties and is negated, so the lower rank compares greater.
-                    // Example: this rank 2.0 against other rank 5.0 gives CompareTo of -1, negated
-                    // to +1.
-                    result = -CommandParameter.JobRank.CompareTo(other.CommandParameter.JobRank);
+                    // JobRank breaks ties; a higher rank means a higher job priority, so it
+                    // compares greater. Example: this rank 5.0 against other rank 2.0 gives +1.
+                    result = CommandParameter.JobRank.CompareTo(other.CommandParameter.JobRank);
                 }
             }
             return result;
