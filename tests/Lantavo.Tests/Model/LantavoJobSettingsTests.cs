@@ -146,6 +146,21 @@ namespace Lantavo.Tests.Model
         }
 
         [Fact]
+        public void ApplyingACustomFeederSizeKeepsItsValues()
+        {
+            var feeder = new LantavoFeeder { Type = LantavoFeederType.Roll };
+            feeder.Installed.Installed = true;
+            feeder.LoadedMedia.MediaSize.Id = 1;
+            feeder.LoadedMedia.MediaSize.X = 914;
+            var info = new LantavoFeederInfo(feeder, null, null, new[] { new LantavoMediaSize { Id = 1, X = 914, CutType = LantavoMediaCutType.Roll } });
+            info.SelectedSize = new LantavoMediaSize { Id = -3, X = 420, Y = 600, PrinterSpecificId = "custom" };
+
+            Assert.True(info.Cleanup(true));
+
+            Assert.Equal((-3, 420d, 600d, "custom"), (feeder.LoadedMedia.MediaSize.Id, feeder.LoadedMedia.MediaSize.X, feeder.LoadedMedia.MediaSize.Y, feeder.LoadedMedia.MediaSize.PrinterSpecificId));
+        }
+
+        [Fact]
         public void StackedRectanglesClipTheImageToTheMedia()
         {
             var stack = new LantavoMillimeterStackedRectangles();

@@ -318,8 +318,6 @@ namespace De.Lantavo.Common.Model
             {
                 this.Feeder.LoadedMedia.MediaSize.CutType = this.SelectedSize.CutType;
                 this.Feeder.LoadedMedia.MediaSize.DisplayName = this.SelectedSize.DisplayName;
-                // Writing Id triggers MediaSize_PropertyChanged, which re-runs UpdateSelectedSize.
-                this.Feeder.LoadedMedia.MediaSize.Id = this.SelectedSize.Id;
                 this.Feeder.LoadedMedia.MediaSize.X = this.SelectedSize.X;
                 this.Feeder.LoadedMedia.MediaSize.Y = this.SelectedSize.Y;
                 // A null loaded PrinterSpecificId always counts as a change, even when the
@@ -329,6 +327,9 @@ namespace De.Lantavo.Common.Model
                     changed = true;
                 }
                 this.Feeder.LoadedMedia.MediaSize.PrinterSpecificId = this.SelectedSize.PrinterSpecificId;
+                // Writing Id triggers MediaSize_PropertyChanged, which re-runs UpdateSelectedSize.
+                // It comes last, so a custom selection merges the values just written, not the old ones.
+                this.Feeder.LoadedMedia.MediaSize.Id = this.SelectedSize.Id;
             }
 
             // Detaching a handler that is not attached does nothing, so a second Cleanup only
