@@ -124,6 +124,19 @@ namespace Lantavo.Tests.Model
         }
 
         [Fact]
+        public void WalkingAPrintQualitySettingRelatesItWithEachFilterChain()
+        {
+            var setting = new LantavoPrintQualitySetting();
+            setting.CreateFilters();
+            var pairs = new List<(ILantavoJobDefinitionEntity, ILantavoJobDefinitionEntity)>();
+
+            setting.CallOnObjectGraph(null, (parent, child) => pairs.Add((parent, child)), null, null);
+
+            Assert.Equal(new ILantavoJobDefinitionEntity[] { setting.FilterChainGray, setting.FilterChainBlack, setting.FilterChainRgb, setting.FilterChainCmyk, setting.FilterChainLab },
+                pairs.Where(x => x.Item1 == setting).Select(x => x.Item2));
+        }
+
+        [Fact]
         public void FeederInfoSelectsTheLoadedMediaAmongTheCompatibleOnes()
         {
             var feeder = new LantavoFeeder { Type = LantavoFeederType.Roll };

@@ -598,16 +598,22 @@ namespace De.Lantavo.Common.Model
 			}
 
 			// initialAction runs before the children are visited, and finalAction runs after all
-			// of them. The children are visited in the order Gray, Black, Rgb, Cmyk, Lab.
+			// of them. The children are visited in the order Gray, Black, Rgb, Cmyk, Lab; before
+			// each present chain's own walk, parentAction is handed this setting and that chain.
 			if (initialAction != null)
 			{
 				initialAction(this);
 			}
 
+			if (FilterChainGray != null) { parentAction?.Invoke(this, FilterChainGray); }
 			FilterChainGray?.CallOnObjectGraph(initialAction, parentAction, finalAction, exclusion);
+			if (FilterChainBlack != null) { parentAction?.Invoke(this, FilterChainBlack); }
 			FilterChainBlack?.CallOnObjectGraph(initialAction, parentAction, finalAction, exclusion);
+			if (FilterChainRgb != null) { parentAction?.Invoke(this, FilterChainRgb); }
 			FilterChainRgb?.CallOnObjectGraph(initialAction, parentAction, finalAction, exclusion);
+			if (FilterChainCmyk != null) { parentAction?.Invoke(this, FilterChainCmyk); }
 			FilterChainCmyk?.CallOnObjectGraph(initialAction, parentAction, finalAction, exclusion);
+			if (FilterChainLab != null) { parentAction?.Invoke(this, FilterChainLab); }
 			FilterChainLab?.CallOnObjectGraph(initialAction, parentAction, finalAction, exclusion);
 
 			if (finalAction != null)
