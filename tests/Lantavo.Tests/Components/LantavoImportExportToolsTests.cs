@@ -89,6 +89,20 @@ namespace Lantavo.Tests.Components
             Assert.Equal(("project 8", "pin", null, null), (item.DisplayName, item.Password, item.ServerAuthenticationSecret, item.ClientAuthenticationSalt));
         }
 
+        [Fact]
+        public void PasswordsEmailsAndCardNumbersWithSeparatorsRoundTrip()
+        {
+            var userRole = new LantavoRole { DisplayName = "User" };
+            var user = new LantavoUser { DisplayName = "dora", Password = "a,b;c", Email = "dora;x@example.org", CardNumber = "12,34" };
+            var u = Assert.Single(RoundTrip(new[] { user }, LantavoImportExportTools.ConvertUserToLine,
+                (l, a, b) => LantavoImportExportTools.ConvertUserFromLine(l, a, b, n => userRole)));
+            Assert.Equal(("a,b;c", "dora;x@example.org", "12,34"), (u.Password, u.Email, u.CardNumber));
+
+            var account = new LantavoAccountingItem { DisplayName = "project 9", Password = "p;i,n" };
+            var item = Assert.Single(RoundTrip(new[] { account }, (a, x, y) => LantavoImportExportTools.ConvertAccountingItemToLine(a, x, y), LantavoImportExportTools.ConvertAccountingItemFromLine));
+            Assert.Equal("p;i,n", item.Password);
+        }
+
         private List<T> RoundTrip<T>(IEnumerable<T> items, Func<T, char, char, string> toLine, Func<string, char, char, (T, bool)> fromLine)
         {
             var path = Path.Combine(_dir, typeof(T).Name + ".csv");

@@ -271,7 +271,7 @@ namespace De.Lantavo.Common.Components
 
                         item.ServerAuthenticationSecret.ByteArrayToHex(),
                         item.ServerAuthenticationSalt.ByteArrayToHex(),
-                        item.Password,
+                        EscapeField(item.Password, firstSeparator, secondSeparator, ESCAPE),
                         item.IsActive.ToString(CultureInfo.InvariantCulture),
 
                         item.ClientAuthenticationSecret.ByteArrayToHex(),
@@ -600,13 +600,13 @@ namespace De.Lantavo.Common.Components
 
                         user.ServerAuthenticationSecret.ByteArrayToHex(),
                         user.ServerAuthenticationSalt.ByteArrayToHex(),
-                        user.Password,
-                        user.Email,
+                        EscapeField(user.Password, firstSeparator, secondSeparator, ESCAPE),
+                        EscapeField(user.Email, firstSeparator, secondSeparator, ESCAPE),
 
                         EscapeField(user.FirstName, firstSeparator, secondSeparator, ESCAPE),
                         EscapeField(user.LastName, firstSeparator, secondSeparator, ESCAPE),
                         user.Language,
-                        user.CardNumber,
+                        EscapeField(user.CardNumber, firstSeparator, secondSeparator, ESCAPE),
 
                         user.AllowAuthenticateByCard.ToString(CultureInfo.InvariantCulture),
 
