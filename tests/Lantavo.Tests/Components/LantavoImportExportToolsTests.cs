@@ -93,10 +93,10 @@ namespace Lantavo.Tests.Components
         public void PasswordsEmailsAndCardNumbersWithSeparatorsRoundTrip()
         {
             var userRole = new LantavoRole { DisplayName = "User" };
-            var user = new LantavoUser { DisplayName = "dora", Password = "a,b;c", Email = "dora;x@example.org", CardNumber = "12,34" };
+            var user = new LantavoUser { DisplayName = "dora", Password = "a,b;c,", Email = "dora;x@example.org", CardNumber = "12,34" };
             var u = Assert.Single(RoundTrip(new[] { user }, LantavoImportExportTools.ConvertUserToLine,
                 (l, a, b) => LantavoImportExportTools.ConvertUserFromLine(l, a, b, n => userRole)));
-            Assert.Equal(("a,b;c", "dora;x@example.org", "12,34"), (u.Password, u.Email, u.CardNumber));
+            Assert.Equal(("a,b;c,", "dora;x@example.org", "12,34"), (u.Password, u.Email, u.CardNumber));
 
             var account = new LantavoAccountingItem { DisplayName = "project 9", Password = "p;i,n" };
             var item = Assert.Single(RoundTrip(new[] { account }, (a, x, y) => LantavoImportExportTools.ConvertAccountingItemToLine(a, x, y), LantavoImportExportTools.ConvertAccountingItemFromLine));

@@ -913,7 +913,7 @@ namespace De.Lantavo.Common.Components
                     else
                         s = s + fieldSeparator.ToString(CultureInfo.InvariantCulture) + element;
                 }
-                else if (!element.StartsWith(ESCAPE, StringComparison.Ordinal) && element.EndsWith(ESCAPE, StringComparison.Ordinal))
+                else if ((s != null || !element.StartsWith(ESCAPE, StringComparison.Ordinal)) && element.EndsWith(ESCAPE, StringComparison.Ordinal))
                 {
                     data.Add(s + fieldSeparator.ToString(CultureInfo.InvariantCulture) + element.Substring(0, element.Length - 1));
                     s = null;
