@@ -51,6 +51,14 @@ namespace Lantavo.Tests.Infra
         }
 
         [Fact]
+        public void Md5FileChecksumIsTheBase64Md5OfTheContent()
+        {
+            string path = Path.Combine(_directory, "data.bin");
+            File.WriteAllText(path, "abc");
+            Assert.Equal(Convert.ToBase64String(MD5.HashData(Encoding.UTF8.GetBytes("abc"))), LantavoNewTools.CalculateFileChecksumMD5(path));
+        }
+
+        [Fact]
         public void DeepCloneCopiesTheDataContract()
         {
             var source = new LantavoReaderModule { Name = "reader" };

@@ -874,7 +874,7 @@ namespace De.Lantavo.Common
       {
         using (var fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
         {
-          using (var data = SHA256.Create())
+          using (var data = MD5.Create())
           {
             result = Convert.ToBase64String(data.ComputeHash(fileStream));
           }
