@@ -88,6 +88,25 @@ namespace Lantavo.Tests.Infra
         }
 
         [Fact]
+        public async Task TcpDeviceSendsTheUnflushedTraceOnClose()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using var device = new LantavoTracerTcpOutputDevice();
+            device.SetParameter("Host", "127.0.0.1");
+            device.SetParameter("Port", ((IPEndPoint)listener.LocalEndpoint).Port);
+            device.Open();
+            using TcpClient client = await listener.AcceptTcpClientAsync().WaitAsync(TimeSpan.FromSeconds(10));
+
+            device.WriteTrace("last words");
+            device.Close();
+
+            using var reader = new StreamReader(client.GetStream());
+            Assert.Equal("last words", await reader.ReadLineAsync().WaitAsync(TimeSpan.FromSeconds(10)));
+            listener.Stop();
+        }
+
+        [Fact]
         public void FileDeviceRotatesAndKeepsTheNewestHistoryFiles()
         {
             // A bare name, as the program's setting gives it, lies in the working folder.

@@ -76,19 +76,8 @@ namespace De.Lantavo.Common
         /// </summary>
         public void Close()
         {
-            // Both fields are nulled even if Close throws, so IsWritable reports false afterwards.
-            if (_networkTraceStream != null)
-            {
-                try
-                {
-                    _networkTraceStream.Close();
-                }
-                finally
-                {
-                    _networkTraceStream = null;
-                }
-            }
-
+            // The writer goes first, so its buffered text is flushed before the stream closes. Each
+            // field is nulled even if its Close throws, so IsWritable reports false afterwards.
             if (_stream != null)
             {
                 try
@@ -98,6 +87,18 @@ namespace De.Lantavo.Common
                 finally
                 {
                     _stream = null;
+                }
+            }
+
+            if (_networkTraceStream != null)
+            {
+                try
+                {
+                    _networkTraceStream.Close();
+                }
+                finally
+                {
+                    _networkTraceStream = null;
                 }
             }
         }
