@@ -96,6 +96,17 @@ namespace Lantavo.Tests.Client
         }
 
         [Fact]
+        public void SecuredSettingBuildsAnHttpsSignalRChannel()
+        {
+            var builder = new LantavoSignalRChannelBuilder(new LantavoStandardServiceCallback(), new LantavoBindingFactory());
+            var setting = new LantavoClientConnectionSetting { ClientConnectionType = LantavoClientConnectionType.LantavoNetTcp, ServerHost = "127.0.0.1", ServerPort = 9888 };
+
+            Assert.Equal("http", builder.BuildChannelWithSetting(setting, Guid.NewGuid()).Item1.RemoteAddress.Uri.Scheme);
+            setting.UseSecuredConnection = true;
+            Assert.Equal("https", builder.BuildChannelWithSetting(setting, Guid.NewGuid()).Item1.RemoteAddress.Uri.Scheme);
+        }
+
+        [Fact]
         public void WcfChannelIsBuiltAndFailsCleanlyWithoutAListener()
         {
             using var kernel = LantavoClientComposition.Start(signalR: false);

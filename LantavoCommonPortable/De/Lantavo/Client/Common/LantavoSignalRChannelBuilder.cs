@@ -28,7 +28,7 @@ namespace De.Lantavo.Client.Common
                 port = 5000;
                 Console.WriteLine($"LantavoSignalRChannelBuilder: Should CreateAddressFor {setting.ServerHost}:{setting.ServerPort}, doing {setting.ServerHost}:{port} instead, as {setting.ServerPort} is the default port for WCF connections");
             }
-            var hubAddress = $"http://{setting.ServerHost}:{port}/Hubs/Gateway/Connect";
+            var hubAddress = $"{(setting.UseSecuredConnection ? "https" : "http")}://{setting.ServerHost}:{port}/Hubs/Gateway/Connect";
             Console.WriteLine($"LantavoSignalRChannelBuilder address is ${hubAddress}");
             return new Uri(hubAddress);
         }
