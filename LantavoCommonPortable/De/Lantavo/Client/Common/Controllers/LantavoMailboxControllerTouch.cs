@@ -345,7 +345,10 @@ namespace De.Lantavo.Client.Common.Controllers
                 throw new ArgumentNullException(nameof(testPathObject));
             }
 
-            var mailboxInfo = AllMailboxes.FirstOrDefault(x => x.Id == testPathObject.MailboxId);
+            // Every drive mailbox has the same Id, so the local mailbox whose drive path starts the
+            // destination folder is taken first.
+            var mailboxInfo = AllMailboxes.FirstOrDefault(x => x.Id == testPathObject.MailboxId && x.IsLocal && x.DisplayName != null && testPathObject.FileDestinationFolder?.StartsWith(x.DisplayName, StringComparison.OrdinalIgnoreCase) == true)
+                ?? AllMailboxes.FirstOrDefault(x => x.Id == testPathObject.MailboxId);
             if (mailboxInfo == null)
             {
                 LantavoTracer.TraceError("Trying to find mailbox with Id {0} wasn't successful", testPathObject.MailboxId);
